@@ -1,0 +1,7 @@
+namespace SYMETRO.Processes.Admissions
+{
+    /// <summary>
+    /// Define the possible operation types when importing applications.
+    /// </summary>
+    public enum ImportTypeEnum { Enquiry, Application }
+}

@@ -1,0 +1,13 @@
+namespace SYMETRO.Processes
+{
+	public class CheckDMSAvailability
+	{
+		public static bool CheckIsDMSAvailable()
+		{  
+			DocumentServerInterfaces.DocumentServers docServers = new DocumentServerInterfaces.DocumentServers();
+			// Any exception from Ping propagates to the caller; only a false result is reported as
+			// unavailable.
+			return docServers.Ping();
+		}	
+	}
+}

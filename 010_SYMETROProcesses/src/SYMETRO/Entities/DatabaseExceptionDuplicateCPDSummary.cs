@@ -1,0 +1,36 @@
+namespace SYMETRO.Entities
+{
+    /// <summary>
+    /// Summary description for DatabaseExceptionDuplicateCPDSummary.
+    /// </summary>
+    public class DatabaseExceptionDuplicateCPDSummary : DatabaseException
+    {
+        /// <summary>
+        /// Identifier used to match this exception to the database error; it must agree with the
+        /// value raised there.
+        /// </summary>
+        public static int ExceptionID = 12585000;
+        private string description;
+        private const string MSG_DUPLICATE_DESCRIPTION
+            = @"Another cpd with the summary '{0}' already exists. The cpd summary must be unique.";
+        /// <summary>
+        /// Descriptions the specified error parameters.
+        /// </summary>
+        /// <param name="errorParameters">The error parameters.</param>
+        public DatabaseExceptionDuplicateCPDSummary(string[] errorParameters) : base()
+        {
+            // With no error parameters the description falls back to the Unknown label in angle
+            // brackets, so the message still formats, for example with <Unknown>.
+            description = (errorParameters.Length > 0) ? errorParameters[0]
+                : '<' + Cache.UserInterfaceLabel("Unknown") + '>';
+        }
+        /// <summary>
+        /// Gets the Description.
+        /// </summary>
+        public string Description { get { return description; } }
+        /// <summary>
+        /// Gets the message.
+        /// </summary>
+        public string Message { get { return string.Format(MSG_DUPLICATE_DESCRIPTION, description); } }
+    }
+}

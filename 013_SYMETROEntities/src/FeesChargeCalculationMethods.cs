@@ -1,0 +1,67 @@
+using System.Data;
+
+namespace SYMETRO.Entities
+{
+	public class FeesChargeCalculationMethods : AbstractCollection
+	{
+		public FeesChargeCalculationMethods()
+		{
+		}
+
+
+		/// <summary>
+		/// Replaces any contents with one method per row, in row order; an empty table gives an
+		/// empty collection.
+		/// </summary>
+		public FeesChargeCalculationMethods( DataTable dataTable )
+		{
+			Clear();
+
+			foreach ( DataRow row in dataTable.Rows )
+				( (IIDCodeDescriptionEntityCollection)this ).Add( (IIDCodeDescriptionEntity)new FeesChargeCalculationMethod( row ) );
+		}
+
+
+		/// <summary>
+		/// Reports true if any element reports a change; an empty collection gives false.
+		/// </summary>
+		public bool Changed()
+		{
+			bool hasChanged = false;
+
+			// Elements are cast to the collection type, not to FeesChargeCalculationMethod.
+			foreach ( FeesChargeCalculationMethods category in this )
+				hasChanged = ( hasChanged || category.Changed() );
+
+			return( hasChanged );
+		}
+
+
+		/// <summary>
+		/// True only if every element is valid; an empty collection gives true.
+		/// </summary>
+		public bool Valid()
+		{
+			bool valid = true;
+
+			foreach ( FeesChargeCalculationMethods category in this )
+				valid = ( valid && category.Valid() );
+
+			return( valid );
+		}
+
+
+		public void ClearChangeFlags()
+		{
+			foreach ( FeesChargeCalculationMethods category in this )
+				category.ClearChangeFlags();
+		}
+
+
+		public void UndoChanges()
+		{
+			foreach ( FeesChargeCalculationMethods category in this )
+				category.UndoChanges();
+		}
+	}
+}

@@ -1,0 +1,23 @@
+using System.Data;
+
+namespace SYMETRO.Entities
+{
+	public class FeesChargeCodeSummarises : AbstractCollection
+	{
+		public FeesChargeCodeSummarises()
+		{
+		}
+
+
+		/// <summary>
+		/// Replaces any contents with one option per row; an empty table leaves it empty.
+		/// </summary>
+		public FeesChargeCodeSummarises( DataTable dataTable )
+		{
+			Clear();
+
+			foreach ( DataRow row in dataTable.Rows )
+				( (IIDCodeDescriptionEntityCollection)this ).Add( (IIDCodeDescriptionEntity)new FeesChargeCodeSummarise( row ) );
+		}
+	}
+}

@@ -1,0 +1,210 @@
+using System.Collections;
+using WWF.BaseInterfaces;
+using WWF.BaseEntities;
+using System.Data;
+
+namespace SYMETRO.Entities
+{
+    /// <summary>
+    /// Collection of fee documents that keeps only the rows the current user may see, based on each
+    /// row's status.
+    /// </summary>
+    public class FeesDocuments : Documents
+    {
+        private ValidationErrors    errors = new ValidationErrors();
+        public ValidationErrors Errors { get { return errors; } }
+        public FeesDocuments() {}
+
+        public FeesDocuments(DataTable t) :
+            this()
+        {
+            Populate(t);
+        }
+
+        /// <summary>
+        /// Marks every document whose attachment name matches the row's attachment_name; more than
+        /// one can match.
+        /// </summary>
+        public void SetSelected(DataRow r)
+        {
+            foreach (FeesDocument fd in this)
+            {
+                if (fd.AttachmentName == r["attachment_name"].ToString())
+                    fd.Selected = true;
+            }
+        }
+
+        public void Populate(DataTable t)
+        {
+            Clear();
+            if (t != null)
+            {
+                int createdById = 0;
+                int statusId = 0;
+
+                foreach (DataRow r in t.Rows)
+                {
+                    try
+                    {
+                        // A missing or non-numeric status gives 0, which makes the row be treated
+                        // as PUBLIC below.
+                        statusId = int.Parse(r["FeesDocument_status_id"].ToString());
+                    }
+                    catch
+                    {
+                        statusId = 0;
+                    }
+                    try
+                    {
+                        // A missing or non-numeric creator gives 0, which is then passed to the
+                        // private-document check.
+                        createdById = int.Parse(r["created_by_id"].ToString());
+                    }
+                    catch
+                    {
+                        createdById = 0;
+                    }
+
+                    DocumentStatus status = statusId > 0 ? DocManagementCache.DocumentStatuss.ItemByID(statusId) as DocumentStatus : DocManagementCache.DocumentStatuss.ItemByCode("PUBLIC") as DocumentStatus;
+                    // && binds tighter than ||, so each status code is paired with its own
+                    // availability check; any other status code drops the row.
+                    bool addDocument = 
+                        status.Code == "PUBLIC" ||
+                        status.Code == "CONFIDENTIAL" && DocManagementCache.AreConfidentialDocumentsAvailable() ||
+                        status.Code == "PRIVATE" && DocManagementCache.IsPrivateDocumentAvailable(createdById);
+                    if (addDocument)
+                        Add(new FeesDocument(r));
+                }
+            }
+            // Clears the flags of every loaded document, so a freshly populated list reports
+            // Changed() as false.
+            ClearChangeFlags();
+        }
+
+        public void CalculateSizes()
+        {
+            foreach (FeesDocument a in this)
+                a.CalculateSize();
+        }
+
+        public int Add(FeesDocument FeesDocument)
+        {
+            // Documents added through this overload start with cleared change flags.
+            FeesDocument.ClearChangeFlags();
+            return base.Add(FeesDocument);
+        }
+
+        public void Insert(int index, FeesDocument FeesDocument)
+        {
+            base.Insert(index, FeesDocument);
+        }
+        public void Remove(FeesDocument FeesDocument)
+        {
+            base.Remove(FeesDocument);
+        }
+        public FeesDocument this[int index]
+        {
+            get
+            {
+                return base[index] as FeesDocument;
+            }
+        }
+
+        public void GetSaveXMLContent(DatabaseXMLParameter param)
+        {
+            foreach (FeesDocument a in this)
+            {
+                // Documents with an empty local filename or attachment name are never written.
+                if ((a.LocalFilename != "") && (a.AttachmentName != ""))
+                {
+                    if (a.State == DocumentState.eDeleted) 
+                    {
+                        // Deleted documents are written only when BFromDelete is set; otherwise
+                        // the deletion is not saved.
+                        if (a.BFromDelete)
+                            a.WriteXMLSaveParameter(param);
+                    }
+                    else
+                    {
+                        a.WriteXMLSaveParameter(param);
+                    }
+                }
+            }
+        }
+
+        public string GetSaveXMLContent()
+        {
+            DatabaseXMLParameter param = new DatabaseXMLParameter();
+            GetSaveXMLContent(param);
+            return param.XMLContent(Document.GetXMLColumnNames());
+        }
+
+        public bool Changed()
+        {
+            bool ret = false;
+            foreach(FeesDocument a in this)
+            {
+                if(a.Changed()) 
+                {
+                    ret=true;
+                    break;
+                }
+            }
+            return ret;
+        }
+            
+        // restores the saved data for the object
+        public virtual void UndoChanges()
+        {
+            FeesDocuments deleteDocuments = new FeesDocuments();
+            foreach(FeesDocument a in this)
+            {
+                // New documents are collected and removed after the loop, because removing them
+                // while enumerating this list would break the foreach.
+                if (a.State == DocumentState.eNew )
+                    deleteDocuments.Add(a);
+                if (a.State == DocumentState.eDeleted )
+                    a.State = DocumentState.eUnchanged;
+                a.UndoChanges();
+            }
+            foreach(FeesDocument a in deleteDocuments)
+                Remove(a);
+        }
+            
+            
+        public void Assign(FeesDocuments FeesDocuments)
+        {
+            Clear();
+            foreach(FeesDocument a in FeesDocuments)
+                ((ArrayList)this).Add(a.Clone());
+        }
+            
+        public void ClearChangeFlags()
+        {
+            foreach(FeesDocument a in this)
+                a.ClearChangeFlags();
+        }
+               
+        public void GetSelectedDocumentsSaveXMLContent(DatabaseXMLParameter param)
+        {
+            foreach (FeesDocument a in this)
+            {
+                // Only selected, non-deleted documents with both a local filename and an
+                // attachment name are written.
+                if ((a.Selected) &&
+                    (a.State != DocumentState.eDeleted) &&
+                    (a.LocalFilename != "") && (a.AttachmentName != ""))
+                {
+                    a.WriteXMLSelectedDocumentsSaveParameter(param);
+                }
+            }
+        }
+
+        public override object Clone()
+        {
+            FeesDocuments FeesDocuments = new FeesDocuments();
+            FeesDocuments.Assign(this);
+            return FeesDocuments;
+        }
+    }
+}

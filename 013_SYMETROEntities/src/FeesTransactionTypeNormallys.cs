@@ -1,0 +1,94 @@
+using System.Data;
+
+namespace SYMETRO.Entities
+{
+	/// <summary>
+	/// Summary description for FeesTransactionTypeNormallys.
+	/// </summary>
+	public class FeesTransactionTypeNormallys : AbstractCollection
+	{
+        /// <summary>
+        /// FeesTransactionTypeNormallys constructor
+        /// </summary>
+		public FeesTransactionTypeNormallys()
+		{
+		}
+
+        /// <summary>
+        /// FeesTransactionTypeNormallys constructor
+        /// Creates from a data table
+        /// </summary>
+        /// <param name="dataTable"></param>
+		public FeesTransactionTypeNormallys(DataTable dataTable)
+		{
+            // Empties the collection before loading, so it holds exactly one item per table row.
+            Clear();
+
+			foreach (DataRow dataRow in dataTable.Rows)
+			{
+				Add(new FeesTransactionTypeNormally(dataRow));
+			}
+
+		}
+
+		public void Add(FeesTransactionTypeNormally type)
+		{
+			// The cast sends the call to the base Add, rather than back into this overload.
+			Add((IIDCodeDescriptionEntity)type);
+		}
+
+		/// <summary>
+		/// Controls if changes have been made
+		/// </summary>
+		/// <returns>True if changes have been made</returns>
+		public bool Changed()
+		{
+			bool retVal = false;
+			// Every item is checked without stopping early.
+			foreach(FeesTransactionTypeNormallys dimension in this)
+			{
+				retVal = retVal || dimension.Changed();
+			}
+
+			return retVal;
+		}
+
+		/// <summary>
+		/// Is valid?
+		/// </summary>
+		/// <returns>True if valid</returns>
+		public bool Valid()
+		{
+			bool retVal = true;
+			// The result is true only if every item is valid.
+			foreach(FeesTransactionTypeNormallys dimension in this)
+			{
+				retVal = retVal && (dimension).Valid();
+			}
+
+			return retVal;
+		}
+
+		/// <summary>
+		/// Clears change flags
+		/// </summary>
+		public void ClearChangeFlags()
+		{
+			foreach(FeesTransactionTypeNormallys dimension in this)
+			{
+				(dimension).ClearChangeFlags();
+			}
+		}
+
+		/// <summary>
+		/// Undoes any changes made
+		/// </summary>
+		public void UndoChanges()
+		{
+			foreach(FeesTransactionTypeNormallys dimension in this)
+			{
+				((FeesTransactionTypeNormallys)dimension).UndoChanges();
+			}
+		}
+	}
+}

@@ -1,0 +1,6 @@
+using SYMETRO.Entities;
+
+namespace SYMETRO.Processes {
+    public enum AgentFilter { Unknown = 0, CurrentPersonnel, CurrentTeachers, CurrentNonTeachers, Everyone };
+
+}
