@@ -1,5 +1,4 @@
 using System.Collections;
-using SYMETRO.Data;
 using System.Data;
 
 namespace SYMETRO.Entities

@@ -2,7 +2,6 @@ namespace SYMETRO.Entities
 {
 	using System;
 	using System.Data;
-	using Bounds.Cache;
 
     #region HealthAndPhysicalActivities Entity
 

@@ -30,7 +30,8 @@ namespace SYMETRO.Entities
 		Unchanged = -1,		// as read from the database
 		Updated = 0,		// just an updated row
 		New = 1,			// new row with identity gen
-		Deleted = 2			// row has been deleted
+		Deleted = 2,			// row has been deleted
+		Changed = Updated	// the name the lookup processes use
 	}
 
 	/// <summary>
@@ -41,7 +42,8 @@ namespace SYMETRO.Entities
 		Unchanged = -1,		// as read from the database
 		Updated = 0,		// just an updated row
 		New = 1,			// new row with identity gen
-		Deleted = 2			// row has been deleted
+		Deleted = 2,			// row has been deleted
+		Changed = Updated	// the name the lookup processes use
 	}
 
 	#endregion LookupValueStatus enumerated type

@@ -4,6 +4,11 @@ using System.Collections;
 namespace SYMETRO.Entities
 {
 	/// <summary>
+	/// Builds the list an active-only reference hands out.
+	/// </summary>
+	public delegate AbstractCollection DoExtendActivList();
+
+	/// <summary>
 	/// Summary description for LookupValues.
 	/// </summary>
 	/// 

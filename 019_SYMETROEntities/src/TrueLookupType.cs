@@ -2,7 +2,6 @@ using System;
 using System.Data;
 using System.Data.SqlClient;
 using SYMETRO.Common;
-using Cache;
 
 namespace SYMETRO.Entities
 {
@@ -562,7 +561,7 @@ namespace SYMETRO.Entities
 
 			// allow setting of Use Category:- only apply if ExportLookups flag is true
 			if(lookupMode.IsNull == false &&
-				Cache.Cache.ProcessAvailable("ExportLookups") &&
+				Cache.ProcessAvailable("ExportLookups") &&
 				LookupMode.Code.Equals("STD"))
 			{
 				lookupMode.ReadOnly = false;

@@ -1,7 +1,5 @@
-using DatabaseCommandCreator;
 using System.Data;
 using SYMETRO.Entities;
-using AbstractProcesses;
 
 namespace SYMETRO.Processes
 {

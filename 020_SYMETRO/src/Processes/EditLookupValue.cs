@@ -1,9 +1,5 @@
 using System;
 using SYMETRO.Entities;
-using DatabaseExtMaintain;
-using DatabaseUtility;
-using DatabaseCommandCreator;
-using AbstractProcesses;
 
 namespace SYMETRO.Processes
 {

@@ -1,3 +1,5 @@
+using SYMETRO.Entities;
+
 namespace SYMETRO.Processes
 {
     public sealed class ExportLookups : AbstractProcess

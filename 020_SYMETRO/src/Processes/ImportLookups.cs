@@ -284,7 +284,7 @@ namespace SYMETRO.Processes
             lookupMode.Code = mode;
             groupLookupType.LookupMode = lookupMode;
 
-            GroupLookupValues groupLookupValues = new GroupLookupValues();
+            GroupLookupValues groupLookupValues = new GroupLookupValues(InformationDomainEnum.Read);
 
             XmlNode lookupValuesNode = lookupNode.SelectSingleNode(TAG_VALUES);
 
@@ -341,7 +341,7 @@ namespace SYMETRO.Processes
             lookupMode.Code = mode;
             trueLookupType.LookupMode = lookupMode;
 
-            TrueLookupValues trueLookupValues = new TrueLookupValues();
+            TrueLookupValues trueLookupValues = new TrueLookupValues(InformationDomainEnum.DomainTrueLookup);
 
             XmlNode lookupValuesNode = lookupNode.SelectSingleNode(TAG_VALUES);
 

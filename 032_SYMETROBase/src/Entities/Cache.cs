@@ -1,0 +1,349 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.IO;
+using System.Reflection;
+
+namespace SYMETRO.Entities
+{
+    /// <summary>Shows a status message to the user.</summary>
+    public delegate void StatusMessageHandler(string message, UserMessageEventEnum messageType);
+
+    /// <summary>
+    /// What the whole application shares: the signed-in user and school, the database they signed
+    /// in to, the user's permissions, the user-interface labels and the wildcards.
+    /// </summary>
+    public static class Cache
+    {
+        /// <summary>The wildcards a user types: any text, one character, and the code of a "none" entry.</summary>
+        public const string WildcardAny = "*";
+        public const string WildcardSingle = "?";
+        public const string WildcardNone = "<None>";
+
+        public const string UnknownText = "Unknown";
+
+        public static readonly DateTime DBMinDate = DateAttribute.DBMinDate;
+        public static readonly DateTime DBMaxDate = DateAttribute.DBMaxDate;
+
+        private static Database currentDatabase;
+        private static User currentUser;
+        private static School currentSchool;
+        private static ProcessPermissions processPermissions = new ProcessPermissions();
+        private static InformationDomainPermissions informationDomains = new InformationDomainPermissions();
+
+        /// <summary>Raised for each status message; the user interface shows them.</summary>
+        public static event StatusMessageHandler StatusMessageRaised;
+
+        public static Database CurrentDatabase
+        {
+            get { return currentDatabase; }
+            set { currentDatabase = value; }
+        }
+
+        public static User CurrentUser
+        {
+            get { return currentUser; }
+        }
+
+        public static School CurrentSchool
+        {
+            get { return currentSchool; }
+        }
+
+        public static ProcessPermissions ProcessPermissions
+        {
+            get { return processPermissions; }
+        }
+
+        public static InformationDomainPermissions InformationDomains
+        {
+            get { return informationDomains; }
+        }
+
+        public static string ApplicationName
+        {
+            get { return "SYMETRO"; }
+        }
+
+        /// <summary>The folder the program was started from.</summary>
+        public static string ApplicationStartupPath
+        {
+            get
+            {
+                Assembly entry = Assembly.GetEntryAssembly();
+                return entry == null ? AppDomain.CurrentDomain.BaseDirectory : Path.GetDirectoryName(entry.Location);
+            }
+        }
+
+        /// <summary>
+        /// Opens the database on the named server as the login and, through it, loads the user,
+        /// the school and the user's permissions. A refused login, or a login that is no user,
+        /// signs nobody in and leaves the cache as it was.
+        /// </summary>
+        public static bool SignIn(string serverName, string databaseName, string login, string password)
+        {
+            Database database;
+            DataSet signIn;
+            try
+            {
+                database = Database.Open(serverName, databaseName, login, password);
+                signIn = SignInLoader.Load(database, login);
+            }
+            catch (DatabaseException error)
+            {
+                StatusMessage(error.Message, UserMessageEventEnum.Error);
+                return false;
+            }
+            if (signIn.Tables.Count == 0 || signIn.Tables[0].Rows.Count == 0)
+            {
+                database.Close();
+                StatusMessage(login + " is not a user of " + databaseName + ".", UserMessageEventEnum.Error);
+                return false;
+            }
+            User user = new User(signIn.Tables[0].Rows[0], database.Signature, password);
+            database.CacheUser = user;
+            currentDatabase = database;
+            currentUser = user;
+            processPermissions = new ProcessPermissions(table(signIn, 1));
+            informationDomains = new InformationDomainPermissions(table(signIn, 2));
+            DataTable schools = table(signIn, 3);
+            currentSchool = schools != null && schools.Rows.Count > 0 ? new School(schools.Rows[0]) : null;
+            return true;
+        }
+
+        private static DataTable table(DataSet results, int index)
+        {
+            return results.Tables.Count > index ? results.Tables[index] : null;
+        }
+
+        public static void StatusMessage(string message)
+        {
+            StatusMessage(message, UserMessageEventEnum.Information);
+        }
+
+        public static void StatusMessage(string message, UserMessageEventEnum messageType)
+        {
+            StatusMessageHandler handler = StatusMessageRaised;
+            if (handler != null)
+            {
+                handler(message, messageType);
+            }
+        }
+
+        /// <summary>The text the user interface shows for a label; the labels are English.</summary>
+        public static string UserInterfaceLabel(string label)
+        {
+            return label;
+        }
+
+        /// <summary>True when the signed-in user may use the process.</summary>
+        public static bool ProcessAvailable(string processName)
+        {
+            return processPermissions.Contains(processName);
+        }
+
+        /// <summary>Loads the signed-in user, permissions and school.</summary>
+        private sealed class SignInLoader : DatabaseCommandCreator
+        {
+            [DatabaseCommand("symetro.sys_pix_SignIn_Load")]
+            public static DataSet Load(Database database, string login)
+            {
+                IDbCommand command = createDatabaseCommandFromAttribute(typeof(SignInLoader));
+                command.CommandType = CommandType.StoredProcedure;
+                addCommandParameter(command, "@login", login);
+                return database.RetrieveDataSet(command);
+            }
+        }
+    }
+
+    /// <summary>The signed-in user.</summary>
+    public class User
+    {
+        private readonly int userID;
+        private readonly int personID;
+        private readonly string login;
+        private readonly string shortName;
+        private readonly string signature;
+        private readonly string password;
+
+        internal User(DataRow row, string signature, string password)
+        {
+            userID = Convert.ToInt32(row["user_id"]);
+            personID = row.Table.Columns.Contains("person_id") && !(row["person_id"] is DBNull) ? Convert.ToInt32(row["person_id"]) : 0;
+            login = Convert.ToString(row["login"]);
+            shortName = Convert.ToString(row["short_name"]);
+            surname = row.Table.Columns.Contains("surname") ? Convert.ToString(row["surname"]) : string.Empty;
+            forename = row.Table.Columns.Contains("forename") ? Convert.ToString(row["forename"]) : string.Empty;
+            this.signature = signature;
+            this.password = password;
+        }
+
+        public int UserID
+        {
+            get { return userID; }
+        }
+
+        public int PersonID
+        {
+            get { return personID; }
+        }
+
+        public string Login
+        {
+            get { return login; }
+        }
+
+        public string ShortName
+        {
+            get { return shortName; }
+        }
+
+        public readonly string surname;
+        public readonly string forename;
+
+        /// <summary>What Database.CreateDatabase needs to open a second connection as this user.</summary>
+        public string Signature
+        {
+            get { return signature; }
+        }
+
+        public string Password
+        {
+            get { return password; }
+        }
+    }
+
+    /// <summary>The school the database belongs to.</summary>
+    public class School
+    {
+        internal School(DataRow row)
+        {
+            SchoolId = Convert.ToInt32(row["school_id"]);
+            SchoolName = Convert.ToString(row["school_name"]);
+            LEANumber = Convert.ToString(row["lea_number"]);
+            SchoolNumber = Convert.ToString(row["school_number"]);
+            DCSFNumber = LEANumber + SchoolNumber;
+            CountryID = row.Table.Columns.Contains("country_id") && !(row["country_id"] is DBNull) ? Convert.ToInt32(row["country_id"]) : 0;
+        }
+
+        public int SchoolId { get; private set; }
+        public string SchoolName { get; private set; }
+        public string LEANumber { get; private set; }
+        public string SchoolNumber { get; private set; }
+        /// <summary>The school's national number: its authority's number followed by its own.</summary>
+        public string DCSFNumber { get; private set; }
+        public int CountryID { get; private set; }
+
+        public string GetDENINumber()
+        {
+            return DCSFNumber;
+        }
+    }
+
+    /// <summary>The signed-in user's right to one process.</summary>
+    public class ProcessPermission
+    {
+        internal ProcessPermission(string processName, bool readOnly)
+        {
+            ProcessName = processName;
+            ReadOnly = readOnly;
+        }
+
+        public string ProcessName { get; private set; }
+        public bool ReadOnly { get; private set; }
+    }
+
+    /// <summary>The processes the signed-in user may use, by name.</summary>
+    public class ProcessPermissions
+    {
+        private readonly Dictionary<string, ProcessPermission> permissions = new Dictionary<string, ProcessPermission>(StringComparer.OrdinalIgnoreCase);
+
+        internal ProcessPermissions()
+        {
+        }
+
+        internal ProcessPermissions(DataTable rows)
+        {
+            if (rows != null)
+            {
+                foreach (DataRow row in rows.Rows)
+                {
+                    string name = Convert.ToString(row["process_name"]);
+                    permissions[name] = new ProcessPermission(name, row.Table.Columns.Contains("read_only") && SqlBinding.ToBool(row["read_only"]));
+                }
+            }
+        }
+
+        public bool Contains(string processName)
+        {
+            return permissions.ContainsKey(processName);
+        }
+
+        /// <summary>The permission for the process, or null when the user has none.</summary>
+        public ProcessPermission Item(string processName)
+        {
+            ProcessPermission permission;
+            permissions.TryGetValue(processName, out permission);
+            return permission;
+        }
+
+        [System.Runtime.CompilerServices.IndexerName("Permission")]
+        public object this[string processName]
+        {
+            get { return Item(processName); }
+        }
+    }
+
+    /// <summary>Which information domains the signed-in user may see and change.</summary>
+    public class InformationDomainPermissions
+    {
+        private readonly Dictionary<InformationDomainEnum, bool> updatable = new Dictionary<InformationDomainEnum, bool>();
+
+        internal InformationDomainPermissions()
+        {
+        }
+
+        internal InformationDomainPermissions(DataTable rows)
+        {
+            if (rows != null)
+            {
+                foreach (DataRow row in rows.Rows)
+                {
+                    InformationDomainEnum domain = (InformationDomainEnum)Enum.Parse(typeof(InformationDomainEnum), Convert.ToString(row["information_domain"]), true);
+                    updatable[domain] = SqlBinding.ToBool(row["can_update"]);
+                }
+            }
+        }
+
+        /// <summary>Attributes of no domain are open to everyone.</summary>
+        public bool ViewPermitted(InformationDomainEnum domain)
+        {
+            return domain == InformationDomainEnum.None || updatable.ContainsKey(domain);
+        }
+
+        public bool UpdatePermitted(InformationDomainEnum domain)
+        {
+            bool update;
+            return domain == InformationDomainEnum.None || (updatable.TryGetValue(domain, out update) && update);
+        }
+
+        /// <summary>
+        /// Whether the user may see the domain in any of the roles they hold. Permissions are
+        /// loaded for the user as a whole, so this is ViewPermitted.
+        /// </summary>
+        public bool AnyViewPermitted(InformationDomainEnum domain)
+        {
+            return ViewPermitted(domain);
+        }
+
+        public bool AnyUpdatePermitted(InformationDomainEnum domain)
+        {
+            return UpdatePermitted(domain);
+        }
+
+        public bool UpdatePermitted(int domain)
+        {
+            return UpdatePermitted((InformationDomainEnum)domain);
+        }
+    }
+}

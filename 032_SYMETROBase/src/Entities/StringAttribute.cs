@@ -1,0 +1,87 @@
+using System;
+
+namespace SYMETRO.Entities
+{
+    /// <summary>
+    /// A text value with a minimum and maximum length.
+    /// </summary>
+    public class StringAttribute : AbstractAttribute
+    {
+        private int minLength;
+        private int maxLength = int.MaxValue;
+
+        public StringAttribute()
+        {
+        }
+
+        public StringAttribute(InformationDomainEnum informationDomain) : base(informationDomain)
+        {
+        }
+
+        public StringAttribute(bool required) : this(required, noDomain)
+        {
+        }
+
+        public StringAttribute(bool required, InformationDomainEnum informationDomain) : base(informationDomain)
+        {
+            Required = required;
+        }
+
+        public StringAttribute(int minLength, int maxLength) : this(minLength, maxLength, noDomain)
+        {
+        }
+
+        public StringAttribute(int minLength, int maxLength, InformationDomainEnum informationDomain) : base(informationDomain)
+        {
+            this.minLength = minLength;
+            this.maxLength = maxLength;
+        }
+
+        public string Value
+        {
+            get { return (string)RawValue; }
+            set { SetValue(value); }
+        }
+
+        public string PreviousValue
+        {
+            get { return (string)RawPreviousValue; }
+        }
+
+        public int MinLength
+        {
+            get { return minLength; }
+            set { minLength = value; }
+        }
+
+        public int MaxLength
+        {
+            get { return maxLength; }
+            set { maxLength = value; }
+        }
+
+        protected override object DefaultValue()
+        {
+            return string.Empty;
+        }
+
+        protected override object Parse(string text)
+        {
+            return text;
+        }
+
+        protected override string CheckValue(object current)
+        {
+            int length = ((string)current).Length;
+            if (length < minLength)
+            {
+                return "{0} must be at least " + minLength + " characters long.";
+            }
+            if (length > maxLength)
+            {
+                return "{0} must be no more than " + maxLength + " characters long.";
+            }
+            return null;
+        }
+    }
+}

@@ -1,0 +1,50 @@
+namespace SYMETRO.Entities
+{
+    /// <summary>
+    /// The kind of a status message a process reports through Cache.StatusMessage.
+    /// </summary>
+    public enum UserMessageEventEnum
+    {
+        Information,
+        Attention,
+        Category_Error,
+        Complete,
+        Critical,
+        DatabaseDemandsAuthority,
+        DatabaseError,
+        DatabaseUpdate,
+        ERROR,
+        Error,
+        ErrorMessage,
+        ErrorOccurred,
+        Exception,
+        failure,
+        FatalSessionState,
+        ForegroundWarning,
+        FunctionalError,
+        INFO,
+        Info,
+        INFORMATION,
+        InformationMessage,
+        MESSAGE_WARNING,
+        MessageError,
+        MessageOnly,
+        none,
+        Operational,
+        Problem,
+        PROCESSFAILURE,
+        Progress,
+        SevereError,
+        STATUS,
+        TEMPORARY_ERROR,
+        Trivial,
+        UnknownError,
+        US_WARNING,
+        USER_MESSAGE_EVENT_ERROR,
+        Validation,
+        WARNING,
+        Warning,
+        WarningMessage,
+        WarnUser,
+    }
+}

@@ -1,0 +1,66 @@
+using System.Collections;
+
+namespace SYMETRO.Entities
+{
+    /// <summary>
+    /// One reason why an entity or process cannot be saved, with the thing it is about.
+    /// </summary>
+    public class ValidationError
+    {
+        private readonly string message;
+        private readonly string field;
+        private readonly object data;
+
+        public ValidationError(string message) : this(message, string.Empty, null)
+        {
+        }
+
+        public ValidationError(string message, string field) : this(message, field, null)
+        {
+        }
+
+        public ValidationError(string message, string field, object data)
+        {
+            this.message = message;
+            this.field = field;
+            this.data = data;
+        }
+
+        public string Message
+        {
+            get { return message; }
+        }
+
+        public object Data
+        {
+            get { return data; }
+        }
+
+        public override string ToString()
+        {
+            return message;
+        }
+    }
+
+    /// <summary>
+    /// The validation errors found by a check, in the order they were found.
+    /// </summary>
+    public class ValidationErrors : CollectionBase
+    {
+        public int Add(ValidationError error)
+        {
+            return List.Add(error);
+        }
+
+        public ValidationError Item(int index)
+        {
+            return (ValidationError)List[index];
+        }
+
+        [System.Runtime.CompilerServices.IndexerName("Error")]
+        public ValidationError this[int index]
+        {
+            get { return Item(index); }
+        }
+    }
+}
