@@ -29,12 +29,13 @@ namespace SYMETRO.Entities
         /// <summary>The domain of attributes that belong to no particular information domain.</summary>
         public static readonly InformationDomainEnum noDomain = InformationDomainEnum.None;
 
-        private readonly InformationDomainEnum informationDomain;
+        private InformationDomainEnum informationDomain;
         private string description = string.Empty;
         protected string lastValidationError = string.Empty;
         protected bool isReadOnly;
         private bool required;
         private bool visible = true;
+        private int minLength;
         private object value;
         private object previousValue;
         private bool previousIsNull = true;
@@ -51,6 +52,7 @@ namespace SYMETRO.Entities
         public InformationDomainEnum InformationDomain
         {
             get { return informationDomain; }
+            set { informationDomain = value; }
         }
 
         public string Description
@@ -84,6 +86,16 @@ namespace SYMETRO.Entities
         {
             get { return visible; }
             set { visible = value; }
+        }
+
+        /// <summary>
+        /// The fewest characters the value's text may have (digits for whole numbers); kinds of
+        /// value without a text length do not check it.
+        /// </summary>
+        public int MinLength
+        {
+            get { return minLength; }
+            set { minLength = value; }
         }
 
         /// <summary>Further checks, each run after the built-in ones; all must pass.</summary>

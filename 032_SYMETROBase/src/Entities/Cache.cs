@@ -15,6 +15,13 @@ namespace SYMETRO.Entities
     /// </summary>
     public static class Cache
     {
+        /// <summary>How the program is deployed: on its own, or for a college's LSC returns.</summary>
+        public enum EnvironmentMode
+        {
+            Standalone,
+            LSCToLec
+        }
+
         /// <summary>The wildcards a user types: any text, one character, and the code of a "none" entry.</summary>
         public const string WildcardAny = "*";
         public const string WildcardSingle = "?";
@@ -26,8 +33,8 @@ namespace SYMETRO.Entities
         public static readonly DateTime DBMaxDate = DateAttribute.DBMaxDate;
 
         private static Database currentDatabase;
-        private static User currentUser;
-        private static School currentSchool;
+        private static SignedInUser currentUser;
+        private static SignedInSchool currentSchool;
         private static ProcessPermissions processPermissions = new ProcessPermissions();
         private static InformationDomainPermissions informationDomains = new InformationDomainPermissions();
 
@@ -40,12 +47,12 @@ namespace SYMETRO.Entities
             set { currentDatabase = value; }
         }
 
-        public static User CurrentUser
+        public static SignedInUser CurrentUser
         {
             get { return currentUser; }
         }
 
-        public static School CurrentSchool
+        public static SignedInSchool CurrentSchool
         {
             get { return currentSchool; }
         }
@@ -59,6 +66,14 @@ namespace SYMETRO.Entities
         {
             get { return informationDomains; }
         }
+
+        public static EnvironmentMode CurrentEnvironmentMode
+        {
+            get { return EnvironmentMode.Standalone; }
+        }
+
+        /// <summary>Set while the bulk delete of former pupils' data runs in the background.</summary>
+        public static bool GDPRStudentDeleteRunning { get; set; }
 
         public static string ApplicationName
         {
@@ -100,14 +115,19 @@ namespace SYMETRO.Entities
                 StatusMessage(login + " is not a user of " + databaseName + ".", UserMessageEventEnum.Error);
                 return false;
             }
-            User user = new User(signIn.Tables[0].Rows[0], database.Signature, password);
+            SignedInUser user = new SignedInUser(signIn.Tables[0].Rows[0], database.Signature, password);
             database.CacheUser = user;
             currentDatabase = database;
             currentUser = user;
             processPermissions = new ProcessPermissions(table(signIn, 1));
             informationDomains = new InformationDomainPermissions(table(signIn, 2));
+            UserOptionsCache.Populate(signIn.Tables[0].Rows[0]);
             DataTable schools = table(signIn, 3);
-            currentSchool = schools != null && schools.Rows.Count > 0 ? new School(schools.Rows[0]) : null;
+            currentSchool = schools != null && schools.Rows.Count > 0 ? new SignedInSchool(schools.Rows[0]) : null;
+            if (currentSchool != null)
+            {
+                SystemConfigurationCache.Populate(schools.Rows[0]);
+            }
             return true;
         }
 
@@ -142,6 +162,12 @@ namespace SYMETRO.Entities
             return processPermissions.Contains(processName);
         }
 
+        /// <summary>True when the signed-in user may see the process among their menus.</summary>
+        public static bool ProcessVisible(string processName)
+        {
+            return ProcessAvailable(processName);
+        }
+
         /// <summary>Loads the signed-in user, permissions and school.</summary>
         private sealed class SignInLoader : DatabaseCommandCreator
         {
@@ -157,7 +183,7 @@ namespace SYMETRO.Entities
     }
 
     /// <summary>The signed-in user.</summary>
-    public class User
+    public class SignedInUser
     {
         private readonly int userID;
         private readonly int personID;
@@ -166,7 +192,7 @@ namespace SYMETRO.Entities
         private readonly string signature;
         private readonly string password;
 
-        internal User(DataRow row, string signature, string password)
+        internal SignedInUser(DataRow row, string signature, string password)
         {
             userID = Convert.ToInt32(row["user_id"]);
             personID = row.Table.Columns.Contains("person_id") && !(row["person_id"] is DBNull) ? Convert.ToInt32(row["person_id"]) : 0;
@@ -214,9 +240,9 @@ namespace SYMETRO.Entities
     }
 
     /// <summary>The school the database belongs to.</summary>
-    public class School
+    public class SignedInSchool
     {
-        internal School(DataRow row)
+        internal SignedInSchool(DataRow row)
         {
             SchoolId = Convert.ToInt32(row["school_id"]);
             SchoolName = Convert.ToString(row["school_name"]);
@@ -288,7 +314,7 @@ namespace SYMETRO.Entities
         }
 
         [System.Runtime.CompilerServices.IndexerName("Permission")]
-        public object this[string processName]
+        public ProcessPermission this[string processName]
         {
             get { return Item(processName); }
         }

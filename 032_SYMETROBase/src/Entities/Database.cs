@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel;
 using System.Configuration;
 using System.Data;
 using System.Data.SqlClient;
@@ -27,7 +28,7 @@ namespace SYMETRO.Entities
         private string serverMachineName;
         private int transactionDepth;
         private bool transactionDoomed;
-        private User cacheUser;
+        private SignedInUser cacheUser;
 
         private Database(IDatabaseServer server, string serverName, string databaseName, string login, string password)
         {
@@ -85,7 +86,7 @@ namespace SYMETRO.Entities
             cacheUser = database.cacheUser;
         }
 
-        internal User CacheUser
+        internal SignedInUser CacheUser
         {
             get { return cacheUser; }
             set { cacheUser = value; }
@@ -171,6 +172,19 @@ namespace SYMETRO.Entities
         public void ExecuteNoResult(IDbCommand command, bool refreshCaches)
         {
             Execute(command);
+        }
+
+        /// <summary>
+        /// Runs a long command in the background, with a time-out in seconds, and reports to the
+        /// callback when it has finished (its Error holds what went wrong, if anything).
+        /// </summary>
+        public void ExecuteNoResultAsync(IDbCommand command, Action<RunWorkerCompletedEventArgs> completed, int timeoutSeconds)
+        {
+            command.CommandTimeout = timeoutSeconds;
+            BackgroundWorker worker = new BackgroundWorker();
+            worker.DoWork += delegate { ExecuteNoResult(command); };
+            worker.RunWorkerCompleted += delegate(object sender, RunWorkerCompletedEventArgs eventArgs) { completed(eventArgs); };
+            worker.RunWorkerAsync();
         }
 
         private DataSet Execute(IDbCommand command)

@@ -54,14 +54,14 @@ namespace SYMETRO.Entities
 
         /// <summary>A command for the stored procedure the calling method names.</summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        protected static IDbCommand createDatabaseCommandFromAttribute()
+        protected IDbCommand createDatabaseCommandFromAttribute()
         {
             return createCommand(null);
         }
 
-        /// <summary>A command for the calling method's stored procedure with this ID.</summary>
+        /// <summary>A command for the calling method's stored procedure with this ID (or this name).</summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        protected static IDbCommand createDatabaseCommandFromAttribute(string id)
+        protected IDbCommand createDatabaseCommandFromAttribute(string id)
         {
             return createCommand(id);
         }
@@ -100,7 +100,7 @@ namespace SYMETRO.Entities
                 }
                 foreach (DatabaseCommandAttribute attribute in attributes)
                 {
-                    if (id == null || id == attribute.ID)
+                    if (id == null || id == attribute.ID || id == attribute.Procedure)
                     {
                         return new SqlCommand(attribute.Procedure);
                     }

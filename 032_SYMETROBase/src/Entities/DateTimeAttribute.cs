@@ -19,6 +19,10 @@ namespace SYMETRO.Entities
         {
         }
 
+        public DateTimeAttribute(DateTime minValue, DateTime maxValue) : this(minValue, maxValue, noDomain)
+        {
+        }
+
         public DateTimeAttribute(DateTime minValue, DateTime maxValue, InformationDomainEnum informationDomain) : base(informationDomain)
         {
             this.minValue = minValue;

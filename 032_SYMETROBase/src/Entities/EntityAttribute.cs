@@ -17,7 +17,9 @@ namespace SYMETRO.Entities
             Description,
             ByIdAndDescriptionAndCode,
             EntireCollection,
-            bindOften
+            bindOften,
+            ID = ById,
+            ItemByCode = Code
         }
 
         private AbstractCollectionReference validValuesDelegate;

@@ -80,6 +80,10 @@ namespace SYMETRO.Entities
             {
                 return "{0} must be between " + minValue + " and " + maxValue + ".";
             }
+            if (Math.Abs((long)number).ToString(CultureInfo.InvariantCulture).Length < MinLength)
+            {
+                return "{0} must have at least " + MinLength + " digits.";
+            }
             return null;
         }
 

@@ -31,7 +31,7 @@ namespace SYMETRO.Entities
         }
 
         /// <summary>The fewest entries the list may hold; subclasses check it.</summary>
-        public int MinLength
+        public new int MinLength
         {
             get { return minLength; }
             set { minLength = value; minLengthSet = true; }

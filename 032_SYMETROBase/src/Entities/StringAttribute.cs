@@ -7,7 +7,6 @@ namespace SYMETRO.Entities
     /// </summary>
     public class StringAttribute : AbstractAttribute
     {
-        private int minLength;
         private int maxLength = int.MaxValue;
 
         public StringAttribute()
@@ -33,7 +32,7 @@ namespace SYMETRO.Entities
 
         public StringAttribute(int minLength, int maxLength, InformationDomainEnum informationDomain) : base(informationDomain)
         {
-            this.minLength = minLength;
+            MinLength = minLength;
             this.maxLength = maxLength;
         }
 
@@ -46,12 +45,6 @@ namespace SYMETRO.Entities
         public string PreviousValue
         {
             get { return (string)RawPreviousValue; }
-        }
-
-        public int MinLength
-        {
-            get { return minLength; }
-            set { minLength = value; }
         }
 
         public int MaxLength
@@ -73,9 +66,9 @@ namespace SYMETRO.Entities
         protected override string CheckValue(object current)
         {
             int length = ((string)current).Length;
-            if (length < minLength)
+            if (length < MinLength)
             {
-                return "{0} must be at least " + minLength + " characters long.";
+                return "{0} must be at least " + MinLength + " characters long.";
             }
             if (length > maxLength)
             {

@@ -7,9 +7,13 @@ namespace SYMETRO.Entities
     /// </summary>
     public class ValidationError
     {
-        private readonly string message;
+        private string message;
         private readonly string field;
         private readonly object data;
+
+        public ValidationError() : this(string.Empty)
+        {
+        }
 
         public ValidationError(string message) : this(message, string.Empty, null)
         {
@@ -29,6 +33,7 @@ namespace SYMETRO.Entities
         public string Message
         {
             get { return message; }
+            set { message = value; }
         }
 
         public object Data
@@ -50,6 +55,21 @@ namespace SYMETRO.Entities
         public int Add(ValidationError error)
         {
             return List.Add(error);
+        }
+
+        /// <summary>Adds every error of another list.</summary>
+        public void Add(ValidationErrors errors)
+        {
+            foreach (ValidationError error in errors)
+            {
+                Add(error);
+            }
+        }
+
+        public static ValidationErrors operator +(ValidationErrors errors, ValidationErrors more)
+        {
+            errors.Add(more);
+            return errors;
         }
 
         public ValidationError Item(int index)

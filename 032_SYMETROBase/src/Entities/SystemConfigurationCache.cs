@@ -1,0 +1,30 @@
+using System;
+using System.Data;
+
+namespace SYMETRO.Entities
+{
+    /// <summary>
+    /// How the school's system is set up: its locale (ENGLAND, WALES, ...), its edition, and
+    /// whether it is a secondary or an independent school. Loaded with the school at sign-in.
+    /// </summary>
+    public static class SystemConfigurationCache
+    {
+        public static string LocaleCode { get; private set; }
+        public static string EditionCode { get; private set; }
+        public static bool IsSecondarySchool { get; private set; }
+        public static bool IsIndependentSchool { get; private set; }
+
+        internal static void Populate(DataRow school)
+        {
+            LocaleCode = Text(school, "locale_code");
+            EditionCode = Text(school, "edition_code");
+            IsSecondarySchool = SqlBinding.ToBool(Text(school, "is_secondary"));
+            IsIndependentSchool = SqlBinding.ToBool(Text(school, "is_independent"));
+        }
+
+        private static string Text(DataRow row, string column)
+        {
+            return row.Table.Columns.Contains(column) ? Convert.ToString(row[column]) : string.Empty;
+        }
+    }
+}
