@@ -125,10 +125,12 @@ namespace SYMETRO.Processes
 
                 xmlReader = new XmlTextReader(importFileName);
                 // External resolution is turned off on both readers, so the file cannot pull in
-                // outside DTDs or entities.
+                // outside DTDs or entities. The validating reader gets a resolver that reads the
+                // file itself and refuses everything else, rather than none: under Mono, a
+                // validating reader without a resolver ignores the schema.
                 xmlReader.XmlResolver = null;
                 xmlValidatingReader = new XmlValidatingReader(xmlReader);
-                xmlValidatingReader.XmlResolver = null;
+                xmlValidatingReader.XmlResolver = new FileOnlyResolver(importFileName);
                 xmlValidatingReader.Schemas.Add(xmlSchemaCollection);
                 xmlValidatingReader.ValidationType = ValidationType.Schema;
                 xmlValidatingReader.ValidationEventHandler += new System.Xml.Schema.ValidationEventHandler(this.errorReadingXML);
@@ -380,6 +382,26 @@ namespace SYMETRO.Processes
             }
             trueLookupType.LookupValues = trueLookupValues;
             trueLookupTypes.Add(trueLookupType);
+        }
+
+        /// <summary>Opens the file being imported and refuses every other resource it names.</summary>
+        private sealed class FileOnlyResolver : XmlUrlResolver
+        {
+            private readonly Uri file;
+
+            public FileOnlyResolver(string fileName)
+            {
+                file = new Uri(Path.GetFullPath(fileName));
+            }
+
+            public override object GetEntity(Uri absoluteUri, string role, Type ofObjectToReturn)
+            {
+                if (absoluteUri != file)
+                {
+                    throw new XmlException("External resources are not read: " + absoluteUri);
+                }
+                return base.GetEntity(absoluteUri, role, ofObjectToReturn);
+            }
         }
 
         private void errorReadingXML(object sender, System.Xml.Schema.ValidationEventArgs args)

@@ -15,9 +15,15 @@ namespace SYMETRO.Entities
     {
         private readonly ArrayList rows = new ArrayList();
 
+        /// <summary>Adds a row holding the values as they are now (callers may reuse the array).</summary>
         public void AppendData(params object[] values)
         {
-            rows.Add(values);
+            string[] row = new string[values.Length];
+            for (int index = 0; index < values.Length; index++)
+            {
+                row[index] = ToXmlValue(values[index]);
+            }
+            rows.Add(row);
         }
 
         /// <summary>The XML for a parameter that holds single-byte text: other characters go as character references.</summary>
@@ -36,12 +42,12 @@ namespace SYMETRO.Entities
             using (XmlWriter writer = XmlWriter.Create(new EncodedStringWriter(xml, settings.Encoding), settings))
             {
                 writer.WriteStartElement("data");
-                foreach (object[] values in rows)
+                foreach (string[] values in rows)
                 {
                     writer.WriteStartElement("row");
                     for (int index = 0; index < values.Length && index < columnNames.Length; index++)
                     {
-                        string text = ToXmlValue(values[index]);
+                        string text = values[index];
                         if (text != null)
                         {
                             writer.WriteAttributeString(columnNames[index], text);
