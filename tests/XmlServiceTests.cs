@@ -64,6 +64,27 @@ namespace SYMETRO.Tests
             Assert.Equal("<ul><li>Road to Rd</li><li>Street to St</li></ul>", System.Text.RegularExpressions.Regex.Replace(html, @">\s+<", "><").Trim('\uFEFF', ' ', '\r', '\n'));
         }
 
+        [Fact]
+        public void WritesAnEntityAndTheEntitiesItRefersToAsElements()
+        {
+            var area = new LookupArea();
+            area.Code = "STUD";
+            var summary = new TrueLookupTypeSummary();
+            summary.CodeAttribute.Value = "ETHNIC";
+            summary.LookupArea = area;
+            var text = new System.IO.StringWriter();
+            var writer = new XmlTextWriter(text);
+
+            XmlSupport.ElementEntityWriter(writer, "Type", summary, true);
+
+            writer.Flush();
+            var xml = new XmlDocument();
+            xml.LoadXml(text.ToString());
+            Assert.Equal("ETHNIC", xml.SelectSingleNode("/Type/CodeAttribute").InnerText);
+            Assert.Equal("STUD", xml.SelectSingleNode("/Type/LookupAreaAttribute/CodeAttribute").InnerText);
+            Assert.Null(xml.SelectSingleNode("/Type/LookupModeAttribute"));
+        }
+
         const string Pupils = "<Pupils><Pupil><UPN>Y801200300001</UPN><Surname>Ames</Surname></Pupil>" +
                               "<Pupil><UPN>A801200300001</UPN></Pupil></Pupils>";
 
