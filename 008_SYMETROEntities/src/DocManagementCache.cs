@@ -1,7 +1,5 @@
 using System.Data;
 using SYMETRO.Entities;
-using Persistence;
-using MDS.Forms;
 
 namespace SYMETRO.Entities
 {

@@ -1,5 +1,3 @@
-using Persistence;
-
 namespace SYMETRO.Entities
 {
 	/// <summary>

@@ -1,5 +1,4 @@
 using System.Data;
-using Persistence;
 using SYMETRO.Entities;
 
 namespace SYMETRO.Entities

@@ -1,8 +1,6 @@
 using System;
 using System.Data;
 using System.Globalization;
-using EntityDataSetMapper;
-using Cache;
 
 
 namespace SYMETRO.Entities

@@ -76,7 +76,7 @@ namespace SYMETRO.Entities
 
 			// A type stays active only if the current user may view its default information
 			// domain.
-			this.active.Value = this.active.Value && Cache.Cache.InformationDomains.ViewPermitted(permittedInformationDomain);
+			this.active.Value = this.active.Value && Cache.InformationDomains.ViewPermitted(permittedInformationDomain);
             this.defaultInformationDomain.Value = (int)permittedInformationDomain;
             this.majorEntitycode = code.Value;
          }

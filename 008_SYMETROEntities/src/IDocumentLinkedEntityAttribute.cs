@@ -16,7 +16,7 @@ namespace SYMETRO.Entities
         /// Construction sets the value and then marks it unchanged, so a new attribute does not
         /// report a change.
         /// </summary>
-        public IDocumentLinkedEntityAttribute(IDocumentLinkedEntity entity) : base(Cache.InformationDomainEnum.INFODOM_CURRENT_DATA)
+        public IDocumentLinkedEntityAttribute(IDocumentLinkedEntity entity) : base(InformationDomainEnum.INFODOM_CURRENT_DATA)
         {
             Value = entity;
             ClearChangeFlag();
@@ -27,7 +27,7 @@ namespace SYMETRO.Entities
             set
             {
                 currentValue = value;
-				isNull		= false;
+				SetValue(value);
             }
             get
             {
@@ -48,6 +48,17 @@ namespace SYMETRO.Entities
 		{
 			bool retVal = true;
 			return retVal;
+		}
+
+		// An entity has no default and no text form to be read from.
+		protected override object DefaultValue()
+		{
+			return null;
+		}
+
+		protected override object Parse(string text)
+		{
+			return null;
 		}
 
 		protected override bool isChanged()
@@ -77,7 +88,7 @@ namespace SYMETRO.Entities
 		public override string ToString()
 		{
 			// Returns an empty string when the value is null.
-			if (isNull)
+			if (IsNull)
 				return "";
 
 			else

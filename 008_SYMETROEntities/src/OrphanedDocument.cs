@@ -23,8 +23,8 @@ namespace SYMETRO.Entities
 			this.lastWriteTime = fileInfo.LastWriteTime;
 		}
 
-		private StringAttribute newAttachmentName = new StringAttribute(0,255,Cache.InformationDomainEnum.INFODOM_CURRENT_DATA);
-		private BoolAttribute selected = new BoolAttribute(Cache.InformationDomainEnum.INFODOM_CURRENT_DATA);
+		private StringAttribute newAttachmentName = new StringAttribute(0,255,InformationDomainEnum.INFODOM_CURRENT_DATA);
+		private BoolAttribute selected = new BoolAttribute(InformationDomainEnum.INFODOM_CURRENT_DATA);
 
 		// transient not for persistence
 		private DateTime creationTime;
@@ -60,7 +60,7 @@ namespace SYMETRO.Entities
 		protected override void DoAssign (Document document)
 		{
 			// The cast assumes the source is an OrphanedDocument; any other Document throws here.
-			Assign(document);
+			base.DoAssign(document);
 			this.creationTime = ((OrphanedDocument)document).creationTime;
 			this.lastWriteTime = ((OrphanedDocument)document).lastWriteTime;
 			// Null flags are copied along with the values, so unset fields stay unset in the copy.

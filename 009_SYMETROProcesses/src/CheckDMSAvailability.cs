@@ -4,7 +4,7 @@ namespace SYMETRO.Processes
 	{
 		public static bool CheckIsDMSAvailable()
 		{  
-			DocumentServerInterfaces.DocumentServers docServers = new DocumentServerInterfaces.DocumentServers();
+			DocumentServers docServers = new DocumentServers();
 			// Any exception from Ping propagates to the caller; only a false result is reported as
 			// unavailable.
 			return docServers.Ping();

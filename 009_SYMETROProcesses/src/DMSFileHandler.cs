@@ -77,7 +77,7 @@ namespace SYMETRO.Processes
 		public string RetrieveDocumentFromDMS ( string filename )
 		{
 			// Check DMS is available
-			DocumentServerInterfaces.DocumentServers docServers = new DocumentServerInterfaces.DocumentServers();
+			DocumentServers docServers = new DocumentServers();
 			// Ping can fail by throwing or by returning false; both become a
 			// DMSFileHandlerException naming the file.
 			bool DMSOk = false;

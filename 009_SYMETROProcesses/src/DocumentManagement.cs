@@ -134,10 +134,10 @@ namespace SYMETRO.Processes
                             d.LocalFilename = "";
 
                             // remove the document from the watched documents collection
-                            Document doc = DocManagementCache.WatchedDocuments.ByAttachmentName(d.AttachmentName);
+                            Document doc = SYMETRO.Entities.DocManagementCache.WatchedDocuments.ByAttachmentName(d.AttachmentName);
                             if (doc != null)
                             {
-                                DocManagementCache.WatchedDocuments.Remove(doc);
+                                SYMETRO.Entities.DocManagementCache.WatchedDocuments.Remove(doc);
                                 SavePendingDocuments();
                             }
                         }
@@ -207,11 +207,11 @@ namespace SYMETRO.Processes
                     bool docSuccess = true;
                     switch (d.State)
                     {
-                        case DocumentState.ActuallyDeleted:
-                            Document doc = DocManagementCache.WatchedDocuments.ByAttachmentName(d.AttachmentName);
+                        case DocumentState.Deleted:
+                            Document doc = SYMETRO.Entities.DocManagementCache.WatchedDocuments.ByAttachmentName(d.AttachmentName);
                             if (doc != null)
                             {
-                                DocManagementCache.WatchedDocuments.Remove(doc);
+                                SYMETRO.Entities.DocManagementCache.WatchedDocuments.Remove(doc);
                                 SavePendingDocuments();
                                 // File.Delete does not throw when the file is missing, so the loop
                                 // ends once the file is gone. If the file stays locked, Delete
@@ -228,7 +228,7 @@ namespace SYMETRO.Processes
                                 docSuccess = DeleteDocument(d);
                             }
                             break;
-                        case DocumentState.NewDocument:
+                        case DocumentState.New:
                             // The local copy is kept when the document itself is offline and
                             // deleted otherwise. Both branches upload.
                             if (d.LocalFilename.Length > 0 && d.IsOffline())
@@ -240,7 +240,7 @@ namespace SYMETRO.Processes
                                 docSuccess = UploadDocument(d, true);
                             }
                             break;
-                        case DocumentState.Edited:
+                        case DocumentState.Updated:
                             // Offline documents that were edited are not uploaded here. Their
                             // changes go through the encrypted offline path instead.
                             if (!d.IsOffline() && d.LocalFilename.Length > 0)
@@ -328,22 +328,22 @@ namespace SYMETRO.Processes
                         fi.Attributes |= FileAttributes.ReadOnly;
 
                         // Add document to ViewedDocuments to watch for changes to user profile (checkForSettingChanges)
-                        Document userSetting = DocManagementCache.ViewedDocuments.ByAttachmentName(document.AttachmentName);
+                        Document userSetting = SYMETRO.Entities.DocManagementCache.ViewedDocuments.ByAttachmentName(document.AttachmentName);
                         // A viewed entry with the same attachment name is replaced, so each
                         // attachment appears only once in ViewedDocuments.
-                        if (userSetting != null) DocManagementCache.ViewedDocuments.Remove(userSetting);
-                        DocManagementCache.ViewedDocuments.Add(document);
+                        if (userSetting != null) SYMETRO.Entities.DocManagementCache.ViewedDocuments.Remove(userSetting);
+                        SYMETRO.Entities.DocManagementCache.ViewedDocuments.Add(document);
                     }
                     else
                     {
                         // Watched entries are replaced by ID here, but other code looks them up by
                         // attachment name. New documents may share the same ID.
-                        Document watchDoc = DocManagementCache.WatchedDocuments.ById(document.ID);
-                        if (watchDoc != null) DocManagementCache.WatchedDocuments.Remove(watchDoc);
-                        DocManagementCache.WatchedDocuments.Add(document);
-                        // NewDocument is kept so that the later save uploads the document as new
+                        Document watchDoc = SYMETRO.Entities.DocManagementCache.WatchedDocuments.ById(document.ID);
+                        if (watchDoc != null) SYMETRO.Entities.DocManagementCache.WatchedDocuments.Remove(watchDoc);
+                        SYMETRO.Entities.DocManagementCache.WatchedDocuments.Add(document);
+                        // New is kept so that the later save uploads the document as new
                         // rather than as an edit.
-                        if (document.State != DocumentState.NewDocument) document.State = DocumentState.Edited;
+                        if (document.State != DocumentState.New) document.State = DocumentState.Updated;
                         fi.Attributes &= ~FileAttributes.ReadOnly;
                         document.LocalFilename = sFilePath;
                         // The watched list is written to disk before launching, so the edited copy
@@ -429,7 +429,7 @@ namespace SYMETRO.Processes
                 // is skipped.
                 document.LocalFilename = createUnencryptedFile(document, encryptedFileName, readOnly);
                 // add unencrypted localfile location to encrypted version in local documents list
-                DocManagementCache.OfflineDesktopDocuments.ByAttachmentName(document.AttachmentName).LocalFilename = document.LocalFilename;
+                SYMETRO.Entities.DocManagementCache.OfflineDesktopDocuments.ByAttachmentName(document.AttachmentName).LocalFilename = document.LocalFilename;
             }
 
             string localFileName = document.LocalFilename;
@@ -538,7 +538,7 @@ namespace SYMETRO.Processes
                     document.LocalFilename = path;
                     // The document is added without checking for an existing entry, so repeated
                     // downloads can leave duplicates in WatchedDocuments.
-                    DocManagementCache.WatchedDocuments.Add(document);
+                    SYMETRO.Entities.DocManagementCache.WatchedDocuments.Add(document);
                     if(keepEncrypted)
                     {
                         SaveDocListOfflineDB();
@@ -705,7 +705,7 @@ namespace SYMETRO.Processes
             version.InnerXml = "7.10";
             elDoc.AppendChild(version);
 
-            foreach (Document doc in DocManagementCache.OfflineDesktopDocuments)
+            foreach (Document doc in SYMETRO.Entities.DocManagementCache.OfflineDesktopDocuments)
             {
                 XmlElement emNode = doc.ToXml(xmlDocument);
                 elDoc.AppendChild(emNode);
@@ -731,7 +731,7 @@ namespace SYMETRO.Processes
             version.InnerXml = "7.10";
             elDoc.AppendChild(version);
 
-            foreach (Document doc in DocManagementCache.WatchedDocuments)
+            foreach (Document doc in SYMETRO.Entities.DocManagementCache.WatchedDocuments)
             {
                 XmlElement emNode = doc.ToXml(xmlDocument);
                 elDoc.AppendChild(emNode);
@@ -756,7 +756,7 @@ namespace SYMETRO.Processes
             // unchanged instead of clearing it.
             if (docs.Length > 0)
             {
-                DocManagementCache.WatchedDocuments.Clear();
+                SYMETRO.Entities.DocManagementCache.WatchedDocuments.Clear();
 
                 // read all the docs from the backup file
                 XmlDocument xmlDocument = new XmlDocument();
@@ -770,7 +770,7 @@ namespace SYMETRO.Processes
                 foreach (XmlElement xmlDoc in xmlDocument.GetElementsByTagName("Documents").Item(0).ChildNodes)
                 {
                     if (xmlDoc.Name == "Document")
-                        DocManagementCache.WatchedDocuments.Add(new Document(xmlDoc));
+                        SYMETRO.Entities.DocManagementCache.WatchedDocuments.Add(new Document(xmlDoc));
                 }
             }
         }
@@ -785,7 +785,7 @@ namespace SYMETRO.Processes
 
             if (docs.Length > 0)
             {
-                DocManagementCache.OfflineDesktopDocuments.Clear();
+                SYMETRO.Entities.DocManagementCache.OfflineDesktopDocuments.Clear();
 
                 // read all the docs from the backup file
                 XmlDocument xmlDocument = new XmlDocument();
@@ -795,7 +795,7 @@ namespace SYMETRO.Processes
                 foreach (XmlElement xmlDoc in xmlDocument.GetElementsByTagName("Documents").Item(0).ChildNodes)
                 {
                     if (xmlDoc.Name == "Document")
-                        DocManagementCache.OfflineDesktopDocuments.Add(new Document(xmlDoc));
+                        SYMETRO.Entities.DocManagementCache.OfflineDesktopDocuments.Add(new Document(xmlDoc));
                 }
             }
         }
@@ -875,7 +875,7 @@ namespace SYMETRO.Processes
 
         public static bool DocumentNameUsedByWatchedDocuments(string localfilename)
         {
-            foreach (Document doc in DocManagementCache.WatchedDocuments)
+            foreach (Document doc in SYMETRO.Entities.DocManagementCache.WatchedDocuments)
             {
                 if (doc.LocalFilename == localfilename)
                     return true;
@@ -889,7 +889,7 @@ namespace SYMETRO.Processes
 
         public static bool LaunchWatchedAttachment(Document watchedDocument, bool readOnly)
         {
-            foreach (Document doc in DocManagementCache.WatchedDocuments)
+            foreach (Document doc in SYMETRO.Entities.DocManagementCache.WatchedDocuments)
             {
                 if (doc.AttachmentName == watchedDocument.AttachmentName)
                 {
@@ -932,7 +932,7 @@ namespace SYMETRO.Processes
         /// <returns>The matched document, or an empty document if one cannot be found.</returns>
         public static Document GetWatchedDocument(string watchedDocumentAttachment)
         {
-            foreach (Document doc in DocManagementCache.WatchedDocuments)
+            foreach (Document doc in SYMETRO.Entities.DocManagementCache.WatchedDocuments)
             {
                 if (doc.AttachmentName == watchedDocumentAttachment)
                 {
@@ -962,7 +962,7 @@ namespace SYMETRO.Processes
         public static void ClearMYSIMSDocuments()
         {
             ArrayList toremove = new ArrayList();
-            foreach (Document doc in DocManagementCache.WatchedDocuments)
+            foreach (Document doc in SYMETRO.Entities.DocManagementCache.WatchedDocuments)
             {
                 if (doc.LocalFilename.Length > 0)
                 {
@@ -993,7 +993,7 @@ namespace SYMETRO.Processes
             // while foreach is enumerating it. A file that could not be deleted stays watched.
             foreach (Document doc in toremove)
             {
-                DocManagementCache.WatchedDocuments.Remove(doc);
+                SYMETRO.Entities.DocManagementCache.WatchedDocuments.Remove(doc);
             }
 
             SavePendingDocuments();
@@ -1001,12 +1001,12 @@ namespace SYMETRO.Processes
 
         public static void RemoveViewedFiles()
         {
-            foreach (Document doc in DocManagementCache.ViewedDocuments)
+            foreach (Document doc in SYMETRO.Entities.DocManagementCache.ViewedDocuments)
             {
                 // The non-short-circuit & means every test runs, so HasSYMETROLocation is evaluated
                 // even when the file does not exist. Only viewed copies in the per-user folder
                 // that are not also being edited are deleted.
-                if (File.Exists(doc.LocalFilename) & (DocManagementCache.WatchedDocuments.ByFileName(doc.LocalFilename) == null) & HasSYMETROLocation(doc))
+                if (File.Exists(doc.LocalFilename) & (SYMETRO.Entities.DocManagementCache.WatchedDocuments.ByFileName(doc.LocalFilename) == null) & HasSYMETROLocation(doc))
                 {
                     try
                     {
@@ -1029,7 +1029,7 @@ namespace SYMETRO.Processes
         public static void UploadAll_CacheCurrentDatabaseIsOffline()
         {
             string FilePath;
-            foreach (Document doc in DocManagementCache.OfflineDesktopDocuments)
+            foreach (Document doc in SYMETRO.Entities.DocManagementCache.OfflineDesktopDocuments)
             {
                 FilePath = doc.LocalFilename;
                 if (File.Exists(FilePath))
@@ -1072,7 +1072,7 @@ namespace SYMETRO.Processes
 
         public static void DeleteEncryptedFiles()
         {
-            foreach (Document doc in DocManagementCache.OfflineDesktopDocuments)
+            foreach (Document doc in SYMETRO.Entities.DocManagementCache.OfflineDesktopDocuments)
             {
                 DeleteEncryptedFile(doc);
             }
@@ -1087,7 +1087,7 @@ namespace SYMETRO.Processes
             string FilePath;
             byte[] encrypted;
             FileStream streamEncryptedFile;
-            foreach (Document doc in DocManagementCache.OfflineDesktopDocuments)
+            foreach (Document doc in SYMETRO.Entities.DocManagementCache.OfflineDesktopDocuments)
             {
                 FilePath = doc.LocalFilename;
                 if (File.Exists(FilePath))
@@ -1140,10 +1140,10 @@ namespace SYMETRO.Processes
 
             foreach (Document doc in docs)
             {
-                if (doc.State == DocumentState.ActuallyDeleted)
+                if (doc.State == DocumentState.Deleted)
                 {
-                    // Set document State.ActuallyDeleted in Offline DB Cache documents list
-                    DocManagementCache.OfflineDesktopDocuments.ByAttachmentName(doc.AttachmentName).State = DocumentState.ActuallyDeleted;
+                    // Set document State.Deleted in Offline DB Cache documents list
+                    SYMETRO.Entities.DocManagementCache.OfflineDesktopDocuments.ByAttachmentName(doc.AttachmentName).State = DocumentState.Deleted;
 
                     // Remove both unencrypted and encrypted files.
                     if (doc.LocalFilename != "")
@@ -1181,7 +1181,7 @@ namespace SYMETRO.Processes
                         // If document does not exist, add to Offline DB Cache documents to get REF name of .simsenc file.
                         if (doc.EncryptedFileName == "" | !File.Exists(doc.EncryptedFileName))
                         {
-                            DocManagementCache.OfflineDesktopDocuments.Add(doc);
+                            SYMETRO.Entities.DocManagementCache.OfflineDesktopDocuments.Add(doc);
                             NewEncryptedFileName = System.IO.Path.Combine(OfflineDB_DocPath, doc.AttachmentName);
                             NewEncryptedFileName = DocumentManagement.GetUniqueFileName(NewEncryptedFileName);
                             doc.EncryptedFileName = NewEncryptedFileName;

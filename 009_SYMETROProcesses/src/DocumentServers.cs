@@ -6,11 +6,7 @@ using System.Linq;
 using System.Net;
 using System.Runtime.Remoting.Messaging;
 using SYMETRO.Entities;
-using BaseInterfaces;
 using SYMETRO.Utilities;
-using UserMessageEvents;
-using SYMETRO.AbstractProcesses;
-using EncryptionManager;
 
 namespace SYMETRO.Processes
 {
@@ -33,7 +29,7 @@ namespace SYMETRO.Processes
 		private static ArrayList serverCollection = new ArrayList();
 
 		// object to handle encryption of documents when Doc Mgt is unavailable.
-		private EncryptionManager.EncryptionManager encryptionManager;
+		private EncryptionManager encryptionManager;
 
 
 		private bool async = true;
@@ -120,7 +116,7 @@ namespace SYMETRO.Processes
             // The list is static and shared by every instance, so clearing it here affects any
             // other instance that is iterating it at the same time.
             serverCollection.Clear();
-            foreach (DocumentServerDefinition ds in DocManagementCache.ServerDefinitions)
+            foreach (DocumentServerDefinition ds in SYMETRO.Entities.DocManagementCache.ServerDefinitions)
             {
                 // One proxy per stored definition, in the order the cache returns them; the
                 // synchronous search and the uploads try servers in this order.
@@ -489,7 +485,7 @@ namespace SYMETRO.Processes
             {
                 if (encryptionManager == null)
                 {
-                    encryptionManager = new EncryptionManager.EncryptionManager();
+                    encryptionManager = new EncryptionManager();
                 }
                 // The offline path reverses Encrypt: decrypt first, then unzip the single entry
                 // named ZIPPED_FILE.
@@ -527,7 +523,7 @@ namespace SYMETRO.Processes
                 {
                     if (encryptionManager == null)
                     {
-                        encryptionManager = new EncryptionManager.EncryptionManager();
+                        encryptionManager = new EncryptionManager();
                     }
                     // The offline path zips first under the entry name ZIPPED_FILE and then
                     // encrypts, which is the order Decrypt undoes.

@@ -2,7 +2,6 @@ using System;
 using System.Data;
 using System.Runtime.CompilerServices;
 using SYMETRO.Entities;
-using SYMETRO.AbstractProcesses;
 
 namespace SYMETRO.Processes
 {
@@ -39,7 +38,7 @@ namespace SYMETRO.Processes
             {
                 switch(ds.ServerState)
                 {
-                    case DocumentServerDefinition.DocumentServerState.DeleteMarked:
+                    case DocumentServerDefinition.DocumentServerState.Deleted:
                         using (DatabaseTransaction trans = new DatabaseTransaction())
                         {
                             IDbCommand dropPoxy = createDatabaseCommandFromAttribute("symetro.dm_pix_drop_server", typeof(EditDocumentServer));
@@ -50,7 +49,7 @@ namespace SYMETRO.Processes
                         }
                         break;
 
-                    case DocumentServerDefinition.DocumentServerState.NewUnsaved:
+                    case DocumentServerDefinition.DocumentServerState.New:
                         using (DatabaseTransaction trans = new DatabaseTransaction())
                         {
                             IDbCommand addPoxy = createDatabaseCommandFromAttribute("symetro.dm_pix_add_server_710", typeof(EditDocumentServer));
@@ -143,7 +142,7 @@ namespace SYMETRO.Processes
 			Definition = new SYMETRODocumentServerDefinition();
 			// The new definition joins the shared cache at once, so it is written by the next Save
 			// even if the caller abandons it.
-			DocManagementCache.ServerDefinitions.Add(Definition);
+			SYMETRO.Entities.DocManagementCache.ServerDefinitions.Add(Definition);
 
 			return true;
 		}
@@ -152,7 +151,7 @@ namespace SYMETRO.Processes
 		{
 			bool saved;
  
-            saved = Save(DocManagementCache.ServerDefinitions);
+            saved = Save(SYMETRO.Entities.DocManagementCache.ServerDefinitions);
             // This reloads only the definition cache; the static server list in DocumentServers
             // keeps its old proxies until its own RefreshServerList runs.
             RefreshServerList();

@@ -5,8 +5,6 @@ using System.Collections.Specialized;
 using System.Runtime.CompilerServices;
 using SYMETRO.Processes;
 using SYMETRO.Entities;
-using UserMessageEvents;
-using SYMETRO.AbstractProcesses;
 
 namespace SYMETRO.Processes
 {
@@ -299,7 +297,7 @@ namespace SYMETRO.Processes
 					// Normalise file extension as the NewAttachmentName may contain one
 					// and previously we would end up with
 					// filename.doc.doc (for example);
-					string docFolder = SYMETRO.Utilities.DocumentManagement.MySYMETRODocumentsFolder + 
+					string docFolder = DocumentManagement.MySYMETRODocumentsFolder + 
 						@"\Recovered Documents";
 					
 					if (!Directory.Exists(docFolder))
@@ -401,7 +399,7 @@ namespace SYMETRO.Processes
 					// search that Delete then runs again.
 					if(orphan.Selected == true 
 						&& 
-						orphan.State == DocumentState.LocallyDeleted && 
+						orphan.State == DocumentState.Deleted && 
 						ss.FileExists(orphan.AttachmentName) == true)
 					{
 						ss.Delete(orphan.AttachmentName);

@@ -1,5 +1,3 @@
-using UserMessageEvents;
-using SYMETRO.AbstractProcesses;
 using SYMETRO.Entities;
 
 namespace SYMETRO.Processes

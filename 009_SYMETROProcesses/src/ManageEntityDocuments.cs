@@ -193,9 +193,9 @@ namespace SYMETRO.Processes
         public static void checkUserGroupPermission()
         {
             // With no groups cached the flags are left unchanged.
-            if (DocManagementCache.docManagementGroups != null && DocManagementCache.docManagementGroups.Count > 0)
+            if (SYMETRO.Entities.DocManagementCache.docManagementGroups != null && SYMETRO.Entities.DocManagementCache.docManagementGroups.Count > 0)
             {
-                foreach (DocManagementGroup grp in DocManagementCache.docManagementGroups)
+                foreach (DocManagementGroup grp in SYMETRO.Entities.DocManagementCache.docManagementGroups)
                 {
                     if (grp.BasegroupCodeAttribute.Value.ToString() == "SchAdmin")
                     {

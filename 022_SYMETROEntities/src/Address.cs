@@ -3,7 +3,6 @@ using System.Text; // for string builder
 using System.Data;
 using System.Text.RegularExpressions;
 using SYMETRO.Entities;
-using Cache;
 
 namespace SYMETRO.Entities
 {

@@ -6,19 +6,6 @@ using System.Xml;
 namespace SYMETRO.Entities
 {
 	/// <summary>
-	/// State of a car entity.
-	/// </summary>
-	public enum CarState
-	{ 
-		New,		// new entity
-		Updated,	// updated entity
-		Unchanged,	// unmodified entity
-		Attached,
-		Deleted		// specific flag for deleting once attached
-	}
-
-
-	/// <summary>
 	/// A car linked to a person, with its own state and its own XML export for change submission.
 	/// </summary>
 	public class Car 

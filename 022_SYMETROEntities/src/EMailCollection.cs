@@ -1,5 +1,6 @@
 namespace SYMETRO.Entities
 {
+	using System;
 	using System.Data;
 	using System.Collections;
 	using System.Xml;

@@ -4,8 +4,6 @@ namespace SYMETRO.Entities
 
 	using System;
 	using System.Data;
-
-	using UserMessageEvents;
 	#endregion
 
 	/// <summary>

@@ -945,7 +945,7 @@ namespace SYMETRO.Entities
 					{
 						// Only the first error is shown, and validation stops at the first invalid
 						// telephone.
-						Cache.StatusMessage(errors.Item(0).Message, Tribal.EventLogging.UserMessageEventEnum.ForegroundWarning);
+						Cache.StatusMessage(errors.Item(0).Message, UserMessageEventEnum.ForegroundWarning);
 						return false;
 					}
 					else  // validate the new value of the telephone

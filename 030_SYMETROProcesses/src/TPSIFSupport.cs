@@ -3,7 +3,6 @@ using System.Xml;
 using System.Text;
 using System.Data;
 using SYMETRO.Entities;
-using DatabaseCommandCreator;
 using System.Runtime.CompilerServices;
 
 namespace SYMETRO.Processes

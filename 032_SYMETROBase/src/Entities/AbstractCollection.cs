@@ -39,6 +39,16 @@ namespace SYMETRO.Entities
             List.Remove(entity);
         }
 
+        /// <summary>Removes the entity with this code, if there is one.</summary>
+        public void Remove(string code)
+        {
+            IIDCodeDescriptionEntity entity = ItemByCode(code);
+            if (entity != null)
+            {
+                List.Remove(entity);
+            }
+        }
+
         public bool Exists(IIDCodeDescriptionEntity entity)
         {
             return List.Contains(entity);
@@ -65,7 +75,7 @@ namespace SYMETRO.Entities
             return description != null && descriptionHashTable.ContainsKey(description.TrimEnd());
         }
 
-        public IIDCodeDescriptionEntity Item(int index)
+        public virtual IIDCodeDescriptionEntity Item(int index)
         {
             return (IIDCodeDescriptionEntity)List[index];
         }

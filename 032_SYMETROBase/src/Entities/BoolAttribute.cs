@@ -28,6 +28,11 @@ namespace SYMETRO.Entities
             set { SetValue(value); }
         }
 
+        public static explicit operator bool(BoolAttribute attribute)
+        {
+            return attribute.Value;
+        }
+
         protected override object DefaultValue()
         {
             return false;

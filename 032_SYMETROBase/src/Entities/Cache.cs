@@ -22,6 +22,9 @@ namespace SYMETRO.Entities
             LSCToLec
         }
 
+        /// <summary>What is raised where a feature does not work in the current environment mode.</summary>
+        public const string UnrecognisedModeExceptionMessage = "This is not available in the current environment mode.";
+
         /// <summary>The wildcards a user types: any text, one character, and the code of a "none" entry.</summary>
         public const string WildcardAny = "*";
         public const string WildcardSingle = "?";
@@ -37,6 +40,7 @@ namespace SYMETRO.Entities
         private static SignedInSchool currentSchool;
         private static ProcessPermissions processPermissions = new ProcessPermissions();
         private static InformationDomainPermissions informationDomains = new InformationDomainPermissions();
+        private static Dictionary<string, EmailDomain> emailDomains = new Dictionary<string, EmailDomain>();
 
         /// <summary>Raised for each status message; the user interface shows them.</summary>
         public static event StatusMessageHandler StatusMessageRaised;
@@ -55,6 +59,7 @@ namespace SYMETRO.Entities
         public static SignedInSchool CurrentSchool
         {
             get { return currentSchool; }
+            set { currentSchool = value; }
         }
 
         public static ProcessPermissions ProcessPermissions
@@ -65,6 +70,15 @@ namespace SYMETRO.Entities
         public static InformationDomainPermissions InformationDomains
         {
             get { return informationDomains; }
+        }
+
+        /// <summary>
+        /// The school's own e-mail domains (e.g. "@school.org"), keyed by the domain lower-cased;
+        /// staff main work addresses must be in one of them. Loaded at sign-in; none means any.
+        /// </summary>
+        public static Dictionary<string, EmailDomain> EmailDomains
+        {
+            get { return emailDomains; }
         }
 
         public static EnvironmentMode CurrentEnvironmentMode
@@ -121,6 +135,7 @@ namespace SYMETRO.Entities
             currentUser = user;
             processPermissions = new ProcessPermissions(table(signIn, 1));
             informationDomains = new InformationDomainPermissions(table(signIn, 2));
+            emailDomains = EmailDomain.Load(table(signIn, 4));
             UserOptionsCache.Populate(signIn.Tables[0].Rows[0]);
             DataTable schools = table(signIn, 3);
             currentSchool = schools != null && schools.Rows.Count > 0 ? new SignedInSchool(schools.Rows[0]) : null;
@@ -160,6 +175,13 @@ namespace SYMETRO.Entities
         public static bool ProcessAvailable(string processName)
         {
             return processPermissions.Contains(processName);
+        }
+
+        /// <summary>True when the signed-in user may not change what the process handles (or may not use it at all).</summary>
+        public static bool ProcessReadOnly(string processName)
+        {
+            ProcessPermission permission = processPermissions.Item(processName);
+            return permission == null || permission.ReadOnly;
         }
 
         /// <summary>True when the signed-in user may see the process among their menus.</summary>
@@ -242,7 +264,7 @@ namespace SYMETRO.Entities
     /// <summary>The school the database belongs to.</summary>
     public class SignedInSchool
     {
-        internal SignedInSchool(DataRow row)
+        protected internal SignedInSchool(DataRow row)
         {
             SchoolId = Convert.ToInt32(row["school_id"]);
             SchoolName = Convert.ToString(row["school_name"]);

@@ -164,14 +164,17 @@ namespace SYMETRO.Entities
             return RetrieveScalar(command);
         }
 
-        public void ExecuteNoResult(IDbCommand command)
+        /// <summary>Runs the command; true once it has run (a failure raises its DatabaseException).</summary>
+        public bool ExecuteNoResult(IDbCommand command)
         {
             Execute(command);
+            return true;
         }
 
-        public void ExecuteNoResult(IDbCommand command, bool refreshCaches)
+        public bool ExecuteNoResult(IDbCommand command, bool refreshCaches)
         {
             Execute(command);
+            return true;
         }
 
         /// <summary>

@@ -16,7 +16,7 @@ namespace SYMETRO.Entities
     public class DatabaseCommandCreator
     {
         /// <summary>Names the stored procedure (or command text) that a method runs.</summary>
-        [AttributeUsage(AttributeTargets.Method | AttributeTargets.Constructor | AttributeTargets.Property, AllowMultiple = true)]
+        [AttributeUsage(AttributeTargets.Method | AttributeTargets.Constructor | AttributeTargets.Property | AttributeTargets.Field, AllowMultiple = true)]
         public sealed class DatabaseCommandAttribute : Attribute
         {
             private string procedure;

@@ -91,6 +91,12 @@ namespace SYMETRO.Entities
             return ((DateTime)current).ToString("yyyy-MM-dd", CultureInfo.InvariantCulture);
         }
 
+        /// <summary>The date in the given format (invariant culture), or empty text when null.</summary>
+        public string ToString(string format)
+        {
+            return IsNull ? string.Empty : Value.ToString(format, CultureInfo.InvariantCulture);
+        }
+
         /// <summary>A range-end date goes to the database as the last moment of its day.</summary>
         public override object ToSQLCommandParameter(IProtectedValueDecoder decoder)
         {

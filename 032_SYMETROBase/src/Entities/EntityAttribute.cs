@@ -97,6 +97,12 @@ namespace SYMETRO.Entities
                 SetValue(null);
                 return;
             }
+            if (databaseValue is IIDCodeDescriptionEntity)
+            {
+                // An entity given for a null column (the nullValue of SqlBinding.BindAttribute) is the value itself.
+                SetValue(databaseValue);
+                return;
+            }
             AbstractCollection validValues = ValidValues();
             if (validValues == null)
             {
@@ -113,6 +119,13 @@ namespace SYMETRO.Entities
                     SetValue(validValues.ItemByDescription(text));
                     break;
                 default:
+                    int id;
+                    if (databaseValue is string && !int.TryParse(text, NumberStyles.Integer, CultureInfo.InvariantCulture, out id))
+                    {
+                        // A column holding a code (or description) rather than an ID finds the entity by it.
+                        SetValue(validValues.ItemByCode(text) ?? validValues.ItemByDescription(text));
+                        break;
+                    }
                     SetValue(validValues.ItemByID(Convert.ToInt32(databaseValue, CultureInfo.InvariantCulture)));
                     break;
             }

@@ -3,6 +3,7 @@ namespace SYMETRO.Entities
     /// <summary>An entity that is read from and written to the database.</summary>
     public interface IEntity
     {
+        void Populate(System.Data.DataRow dataRow, System.Data.DataColumnCollection dataColumns);
     }
 
     /// <summary>An entity known by an ID.</summary>

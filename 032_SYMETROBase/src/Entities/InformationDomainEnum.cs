@@ -220,5 +220,9 @@ namespace SYMETRO.Entities
         Weak,
         Write,
         WRITE_IN_32_BIT,
+        Money,
+        PersonalInfo,
+        PrimaryKey,
+        Size50,
     }
 }

@@ -30,6 +30,12 @@ namespace SYMETRO.Entities
             get { return (IList)RawValue; }
         }
 
+        /// <summary>The entries the list held when change flags were last cleared.</summary>
+        public IList PreviousValue
+        {
+            get { return clearedEntries; }
+        }
+
         /// <summary>The fewest entries the list may hold; subclasses check it.</summary>
         public new int MinLength
         {

@@ -7,6 +7,10 @@ namespace SYMETRO.Entities
     /// </summary>
     public class ProcessUnavailableException : Exception
     {
+        public ProcessUnavailableException()
+        {
+        }
+
         public ProcessUnavailableException(string message) : base(message)
         {
         }

@@ -31,6 +31,19 @@ namespace SYMETRO.Entities
             }
         }
 
+        /// <summary>
+        /// As BindAttribute with a value for null, where the column may also hold a marker that
+        /// stands for "no value" (e.g. an empty string): DBNull and the marker bind as nullValue.
+        /// </summary>
+        public static void BindAttribute(DataRow row, string columnName, AbstractAttribute attribute, object nullValue, object databaseNullValue)
+        {
+            if (row.Table.Columns.Contains(columnName))
+            {
+                object value = row[columnName];
+                Bind(value is DBNull || object.Equals(value, databaseNullValue) ? nullValue : value, attribute);
+            }
+        }
+
         public static void BindAttribute(DataRow row, DataColumn column, AbstractAttribute attribute)
         {
             Bind(row[column], attribute);

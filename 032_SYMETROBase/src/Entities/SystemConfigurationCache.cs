@@ -13,6 +13,8 @@ namespace SYMETRO.Entities
         public static string EditionCode { get; private set; }
         public static bool IsSecondarySchool { get; private set; }
         public static bool IsIndependentSchool { get; private set; }
+        /// <summary>Whether the school holds a licence for InTouch messaging; none is loaded, so it stays false.</summary>
+        public static bool IsLicensedForInTouch { get; private set; }
 
         internal static void Populate(DataRow school)
         {

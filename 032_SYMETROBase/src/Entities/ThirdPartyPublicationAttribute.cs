@@ -74,6 +74,11 @@ namespace SYMETRO.Entities
             YesWithinProduct,
         }
 
+        /// <summary>A mark that names no particular kind of publication.</summary>
+        public ThirdPartyPublicationAttribute() : this(enumType.None)
+        {
+        }
+
         public ThirdPartyPublicationAttribute(enumType type)
         {
             Type = type;

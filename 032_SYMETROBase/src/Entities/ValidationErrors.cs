@@ -9,7 +9,7 @@ namespace SYMETRO.Entities
     {
         private string message;
         private readonly string field;
-        private readonly object data;
+        private object data;
 
         public ValidationError() : this(string.Empty)
         {
@@ -39,6 +39,7 @@ namespace SYMETRO.Entities
         public object Data
         {
             get { return data; }
+            set { data = value; }
         }
 
         public override string ToString()
