@@ -41,15 +41,15 @@ namespace SYMETRO.Entities
         }
 
         /// <summary>
-        /// Initialised is set before loading, so it reads true even if Load then throws.
+        /// Loads the event types alone; the cache is initialised only once the archived years are
+        /// loaded as well.
         /// </summary>
         public static void PopulateEventTypes(DataTable table)
         {
-            initialised = true;
             eventTypes.Load(table);
         }
         /// <summary>
-        /// Either populate call alone marks the cache as initialised.
+        /// Called after PopulateEventTypes, it marks the cache as initialised.
         /// </summary>
         public static void PopulateArchivedYears(DataTable table)
         {

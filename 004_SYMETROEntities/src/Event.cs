@@ -130,7 +130,7 @@ namespace SYMETRO.Entities
         }
 
         /// <summary>
-        /// Column names must match the query exactly, including "default_duartion". Description
+        /// Column names must match the query exactly, as ToXml writes them. Description
         /// falls back to "-" when the column has no value. Flags are cleared so freshly loaded data
         /// does not read as changed.
         /// </summary>
@@ -143,7 +143,7 @@ namespace SYMETRO.Entities
             SqlBinding.BindAttribute(row, "description", description, "-");
             SqlBinding.BindAttribute(row, "active_state", active);
             SqlBinding.BindAttribute(row, "allow_multiple", allowMultiple);
-            SqlBinding.BindAttribute(row, "default_duartion", defaultDuration);
+            SqlBinding.BindAttribute(row, "default_duration", defaultDuration);
             SqlBinding.BindAttribute(row, "default_day_of_week", defaultDOW);
             SqlBinding.BindAttribute(row, "default_start_time", defaultStartTime);
             SqlBinding.BindAttribute(row, "default_end_time", defaultEndTime);

@@ -99,6 +99,9 @@ namespace SYMETRO.Entities
 			// clone counts as a new, unsaved instance.
 			Attributes.CloneValues( valueToClone.Attributes, false ); //false = don't include behaviours
 			ID = getNextId();
+			// The groups are a list, which CloneValues leaves out, so each copy takes its own.
+			foreach( int groupID in valueToClone.AssignedGroupIDs )
+				assignedGroupIDs.Add( groupID );
 		}
 
 		public EventInstance(EventInstance valueToClone, bool frombehaviour) : this()
@@ -152,7 +155,7 @@ namespace SYMETRO.Entities
 			SqlBinding.BindAttribute( row, "description", description);
 			SqlBinding.BindAttribute( row, "event_start", startDate);
 			SqlBinding.BindAttribute( row, "event_end", endDate);
-			SqlBinding.BindAttribute( row, "narriative", notes);
+			SqlBinding.BindAttribute( row, "narrative", notes);
 			SqlBinding.BindAttribute( row, "confidential", confidential);
             SqlBinding.BindAttribute(row, "reminder_date", reminderDate);
 

@@ -1,7 +1,6 @@
 using System;
 using System.Data;
 
-using SYMETRO.Data;
 using SYMETRO.Entities;
 
 namespace SYMETRO.Entities

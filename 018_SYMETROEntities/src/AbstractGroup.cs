@@ -7,7 +7,7 @@ namespace SYMETRO.Entities
 	/// One group of some base group type. Its row values are held as bound attributes so they can
 	/// be length-checked, and sorting and ToString both use Description.
 	/// </summary>
-	public class AbstractGroup : IIDCodeDescriptionInactiveEntity, LookupInterface, IComparable
+	public class AbstractGroup : IIDCodeDescriptionInactiveEntity, IComparable
 	{
 		IntegerAttribute baseGroupID = new IntegerAttribute();
 		StringAttribute	description = new StringAttribute(1, 32);

@@ -57,7 +57,7 @@ namespace SYMETRO.Entities
 		}
 
 		/// <summary>
-		/// Picks, in order: the only match whose Active is "T", else the only match whose Code
+		/// Picks, in order: the only match whose Active is "A", else the only match whose Code
 		/// equals shortName, else the first match. For example, with three matches where two have
 		/// Code == shortName, the first match is returned. Returns null for a null or empty
 		/// shortName, or when nothing matches.
@@ -77,7 +77,7 @@ namespace SYMETRO.Entities
 					allGroups.Add( group );
 				}
 
-				list = allGroups.FindAll(delegate(AbstractGroup group){return group.Active == "T";});
+				list = allGroups.FindAll(delegate(AbstractGroup group){return group.Active == "A";});
 
 				if (list.Count == 1)
 				{

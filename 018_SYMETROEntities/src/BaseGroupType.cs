@@ -95,7 +95,7 @@ namespace SYMETRO.Entities
 			}
 
 			// Always disable types which are in the list.
-			if (NotBrowsableGroupTypes.NonBrowsableTypes.IndexOf(this.Code) > 0
+			if (NotBrowsableGroupTypes.NonBrowsableTypes.IndexOf(this.Code) >= 0
 				||this.HasGroups == false)
 			{
 				canBrowse = GroupTypeBrowsableEnum.NotBrowsable;

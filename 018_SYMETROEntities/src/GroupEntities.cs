@@ -57,7 +57,7 @@ namespace SYMETRO.Entities
 
 		public void Add(SENStatus senStatus)
 		{
-			base.Add( (object) senStatus );
+			base.Add( senStatus );
 		}
 
 		public new SENStatus Item(int index) 
@@ -181,7 +181,7 @@ namespace SYMETRO.Entities
 
 		public void Add(Tier group)
 		{
-			base.Add( (object) group );
+			base.Add( group );
 		}
 
 		public new Tier Item(int index) 
@@ -223,12 +223,12 @@ namespace SYMETRO.Entities
 	public class Travels : AbstractGroups
 	{
 		public Travels() 
-			: base (BaseGroupTypeEnum.TIER) 
+			: base (BaseGroupTypeEnum.TRAVEL) 
 		{
 		}
 
 		public Travels(DataTable table)
-			: base(BaseGroupTypeEnum.TIER) 
+			: base(BaseGroupTypeEnum.TRAVEL) 
 		{
 			foreach( DataRow row in table.Rows ) 
 			{
@@ -238,7 +238,7 @@ namespace SYMETRO.Entities
 
 		public void Add(Travel group)
 		{
-			base.Add( (object) group );
+			base.Add( group );
 		}
 
 		public new Travel Item(int index) 
@@ -285,7 +285,7 @@ namespace SYMETRO.Entities
 
 		public void Add(YearGroup group)
 		{
-			base.Add( (object) group );
+			base.Add( group );
 		}
 
 		public new YearGroup Item(int index) 

@@ -256,7 +256,7 @@ namespace SYMETRO.Processes
             yearsEvents.Clear();
             this.activeYear = null;
 
-            // Event types are filled only once per cache; later loads ignore table 0.
+            // Event types are filled from table 0 until the cache process has initialised the cache.
             if ( !CalendarCache.Initialised )
                 CalendarCache.PopulateEventTypes( dataSet.Tables[TABLE_EVENT_TYPE] );
 
@@ -806,18 +806,18 @@ namespace SYMETRO.Processes
                     eventTypes.Add(eventInstance.EventType);
 
                 if (eventInstance.EventType.AllDayOnlyEvent && !eventInstance.AllDayEvent)
-                    errors.Add(new ValidationError(string.Format("Event \"{0}\" can be whole day event only", eventInstance.ToString(EventInstanceFlags.Name | EventInstanceFlags.Dates)), "", eventInstance));
+                    errors.Add(new ValidationError(string.Format("Event \"{0}\" can be whole day event only", eventInstance.ToString(EventInstanceFlags.Date)), "", eventInstance));
 
                 // Duration.Days counts whole days, so 09:00 to 08:00 on the next day (23 hours)
                 // passes and 24 hours or more fails.
                 if (eventInstance.EventType.OneDayOnlyEvent && eventInstance.Duration.Days > 0)
-                    errors.Add(new ValidationError(string.Format("Event \"{0}\" cannot be more than one day long", eventInstance.ToString(EventInstanceFlags.Name | EventInstanceFlags.Dates)), "", eventInstance));
+                    errors.Add(new ValidationError(string.Format("Event \"{0}\" cannot be more than one day long", eventInstance.ToString(EventInstanceFlags.Date)), "", eventInstance));
 
                 // Compared without regard to case; a term closure must lie wholly inside one term.
                 if (0 == string.Compare("TrmClosure", eventInstance.TypeCode, true))
                 {
                     if (!IsTerm( eventInstance.StartDate, eventInstance.EndDate ))
-                        errors.Add(new ValidationError(string.Format("Event \"{0}\" does not belong to a term", eventInstance.ToString(EventInstanceFlags.Name | EventInstanceFlags.Dates)), "", eventInstance));
+                        errors.Add(new ValidationError(string.Format("Event \"{0}\" does not belong to a term", eventInstance.ToString(EventInstanceFlags.Date)), "", eventInstance));
                 }
             }
 
@@ -841,14 +841,14 @@ namespace SYMETRO.Processes
                     {
                         // An end equal to the next start counts as an overlap.
                         if (eventInstances[i].EndDate >= eventInstances[i + 1].StartDate)
-                            errors.Add(new ValidationError(string.Format("Event \"{0}\" overlapped with \"{1}\"", eventInstances[i].ToString(EventInstanceFlags.Name | EventInstanceFlags.Dates), eventInstances[i + 1].ToString(EventInstanceFlags.Name | EventInstanceFlags.Dates)), "", eventInstances[i + 1]));
+                            errors.Add(new ValidationError(string.Format("Event \"{0}\" overlapped with \"{1}\"", eventInstances[i].ToString(EventInstanceFlags.Date), eventInstances[i + 1].ToString(EventInstanceFlags.Date)), "", eventInstances[i + 1]));
                     }
                     else if (eventType.Contiguous)
                     {
 						// The next instance must start exactly one minute after the previous end,
 						// e.g. an end at 23:59 needs the next start at 00:00 on the following day.
 						if ( eventInstances[i].EndDate.AddMinutes( 1 ) != eventInstances[i + 1].StartDate )
-                            errors.Add(new ValidationError(string.Format("Event \"{0}\" and \"{1}\" must be contiguous", eventInstances[i].ToString(EventInstanceFlags.Name | EventInstanceFlags.Dates), eventInstances[i + 1].ToString(EventInstanceFlags.Name | EventInstanceFlags.Dates)), "", eventInstances[i + 1]));
+                            errors.Add(new ValidationError(string.Format("Event \"{0}\" and \"{1}\" must be contiguous", eventInstances[i].ToString(EventInstanceFlags.Date), eventInstances[i + 1].ToString(EventInstanceFlags.Date)), "", eventInstances[i + 1]));
                     }
                 }
             }
@@ -910,17 +910,17 @@ namespace SYMETRO.Processes
 
             foreach ( EventInstance eventInstance in events )
             {
-                if ( ReminderPatternEnum.BeforeNDays == reminderInfo.ReminderPattern )
+                if ( ReminderPatternEnum.Day == reminderInfo.ReminderPattern )
                 {
                     // For example, PeriodInAdvance 3 with a start on Friday at 09:00 gives a
                     // reminder on Tuesday at 09:00.
                     eventInstance.ReminderDate = eventInstance.StartDate.AddDays( -reminderInfo.PeriodInAdvance );
                 }
-                else if ( ReminderPatternEnum.BeforeAWeek == reminderInfo.ReminderPattern )
+                else if ( ReminderPatternEnum.Week == reminderInfo.ReminderPattern )
                 {
                     eventInstance.ReminderDate = eventInstance.StartDate.AddDays( -7 );
                 }
-                else if ( ReminderPatternEnum.BeforeTwoWeeks == reminderInfo.ReminderPattern )
+                else if ( ReminderPatternEnum.Fortnight == reminderInfo.ReminderPattern )
                 {
                     eventInstance.ReminderDate = eventInstance.StartDate.AddDays( -14 );
                 }

@@ -2,6 +2,7 @@ using System;
 using System.Data;
 using System.Text;
 using System.CodeDom;
+using SYMETRO.Entities;
 
 namespace SYMETRO.Processes
 {
@@ -9,7 +10,7 @@ namespace SYMETRO.Processes
 	/// Maintains academic year. Can create new academic year, edit existing academic year and
 	/// delete academic year.
 	/// </summary>
-	public sealed class MaintainAcademicYear : SYMETRO.Entities.ProcessBase, IDisposable
+	public sealed class MaintainAcademicYear : ProcessBase, IDisposable
 	{
 		#region IDisposable Members
 
@@ -1221,7 +1222,7 @@ namespace SYMETRO.Processes
 			// create a collection of the validation errors
 			SYMETRO.Entities.ValidationErrors errors = new SYMETRO.Entities.ValidationErrors();
 			// validate year name if requested
-			if( mode == ( mode | AcademicYearValidation.AcademicYearName ) )
+			if( mode == ( mode | AcademicYearValidation.YearName ) )
 			{
 				// Each group returns as soon as it finds errors, so later checks can assume the
 				// earlier ones passed; for example, holidays rely on terms being non-empty.
@@ -1232,7 +1233,7 @@ namespace SYMETRO.Processes
 			}
 
 			// validate collection of the week days if requested
-			if( mode == ( mode | AcademicYearValidation.Weekpattern ) )
+			if( mode == ( mode | AcademicYearValidation.WeekPattern ) )
 			{
 				// At least one attendance session must exist before dates are checked.
 				errors.Add( validateWeekPattern() );
@@ -1278,7 +1279,7 @@ namespace SYMETRO.Processes
 			}
 
 			// validate training days if requested
-			if( mode == ( mode | AcademicYearValidation.TrainingDays ) )
+			if( mode == ( mode | AcademicYearValidation.StaffTrainingDays ) )
 			{
 				// Training-day dates are bounded by MinDate and MaxDate.
 				errors.Add( validateTrainingDays() );
@@ -1620,9 +1621,9 @@ namespace SYMETRO.Processes
 			int sessionCounter = 0;
 			foreach( SYMETRO.Entities.SchoolDay day in Days )
 			{
-				if( SYMETRO.Entities.AttendanceSession.NotDefined != day.AMSession )
+				if( SYMETRO.Entities.AttendanceSession.None != day.AMSession )
 					sessionCounter++;
-				if( SYMETRO.Entities.AttendanceSession.NotDefined != day.PMSession )
+				if( SYMETRO.Entities.AttendanceSession.None != day.PMSession )
 					sessionCounter++;
 			}
 			if( 0 == sessionCounter )

@@ -36,15 +36,16 @@ namespace SYMETRO.Entities
             this.maxLength = maxLength;
         }
 
+        /// <summary>Empty text while the attribute is null; setting null makes it null.</summary>
         public string Value
         {
-            get { return (string)RawValue; }
+            get { return (string)RawValue ?? string.Empty; }
             set { SetValue(value); }
         }
 
         public string PreviousValue
         {
-            get { return (string)RawPreviousValue; }
+            get { return (string)RawPreviousValue ?? string.Empty; }
         }
 
         public int MaxLength

@@ -13,6 +13,8 @@ namespace SYMETRO.Entities
         public static string EditionCode { get; private set; }
         public static bool IsSecondarySchool { get; private set; }
         public static bool IsIndependentSchool { get; private set; }
+        /// <summary>Whether the school is a pupil referral unit, or treated as one (its own enrolment statuses apply).</summary>
+        public static bool IsDeemedToBePRU { get; private set; }
         /// <summary>Whether the school holds a licence for InTouch messaging; none is loaded, so it stays false.</summary>
         public static bool IsLicensedForInTouch { get; private set; }
 
@@ -22,6 +24,7 @@ namespace SYMETRO.Entities
             EditionCode = Text(school, "edition_code");
             IsSecondarySchool = SqlBinding.ToBool(Text(school, "is_secondary"));
             IsIndependentSchool = SqlBinding.ToBool(Text(school, "is_independent"));
+            IsDeemedToBePRU = SqlBinding.ToBool(Text(school, "is_pru"));
         }
 
         private static string Text(DataRow row, string column)

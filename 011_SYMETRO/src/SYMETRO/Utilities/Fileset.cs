@@ -66,8 +66,8 @@ namespace SYMETRO.Utilities
                 manifestStatus = parseManifest(file);
             }
             
-            // if success, set internal tracker and return
-            status = ManifestStatus.LoadedOk;
+            // set internal tracker to what the parse found and return
+            status = manifestStatus;
         }
 
         public ManifestStatus Status
