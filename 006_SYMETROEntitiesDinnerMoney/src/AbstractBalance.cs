@@ -8,7 +8,7 @@ namespace SYMETRO.Entities.DinnerMoney
 	{
 		/// <summary>Name used on screens and reports. This class represents multiple screen labels but this is an
 		/// abstraction to ensure consistency in error messages.</summary>
-		public static readonly string ENTITY_NAME_CURRENT_BALANCE = SYMETRO.Entities.Text.ReplaceTexts("Current Balance");
+		public static readonly string ENTITY_NAME_CURRENT_BALANCE = Text.ReplaceTexts("Current Balance");
 
 		protected readonly DoubleAttribute openingBalance = new DoubleAttribute(-999999.99, 999999.99, 2, InformationDomainEnum.Household);
 

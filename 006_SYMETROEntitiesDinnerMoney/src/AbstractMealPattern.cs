@@ -189,7 +189,7 @@ namespace SYMETRO.Entities.DinnerMoney
         /// <returns></returns>
         public override bool Valid()
         {
-            string selectAMealTypeError = Cache.UserInterfaceLabel(
+            string selectAMealTypeError = Entities.Cache.UserInterfaceLabel(
                 "Meal Type must be chosen for at least one day.");
             // The base result is not used directly; the error count after both checks decides
             // validity.

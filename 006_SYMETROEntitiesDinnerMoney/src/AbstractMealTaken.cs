@@ -58,7 +58,7 @@ namespace SYMETRO.Entities.DinnerMoney
 		/// stick.
 		/// </summary>
 		protected readonly IntegerAttribute personID = new IntegerAttribute(InformationDomainEnum.Default);
-		protected readonly DateAttribute mealDate = new DateAttribute(Cache.DBMinDate, Cache.DBMaxDate, InformationDomainEnum.Default);
+		protected readonly DateAttribute mealDate = new DateAttribute(Entities.Cache.DBMinDate, Entities.Cache.DBMaxDate, InformationDomainEnum.Default);
 		// Meal Type defaults to Diet Default, but may be changed by the user.
 		protected readonly EntityAttribute mealType = new EntityAttribute(InformationDomainEnum.Default);
 		protected readonly EntityAttribute defaultMealType = new EntityAttribute(InformationDomainEnum.Default);

@@ -114,7 +114,7 @@ namespace SYMETRO.Entities.DinnerMoney
 			{
 				if (this.Value == null)
 				{
-					if (this.required)
+					if (this.Required)
 					{
 						this.lastValidationError = "{0} is required.";
 						valid = false;

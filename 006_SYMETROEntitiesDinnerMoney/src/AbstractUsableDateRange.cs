@@ -31,7 +31,7 @@ namespace SYMETRO.Entities.DinnerMoney
 		/// Date and time that the date range was last used.
 		/// </summary>
 		protected readonly DateAttribute lastUsedDate
-			= new DateAttribute(Cache.DBMinDate, Cache.DBMaxDate);
+			= new DateAttribute(Entities.Cache.DBMinDate, Entities.Cache.DBMaxDate);
 		/// <summary>
 		/// Tracks whether the range is new, changed or deleted; save XML is skipped while it is
 		/// Unchanged, and populate and UndoChanges reset it.
@@ -55,7 +55,7 @@ namespace SYMETRO.Entities.DinnerMoney
 			// The last used date is set from the database only and cannot be edited through the
 			// attribute.
 			lastUsedDate.ReadOnly = true;
-			lastUsedDate.Description = Cache.UserInterfaceLabel("Last Used Date");
+			lastUsedDate.Description = Entities.Cache.UserInterfaceLabel("Last Used Date");
 			// Only these three dates are checked by DatesValid, which runs without their
 			// validation delegates.
 			dateAttributes.Add(startDate);
@@ -219,7 +219,7 @@ namespace SYMETRO.Entities.DinnerMoney
         private void validCommon()
         {
             string dateRangeErrorTemplate 
-                = Cache.UserInterfaceLabel("{0} must be after {1}.");
+                = Entities.Cache.UserInterfaceLabel("{0} must be after {1}.");
             // Both checks use <=, so an end date equal to the start or last used date is an error
             // too.
             if (!startDate.IsNull && !endDate.IsNull && endDate.Value <= startDate.Value)

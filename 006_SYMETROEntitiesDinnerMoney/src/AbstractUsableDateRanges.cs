@@ -65,7 +65,7 @@ namespace SYMETRO.Entities.DinnerMoney
 				if (this.Value == null)
 				{
 					// Deal with Required
-					if (required)
+					if (Required)
 					{
 						lastValidationError = "{0} is required.";
 						valid = false;

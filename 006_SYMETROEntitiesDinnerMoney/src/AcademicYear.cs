@@ -3,7 +3,6 @@
 using System.Data;
 
 using SYMETRO.Entities;
-using SYMETRO.Entities.LookupEntities;
 
 #endregion
 

@@ -1,7 +1,6 @@
 using System;
 using System.Data;
 
-using SYMETRO.Entities.Cache;
 
 namespace SYMETRO.Entities.DinnerMoney
 {
@@ -24,7 +23,7 @@ namespace SYMETRO.Entities.DinnerMoney
 		protected readonly DateAttribute transactionDate = new DateAttribute(DateAttribute.DBMinDate, DateAttribute.DBMaxDate, InformationDomainEnum.DinnerMoney);
 		protected readonly StringAttribute externalRef = new StringAttribute(0, 10, InformationDomainEnum.DinnerMoneyReadOnly);
 		protected readonly StringAttribute externalID = new StringAttribute(0, 36, InformationDomainEnum.DinnerMoneyReadOnly);
-		protected readonly EntityAttribute additionalTransactionType = new EntityAttribute(InformationDomainEnum.DinnerMoney, new AbstractCollectionReference(Cache.Cache.GetAdditionalTransactionTypes));
+		protected readonly EntityAttribute additionalTransactionType = new EntityAttribute(InformationDomainEnum.DinnerMoney, new AbstractCollectionReference(Cache.GetAdditionalTransactionTypes));
 		protected readonly DoubleAttribute transactionAmount = new DoubleAttribute(-999999.99, 999999.99, 2, InformationDomainEnum.DinnerMoney);
 		protected readonly StringAttribute reason = new StringAttribute(1, 100, InformationDomainEnum.DinnerMoney);
 		protected readonly BoolAttribute reversed = new BoolAttribute(InformationDomainEnum.DinnerMoney, true);
@@ -47,7 +46,6 @@ namespace SYMETRO.Entities.DinnerMoney
 		public AdditionalTransaction()
 		{
 			financialTransactionID.Required = true;
-			transactionNumber.Required = true;
 			transactionDate.Required = true;
 			transactionAmount.Required = true;
 			reason.Required = true;
@@ -145,7 +143,7 @@ namespace SYMETRO.Entities.DinnerMoney
 		public string TransactionStatus {
 			get {
 				string status = string.Empty;
-				if (AdditionalTransactionType == Cache.Cache.AdditionalTransactionTypeCashRefund)
+				if (AdditionalTransactionType == Cache.AdditionalTransactionTypeCashRefund)
 				{
 					if (reversed.Value)
 						status = "Reversed";
@@ -269,7 +267,7 @@ namespace SYMETRO.Entities.DinnerMoney
 
 			// A balance transfer needs exactly two lines, and only the first line's amount is
 			// checked here.
-			if (AdditionalTransactionType == Cache.Cache.AdditionalTransactionTypeBalanceTransfer)
+			if (AdditionalTransactionType == Cache.AdditionalTransactionTypeBalanceTransfer)
 			{
 				if (transactionLines.Count != 2)
 				{

@@ -1,6 +1,5 @@
 using System;
 using System.Data;
-using SYMETRO.Entities.Cache;
 
 
 namespace SYMETRO.Entities.DinnerMoney

@@ -3,7 +3,6 @@ using System.Data;
 using System.Collections;
 using System.Collections.Generic;
 
-using SYMETRO.Entities.Cache;
 
 namespace SYMETRO.Entities.DinnerMoney
 {

@@ -3,7 +3,6 @@ using System.Data;
 using System.Xml;
 using System.Diagnostics;
 
-using SYMETRO.Entities.Cache;
 
 namespace SYMETRO.Entities.DinnerMoney
 {

@@ -26,7 +26,7 @@ namespace SYMETRO.Entities.DinnerMoney {
 
 		protected readonly IntegerAttribute adhocMealTakenID = new IntegerAttribute(InformationDomainEnum.DinnerMoneyAdhocMeals);
 		protected readonly EntityAttribute adhocMealType = new EntityAttribute(InformationDomainEnum.DinnerMoneyAdhocMeals, adhocMealTypeAbstractCollectionReference);
-		protected readonly DateAttribute mealDate = new DateAttribute(Cache.DBMinDate, Cache.DBMaxDate, InformationDomainEnum.DinnerMoneyAdhocMeals);
+		protected readonly DateAttribute mealDate = new DateAttribute(Entities.Cache.DBMinDate, Entities.Cache.DBMaxDate, InformationDomainEnum.DinnerMoneyAdhocMeals);
 		/// <summary>
 		/// Quantity must be 0 to 1000; charge and amount received 0 to 999999.99 at two decimal
 		/// places.

@@ -25,7 +25,7 @@ namespace SYMETRO.Entities.DinnerMoney {
 				auditType = new AuditType(dataRow);
 				// Each row is built before the check because the domain is read from the type's
 				// access_area_id; rows the user may not view are dropped without error.
-				if (Cache.InformationDomains.ViewPermitted(auditType.InformationDomain)) {
+				if (Entities.Cache.InformationDomains.ViewPermitted(auditType.InformationDomain)) {
 					data.Add(auditType);
 				}
 			}

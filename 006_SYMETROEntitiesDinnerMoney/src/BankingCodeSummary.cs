@@ -8,7 +8,7 @@ namespace SYMETRO.Entities.DinnerMoney
 	/// Summary description for BankingCodeSummary.
 	/// </summary>
 	[System.Diagnostics.DebuggerDisplay("BankingCodeID={bankingCodeID}, BankCode={bankCode}, Description={description}, CostCode={costCode}, Detail={detail}, Active={active}")]
-	public class BankingCodeSummary : IIDCodeDescriptionInactiveEntity, IComparable
+	public class BankingCodeSummary : IIDCodeDescriptionInactiveEntity, IIDEntity, IComparable
 	{
         #region Fields (7) 
 

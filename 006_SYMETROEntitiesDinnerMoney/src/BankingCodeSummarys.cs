@@ -32,7 +32,7 @@ namespace SYMETRO.Entities.DinnerMoney
                 throw new ArgumentNullException("dataTable");
             // Without permission to view transaction data the list is left empty, not filled and
             // then hidden.
-            if (!Cache.InformationDomains.ViewPermitted(InformationDomainEnum.TransactionOnly))
+            if (!Entities.Cache.InformationDomains.ViewPermitted(InformationDomainEnum.TransactionOnly))
             {
                 // not permitted to view these fields so return empty
                 return;

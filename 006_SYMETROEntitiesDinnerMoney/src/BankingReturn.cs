@@ -3,7 +3,6 @@ using System.Data;
 
 /// <using>
 using SYMETRO.Entities;
-using SYMETRO.Entities.PersonManagement;
 /// </using>
 
 namespace SYMETRO.Entities.DinnerMoney

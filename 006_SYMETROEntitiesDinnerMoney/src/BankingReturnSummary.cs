@@ -64,7 +64,7 @@ namespace SYMETRO.Entities.DinnerMoney
 		/// BankingReturnDate setter.
 		/// </summary>
 		protected readonly IntegerAttribute bankNumber = new IntegerAttribute(InformationDomainEnum.DBOutlookConsole);
-		protected readonly DateAttribute bankingReturnDate = new DateAttribute(Cache.DBMinDate, Cache.DBMaxDate, InformationDomainEnum.DBOutlookConsole);
+		protected readonly DateAttribute bankingReturnDate = new DateAttribute(Entities.Cache.DBMinDate, Entities.Cache.DBMaxDate, InformationDomainEnum.DBOutlookConsole);
 		protected readonly StringAttribute reference = new StringAttribute(0, 30, InformationDomainEnum.DBOutlookConsole);
 		/// <summary>
 		/// Received amounts run from 0 to 999999.99, and the refund amount runs from -999999.99 to

@@ -6,7 +6,6 @@ using System.Collections.Generic;
 
 /// <using>
 using SYMETRO.Entities;
-using SYMETRO.Entities.PersonManagement;
 /// </using>
 
 namespace SYMETRO.Entities.DinnerMoney

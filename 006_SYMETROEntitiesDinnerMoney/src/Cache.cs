@@ -7,7 +7,6 @@ using System.Linq;
 using System.Text;
 
 using SYMETRO.Entities;
-using SYMETRO.Entities.Attributes;
 
 namespace SYMETRO.Entities.DinnerMoney
 {

@@ -129,7 +129,7 @@ namespace SYMETRO.Entities.DinnerMoney
         repeatOnDate.ReadOnly = repeatOnDateReadOnly;
         repeatOnDay.Required = false;
         repeatOnDay.ReadOnly = true;
-        if (!repeatOnDate.ReadOnly && repeatOnDate.IsNull) repeatOnDate.Value = Cache.CateringYearRepeatOnDates[0];
+        if (!repeatOnDate.ReadOnly && repeatOnDate.IsNull) repeatOnDate.Value = Cache.CateringYearRepeatOnDates.Item(0);
       }
       else
       {
@@ -137,7 +137,7 @@ namespace SYMETRO.Entities.DinnerMoney
         repeatOnDate.ReadOnly = true;
         repeatOnDay.Required = true;
         repeatOnDay.ReadOnly = repeatOnDayReadOnly;
-        if (!repeatOnDay.ReadOnly && repeatOnDay.IsNull) repeatOnDay.Value = Cache.CateringYearRepeatOnDays[0];
+        if (!repeatOnDay.ReadOnly && repeatOnDay.IsNull) repeatOnDay.Value = Cache.CateringYearRepeatOnDays.Item(0);
       }
     }
 
@@ -529,7 +529,7 @@ namespace SYMETRO.Entities.DinnerMoney
       {
         if (Value == null)
         {
-          if (required)
+          if (Required)
           {
             lastValidationError = "{0} is required.";
             isValid = false;

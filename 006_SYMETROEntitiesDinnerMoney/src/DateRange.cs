@@ -2,7 +2,6 @@ using System;
 using System.Data;
 using System.Diagnostics;
 using SYMETRO.Entities;
-using SYMETRO.Entities.Cache;
 
 namespace SYMETRO.Entities.DinnerMoney
 {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using SYMETRO.Entities;
-using SYMETRO.UnitTesting;
 
 namespace SYMETRO.Entities.DinnerMoney
 {

@@ -64,7 +64,7 @@ namespace SYMETRO.Entities.DinnerMoney
                 // that list.
                 IIDCodeDescriptionEntity house = Cache.Houses.ItemByID(HouseID);
                 return (house == null) ? -1 :
-                    Cache.Houses.IndexOf(house);
+                    Cache.Houses.Index(house);
             }
         }
         #endregion

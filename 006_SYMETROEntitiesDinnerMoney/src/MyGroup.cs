@@ -1,7 +1,6 @@
 using System;
 using System.Data;
 using SYMETRO.Entities;
-using SYMETRO.UnitTesting;
 
 namespace SYMETRO.Entities.DinnerMoney
 {
@@ -64,7 +63,7 @@ namespace SYMETRO.Entities.DinnerMoney
 						if (ret == null) {
 							return -1;
 						}
-            return Cache.MyGroups.IndexOf(ret);
+            return Cache.MyGroups.Index(ret);
 					}
 				}
 

@@ -1,5 +1,4 @@
 using System.Data;
-using SYMETRO.UnitTesting;
 
 namespace SYMETRO.Entities.DinnerMoney
 {

@@ -1,6 +1,5 @@
 using System;
 using System.Data;
-using SYMETRO.Entities.PersonEntities;
 
 namespace SYMETRO.Entities.DinnerMoney
 {
@@ -32,7 +31,7 @@ namespace SYMETRO.Entities.DinnerMoney
 
 		protected readonly StringAttribute	externalRef = new StringAttribute(0, 10, InformationDomainEnum.DinnerMoney);
 		protected readonly StringAttribute	externalID = new StringAttribute(0, 36, InformationDomainEnum.DinnerMoney);
-		protected readonly EntityAttribute paymentType = new EntityAttribute(InformationDomainEnum.DinnerMoney, new AbstractCollectionReference(SYMETRO.Entities.Cache.GetPaymentTypes));
+		protected readonly EntityAttribute paymentType = new EntityAttribute(InformationDomainEnum.DinnerMoney, new AbstractCollectionReference(Cache.GetPaymentTypes));
 		protected readonly BoolAttribute confirmed = new BoolAttribute(InformationDomainEnum.DinnerMoney, false);
 		protected readonly IntegerAttribute bankingReturnID = new IntegerAttribute(InformationDomainEnum.DinnerMoney);
 		/// <summary>
@@ -125,7 +124,7 @@ namespace SYMETRO.Entities.DinnerMoney
                 // Clearing cash after it is made read-only means the cash handler returns at once
                 // and does not undo this change.
                 this.cashTransactionAmount.FromString(null);
-                this.paymentType.Value = SYMETRO.Entities.Cache.PaymentTypeCheque;
+                this.paymentType.Value = Cache.PaymentTypeCheque;
             }
         }
 		
@@ -154,7 +153,7 @@ namespace SYMETRO.Entities.DinnerMoney
             {
                 this.chequeTransactionAmount.ReadOnly = true;
                 this.chequeTransactionAmount.FromString(null);
-                this.paymentType.Value = SYMETRO.Entities.Cache.PaymentTypeCash;			
+                this.paymentType.Value = Cache.PaymentTypeCash;			
             }
         }
 		
@@ -381,7 +380,7 @@ namespace SYMETRO.Entities.DinnerMoney
                 string status = String.Empty;
                 // Types are compared by reference against the cached cash and cheque instances, so
                 // PaymentType must come from that cache for these branches to match.
-                if (this.PaymentType == SYMETRO.Entities.Cache.PaymentTypeCash || this.PaymentType == SYMETRO.Entities.Cache.PaymentTypeCheque)
+                if (this.PaymentType == Cache.PaymentTypeCash || this.PaymentType == Cache.PaymentTypeCheque)
                 {
                     if (this.returned.Value)
                     {
@@ -475,14 +474,14 @@ namespace SYMETRO.Entities.DinnerMoney
 
             //need to set the cash transaction amount and cheque transaction amount fields
             //so that reports reading the amounts from these fields are correct.
-            if (this.PaymentType == SYMETRO.Entities.Cache.PaymentTypeCash)
+            if (this.PaymentType == Cache.PaymentTypeCash)
             {
                 // Setting the cash or cheque amount runs its change handler, which sets the total,
                 // the payment type and the read-only flags of the other fields from the loaded
                 // values.
                 this.cashTransactionAmount.Value = this.transactionAmount.Value;
             }
-            else if (this.PaymentType == SYMETRO.Entities.Cache.PaymentTypeCheque)
+            else if (this.PaymentType == Cache.PaymentTypeCheque)
             {
                 this.chequeTransactionAmount.Value = this.transactionAmount.Value;
             }
@@ -693,7 +692,7 @@ namespace SYMETRO.Entities.DinnerMoney
 		/// </summary>
 		private bool transactionDate_ValidationDelegate()
 		{
-			return SYMETRO.Entities.Validation.DateInCurrentOrPreviousAcademicYear(transactionDate);
+			return Validation.DateInCurrentOrPreviousAcademicYear(transactionDate);
 		}		
 		#endregion
 	}	

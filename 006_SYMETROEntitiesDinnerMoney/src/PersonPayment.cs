@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
-using SYMETRO.Entities.PersonEntities;
-using SYMETRO.Entities.LookupEntities;
 
 namespace SYMETRO.Entities.DinnerMoney
 {
@@ -21,8 +19,8 @@ namespace SYMETRO.Entities.DinnerMoney
         /// Previous unbanked and current balance are read-only, loaded only for display and never
         /// saved.
         /// </summary>
-        protected readonly DoubleAttribute	previousUnbanked	= new DoubleAttribute(2, InformationDomainEnum.DinnerMoney, null);
-        protected readonly DoubleAttribute	currentBalance		= new DoubleAttribute(2, InformationDomainEnum.DinnerMoney, null);
+        protected readonly DoubleAttribute	previousUnbanked	= new DoubleAttribute(double.MinValue, double.MaxValue, 2, InformationDomainEnum.DinnerMoney);
+        protected readonly DoubleAttribute	currentBalance		= new DoubleAttribute(double.MinValue, double.MaxValue, 2, InformationDomainEnum.DinnerMoney);
         protected readonly BoolAttribute             freeSchoolMealDeclined          = new BoolAttribute( InformationDomainEnum.DinnerMoney);
         private   AttributesCollection	detailsAttributes;
                 
@@ -92,13 +90,13 @@ namespace SYMETRO.Entities.DinnerMoney
             {
                 this.transactionAmount.ReadOnly = this.cashTransactionAmount.ReadOnly = this.chequeTransactionAmount.ReadOnly = true;
             }
-            else if (this.PaymentType == SYMETRO.Entities.Cache.PaymentTypeCash)
+            else if (this.PaymentType == Cache.PaymentTypeCash)
             {
                 this.transactionAmount.ReadOnly = true;
                 this.chequeTransactionAmount.ReadOnly = true;
             }
             
-            else if (this.PaymentType == SYMETRO.Entities.Cache.PaymentTypeCheque)
+            else if (this.PaymentType == Cache.PaymentTypeCheque)
             {
                 this.transactionAmount.ReadOnly = true;
                 this.cashTransactionAmount.ReadOnly = true;                

@@ -1,5 +1,4 @@
 using System;
-using SYMETRO.UnitTesting;
 
 namespace SYMETRO.Entities.DinnerMoney
 {

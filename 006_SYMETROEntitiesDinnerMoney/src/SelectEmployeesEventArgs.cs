@@ -70,7 +70,7 @@ namespace SYMETRO.Entities.DinnerMoney
             {
                 stringBuilder.Append("; ");
             }
-            stringBuilder.Append(Cache.UserInterfaceLabel(key));
+            stringBuilder.Append(Entities.Cache.UserInterfaceLabel(key));
             stringBuilder.Append(": ");
             stringBuilder.Append(value);
         }
@@ -83,7 +83,7 @@ namespace SYMETRO.Entities.DinnerMoney
         {
             // This compares a one-character suffix with the cached wildcard, so it only works when
             // that wildcard is one character.
-            if (string.IsNullOrEmpty(value) || value.Substring(value.Length - 1) != Cache.WildcardAny)
+            if (string.IsNullOrEmpty(value) || value.Substring(value.Length - 1) != Entities.Cache.WildcardAny)
             {
                 return value;
             }
@@ -99,19 +99,19 @@ namespace SYMETRO.Entities.DinnerMoney
             // are left out. With nothing set, the result is an empty string.
             StringBuilder description = new StringBuilder();
 
-            if (!string.IsNullOrEmpty(surname) && surname != Cache.WildcardAny)
+            if (!string.IsNullOrEmpty(surname) && surname != Entities.Cache.WildcardAny)
             {
                 appendKeyValuePair(description, "Surname", suppressTrailingWildcardAny(surname));
             }
-            if (!string.IsNullOrEmpty(forename) && forename != Cache.WildcardAny)
+            if (!string.IsNullOrEmpty(forename) && forename != Entities.Cache.WildcardAny)
             {
                 appendKeyValuePair(description, "Forename", suppressTrailingWildcardAny(forename));
             }
-            if (status != null && status.Code != Cache.WildcardAny)
+            if (status != null && status.Code != Entities.Cache.WildcardAny)
             {
                 appendKeyValuePair(description, "Status", status);
             }
-            if (!string.IsNullOrEmpty(staffCode) && staffCode != Cache.WildcardAny)
+            if (!string.IsNullOrEmpty(staffCode) && staffCode != Entities.Cache.WildcardAny)
             {
                 appendKeyValuePair(description, "Staff Code", suppressTrailingWildcardAny(staffCode));
             }

@@ -90,7 +90,7 @@ namespace SYMETRO.Entities.DinnerMoney
 			}
 			// The key is shown through Cache.UserInterfaceLabel, so what the user sees depends on
 			// how the labels are set up.
-			stringBuilder.Append(Cache.UserInterfaceLabel(key));
+			stringBuilder.Append(Entities.Cache.UserInterfaceLabel(key));
 
 			stringBuilder.Append(": ");
 			stringBuilder.Append(value);
@@ -100,7 +100,7 @@ namespace SYMETRO.Entities.DinnerMoney
 		{
 			// Only one trailing wildcard is removed, so "Smi" followed by the wildcard shows as
 			// "Smi"; null and empty values are returned unchanged.
-			if (string.IsNullOrEmpty(value) || value.Substring(value.Length - 1) != Cache.WildcardAny)
+			if (string.IsNullOrEmpty(value) || value.Substring(value.Length - 1) != Entities.Cache.WildcardAny)
 			{
 				return value;
 			}
@@ -114,34 +114,34 @@ namespace SYMETRO.Entities.DinnerMoney
 		{
 			StringBuilder stringBuilder = new StringBuilder();
 			// A name that is only the wildcard means no filter, so it is left out of the summary.
-			if (!String.IsNullOrEmpty(surname) && surname != Cache.WildcardAny)
+			if (!String.IsNullOrEmpty(surname) && surname != Entities.Cache.WildcardAny)
 			{
 				appendKeyValuePair(stringBuilder, "Surname", suppressTrailingWildcardAny(surname));
 			}
-			if (!String.IsNullOrEmpty(forename) && forename != Cache.WildcardAny)
+			if (!String.IsNullOrEmpty(forename) && forename != Entities.Cache.WildcardAny)
 			{
 				appendKeyValuePair(stringBuilder, "Forename", suppressTrailingWildcardAny(forename));
 			}
 
 			// The same rule applies to lookups: a null value or a wildcard code means no filter
 			// and is not listed.
-			if (status != null && status.Code != Cache.WildcardAny)
+			if (status != null && status.Code != Entities.Cache.WildcardAny)
 			{
 				appendKeyValuePair(stringBuilder, "Status", status);
 			}
-			if (tier != null && tier.Code != Cache.WildcardAny)
+			if (tier != null && tier.Code != Entities.Cache.WildcardAny)
 			{
 				appendKeyValuePair(stringBuilder, "Tier", tier);
 			}
-			if (yearGroup != null && yearGroup.Code != Cache.WildcardAny)
+			if (yearGroup != null && yearGroup.Code != Entities.Cache.WildcardAny)
 			{
 				appendKeyValuePair(stringBuilder, "Year Group", yearGroup);
 			}
-			if (registrationGroup != null && registrationGroup.Code != Cache.WildcardAny)
+			if (registrationGroup != null && registrationGroup.Code != Entities.Cache.WildcardAny)
 			{
 				appendKeyValuePair(stringBuilder, "Reg. Group", registrationGroup);
 			}
-			if (house != null && house.Code != Cache.WildcardAny)
+			if (house != null && house.Code != Entities.Cache.WildcardAny)
 			{
 				appendKeyValuePair(stringBuilder, "House", house);
 			}

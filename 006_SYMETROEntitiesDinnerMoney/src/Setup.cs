@@ -202,32 +202,32 @@ namespace SYMETRO.Entities.DinnerMoney {
 		///<summary>
 		///List of CateringYear.
 		///</summary>
-		private readonly CateringYears cateringYears= new CateringYears();
+		private readonly CateringYears cateringYears= new CateringYears(default(InformationDomainEnum));
 
 		///<summary>
 		///List of FreeSchoolMealLetterTemplate.
 		///</summary>
-		private readonly FreeSchoolMealLetterTemplates freeSchoolMealLetterTemplates= new FreeSchoolMealLetterTemplates();
+		private readonly FreeSchoolMealLetterTemplates freeSchoolMealLetterTemplates= new FreeSchoolMealLetterTemplates(default(InformationDomainEnum));
 
 		///<summary>
 		///List of Debtor.
 		///</summary>
-		private readonly DebtorLetterTemplates debtorLetterTemplates= new DebtorLetterTemplates();
+		private readonly DebtorLetterTemplates debtorLetterTemplates= new DebtorLetterTemplates(default(InformationDomainEnum));
 
 		///<summary>
 		///List of Creditor.
 		///</summary>
-		private readonly CreditorLetterTemplates creditorLetterTemplates= new CreditorLetterTemplates();
+		private readonly CreditorLetterTemplates creditorLetterTemplates= new CreditorLetterTemplates(default(InformationDomainEnum));
 
 		///<summary>
 		///List of SummaryStatement.
 		///</summary>
-		private readonly SummaryStatementLetterTemplates summaryStatementLetterTemplates= new SummaryStatementLetterTemplates();
+		private readonly SummaryStatementLetterTemplates summaryStatementLetterTemplates= new SummaryStatementLetterTemplates(default(InformationDomainEnum));
 
 		///<summary>
 		///List of ChargeForecast.
 		///</summary>
-		private readonly ChargeForecastLetterTemplates chargeForecastLetterTemplates= new ChargeForecastLetterTemplates();
+		private readonly ChargeForecastLetterTemplates chargeForecastLetterTemplates= new ChargeForecastLetterTemplates(default(InformationDomainEnum));
 
 		///<summary>
 		///Edit Opening Balances field of object.

@@ -4,7 +4,6 @@ using System.Data;
 #region SYMETRO Using Directives
 
 using SYMETRO.Entities;
-using SYMETRO.Entities.PersonEntities;
 
 #endregion
 

@@ -1,6 +1,5 @@
 using System;
 using System.Data;
-using SYMETRO.UnitTesting;
 
 namespace SYMETRO.Entities.DinnerMoney
 {

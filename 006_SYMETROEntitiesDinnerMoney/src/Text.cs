@@ -104,8 +104,8 @@ namespace SYMETRO.Entities.DinnerMoney
 			{
 				if (usableClassText == null)
 				{
-					string registrationGroup = Cache.UserInterfaceLabel(RegistrationGroupText);
-					string classGroup = Cache.UserInterfaceLabel(ClassText);
+					string registrationGroup = Entities.Cache.UserInterfaceLabel(RegistrationGroupText);
+					string classGroup = Entities.Cache.UserInterfaceLabel(ClassText);
 
 					// If the class and registration group labels differ, the class label is used.
 					// If they are the same, a fallback is chosen so that the two terms stay
@@ -127,7 +127,7 @@ namespace SYMETRO.Entities.DinnerMoney
 				return usableClassText;
 			}
 
-			return Cache.UserInterfaceLabel(original);
+			return Entities.Cache.UserInterfaceLabel(original);
 		}
 
 		/// <remarks>

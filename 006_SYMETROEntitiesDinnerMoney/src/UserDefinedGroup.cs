@@ -1,7 +1,6 @@
 using System;
 using System.Data;
 using SYMETRO.Entities;
-using SYMETRO.UnitTesting;
 
 namespace SYMETRO.Entities.DinnerMoney
 {
@@ -61,7 +60,7 @@ namespace SYMETRO.Entities.DinnerMoney
 							return -1;
 						}
 
-            return Cache.UserDefinedGroups.IndexOf(ret);
+            return Cache.UserDefinedGroups.Index(ret);
 					}
 				}
 		#endregion

@@ -27,7 +27,7 @@ namespace SYMETRO.Entities.DinnerMoney
 
             // Without Finance view permission the collection stays empty rather than throwing, so
             // callers see no VAT codes at all.
-            if (!Cache.InformationDomains.ViewPermitted(InformationDomainEnum.Finance))
+            if (!Entities.Cache.InformationDomains.ViewPermitted(InformationDomainEnum.Finance))
                 return;
 
             foreach (DataRow dataRow in dataTable.Rows)

@@ -1,4 +1,3 @@
-using DatabaseCommandCreator;
 
 using SYMETRO;
 using SYMETRO.Processes;
@@ -66,9 +65,9 @@ namespace SYMETRO.Processes.DinnerMoney
 		#region Private Methods
 		private void fillLookups()
 		{
-			employeeStatusCurrent = DinnerMoney.Cache.EmployeeStatusCurrent;
-			employeeStatusFuture = DinnerMoney.Cache.EmployeeStatusFuture;
-			employeeStatusLeavers = DinnerMoney.Cache.EmployeeStatusLeavers;
+			employeeStatusCurrent = Entities.DinnerMoney.Cache.EmployeeStatusCurrent;
+			employeeStatusFuture = Entities.DinnerMoney.Cache.EmployeeStatusFuture;
+			employeeStatusLeavers = Entities.DinnerMoney.Cache.EmployeeStatusLeavers;
 		}
 		#endregion
 
@@ -80,11 +79,11 @@ namespace SYMETRO.Processes.DinnerMoney
 		{
 			if (string.IsNullOrEmpty(surname))
 			{
-				surname = Cache.WildcardAny;
+				surname = Entities.Cache.WildcardAny;
 			}
 			if (string.IsNullOrEmpty(forename))
 			{
-				forename = Cache.WildcardAny;
+				forename = Entities.Cache.WildcardAny;
 			}
 			if (status == null)
 			{ 
@@ -92,7 +91,7 @@ namespace SYMETRO.Processes.DinnerMoney
 			}
 			if (string.IsNullOrEmpty(staffCode))
 			{
-				staffCode = Cache.WildcardAny;
+				staffCode = Entities.Cache.WildcardAny;
 			}
 		}
 		#endregion

@@ -4,9 +4,8 @@ using System.IO;
 using System.Xml;
 using System.Xml.Xsl;
 using SYMETRO.Entities;
-using SYMETRO.Processes.AbstractProcesses;
 using SYMETRO.XMLServices;
-using Utilities;
+using static SYMETRO.Processes.DinnerMoney.Utilities;
 
 namespace SYMETRO.Processes.DinnerMoney
 {
@@ -91,7 +90,7 @@ namespace SYMETRO.Processes.DinnerMoney
                             // validation all pass. Otherwise the dictionary stays empty and every
                             // report gets only its default layout.
                             if (xmlDocument.DocumentElement.Name == "DinnerMoneyReportLayoutsRoot" &&
-                                xmlDocument.DocumentElement.NamespaceURI == "http://www.symetro.co.uk/DYNRL" &&
+                                xmlDocument.DocumentElement.NamespaceURI == Entities.DinnerMoney.XMLSchema.NAMESPACE_DNY_RL &&
                                 XML.ValidateXMLDocument(xmlDocument))
                             {
                                 // Load the report lauyouts.
@@ -142,9 +141,9 @@ namespace SYMETRO.Processes.DinnerMoney
         /// </summary>
         static BaseHtmlReport()
         {
-            // Only the default delegate is set here. AttendanceStyleSheetContents stays null
-            // unless assigned elsewhere.
+            // The attendance register uses the default style sheet until the host assigns its own.
             DefaultStyleSheetContents = new GetStyleSheetContentsDelegate(GetDefaultStyleSheet);
+            AttendanceStyleSheetContents = DefaultStyleSheetContents;
         }
 
         /// <summary>

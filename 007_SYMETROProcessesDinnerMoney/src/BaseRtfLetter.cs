@@ -4,7 +4,6 @@ using System.IO;
 using System.Xml;
 using SYMETRO.Entities;
 using SYMETRO.Entities.DinnerMoney;
-using SYMETRO.Processes.AbstractProcesses;
 
 namespace SYMETRO.Processes.DinnerMoney
 {

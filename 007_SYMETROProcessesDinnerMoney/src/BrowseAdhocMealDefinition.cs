@@ -78,7 +78,7 @@ namespace SYMETRO.Processes.DinnerMoney
         /// </summary>
         public bool CanUpdate
         {
-            get { return Cache.InformationDomains.UpdatePermitted(InformationDomainEnum.Functionality_AdhocMealDefDetails); }
+            get { return Entities.Cache.InformationDomains.UpdatePermitted(InformationDomainEnum.Functionality_AdhocMealDefDetails); }
         }
 
         #endregion
@@ -137,15 +137,15 @@ namespace SYMETRO.Processes.DinnerMoney
         {
             // The meal types are taken from the cache as they stand, not reloaded from the
             // database.
-            this.mealTypes = Cache.AdhocMealTypes;
+            this.mealTypes = Entities.DinnerMoney.Cache.AdhocMealTypes;
 
             this.mealTypeAny = new AdhocMealType();
             // Int32.MaxValue gives the Any entry an ID that sits apart from the stored meal types.
             this.mealTypeAny.AdhocMealTypeIDAttribute.Value = Int32.MaxValue;
             // The Any entry's code is the wildcard, so passing it to Browse places no limit on
             // meal type.
-            this.mealTypeAny.Code = Cache.WildcardAny;
-            this.mealTypeAny.Description = Cache.AnyText;
+            this.mealTypeAny.Code = Entities.Cache.WildcardAny;
+            this.mealTypeAny.Description = Entities.DinnerMoney.Cache.AnyText;
             this.mealTypeAny.Active = true;
         }
 
@@ -168,7 +168,7 @@ namespace SYMETRO.Processes.DinnerMoney
             // every definition.
             if (String.IsNullOrEmpty(description))
             {
-                description = Cache.WildcardAny;
+                description = Entities.Cache.WildcardAny;
             }
 
             // A null meal type falls back to the Any entry, so every meal type matches.
@@ -185,7 +185,7 @@ namespace SYMETRO.Processes.DinnerMoney
             DatabaseCommandCreator.addCommandParameter(command, "@description", this.ReplaceWildcards(description));
             DatabaseCommandCreator.addCommandParameter(command, "@meal_type", this.ReplaceWildcards(mealType.Code));
 
-            DataTable dataTable = Cache.CurrentDatabase.RetrieveDataTable(command);
+            DataTable dataTable = Entities.Cache.CurrentDatabase.RetrieveDataTable(command);
 
             return (new AdhocMealDefinitionSummarys(dataTable));
         }
@@ -214,7 +214,7 @@ namespace SYMETRO.Processes.DinnerMoney
                 command.CommandType = CommandType.StoredProcedure;
 
                 DatabaseCommandCreator.addCommandParameter(command, "@adhoc_meal_definition_id", adhocMealDefinitionSummary.MealDefinitionIDAttribute);
-                DatabaseCommandCreator.addCommandParameter(command, "@user_id", Cache.CurrentUser.UserID);
+                DatabaseCommandCreator.addCommandParameter(command, "@user_id", Entities.Cache.CurrentUser.UserID);
 
                 try
                 {
@@ -222,7 +222,7 @@ namespace SYMETRO.Processes.DinnerMoney
                     {
                         // Commit runs only if the command succeeds; otherwise the transaction is
                         // disposed without a commit.
-                        Cache.CurrentDatabase.ExecuteNoResult(command);
+                        Entities.Cache.CurrentDatabase.ExecuteNoResult(command);
                         transaction.Commit();
                         deleted = true;
                     }

@@ -1,6 +1,5 @@
 using System.Data;
 
-using DatabaseCommandCreator;
 
 using SYMETRO;
 using SYMETRO.Processes;
@@ -38,7 +37,7 @@ namespace SYMETRO.Processes.DinnerMoney
 			DatabaseCommandCreator.addCommandParameter(dbCommand, "@staff_code", ReplaceWildcards(staffCode));
 			DatabaseCommandCreator.addCommandParameter(dbCommand, "@use_dm", useDoubleMetaphone == true ? 1 : 0);
 			
-			DataTable studentEmployees = Cache.CurrentDatabase.RetrieveDataTable(dbCommand);
+			DataTable studentEmployees = Entities.Cache.CurrentDatabase.RetrieveDataTable(dbCommand);
 			StudentEmployeeSummarys sevs = new StudentEmployeeSummarys(studentEmployees);
 
 			return sevs;

@@ -1,4 +1,3 @@
-using DatabaseCommandCreator;
 
 using SYMETRO;
 using SYMETRO.Processes;

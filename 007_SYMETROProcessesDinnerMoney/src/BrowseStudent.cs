@@ -8,7 +8,7 @@ namespace SYMETRO.Processes.DinnerMoney {
 		public const string PROCESS_NAME = "DinnerMoney.BrowseStudent";
 
 		[DatabaseCommand("symetro.dyn_pix_BrowseStudent_Browse")]
-		public StudentEmployeeSummarys Browse(string surname, string forename, bool useDoubleMetaphone, StudentStatus status, Tier tier, YearGroup yearGroup, RegistrationGroup registrationGroup, House house) {
+		public StudentEmployeeSummarys Browse(string surname, string forename, bool useDoubleMetaphone, StudentStatus status, Entities.DinnerMoney.Tier tier, Entities.DinnerMoney.YearGroup yearGroup, Entities.DinnerMoney.RegistrationGroup registrationGroup, Entities.DinnerMoney.House house) {
 			fillArguments(ref surname, ref forename, ref status, ref tier, ref yearGroup, ref registrationGroup, ref house);
 			
 			IDbCommand databaseCommand	= createDatabaseCommandFromAttribute();

@@ -2,7 +2,7 @@ using SYMETRO.Entities.DinnerMoney;
 using System;
 
 namespace SYMETRO.Processes.DinnerMoney {
-	[ThirdPartyPublication]
+	[Entities.ThirdPartyPublication]
 	public sealed class BrowseStudents : AbstractBrowseStudent {
 		public const string PROCESS_NAME = "DinnerMoney.BrowseStudents";
 

@@ -30,7 +30,7 @@ namespace SYMETRO.Processes.DinnerMoney {
 
 		[CoverageExclude]
 		public static void SetMainModuleDirectoryName(string directoryName) {
-			SYMETRO.Utilities.XML.mainModuleDirectoryName	= directoryName;
+			Utilities.XML.mainModuleDirectoryName	= directoryName;
 		}
 
 		[DatabaseCommand("symetro.dyn_pix_Cache_Populate")]

@@ -78,11 +78,11 @@ namespace SYMETRO.Processes.DinnerMoney
         {
             // Parameter order is name, limit, then table. Each missing entry falls back to the
             // unknown text independently, so a one-element array still yields a complete message.
-            this.name = (errorParameters.Length > 0) ? errorParameters[0] : Cache.UnknownText;
-            this.limit = (errorParameters.Length > 1) ? errorParameters[1] : Cache.UnknownText;
+            this.name = (errorParameters.Length > 0) ? errorParameters[0] : Entities.Cache.UnknownText;
+            this.limit = (errorParameters.Length > 1) ? errorParameters[1] : Entities.Cache.UnknownText;
             // The table name passes through ErrorParameterCleanup before it is mapped to an entity
             // name.
-            this.tableName = (errorParameters.Length > 2) ? Utilities.ErrorParameterCleanup(errorParameters[2]) : Cache.UnknownText;
+            this.tableName = (errorParameters.Length > 2) ? Utilities.ErrorParameterCleanup(errorParameters[2]) : Entities.Cache.UnknownText;
             this.entityName = Utilities.EntityNameFromTableName(this.tableName);
         }
     }

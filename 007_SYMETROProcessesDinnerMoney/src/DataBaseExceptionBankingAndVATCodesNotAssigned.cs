@@ -6,7 +6,7 @@ namespace SYMETRO.Processes.DinnerMoney
 	/// <summary>
 	/// Exception class used when Banking Code and/or VAT Code selections are not made in the table specified
 	/// </summary>
-	[ThirdPartyPublication]
+	[Entities.ThirdPartyPublication]
 	public sealed class DataBaseExceptionBankingAndVATCodesNotAssigned:  Entities.DatabaseException
 	{
 		/// <summary>
@@ -85,10 +85,10 @@ namespace SYMETRO.Processes.DinnerMoney
 			// Parameters are positional: table, banking code table, VAT code table, then count.
 			// Any position the array lacks falls back to the cache's unknown text, so a short or
 			// empty array still yields a message.
-			tableName = (errorParameters.Length > 0 ? Utilities.ErrorParameterCleanup(errorParameters[0]) : Cache.UnknownText);
-			bankingCodeTableName = (errorParameters.Length > 1 ? Utilities.ErrorParameterCleanup(errorParameters[1]) : Cache.UnknownText);
-			vatCodeTableName = (errorParameters.Length > 2 ? Utilities.ErrorParameterCleanup(errorParameters[2]) : Cache.UnknownText);
-			count = (errorParameters.Length > 3 ? Utilities.ErrorParameterCleanup(errorParameters[3]) : Cache.UnknownText);
+			tableName = (errorParameters.Length > 0 ? Utilities.ErrorParameterCleanup(errorParameters[0]) : Entities.Cache.UnknownText);
+			bankingCodeTableName = (errorParameters.Length > 1 ? Utilities.ErrorParameterCleanup(errorParameters[1]) : Entities.Cache.UnknownText);
+			vatCodeTableName = (errorParameters.Length > 2 ? Utilities.ErrorParameterCleanup(errorParameters[2]) : Entities.Cache.UnknownText);
+			count = (errorParameters.Length > 3 ? Utilities.ErrorParameterCleanup(errorParameters[3]) : Entities.Cache.UnknownText);
 
 			// The entity names come from the cleaned table names, so these lines must run after
 			// the parameter assignments above.

@@ -5,7 +5,7 @@ namespace SYMETRO.Processes.DinnerMoney
 	/// <summary>
 	/// Exception class used when Category selections are not made in the tables specified
 	/// </summary>
-	[ThirdPartyPublication]
+	[Entities.ThirdPartyPublication]
 	public sealed class DataBaseExceptionCategoryNotAssigned : Entities.DatabaseException
 	{
 		/// <summary>

@@ -2,7 +2,7 @@ using SYMETRO.Entities;
 
 namespace SYMETRO.Processes.DinnerMoney {
 	[ThirdPartyPublicationAttribute(ThirdPartyPublicationAttribute.enumType.Publishable)]
-	public sealed class DataBaseExceptionProcessLocked : Entities.DatabaseException.DatabaseException {
+	public sealed class DataBaseExceptionProcessLocked : Entities.DatabaseException {
 		public static readonly int ExceptionID = 812391240;
 
 		/// <summary>
@@ -50,9 +50,9 @@ namespace SYMETRO.Processes.DinnerMoney {
 		public DataBaseExceptionProcessLocked(string[] errorParameters) {
 			// Parameter 0 is the locking user. Parameter 1 is one "{yyyy-MM-dd HH:mm:ss}" value
 			// split into date and time. A value not in that form appears unchanged in both.
-			name = errorParameters.Length > 0 ? errorParameters[0] : Cache.UnknownText;
-			date = errorParameters.Length > 1 ? Utilities.ChangeDateFormatToShowDate(errorParameters[1]) : Cache.UnknownText;
-			time = errorParameters.Length > 1 ? Utilities.ChangeDateFormatToShowTime(errorParameters[1]) : Cache.UnknownText;            
+			name = errorParameters.Length > 0 ? errorParameters[0] : Entities.Cache.UnknownText;
+			date = errorParameters.Length > 1 ? Utilities.ChangeDateFormatToShowDate(errorParameters[1]) : Entities.Cache.UnknownText;
+			time = errorParameters.Length > 1 ? Utilities.ChangeDateFormatToShowTime(errorParameters[1]) : Entities.Cache.UnknownText;            
 		}       
 	}
 }

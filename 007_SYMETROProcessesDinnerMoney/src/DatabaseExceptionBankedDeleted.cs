@@ -108,10 +108,10 @@ namespace SYMETRO.Processes.DinnerMoney
 		public DatabaseExceptionBankedDeleted( string[] errorParameters )
 		{
 			// The text of the banked item is the first parameter
-			text = errorParameters.Length > 0 ? errorParameters[0] : ( string ) Cache.UnknownText;
+			text = errorParameters.Length > 0 ? errorParameters[0] : ( string ) Entities.Cache.UnknownText;
 
 			// There must be a second parameter to state the table in which the item was found
-			tableName = errorParameters.Length > 1 ? Utilities.ErrorParameterCleanup( errorParameters[1] ) : ( string ) Cache.UnknownText;
+			tableName = errorParameters.Length > 1 ? Utilities.ErrorParameterCleanup( errorParameters[1] ) : ( string ) Entities.Cache.UnknownText;
 
 			// Look up the entity name using the table name
 			entityName = Utilities.EntityNameFromTableName( tableName );

@@ -92,7 +92,7 @@ namespace SYMETRO.Processes.DinnerMoney
 		{
 			// This exception reads just one parameter, the table. An empty array gives the unknown
 			// text.
-			tableName = errorParameters.Length > 0 ? Utilities.ErrorParameterCleanup( errorParameters[0] ) : ( string ) Cache.UnknownText;
+			tableName = errorParameters.Length > 0 ? Utilities.ErrorParameterCleanup( errorParameters[0] ) : ( string ) Entities.Cache.UnknownText;
 
 			// Look up the entity name using the table name
 			entityName = Utilities.EntityNameFromTableName( tableName );

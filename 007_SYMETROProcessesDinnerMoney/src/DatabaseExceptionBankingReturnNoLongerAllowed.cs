@@ -181,16 +181,16 @@ namespace SYMETRO.Processes.DinnerMoney
 		public DatabaseExceptionBankingReturnNoLongerAllowed( string[] errorParameters )
 		{
 			// There is a parameter to state the initial table in which the resource was found
-			tableName = errorParameters.Length > 0 ? Utilities.ErrorParameterCleanup( errorParameters[0] ) : ( string ) Cache.UnknownText;
+			tableName = errorParameters.Length > 0 ? Utilities.ErrorParameterCleanup( errorParameters[0] ) : ( string ) Entities.Cache.UnknownText;
 
 			// There must be a second parameter to state the second table in which information was gleaned
-			typeTableName = errorParameters.Length > 1 ? Utilities.ErrorParameterCleanup( errorParameters[1] ) : ( string ) Cache.UnknownText;
+			typeTableName = errorParameters.Length > 1 ? Utilities.ErrorParameterCleanup( errorParameters[1] ) : ( string ) Entities.Cache.UnknownText;
 
 			// The third parameter holds the transaction number
-			transactionNumber = errorParameters.Length > 2 ? Utilities.ErrorParameterCleanup( errorParameters[2] ) : ( string ) Cache.UnknownText;
+			transactionNumber = errorParameters.Length > 2 ? Utilities.ErrorParameterCleanup( errorParameters[2] ) : ( string ) Entities.Cache.UnknownText;
 
 			// The fourth parameter holds the description
-			description = errorParameters.Length > 3 ? Utilities.ErrorParameterCleanup( errorParameters[3] ) : ( string ) Cache.UnknownText;
+			description = errorParameters.Length > 3 ? Utilities.ErrorParameterCleanup( errorParameters[3] ) : ( string ) Entities.Cache.UnknownText;
 
 			// Look up the entity name using the table name
 			entityName = Utilities.EntityNameFromTableName( tableName );

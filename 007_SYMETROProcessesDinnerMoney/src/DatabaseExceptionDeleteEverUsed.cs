@@ -82,9 +82,9 @@ namespace SYMETRO.Processes.DinnerMoney
 			// Missing parameters fall back to the unknown text, so an empty array still gives a
 			// readable message.
 			this.text = errorParameters.Length > 0 ? Utilities.ChangeDateFormat(errorParameters[0]) :
-				DinnerMoney.Cache.UnknownText;
+				Entities.DinnerMoney.Cache.UnknownText;
 			this.tableName = errorParameters.Length > 1 ? Utilities.ErrorParameterCleanup(errorParameters[1]) :
-				DinnerMoney.Cache.UnknownText;
+				Entities.DinnerMoney.Cache.UnknownText;
 			// Derived from the cleaned table name, so it depends on the unknown-text fallback
 			// above when no table name is given.
 			this.entityName = Utilities.EntityNameFromTableName(tableName);

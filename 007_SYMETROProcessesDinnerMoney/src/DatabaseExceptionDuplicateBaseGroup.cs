@@ -28,15 +28,15 @@ namespace SYMETRO.Processes.DinnerMoney
         /// <param name="errorParameters"> parameters to build error from </param>
         public DatabaseExceptionDuplicateBaseGroup(string[] errorParameters)
         {
-            baseGroup = errorParameters.Length > 0 ? errorParameters[0] : Cache.UnknownText;
-            mealType = errorParameters.Length > 1 ? errorParameters[1] : Cache.UnknownText;
+            baseGroup = errorParameters.Length > 0 ? errorParameters[0] : Entities.Cache.UnknownText;
+            mealType = errorParameters.Length > 1 ? errorParameters[1] : Entities.Cache.UnknownText;
             // Resolved to an entity name here, unlike the two plain values before it.
-            baseGroupMapping = errorParameters.Length > 2 ? Utilities.EntityNameFromMealChargesMapping(errorParameters[2]) : Cache.UnknownText;
+            baseGroupMapping = errorParameters.Length > 2 ? Utilities.EntityNameFromMealChargesMapping(errorParameters[2]) : Entities.Cache.UnknownText;
 
             // Unlike the meal type table name, this value is not passed through
             // ErrorParameterCleanup before its entity name is looked up.
-            definitionTableName = errorParameters.Length > 3 ? errorParameters[3] : Cache.UnknownText;
-            mealTypeTableName = errorParameters.Length > 4 ? Utilities.ErrorParameterCleanup(errorParameters[4]) : Cache.UnknownText;
+            definitionTableName = errorParameters.Length > 3 ? errorParameters[3] : Entities.Cache.UnknownText;
+            mealTypeTableName = errorParameters.Length > 4 ? Utilities.ErrorParameterCleanup(errorParameters[4]) : Entities.Cache.UnknownText;
 
             definitionEntityName = Utilities.EntityNameFromTableName(definitionTableName);
             mealTypeEntityName = Utilities.EntityNameFromTableName(mealTypeTableName);

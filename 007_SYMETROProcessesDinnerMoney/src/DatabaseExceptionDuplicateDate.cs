@@ -128,13 +128,13 @@ namespace SYMETRO.Processes.DinnerMoney
 			// A string value of the column that is duplicated, for example a table with resource_id and resource_description.
 			// An attempt to add a duplicated resource_description will throw the DatabaseExceptionDuplicateDate with the
 			// resource_description text as the first parameter
-			text = errorParameters.Length > 0 ? errorParameters[0] : ( string ) Cache.UnknownText;
+			text = errorParameters.Length > 0 ? errorParameters[0] : ( string ) Entities.Cache.UnknownText;
 
 			// The second parameter states the date that is duplicated
-			dateText = errorParameters.Length > 1 ? errorParameters[1] : ( string ) Cache.UnknownText;
+			dateText = errorParameters.Length > 1 ? errorParameters[1] : ( string ) Entities.Cache.UnknownText;
 
 			// There must be a third parameter to state the table in which the duplicate value was found
-			tableName = errorParameters.Length > 2 ? Utilities.ErrorParameterCleanup( errorParameters[2] ) : ( string ) Cache.UnknownText;
+			tableName = errorParameters.Length > 2 ? Utilities.ErrorParameterCleanup( errorParameters[2] ) : ( string ) Entities.Cache.UnknownText;
 
 			// Look up the entity name using the table name
 			entityName = Utilities.EntityNameFromTableName( tableName );

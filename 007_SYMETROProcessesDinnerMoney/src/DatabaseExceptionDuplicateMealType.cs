@@ -27,9 +27,9 @@ namespace SYMETRO.Processes.DinnerMoney
         {
             // Missing parameters become Cache.UnknownText, so a short or empty array still gives a
             // message.
-            mealType = errorParameters.Length > 0 ? errorParameters[0] : Cache.UnknownText;
-            definitionTableName = errorParameters.Length > 1 ? Utilities.ErrorParameterCleanup(errorParameters[1]) : Cache.UnknownText;
-            mealTypeTableName = errorParameters.Length > 2 ? Utilities.ErrorParameterCleanup(errorParameters[2]) : Cache.UnknownText;
+            mealType = errorParameters.Length > 0 ? errorParameters[0] : Entities.Cache.UnknownText;
+            definitionTableName = errorParameters.Length > 1 ? Utilities.ErrorParameterCleanup(errorParameters[1]) : Entities.Cache.UnknownText;
+            mealTypeTableName = errorParameters.Length > 2 ? Utilities.ErrorParameterCleanup(errorParameters[2]) : Entities.Cache.UnknownText;
 
             definitionEntityName = Utilities.EntityNameFromTableName(definitionTableName);
             mealTypeEntityName = Utilities.EntityNameFromTableName(mealTypeTableName);

@@ -68,10 +68,10 @@ namespace SYMETRO.Processes.DinnerMoney
         {
             // Parameter order is the name first, then the table. A missing entry falls back to the
             // unknown text.
-            this.name = (errorParameters.Length > 0) ? errorParameters[0] : Cache.UnknownText;
+            this.name = (errorParameters.Length > 0) ? errorParameters[0] : Entities.Cache.UnknownText;
             // The table name passes through ErrorParameterCleanup before it is mapped to an entity
             // name.
-            this.tableName = (errorParameters.Length > 1) ? Utilities.ErrorParameterCleanup(errorParameters[1]) : Cache.UnknownText;
+            this.tableName = (errorParameters.Length > 1) ? Utilities.ErrorParameterCleanup(errorParameters[1]) : Entities.Cache.UnknownText;
             this.entityName = Utilities.EntityNameFromTableName(this.tableName);
         }
     }

@@ -54,11 +54,11 @@ namespace SYMETRO.Processes.DinnerMoney
         /// </summary>
         public DatabaseExceptionDuplicatePaymentSave(string[] errorParameters)
         {
-            this.name = errorParameters.Length > 0 ? errorParameters[0] : Cache.UnknownText;
-            this.transactionNumber = errorParameters.Length > 1 ? errorParameters[1] : Cache.UnknownText;
+            this.name = errorParameters.Length > 0 ? errorParameters[0] : Entities.Cache.UnknownText;
+            this.transactionNumber = errorParameters.Length > 1 ? errorParameters[1] : Entities.Cache.UnknownText;
             // Only the table name is cleaned up, because it is then turned into an entity name for
             // the message.
-            this.paymentTableName = errorParameters.Length > 2 ? Utilities.ErrorParameterCleanup(errorParameters[2]) : Cache.UnknownText;
+            this.paymentTableName = errorParameters.Length > 2 ? Utilities.ErrorParameterCleanup(errorParameters[2]) : Entities.Cache.UnknownText;
             this.paymentEntityName = Utilities.EntityNameFromTableName(paymentTableName);
         }
     }

@@ -79,9 +79,9 @@ namespace SYMETRO.Processes.DinnerMoney
         {
             // Parameter order is transaction type, amount, then table name. Each missing entry
             // falls back to the unknown text independently.
-            this.additionalTransactionType = (errorParameters.Length > 0) ? errorParameters[0] : Cache.UnknownText;
-            this.amount = (errorParameters.Length > 1) ? errorParameters[1] : Cache.UnknownText;
-            this.tableName = (errorParameters.Length > 2) ? errorParameters[2] : Cache.UnknownText;
+            this.additionalTransactionType = (errorParameters.Length > 0) ? errorParameters[0] : Entities.Cache.UnknownText;
+            this.amount = (errorParameters.Length > 1) ? errorParameters[1] : Entities.Cache.UnknownText;
+            this.tableName = (errorParameters.Length > 2) ? errorParameters[2] : Entities.Cache.UnknownText;
             // The table name is mapped to an entity name as received, without a cleanup step.
             this.entityName = Utilities.EntityNameFromTableName(this.tableName);
         }

@@ -60,11 +60,11 @@ namespace SYMETRO.Processes.DinnerMoney
         /// </summary>
         public DatabaseExceptionTransactionIncorrectTotal(string[] errorParameters)
         {
-            this.name = errorParameters.Length > 0 ? errorParameters[0] : Cache.UnknownText;
-            this.tableName = errorParameters.Length > 1 ? errorParameters[1] : Cache.UnknownText;
+            this.name = errorParameters.Length > 0 ? errorParameters[0] : Entities.Cache.UnknownText;
+            this.tableName = errorParameters.Length > 1 ? errorParameters[1] : Entities.Cache.UnknownText;
             // Only the lines table name is cleaned up, while the second parameter is used as
             // given.
-            this.transactionLinesTableName = errorParameters.Length > 2 ? Utilities.ErrorParameterCleanup(errorParameters[2]) : Cache.UnknownText;
+            this.transactionLinesTableName = errorParameters.Length > 2 ? Utilities.ErrorParameterCleanup(errorParameters[2]) : Entities.Cache.UnknownText;
             this.entityName = Utilities.EntityNameFromTableName(tableName);
             this.transactionLinesEntityName = Utilities.EntityNameFromTableName(transactionLinesTableName);
         }

@@ -69,8 +69,8 @@ namespace SYMETRO.Processes.DinnerMoney
         {
             // The first parameter passes through Utilities.ChangeDateFormat before it is shown.
             // The second is the table name, which is cleaned before mapping.
-            this.text = (errorParameters.Length > 0) ? Utilities.ChangeDateFormat(errorParameters[0]) : Cache.UnknownText;
-            this.tableName = (errorParameters.Length > 1) ? Utilities.ErrorParameterCleanup(errorParameters[1]) : Cache.UnknownText;
+            this.text = (errorParameters.Length > 0) ? Utilities.ChangeDateFormat(errorParameters[0]) : Entities.Cache.UnknownText;
+            this.tableName = (errorParameters.Length > 1) ? Utilities.ErrorParameterCleanup(errorParameters[1]) : Entities.Cache.UnknownText;
             this.entityName = Utilities.EntityNameFromTableName(this.tableName);
         }
     }

@@ -7,7 +7,7 @@ namespace SYMETRO.Processes.DinnerMoney
 	/// <summary>
 	/// Process class for editing the Payments and Additional Transactions of a Financial Summary object
 	/// </summary>
-	[ThirdPartyPublication]
+	[Entities.ThirdPartyPublication]
 	public abstract class EditAbstractAdditionalTransactions : AbstractProcess
 	{
 		/// <summary>
@@ -95,7 +95,7 @@ namespace SYMETRO.Processes.DinnerMoney
 		{
 			// The caches are filled here because the checks below compare against cached
 			// transaction types, payment types and academic years.
-			Processes.Cache.Populate();
+			Cache.Populate();
 			Processes.LookupCache.Populate();
 		}
 
@@ -161,7 +161,7 @@ namespace SYMETRO.Processes.DinnerMoney
 		{
 			
 			// External
-            if (payment.PaymentType == Cache.PaymentTypeExternal)
+            if (payment.PaymentType == Entities.DinnerMoney.Cache.PaymentTypeExternal)
 			{
 				// The checks run in a fixed order and the first match sets the reason, so an
 				// external payment always reports the external reason whatever its other flags
@@ -198,8 +198,8 @@ namespace SYMETRO.Processes.DinnerMoney
 		public bool CanReverseTransaction(AdditionalTransaction transaction, ref string reason)
 		{
 			// Transaction Reversal
-			if (transaction.AdditionalTransactionType == Cache.AdditionalTransactionTypePaymentReversal ||
-				transaction.AdditionalTransactionType == Cache.AdditionalTransactionTypeTransactionReversal)
+			if (transaction.AdditionalTransactionType == Entities.DinnerMoney.Cache.AdditionalTransactionTypePaymentReversal ||
+				transaction.AdditionalTransactionType == Entities.DinnerMoney.Cache.AdditionalTransactionTypeTransactionReversal)
 			{
 				// Reversals of either kind are rejected first, before the saved, reversed and
 				// banked checks.
@@ -207,7 +207,7 @@ namespace SYMETRO.Processes.DinnerMoney
 				return false;
 			}
 			// External Adjustment
-			if (transaction.AdditionalTransactionType == Cache.AdditionalTransactionTypeExternalAdjustment)
+			if (transaction.AdditionalTransactionType == Entities.DinnerMoney.Cache.AdditionalTransactionTypeExternalAdjustment)
 			{
 				reason = REASON_CANNOT_REVERSE_TRANSACTION_EXTERNAL;
 				return false;
@@ -350,8 +350,8 @@ namespace SYMETRO.Processes.DinnerMoney
                 case ("RP"):
 					// Restrict the transaction/receipt date to between the original date (if within the current or previous academic year) and today
 					// Additional Transaction Type is not applicable (ReadOnly = true)
-                    if ((Cache.AcademicYears.CurrentAcademicYear != null && Cache.AcademicYears.CurrentAcademicYear.ContainsDate(originalTransactionDate)) ||
-                        (Cache.AcademicYears.PreviousAcademicYear != null && Cache.AcademicYears.PreviousAcademicYear.ContainsDate(originalTransactionDate)))
+                    if ((Entities.DinnerMoney.Cache.AcademicYears.CurrentAcademicYear != null && Entities.DinnerMoney.Cache.AcademicYears.CurrentAcademicYear.ContainsDate(originalTransactionDate)) ||
+                        (Entities.DinnerMoney.Cache.AcademicYears.PreviousAcademicYear != null && Entities.DinnerMoney.Cache.AcademicYears.PreviousAcademicYear.ContainsDate(originalTransactionDate)))
 						additionalTransaction.TransactionDateAttribute.MinValue = originalTransactionDate;
                     else
 						additionalTransaction.TransactionDateAttribute.MinValue = System.DateTime.Today;
@@ -372,12 +372,12 @@ namespace SYMETRO.Processes.DinnerMoney
                 case ("WO"):
                     // The earliest date is the start of the previous academic year, or else the
                     // current one, or else today. The latest date is always today.
-                    if (Cache.AcademicYears.PreviousAcademicYear != null)
+                    if (Entities.DinnerMoney.Cache.AcademicYears.PreviousAcademicYear != null)
 					// Set the minimum valid value for the transaction/receipt date to be the start of the previous accademic year
 					// ...the current date will be the default date
-						additionalTransaction.TransactionDateAttribute.MinValue = Cache.AcademicYears.PreviousAcademicYear.StartDate;
-                    else if (Cache.AcademicYears.CurrentAcademicYear != null)
-						additionalTransaction.TransactionDateAttribute.MinValue = Cache.AcademicYears.CurrentAcademicYear.StartDate;
+						additionalTransaction.TransactionDateAttribute.MinValue = Entities.DinnerMoney.Cache.AcademicYears.PreviousAcademicYear.StartDate;
+                    else if (Entities.DinnerMoney.Cache.AcademicYears.CurrentAcademicYear != null)
+						additionalTransaction.TransactionDateAttribute.MinValue = Entities.DinnerMoney.Cache.AcademicYears.CurrentAcademicYear.StartDate;
                     else
 						additionalTransaction.TransactionDateAttribute.MinValue = System.DateTime.Today;
                         
@@ -402,7 +402,7 @@ namespace SYMETRO.Processes.DinnerMoney
 					}
 					// Restrict the Additional Transaction Type to the refund types
                     if (additionalTransaction.AdditionalTransactionType.Code == "CR" || additionalTransaction.AdditionalTransactionType.Code == "ER")
-						additionalTransaction.AdditionalTransactionTypeAttribute.ValidValuesDelegate = new Entities.AbstractCollectionReference(Cache.GetRefundTransactionTypes);
+						additionalTransaction.AdditionalTransactionTypeAttribute.ValidValuesDelegate = new Entities.AbstractCollectionReference(Entities.DinnerMoney.Cache.GetRefundTransactionTypes);
 					break;
 			}
             // "RP" gets the default reason only when the reason is empty, so a reason already
@@ -429,7 +429,7 @@ namespace SYMETRO.Processes.DinnerMoney
 			// The overload taking a payment accepts only payment reversal or returned payment. The
 			// amount and lines are copied from the payment, and the original date drives the date
 			// rules.
-			if (transactionType != Cache.AdditionalTransactionTypePaymentReversal && transactionType != Cache.AdditionalTransactionTypeReturnedPayment)
+			if (transactionType != Entities.DinnerMoney.Cache.AdditionalTransactionTypePaymentReversal && transactionType != Entities.DinnerMoney.Cache.AdditionalTransactionTypeReturnedPayment)
 				throw new ArgumentException("Transaction Type can only be 'Payment Reversal' or 'Returned Payment'", "transactionType");
 					
 			AdditionalTransaction newTransaction = createNewTransaction(transactionType, originalPayment.TransactionAmount);
@@ -452,7 +452,7 @@ namespace SYMETRO.Processes.DinnerMoney
                 throw new ArgumentNullException("transactionType");
             if (null == originalTransaction)
                 throw new ArgumentNullException("originalTransaction");
-            if (transactionType != Cache.AdditionalTransactionTypeTransactionReversal)
+            if (transactionType != Entities.DinnerMoney.Cache.AdditionalTransactionTypeTransactionReversal)
                 throw new ArgumentException("Transaction Type can only be 'Transaction Reversal'", "transactionType");
 
             AdditionalTransaction newTransaction = createNewTransaction(transactionType, originalTransaction.TransactionAmount);
@@ -474,13 +474,13 @@ namespace SYMETRO.Processes.DinnerMoney
 		{
 			if (null == transactionType)
 				throw new ArgumentNullException("transactionType");
-            if (transactionType != Cache.AdditionalTransactionTypeBalanceTransfer && transactionType != Cache.AdditionalTransactionTypeCashRefund && transactionType != Cache.AdditionalTransactionTypeExternalRefund && transactionType != Cache.AdditionalTransactionTypeWriteOff)
+            if (transactionType != Entities.DinnerMoney.Cache.AdditionalTransactionTypeBalanceTransfer && transactionType != Entities.DinnerMoney.Cache.AdditionalTransactionTypeCashRefund && transactionType != Entities.DinnerMoney.Cache.AdditionalTransactionTypeExternalRefund && transactionType != Entities.DinnerMoney.Cache.AdditionalTransactionTypeWriteOff)
 				throw new ArgumentException("Transaction Type can only be 'Balance Transfer', 'Cash Refund', 'External Refund' or 'Write Off'", "transactionType");
 
             // A write-off starts at the negated balance; for example, a balance of -8.00 gives
             // 8.00. The other types start at 0, and the single line for this person copies that
             // amount.
-            double transactionAmount = transactionType == Cache.AdditionalTransactionTypeWriteOff ? 0 - financial.CurrentBalance : 0.0;
+            double transactionAmount = transactionType == Entities.DinnerMoney.Cache.AdditionalTransactionTypeWriteOff ? 0 - financial.CurrentBalance : 0.0;
 			AdditionalTransaction newTransaction = createNewTransaction(transactionType, transactionAmount);
 			TransactionLine line = new TransactionLine(financial.Discriminator, Entities.InformationDomainEnum.DinnerMoneyRefundWriteOffExtended);
 			line.FinancialTransactionIDAttribute.Value = newTransaction.FinancialTransactionID;
@@ -582,7 +582,7 @@ namespace SYMETRO.Processes.DinnerMoney
 			if (selectedPayment == null)
 				throw new ArgumentNullException("selectedPayment");
 
-		    selectedPayment.Status = StatusEnum.Delete;
+		    selectedPayment.Status = StatusEnum.Deleted;
 		}
 
 		/// <summary>
@@ -619,7 +619,7 @@ namespace SYMETRO.Processes.DinnerMoney
 					    // Using ~Unchanged leaves the original flagged as something other than
 					    // unchanged, so it is picked up when the changes are saved.
 					    originalTransaction.Status = ~StatusEnum.Unchanged;
-						if (!originalTransaction.OriginalTransactionIDAttribute.IsNull && originalTransaction.AdditionalTransactionType == Cache.AdditionalTransactionTypeReturnedPayment)
+						if (!originalTransaction.OriginalTransactionIDAttribute.IsNull && originalTransaction.AdditionalTransactionType == Entities.DinnerMoney.Cache.AdditionalTransactionTypeReturnedPayment)
 						{
 							Payment revertedPayment = financial.Payments.PaymentByID(originalTransaction.OriginalTransactionID);
 							if (revertedPayment != null)

@@ -70,7 +70,7 @@ namespace SYMETRO.Processes.DinnerMoney
         /// </summary>
         public bool CanUpdate
         {
-            get { return Cache.InformationDomains.UpdatePermitted(InformationDomainEnum.Functionality_AdhocMealDefDetails); }
+            get { return Entities.Cache.InformationDomains.UpdatePermitted(InformationDomainEnum.Functionality_AdhocMealDefDetails); }
         }
 
         /// <summary>
@@ -111,7 +111,7 @@ namespace SYMETRO.Processes.DinnerMoney
 
                 DatabaseCommandCreator.addCommandParameter(command, "@adhoc_meal_definition_id", iidEntity.ID);
 
-                DataSet dataSet = Cache.CurrentDatabase.RetrieveDataSet(command);
+                DataSet dataSet = Entities.Cache.CurrentDatabase.RetrieveDataSet(command);
 
                 this.mealDefinition = new AdhocMealDefinition(dataSet);
                 // Change flags are cleared after building from the data set, so a freshly loaded
@@ -175,7 +175,7 @@ namespace SYMETRO.Processes.DinnerMoney
                 // Every charge change, whether added, updated or marked deleted, travels in this
                 // one XML value, so the header and its charges are saved in a single call.
                 DatabaseCommandCreator.addCommandParameter(command, "@adhoc_meal_charges_XML", this.mealDefinition.MealCharges.GetMealChargesSaveXMLContent());
-                DatabaseCommandCreator.addCommandParameter(command, "@user_id", Cache.CurrentUser.UserID);
+                DatabaseCommandCreator.addCommandParameter(command, "@user_id", Entities.Cache.CurrentUser.UserID);
 
                 try
                 {
@@ -183,7 +183,7 @@ namespace SYMETRO.Processes.DinnerMoney
                     {
                         // The definition is rebuilt only after the commit, so on failure the
                         // in-memory edits are kept for the user to correct.
-                        DataSet dataSet = Cache.CurrentDatabase.RetrieveDataSet(command);
+                        DataSet dataSet = Entities.Cache.CurrentDatabase.RetrieveDataSet(command);
                         transaction.Commit();
                         this.mealDefinition = new AdhocMealDefinition(dataSet);
                         ClearChangeFlags();
@@ -282,7 +282,7 @@ namespace SYMETRO.Processes.DinnerMoney
             // Flags are cleared before the status is set, so the default values do not count as
             // user changes while the Add status survives.
             newMealCharge.ClearChangeFlags();
-            newMealCharge.Status = StatusEnum.Add;
+            newMealCharge.Status = StatusEnum.New;
 
             return newMealCharge;
         }
@@ -345,7 +345,7 @@ namespace SYMETRO.Processes.DinnerMoney
             // If the existing meal charge was deleted, update to the new status, an existing meal charge.
             if (existingMealCharge.Status == StatusEnum.Deleted)
             {
-                existingMealCharge.Status = StatusEnum.Static;
+                existingMealCharge.Status = StatusEnum.Unchanged;
             }
         }
 
@@ -364,13 +364,13 @@ namespace SYMETRO.Processes.DinnerMoney
 
             // A charge never saved is simply removed from the list; a saved one stays, marked
             // Delete, so the save XML can tell the database to remove it.
-            if (existingMealCharge.Status == StatusEnum.Add)
+            if (existingMealCharge.Status == StatusEnum.New)
             {
                 this.mealDefinition.MealCharges.Remove(existingMealCharge);
             }
             else
             {
-                existingMealCharge.Status = StatusEnum.Delete;
+                existingMealCharge.Status = StatusEnum.Deleted;
             }
         }
         #endregion

@@ -56,7 +56,7 @@ namespace SYMETRO.Processes.DinnerMoney
 		{
 			get
 			{
-				return Cache.InformationDomains.UpdatePermitted( InformationDomainEnum.DieticianExternal );
+				return Entities.Cache.InformationDomains.UpdatePermitted( InformationDomainEnum.DieticianExternal );
 			}
 		}
 
@@ -108,7 +108,7 @@ namespace SYMETRO.Processes.DinnerMoney
 			// the previous date.
 			DatabaseCommandCreator.addCommandParameter( command, "@meal_date", mealDate );
 
-			DataTable dataTable = Cache.CurrentDatabase.RetrieveDataTable( command );
+			DataTable dataTable = Entities.Cache.CurrentDatabase.RetrieveDataTable( command );
 
 			this.mealDate = mealDate;
 			adhocMealTakens = new AdhocMealTakens( dataTable );
@@ -136,12 +136,12 @@ namespace SYMETRO.Processes.DinnerMoney
 				DatabaseCommandCreator.addCommandParameter( command, "@meal_date", mealDate );
 
 				DatabaseCommandCreator.addCommandParameter( command, "@adhoc_meals_XML", adhocMealTakens.GetAdhocMealsSaveXMLContent() );
-				DatabaseCommandCreator.addCommandParameter( command, "@user_id", Cache.CurrentUser.UserID );
+				DatabaseCommandCreator.addCommandParameter( command, "@user_id", Entities.Cache.CurrentUser.UserID );
 				try
 				{
 					using( DatabaseTransaction transaction = new DatabaseTransaction() )
 					{
-						DataTable dataTable = Cache.CurrentDatabase.RetrieveDataTable( command );
+						DataTable dataTable = Entities.Cache.CurrentDatabase.RetrieveDataTable( command );
 						// commit the transaction
 						transaction.Commit();
 

@@ -2,7 +2,6 @@ namespace SYMETRO.Processes.DinnerMoney
 {
 	using System.Data;
 	using System.Runtime.CompilerServices;
-	using DatabaseCommandCreator;
     using SYMETRO.Entities;
     using SYMETRO.Entities.DinnerMoney;
 
@@ -32,7 +31,7 @@ namespace SYMETRO.Processes.DinnerMoney
 		public EditBankingCode()
 			: base()
 		{
-			SYMETRO.Processes.Cache.Populate();
+			Cache.Populate();
 		}
 
 		#endregion

@@ -1,7 +1,6 @@
 using System;
 using System.Data;
 
-using DatabaseCommandCreator;
 
 using SYMETRO;
 using SYMETRO.Processes;
@@ -48,7 +47,7 @@ namespace SYMETRO.Processes.DinnerMoney
 		public EditBankingReturn () : base ()
 		{
 			Cache.Populate ();
-            DinnerMoney.Cache.AddProcessesInUse(PROCESS_NAME);
+            Entities.DinnerMoney.Cache.AddProcessesInUse(PROCESS_NAME);
 		}
 		#endregion
 
@@ -59,7 +58,7 @@ namespace SYMETRO.Processes.DinnerMoney
 		{
 			get
 			{
-				return DinnerMoney.Cache.InformationDomains.UpdatePermitted((int) InformationDomainEnum.PAProcess);
+				return Entities.Cache.InformationDomains.UpdatePermitted((int) InformationDomainEnum.PAProcess);
 			}
 		}
 
@@ -188,13 +187,13 @@ namespace SYMETRO.Processes.DinnerMoney
 				DatabaseCommandCreator.addCommandParameter(dbCommand, "@adhoc_meals_takens_xml", bankingReturn.AdhocMealTakensAttribute);
 				DatabaseCommandCreator.addCommandParameter(dbCommand, "@other_sales_takens_xml", bankingReturn.OtherSalesTakensAttribute);
 				DatabaseCommandCreator.addCommandParameter(dbCommand, "@banking_codes_vat_codes_xml", bankingReturn.BankingCodesVATCodesAttribute);
-				DatabaseCommandCreator.addCommandParameter(dbCommand, "@user_id", Cache.CurrentUser.UserID);
+				DatabaseCommandCreator.addCommandParameter(dbCommand, "@user_id", Entities.Cache.CurrentUser.UserID);
 				
 				try
 				{
 					using (DatabaseTransaction transaction = new DatabaseTransaction())
 					{
-						DataSet dataSet = Cache.CurrentDatabase.RetrieveDataSet(dbCommand);
+						DataSet dataSet = Entities.Cache.CurrentDatabase.RetrieveDataSet(dbCommand);
 
 						transaction.Commit();
 						
@@ -248,7 +247,7 @@ namespace SYMETRO.Processes.DinnerMoney
 		/// </summary>
 		public void UnRegisterProcessFromCache()
 		{
-			DinnerMoney.Cache.RemoveProcessesInUse(PROCESS_NAME);
+			Entities.DinnerMoney.Cache.RemoveProcessesInUse(PROCESS_NAME);
 		}
 
 	}

@@ -3,7 +3,6 @@
 using System.Data;
 using System.Diagnostics.Contracts;
 using System.Runtime.CompilerServices;
-using DatabaseCommandCreator;
 using SYMETRO.Entities;
 using SYMETRO.Entities.DinnerMoney;
 
@@ -43,7 +42,7 @@ namespace SYMETRO.Processes.DinnerMoney
             // The cache is populated before the process registers itself, so later lookups and
             // permission checks have data to work with.
             Cache.Populate();
-            Cache.AddProcessesInUse(PROCESS_NAME);
+            Entities.DinnerMoney.Cache.AddProcessesInUse(PROCESS_NAME);
         }
 
         /// <summary>
@@ -53,7 +52,7 @@ namespace SYMETRO.Processes.DinnerMoney
         {
             // This is checked against the current user's permissions each time it is read. Save
             // checks it again on every call.
-            get { return Cache.InformationDomains.UpdatePermitted(InformationDomainEnum.CALRANEX_Catering_Return); }
+            get { return Entities.Cache.InformationDomains.UpdatePermitted(InformationDomainEnum.CALRANEX_Catering_Return); }
         }
 
         /// <summary>
@@ -83,7 +82,7 @@ namespace SYMETRO.Processes.DinnerMoney
                 var command = this.createDatabaseCommandFromAttribute();
                 command.CommandType = CommandType.StoredProcedure;
                 addCommandParameter(command, "@catering_return_id", iidEntity.ID);
-                var table = Cache.CurrentDatabase.RetrieveDataTable(command);
+                var table = Entities.Cache.CurrentDatabase.RetrieveDataTable(command);
                 // If the procedure returns no rows, the return is built from a null row.
                 var row = (table != null && table.Rows.Count > 0) ? table.Rows[0] : null;
                 this.cateringReturn = new CateringReturn(row);
@@ -148,7 +147,7 @@ namespace SYMETRO.Processes.DinnerMoney
                 {
                     using (var transaction = new DatabaseTransaction())
                     {
-                        var table = Cache.CurrentDatabase.RetrieveDataTable(command);
+                        var table = Entities.Cache.CurrentDatabase.RetrieveDataTable(command);
                         // The transaction is committed only after the procedure returns. The
                         // return is then rebuilt from the row the database sends back.
                         transaction.Commit();
@@ -197,7 +196,7 @@ namespace SYMETRO.Processes.DinnerMoney
         /// </summary>
         public void UnRegisterProcessFromCache()
         {
-            Cache.RemoveProcessesInUse(PROCESS_NAME);
+            Entities.DinnerMoney.Cache.RemoveProcessesInUse(PROCESS_NAME);
         }
 
         /// <summary>

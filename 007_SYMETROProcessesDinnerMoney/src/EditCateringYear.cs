@@ -1,6 +1,5 @@
 #region Using Directives
 
-using DatabaseCommandCreator;
 using SYMETRO.Entities;
 using SYMETRO.Entities.DinnerMoney;
 
@@ -36,7 +35,7 @@ namespace SYMETRO.Processes.DinnerMoney
         public bool CanUpdate
         {
             // This is checked against the current user's permissions each time it is read.
-            get { return Cache.InformationDomains.UpdatePermitted(InformationDomainEnum.CALRANEX_Catering_Year); }
+            get { return Entities.Cache.InformationDomains.UpdatePermitted(InformationDomainEnum.CALRANEX_Catering_Year); }
         }
 
         /// <summary>

@@ -1,7 +1,6 @@
 using System;
 using System.Data;
 
-using DatabaseCommandCreator;
 
 using SYMETRO;
 using SYMETRO.Processes;
@@ -26,7 +25,7 @@ namespace SYMETRO.Processes.DinnerMoney
 		/// </summary>
 		public EditEmployeeAdditionalTransactions() : base()
 		{
-            DinnerMoney.Cache.AddProcessesInUse(PROCESS_NAME);
+            Entities.DinnerMoney.Cache.AddProcessesInUse(PROCESS_NAME);
 		}
 
 		/// <summary>
@@ -56,7 +55,7 @@ namespace SYMETRO.Processes.DinnerMoney
 				IDbCommand dbCommand = createDatabaseCommandFromAttribute();
 				dbCommand.CommandType = CommandType.StoredProcedure;
                 DatabaseCommandCreator.addCommandParameter(dbCommand, "@person_id", iidEntity.ID);
-				DataSet dataSet = Cache.CurrentDatabase.RetrieveDataSet(dbCommand);
+				DataSet dataSet = Entities.Cache.CurrentDatabase.RetrieveDataSet(dbCommand);
 
 				financial = new EmployeeFinancial(dataSet);
                 ClearChangeFlags();
@@ -91,12 +90,12 @@ namespace SYMETRO.Processes.DinnerMoney
 				DatabaseCommandCreator.addCommandParameter(dbCommand, "@additional_transactions_XML", financial.AdditionalTransactions.GetAdditionalTransactionsSaveXMLContent());
 				DatabaseCommandCreator.addCommandParameter(dbCommand, "@additional_transactions_lines_XML", financial.AdditionalTransactions.GetTransactionLinesSaveXMLContent());
 				
-				DatabaseCommandCreator.addCommandParameter(dbCommand, "@user_id", Cache.CurrentUser.UserID);
+				DatabaseCommandCreator.addCommandParameter(dbCommand, "@user_id", Entities.Cache.CurrentUser.UserID);
 				try
 				{
 					using (DatabaseTransaction transaction = new DatabaseTransaction())
 					{
-						DataSet dataSet = Cache.CurrentDatabase.RetrieveDataSet (dbCommand);
+						DataSet dataSet = Entities.Cache.CurrentDatabase.RetrieveDataSet (dbCommand);
 
 						transaction.Commit();
 						
@@ -136,7 +135,7 @@ namespace SYMETRO.Processes.DinnerMoney
 		/// </summary>
 		public void UnRegisterProcessFromCache()
 		{
-			DinnerMoney.Cache.RemoveProcessesInUse(PROCESS_NAME);
+			Entities.DinnerMoney.Cache.RemoveProcessesInUse(PROCESS_NAME);
 		}
 
 		#endregion

@@ -1,7 +1,6 @@
 using System;
 using System.Data;
 
-using DatabaseCommandCreator;
 
 using SYMETRO;
 using SYMETRO.Processes;
@@ -35,7 +34,7 @@ namespace SYMETRO.Processes.DinnerMoney
 		public EditEmployeeBalances () : base ()
 		{
 			LookupCache.Populate ();
-			DinnerMoney.Cache.AddProcessesInUse(PROCESS_NAME);
+			Entities.DinnerMoney.Cache.AddProcessesInUse(PROCESS_NAME);
 		}
 		#endregion
 
@@ -47,7 +46,7 @@ namespace SYMETRO.Processes.DinnerMoney
 		{
 			get
 			{
-				return DinnerMoney.Cache.InformationDomains.UpdatePermitted((int) InformationDomainEnum.PAProcess);
+				return Entities.Cache.InformationDomains.UpdatePermitted((int) InformationDomainEnum.PAProcess);
 			}
 		}
 
@@ -118,7 +117,7 @@ namespace SYMETRO.Processes.DinnerMoney
 				dbCommand.CommandType = CommandType.StoredProcedure;
 				addSharedCommandParameters(dbCommand, args);
 			
-				DataTable dataTable = Cache.CurrentDatabase.RetrieveDataTable(dbCommand);
+				DataTable dataTable = Entities.Cache.CurrentDatabase.RetrieveDataTable(dbCommand);
 				employeeBalances = new EmployeeBalances(dataTable);
 
 				employeeBalances.ClearChangeFlag();
@@ -150,14 +149,14 @@ namespace SYMETRO.Processes.DinnerMoney
 				addSharedCommandParameters(dbCommand, currentRequestArgs);
 
 				DatabaseCommandCreator.addCommandParameter(dbCommand, "@balances_xml", xml);
-				DatabaseCommandCreator.addCommandParameter(dbCommand, "@user_id", Cache.CurrentUser.UserID);
+				DatabaseCommandCreator.addCommandParameter(dbCommand, "@user_id", Entities.Cache.CurrentUser.UserID);
 
 				try
 				{
 					using (DatabaseTransaction transaction = new DatabaseTransaction())
 					{
 
-						DataTable dataTable = Cache.CurrentDatabase.RetrieveDataTable(dbCommand);
+						DataTable dataTable = Entities.Cache.CurrentDatabase.RetrieveDataTable(dbCommand);
 
 						transaction.Commit();
 					
@@ -220,7 +219,7 @@ namespace SYMETRO.Processes.DinnerMoney
 		/// </summary>
 		public void UnRegisterProcessFromCache()
 		{
-			DinnerMoney.Cache.RemoveProcessesInUse(PROCESS_NAME);
+			Entities.DinnerMoney.Cache.RemoveProcessesInUse(PROCESS_NAME);
 		}
 
 		#endregion

@@ -59,7 +59,7 @@ namespace SYMETRO.Processes.DinnerMoney
 		{
 			get 
 			{
-				return Cache.InformationDomains.UpdatePermitted(InformationDomainEnum.DinnerMoney);
+				return Entities.Cache.InformationDomains.UpdatePermitted(InformationDomainEnum.DinnerMoney);
 			}
 		}
 		
@@ -81,7 +81,7 @@ namespace SYMETRO.Processes.DinnerMoney
 				IDbCommand command = createDatabaseCommandFromAttribute();
 				command.CommandType = CommandType.StoredProcedure;
 				DatabaseCommandCreator.addCommandParameter(command, "@employee_meal_definition_id", iidEntity.ID);
-				DataSet data = Cache.CurrentDatabase.RetrieveDataSet(command);
+				DataSet data = Entities.Cache.CurrentDatabase.RetrieveDataSet(command);
                 // The definition is rebuilt from the returned DataSet, so any edits held on the
                 // old instance are dropped.
                 mealDefinition = new EmployeeMealDefinition(data);
@@ -137,7 +137,7 @@ namespace SYMETRO.Processes.DinnerMoney
                 // deletes are saved in a single call.
                 DatabaseCommandCreator.addCommandParameter(command, "@employee_meal_charges_XML",
                                               mealDefinition.MealCharges.GetMealChargesSaveXMLContent());
-				DatabaseCommandCreator.addCommandParameter(command,"@user_id",Cache.CurrentUser.UserID);
+				DatabaseCommandCreator.addCommandParameter(command,"@user_id",Entities.Cache.CurrentUser.UserID);
 
                 try
                 {
@@ -145,7 +145,7 @@ namespace SYMETRO.Processes.DinnerMoney
                     {
                         // If this throws, Commit is never reached and the transaction is disposed
                         // without committing.
-                        DataSet data = Cache.CurrentDatabase.RetrieveDataSet(command);
+                        DataSet data = Entities.Cache.CurrentDatabase.RetrieveDataSet(command);
                         transaction.Commit();
                         // Replaced only after Commit, so a failed save keeps the user's edits on
                         // the existing instance.
@@ -300,7 +300,7 @@ namespace SYMETRO.Processes.DinnerMoney
             // Changed.
             if (existingMealCharge.Status == StatusEnum.Unchanged)
             {
-                existingMealCharge.Status = StatusEnum.Changed;
+                existingMealCharge.Status = StatusEnum.Updated;
             }
 		}
 

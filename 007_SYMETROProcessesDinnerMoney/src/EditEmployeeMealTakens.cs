@@ -1,7 +1,6 @@
 using System;
 using System.Data;
 
-using DatabaseCommandCreator;
 
 using SYMETRO;
 using SYMETRO.Processes;
@@ -103,7 +102,7 @@ namespace SYMETRO.Processes.DinnerMoney
 		{
 			get
 			{
-				return DinnerMoney.Cache.InformationDomains.UpdatePermitted((int) InformationDomainEnum.DinnerMoneyMealsTaken);
+				return Entities.Cache.InformationDomains.UpdatePermitted((int) InformationDomainEnum.DinnerMoneyMealsTaken);
 			}
 		}
 		#endregion
@@ -126,7 +125,7 @@ namespace SYMETRO.Processes.DinnerMoney
 
 				addSharedCommandParameters(dbCommand);
 
-				DataSet dataSet = Cache.CurrentDatabase.RetrieveDataSet(dbCommand);
+				DataSet dataSet = Entities.Cache.CurrentDatabase.RetrieveDataSet(dbCommand);
 				success = loadData(dataSet);
 			}
 			return success;
@@ -153,7 +152,7 @@ namespace SYMETRO.Processes.DinnerMoney
 				{
 					using (DatabaseTransaction transaction = new DatabaseTransaction())
 					{
-						DataSet dataSet = Cache.CurrentDatabase.RetrieveDataSet(dbCommand);
+						DataSet dataSet = Entities.Cache.CurrentDatabase.RetrieveDataSet(dbCommand);
 
 						transaction.Commit();
 
@@ -215,7 +214,7 @@ namespace SYMETRO.Processes.DinnerMoney
 			DatabaseCommandCreator.addCommandParameter(command, "@staff_code", ReplaceWildcards(staffCode));
 			DatabaseCommandCreator.addCommandParameter(command, "@use_dm", useDoubleMetaphone == true ? 1 : 0);
 			DatabaseCommandCreator.addCommandParameter(command, "@week_offset", weekOffset);
-			DatabaseCommandCreator.addCommandParameter(command, "@user_id", Cache.CurrentUser.UserID);
+			DatabaseCommandCreator.addCommandParameter(command, "@user_id", Entities.Cache.CurrentUser.UserID);
 		}
 		#endregion
 

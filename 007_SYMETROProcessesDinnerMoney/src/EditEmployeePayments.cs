@@ -6,7 +6,6 @@ using System.Diagnostics.Contracts;
 using System.Runtime.CompilerServices;
 using SYMETRO.Entities;
 using SYMETRO.Entities.DinnerMoney;
-using DatabaseCommandCreator;
 
 #endregion
 
@@ -60,7 +59,7 @@ namespace SYMETRO.Processes.DinnerMoney
         {
             // This is checked against the current user's permissions each time it is read, not
             // once at construction.
-            get { return Cache.InformationDomains.UpdatePermitted(InformationDomainEnum.CALRANEX_Catering_TakePayments); }
+            get { return Entities.Cache.InformationDomains.UpdatePermitted(InformationDomainEnum.CALRANEX_Catering_TakePayments); }
         }
 
         /// <summary>
@@ -88,7 +87,7 @@ namespace SYMETRO.Processes.DinnerMoney
             this.paymentType = paymentType;
             // Nothing in this class removes the registration automatically. Callers must call
             // UnRegisterProcessFromCache when they are finished with the process.
-            Cache.AddProcessesInUse(PROCESS_NAME);
+            Entities.DinnerMoney.Cache.AddProcessesInUse(PROCESS_NAME);
         }
 
         /// <summary>
@@ -111,7 +110,7 @@ namespace SYMETRO.Processes.DinnerMoney
                 var command = this.createDatabaseCommandFromAttribute();
                 command.CommandType = CommandType.StoredProcedure;
                 this.addSharedCommandParameters(command);
-                var dataSet = Cache.CurrentDatabase.RetrieveDataSet(command);
+                var dataSet = Entities.Cache.CurrentDatabase.RetrieveDataSet(command);
                 // The payments are replaced wholesale by the loaded data. Clearing the change
                 // flags makes the freshly loaded state count as unchanged.
                 this.payments = new PersonPayments(dataSet);
@@ -147,7 +146,7 @@ namespace SYMETRO.Processes.DinnerMoney
 
             if (!this.ReadOnly && this.Valid())
             {
-                if (saveMode == SaveModeEnum.ProcessPayments)
+                if (saveMode == SaveModeEnum.SaveAndConfirm)
                 {
                     // This runs only when confirming, and before the XML is built, so the updated
                     // resaves are sent with this save.
@@ -159,9 +158,9 @@ namespace SYMETRO.Processes.DinnerMoney
                 this.addSharedCommandParameters(command);
                 addCommandParameter(command, "@payments_XML", this.payments.GetPaymentsSaveXMLContent());
                 addCommandParameter(command, "@transaction_lines_XML", this.payments.GetTransactionLinesSaveXMLContent());
-                addCommandParameter(command, "@user_id", Cache.CurrentUser.UserID);
+                addCommandParameter(command, "@user_id", Entities.Cache.CurrentUser.UserID);
                 // 1 asks the procedure to confirm the payments. 0 saves them unconfirmed.
-                addCommandParameter(command, "@confirm_payments", (saveMode == SaveModeEnum.ProcessPayments) ? 1 : 0);
+                addCommandParameter(command, "@confirm_payments", (saveMode == SaveModeEnum.SaveAndConfirm) ? 1 : 0);
 
                 try
                 {
@@ -169,7 +168,7 @@ namespace SYMETRO.Processes.DinnerMoney
                     // thrown, Commit is skipped and the transaction is disposed uncommitted.
                     using (var transaction = new DatabaseTransaction())
                     {
-                        var dataSet = Cache.CurrentDatabase.RetrieveDataSet(command);
+                        var dataSet = Entities.Cache.CurrentDatabase.RetrieveDataSet(command);
                         transaction.Commit();
                         // The saved state is rebuilt from the returned data set, so values set by
                         // the database replace the local copy.
@@ -227,7 +226,7 @@ namespace SYMETRO.Processes.DinnerMoney
         /// </summary>
         public void UnRegisterProcessFromCache()
         {
-            Cache.RemoveProcessesInUse(PROCESS_NAME);
+            Entities.DinnerMoney.Cache.RemoveProcessesInUse(PROCESS_NAME);
         }
 
         /// <summary>

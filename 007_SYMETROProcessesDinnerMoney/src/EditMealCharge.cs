@@ -41,8 +41,8 @@ namespace SYMETRO.Processes.DinnerMoney
 			{
 				// Student charges are locked while menu charging applies; other charge types
 				// depend only on the permission.
-				return Cache.InformationDomains.UpdatePermitted(InformationDomainEnum.DinnerMoney) 
-                    && !(mealCharge is StudentMealCharge && DinnerMoney.Cache.MenuChargingApplies);
+				return Entities.Cache.InformationDomains.UpdatePermitted(InformationDomainEnum.DinnerMoney) 
+                    && !(mealCharge is StudentMealCharge && Entities.DinnerMoney.Cache.MenuChargingApplies);
 			}
 		}
 
@@ -70,7 +70,7 @@ namespace SYMETRO.Processes.DinnerMoney
 			get 
 			{
                 // Any charge type not listed below, or a null charge, reports the unknown text.
-                string entityName = Cache.UnknownText;
+                string entityName = Entities.Cache.UnknownText;
 				if (mealCharge is StudentMealCharge)
 				{
 					entityName = StudentMealCharge.ENTITY_NAME;

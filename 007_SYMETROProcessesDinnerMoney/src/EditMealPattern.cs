@@ -1,7 +1,6 @@
 namespace SYMETRO.Processes.DinnerMoney
 {
     using System.Runtime.CompilerServices;
-    using DatabaseCommandCreator;
     using SYMETRO.Entities;
     using SYMETRO.Entities.DinnerMoney;
 

@@ -51,7 +51,7 @@ namespace SYMETRO.Processes.DinnerMoney
 			{
 				// Update rights come from the DieticianExternal information domain, the same check
 				// used by the adhoc meals screen.
-				return Cache.InformationDomains.UpdatePermitted( InformationDomainEnum.DieticianExternal );
+				return Entities.Cache.InformationDomains.UpdatePermitted( InformationDomainEnum.DieticianExternal );
 			}
 		}
 
@@ -98,7 +98,7 @@ namespace SYMETRO.Processes.DinnerMoney
 
 			// The load procedure takes no parameters, so the whole data set is rebuilt from
 			// whatever the procedure returns.
-			DataSet dataSet = Cache.CurrentDatabase.RetrieveDataSet( command );
+			DataSet dataSet = Entities.Cache.CurrentDatabase.RetrieveDataSet( command );
 
 			otherSalesTakens = new OtherSalesTakens( dataSet );
 			// The change flags are cleared after loading, so freshly loaded data does not report
@@ -126,14 +126,14 @@ namespace SYMETRO.Processes.DinnerMoney
 				// The highest bank number the client has seen is sent with the changes, which lets
 				// the procedure compare it against the current banked state.
 				DatabaseCommandCreator.addCommandParameter( command, "@max_bank_number", otherSalesTakens.MaxBankNumberAttribute );
-				DatabaseCommandCreator.addCommandParameter( command, "@user_id", Cache.CurrentUser.UserID );
+				DatabaseCommandCreator.addCommandParameter( command, "@user_id", Entities.Cache.CurrentUser.UserID );
 				try
 				{
 					// If the procedure raises an error, disposal happens before Commit and nothing
 					// is committed.
 					using( DatabaseTransaction transaction = new DatabaseTransaction() )
 					{
-						DataSet dataSet = Cache.CurrentDatabase.RetrieveDataSet( command );
+						DataSet dataSet = Entities.Cache.CurrentDatabase.RetrieveDataSet( command );
 						// commit the transaction
 						transaction.Commit();
 

@@ -81,7 +81,7 @@ namespace SYMETRO.Processes.DinnerMoney
         {
             // Permission is checked on every read, so a change to the user's information domains
             // takes effect without recreating the process.
-            get { return Cache.InformationDomains.UpdatePermitted(InformationDomainEnum.Functionality_AdhocMealDefDetails); }
+            get { return Entities.Cache.InformationDomains.UpdatePermitted(InformationDomainEnum.Functionality_AdhocMealDefDetails); }
         }
 
         #endregion
@@ -116,7 +116,7 @@ namespace SYMETRO.Processes.DinnerMoney
                 // in full.
                 DatabaseCommandCreator.addCommandParameter(command, "@other_sales_definition_id", iidEntity.ID);
 
-                DataSet dataSet = Cache.CurrentDatabase.RetrieveDataSet(command);
+                DataSet dataSet = Entities.Cache.CurrentDatabase.RetrieveDataSet(command);
 
                 this.mealDefinition = new OtherSalesDefinition(dataSet);
                 // Change flags are cleared after building from the data set, so a freshly loaded
@@ -180,7 +180,7 @@ namespace SYMETRO.Processes.DinnerMoney
                 // Every charge change, whether added, updated or marked deleted, travels in this
                 // one XML value, so the header and its charges are saved in a single call.
                 DatabaseCommandCreator.addCommandParameter(command, "@other_sales_charges_XML", this.mealDefinition.MealCharges.GetMealChargesSaveXMLContent());
-                DatabaseCommandCreator.addCommandParameter(command, "@user_id", Cache.CurrentUser.UserID);
+                DatabaseCommandCreator.addCommandParameter(command, "@user_id", Entities.Cache.CurrentUser.UserID);
                 
                 try
                 {
@@ -189,7 +189,7 @@ namespace SYMETRO.Processes.DinnerMoney
                         // The procedure returns the saved definition; it is rebuilt only after the
                         // commit, so on failure the in-memory edits are kept for the user to
                         // correct.
-                        DataSet dataSet = Cache.CurrentDatabase.RetrieveDataSet(command);
+                        DataSet dataSet = Entities.Cache.CurrentDatabase.RetrieveDataSet(command);
                         transaction.Commit();
                         this.mealDefinition = new OtherSalesDefinition(dataSet) ;
                         // The rebuilt definition replaces the edited one, so any new IDs assigned
@@ -292,7 +292,7 @@ namespace SYMETRO.Processes.DinnerMoney
             // Flags are cleared before the status is set, so the default values do not count as
             // user changes while the Add status survives.
             newMealCharge.ClearChangeFlags();
-            newMealCharge.Status = StatusEnum.Add;
+            newMealCharge.Status = StatusEnum.New;
 
             return newMealCharge;
         }
@@ -357,7 +357,7 @@ namespace SYMETRO.Processes.DinnerMoney
             // If the existing meal charge was deleted, update to the new status, an existing meal charge.
             if (existingMealCharge.Status == StatusEnum.Deleted)
             {
-                existingMealCharge.Status = StatusEnum.Static;
+                existingMealCharge.Status = StatusEnum.Unchanged;
             }
         }
 
@@ -376,13 +376,13 @@ namespace SYMETRO.Processes.DinnerMoney
 
             // A charge never saved is simply removed from the list; a saved one stays, marked
             // Delete, so the save XML can tell the database to remove it.
-            if (existingMealCharge.Status == StatusEnum.Add)
+            if (existingMealCharge.Status == StatusEnum.New)
             {
                 this.mealDefinition.MealCharges.Remove(existingMealCharge);
             }
             else
             {
-                existingMealCharge.Status = StatusEnum.Delete;
+                existingMealCharge.Status = StatusEnum.Deleted;
             }
         }
         #endregion  

@@ -13,7 +13,7 @@ namespace SYMETRO.Processes.DinnerMoney
 
         public bool CanUpdate
         {
-            get { return Cache.InformationDomains.UpdatePermitted((int)InformationDomainEnum.PaymentMethod); }
+            get { return Entities.Cache.InformationDomains.UpdatePermitted((int)InformationDomainEnum.PaymentMethod); }
         }
 
         private PersonPayment personPayment;

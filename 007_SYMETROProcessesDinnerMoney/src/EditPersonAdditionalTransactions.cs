@@ -29,7 +29,7 @@ namespace SYMETRO.Processes.DinnerMoney
 			// PersonFinancial here; the PersonFinancial property casts it back and relies on this.
 			this.financial = new PersonFinancial();
 			//Register the the added process to cache as in use.
-			Cache.AddProcessesInUse(PROCESS_NAME);
+			Entities.DinnerMoney.Cache.AddProcessesInUse(PROCESS_NAME);
 		}
 		#endregion
 
@@ -78,7 +78,7 @@ namespace SYMETRO.Processes.DinnerMoney
 				DatabaseCommandCreator.addCommandParameter(command, "@payments_XML", this.PersonFinancial.Payments.GetPaymentsSaveXMLContent());
 				DatabaseCommandCreator.addCommandParameter(command, "@additional_transactions_XML", this.PersonFinancial.AdditionalTransactions.GetAdditionalTransactionsSaveXMLContent());
 				DatabaseCommandCreator.addCommandParameter(command, "@additional_transactions_lines_XML", this.PersonFinancial.AdditionalTransactions.GetTransactionLinesSaveXMLContent());
-				DatabaseCommandCreator.addCommandParameter(command, "@user_id", Cache.CurrentUser.UserID);
+				DatabaseCommandCreator.addCommandParameter(command, "@user_id", Entities.Cache.CurrentUser.UserID);
 				// Catch the exception raised when the status has been modified by other logged on users
 				try
 				{
@@ -88,7 +88,7 @@ namespace SYMETRO.Processes.DinnerMoney
 					{
 						// The returned data set is held only in a local variable and is not read
 						// after this point.
-						newEmployeeFinancial = Cache.CurrentDatabase.RetrieveDataSet(command);						
+						newEmployeeFinancial = Entities.Cache.CurrentDatabase.RetrieveDataSet(command);						
 						transaction.Commit();
                         financial = new EmployeeFinancial();
 						rtSave = true;
@@ -127,7 +127,7 @@ namespace SYMETRO.Processes.DinnerMoney
 		{
 			// This undoes the registration made in the constructor, so the in-use entry stays
 			// until this is called.
-			Cache.RemoveProcessesInUse( PROCESS_NAME );
+			Entities.DinnerMoney.Cache.RemoveProcessesInUse( PROCESS_NAME );
 		}
 		#endregion
 		#endregion

@@ -64,7 +64,7 @@ namespace SYMETRO.Processes.DinnerMoney
 			Cache.Populate();			
 			this.payments = new PersonPayments();			
 			// This registers the screen as in use; UnRegisterProcessFromCache removes it.
-			Cache.AddProcessesInUse(PROCESS_NAME);			
+			Entities.DinnerMoney.Cache.AddProcessesInUse(PROCESS_NAME);			
 		}
 
 		/// <summary>
@@ -106,7 +106,7 @@ namespace SYMETRO.Processes.DinnerMoney
 				// XML of the payment detail transactions information
 				DatabaseCommandCreator.addCommandParameter(command, "@transaction_lines_XML", this.payments.GetTransactionLinesSaveXMLContent());
 				
-				DatabaseCommandCreator.addCommandParameter(command, "@user_id", Cache.CurrentUser.UserID);
+				DatabaseCommandCreator.addCommandParameter(command, "@user_id", Entities.Cache.CurrentUser.UserID);
 				try
 				{
 					// Database call must run within a transaction
@@ -114,7 +114,7 @@ namespace SYMETRO.Processes.DinnerMoney
 					{
 						// The procedure returns no data. After the commit, the payments are
 						// replaced by a new empty instance rather than being reloaded.
-						Cache.CurrentDatabase.ExecuteNoResult(command);
+						Entities.Cache.CurrentDatabase.ExecuteNoResult(command);
 						// commit the transaction
 						transaction.Commit();
 
@@ -200,7 +200,7 @@ namespace SYMETRO.Processes.DinnerMoney
 		/// <RevisionHistoryLastUpdated>06 Jan 2006	</RevisionHistoryLastUpdated>
 		public void UnRegisterProcessFromCache()
 		{
-			Cache.RemoveProcessesInUse(PROCESS_NAME);
+			Entities.DinnerMoney.Cache.RemoveProcessesInUse(PROCESS_NAME);
 		}
 	}
 }

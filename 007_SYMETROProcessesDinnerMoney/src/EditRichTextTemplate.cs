@@ -68,7 +68,7 @@ namespace SYMETRO.Processes.DinnerMoney
 			{
 				// Falls back to the cache's unknown text when no template is selected or the
 				// template is not one of the five types below.
-				string entityName = Cache.UnknownText;
+				string entityName = Entities.Cache.UnknownText;
 
 				// The type tests are checked in order and the first match wins. A new template
 				// type needs its own branch here, or its messages will show the unknown text.

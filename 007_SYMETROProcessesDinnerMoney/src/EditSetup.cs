@@ -2,7 +2,7 @@ using System;
 using System.Data;
 using System.Runtime.CompilerServices;
 
-using CommonProcesses;
+using SYMETRO.Entities;
 using Entities = SYMETRO.Entities;
 
 namespace SYMETRO.Processes.DinnerMoney
@@ -341,9 +341,9 @@ namespace SYMETRO.Processes.DinnerMoney
 			setup.CateringYears.Sort();
 			// Only years that are already saved become Amended. New and Deleted years keep their
 			// status, so a new year is still inserted when the setup is saved.
-			if (existingCateringYear.Status == Entities.DinnerMoney.StatusEnum.Old)
+			if (existingCateringYear.Status == Entities.DinnerMoney.StatusEnum.Unchanged)
 			{
-				existingCateringYear.Status = Entities.DinnerMoney.StatusEnum.Amended;
+				existingCateringYear.Status = Entities.DinnerMoney.StatusEnum.Updated;
 			}
 		}
 
@@ -769,9 +769,9 @@ namespace SYMETRO.Processes.DinnerMoney
 			existingRichTextTemplate.Assign(newRichTextTemplate);
 			// As with catering years, only templates already in the database move from Old to
 			// Amended.
-			if (existingRichTextTemplate.Status == Entities.DinnerMoney.StatusEnum.Old)
+			if (existingRichTextTemplate.Status == Entities.DinnerMoney.StatusEnum.Unchanged)
 			{
-				existingRichTextTemplate.Status = Entities.DinnerMoney.StatusEnum.Amended;
+				existingRichTextTemplate.Status = Entities.DinnerMoney.StatusEnum.Updated;
 			}
 		}
 
@@ -814,13 +814,13 @@ namespace SYMETRO.Processes.DinnerMoney
 			iListExistingTypes[indexOfOther] = existingRichTextTemplate;
 			// Each swapped template that was already saved is marked Amended so that its new
 			// display order is written on save.
-			if (existingRichTextTemplate.Status == Entities.DinnerMoney.StatusEnum.Old)
+			if (existingRichTextTemplate.Status == Entities.DinnerMoney.StatusEnum.Unchanged)
 			{
-				existingRichTextTemplate.Status = Entities.DinnerMoney.StatusEnum.Amended;
+				existingRichTextTemplate.Status = Entities.DinnerMoney.StatusEnum.Updated;
 			}
-			if (otherRichTextTemplate.Status == Entities.DinnerMoney.StatusEnum.Old)
+			if (otherRichTextTemplate.Status == Entities.DinnerMoney.StatusEnum.Unchanged)
 			{
-				otherRichTextTemplate.Status = Entities.DinnerMoney.StatusEnum.Amended;
+				otherRichTextTemplate.Status = Entities.DinnerMoney.StatusEnum.Updated;
 			}
 		}
 		#endregion

@@ -18,7 +18,7 @@ namespace SYMETRO.Processes.DinnerMoney
         {
             // Each instance registers the process as in use; UnRegisterProcessFromCache must be
             // called to remove the entry.
-            Cache.AddProcessesInUse(PROCESS_NAME);
+            Entities.DinnerMoney.Cache.AddProcessesInUse(PROCESS_NAME);
         }
 
         public StudentFinancial StudentFinancial
@@ -42,7 +42,7 @@ namespace SYMETRO.Processes.DinnerMoney
                 DatabaseCommandCreator.addCommandParameter(command, "@person_id", iidEntity.ID);
 
                 // Get the data.
-                DataSet dataSet = Cache.CurrentDatabase.RetrieveDataSet(command);
+                DataSet dataSet = Entities.Cache.CurrentDatabase.RetrieveDataSet(command);
                 financial = new StudentFinancial(dataSet);
                 ClearChangeFlags();
                 success = true;
@@ -73,14 +73,14 @@ namespace SYMETRO.Processes.DinnerMoney
                 DatabaseCommandCreator.addCommandParameter(command, "@payments_XML", financial.Payments.GetPaymentsSaveXMLContent());
                 DatabaseCommandCreator.addCommandParameter(command, "@additional_transactions_XML", financial.AdditionalTransactions.GetAdditionalTransactionsSaveXMLContent());
                 DatabaseCommandCreator.addCommandParameter(command, "@additional_transactions_lines_XML", financial.AdditionalTransactions.GetTransactionLinesSaveXMLContent());
-                DatabaseCommandCreator.addCommandParameter(command, "@user_id", Cache.CurrentUser.UserID);
+                DatabaseCommandCreator.addCommandParameter(command, "@user_id", Entities.Cache.CurrentUser.UserID);
 
                 try
                 {
                     using (DatabaseTransaction t = new DatabaseTransaction())
                     {
                         // Execute the process.
-                        DataSet dataSet = Cache.CurrentDatabase.RetrieveDataSet(command);
+                        DataSet dataSet = Entities.Cache.CurrentDatabase.RetrieveDataSet(command);
                         t.Commit();
 
                         financial = new StudentFinancial(dataSet);
@@ -111,7 +111,7 @@ namespace SYMETRO.Processes.DinnerMoney
 
         public void UnRegisterProcessFromCache()
         {
-            Cache.RemoveProcessesInUse(PROCESS_NAME);
+            Entities.DinnerMoney.Cache.RemoveProcessesInUse(PROCESS_NAME);
         }
     }
 }

@@ -41,7 +41,7 @@ namespace SYMETRO.Processes.DinnerMoney
 			LookupCache.Populate();
 
 			// Paired with UnRegisterProcessFromCache, which removes the entry again.
-			Cache.AddProcessesInUse(PROCESS_NAME);
+			Entities.DinnerMoney.Cache.AddProcessesInUse(PROCESS_NAME);
 		}
 
 
@@ -50,7 +50,7 @@ namespace SYMETRO.Processes.DinnerMoney
         /// </summary>
         public bool CanUpdate
         {
-            get { return Cache.InformationDomains.UpdatePermitted(InformationDomainEnum.DinnerMoneyModifyBalances); }
+            get { return Entities.Cache.InformationDomains.UpdatePermitted(InformationDomainEnum.DinnerMoneyModifyBalances); }
         }
 
 
@@ -111,7 +111,7 @@ namespace SYMETRO.Processes.DinnerMoney
                 addSharedCommandParameters(command, args);
 
                 // retrieve the data
-                DataTable dataTable = Cache.CurrentDatabase.RetrieveDataTable(command);
+                DataTable dataTable = Entities.Cache.CurrentDatabase.RetrieveDataTable(command);
                 studentBalances = new StudentBalances(dataTable);
                 // Freshly loaded balances count as unchanged.
                 studentBalances.ClearChangeFlag();
@@ -142,14 +142,14 @@ namespace SYMETRO.Processes.DinnerMoney
 
                     addSharedCommandParameters(command, currentRequestArgs);
                     addCommandParameter(command, "@balances_xml", studentBalanceSaveXML);
-                    addCommandParameter(command, "@user_id", Cache.CurrentUser.UserID);
+                    addCommandParameter(command, "@user_id", Entities.Cache.CurrentUser.UserID);
 
                     try
                     {
                         using (DatabaseTransaction transaction = new DatabaseTransaction())
                         {
                             // process the data
-                            DataTable dataTable = Cache.CurrentDatabase.RetrieveDataTable(command);
+                            DataTable dataTable = Entities.Cache.CurrentDatabase.RetrieveDataTable(command);
 
                             // confirm database write
                             transaction.Commit();
@@ -188,10 +188,10 @@ namespace SYMETRO.Processes.DinnerMoney
 			String forename = args.Forename;
 			bool useDoubleMetaphone = args.UseDoubleMetaphone;
 			StudentStatus status = args.Status;
-			Tier tier = args.Tier;
-			YearGroup yearGroup = args.YearGroup;
-			RegistrationGroup registrationGroup = args.RegistrationGroup;
-			House house = args.House;
+			Entities.DinnerMoney.Tier tier = args.Tier;
+			Entities.DinnerMoney.YearGroup yearGroup = args.YearGroup;
+			Entities.DinnerMoney.RegistrationGroup registrationGroup = args.RegistrationGroup;
+			Entities.DinnerMoney.House house = args.House;
 
 			// fillArguments may replace the criteria values through ref before they are sent.
 			fillArguments(ref surname, ref forename, ref status, ref tier, ref yearGroup, ref registrationGroup, ref house);
@@ -235,7 +235,7 @@ namespace SYMETRO.Processes.DinnerMoney
 		/// </summary>
 		public void UnRegisterProcessFromCache()
 		{
-			Cache.RemoveProcessesInUse(PROCESS_NAME);
+			Entities.DinnerMoney.Cache.RemoveProcessesInUse(PROCESS_NAME);
 		}
 
 		#endregion

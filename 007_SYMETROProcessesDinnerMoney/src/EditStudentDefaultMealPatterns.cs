@@ -20,12 +20,12 @@ namespace SYMETRO.Processes.DinnerMoney
 
         public EditStudentDefaultMealPatterns()
         {
-            LookupCache.Populate();         
+            Processes.LookupCache.Populate();         
         }
 
         public bool CanUpdate
         {
-            get { return Cache.InformationDomains.UpdatePermitted((int)InformationDomainEnum.StudentMealPattern); }
+            get { return Entities.Cache.InformationDomains.UpdatePermitted((int)InformationDomainEnum.StudentMealPattern); }
         }
 
         public StudentDefaultMealPatterns DefaultMealPatterns
@@ -56,7 +56,7 @@ namespace SYMETRO.Processes.DinnerMoney
                 addSharedCommandParameters(command);
 
                 // Get the data.
-                DataTable dataTable = Cache.CurrentDatabase.RetrieveDataTable(command);
+                DataTable dataTable = Entities.Cache.CurrentDatabase.RetrieveDataTable(command);
                 defaultMealPatterns = new StudentDefaultMealPatterns(dataTable);
                 ClearChangeFlags();
                 success = true;
@@ -78,7 +78,7 @@ namespace SYMETRO.Processes.DinnerMoney
                 IDbCommand command = createDatabaseCommandFromAttribute();
                 command.CommandType = CommandType.StoredProcedure;
                 addSharedCommandParameters(command);
-                DatabaseCommandCreator.addCommandParameter(command, "@user_id", Cache.CurrentUser.UserID);
+                DatabaseCommandCreator.addCommandParameter(command, "@user_id", Entities.Cache.CurrentUser.UserID);
                 // Status null or code "C" sends both last and current patterns; any other status
                 // sends only the applicant patterns, as the default pattern.
                 if (selectStudentsArgs.Status == null ||selectStudentsArgs.Status.Code == "C")
@@ -94,7 +94,7 @@ namespace SYMETRO.Processes.DinnerMoney
                 using (DatabaseTransaction t = new DatabaseTransaction())
                 {
                     // Execute the process.
-                    DataTable dataTable = Cache.CurrentDatabase.RetrieveDataTable(command);
+                    DataTable dataTable = Entities.Cache.CurrentDatabase.RetrieveDataTable(command);
                     t.Commit();
 
                     // The patterns are rebuilt from the saved rows, so the view shows what the
@@ -130,10 +130,10 @@ namespace SYMETRO.Processes.DinnerMoney
             string forename = selectStudentsArgs.Forename;
             bool useDoubleMetaphone = selectStudentsArgs.UseDoubleMetaphone;
             StudentStatus status = selectStudentsArgs.Status;
-            Tier tier = selectStudentsArgs.Tier;
-            YearGroup yearGroup = selectStudentsArgs.YearGroup;
-            RegistrationGroup registrationGroup = selectStudentsArgs.RegistrationGroup;
-            House house = selectStudentsArgs.House;
+            Entities.DinnerMoney.Tier tier = selectStudentsArgs.Tier;
+            Entities.DinnerMoney.YearGroup yearGroup = selectStudentsArgs.YearGroup;
+            Entities.DinnerMoney.RegistrationGroup registrationGroup = selectStudentsArgs.RegistrationGroup;
+            Entities.DinnerMoney.House house = selectStudentsArgs.House;
             DateTime? effectiveDate = selectStudentsArgs.EffectiveDate;
 
             // fillArguments fills in the criteria that have no value, so the Code reads below rely

@@ -1,9 +1,7 @@
 using System;
 using System.Data;
-using SYMETRO.Data;
 using SYMETRO.Entities;
 using SYMETRO.Entities.DinnerMoney;
-using SYMETRO.Processes.AbstractProcesses;
 
 namespace SYMETRO.Processes.DinnerMoney
 {
@@ -216,10 +214,10 @@ namespace SYMETRO.Processes.DinnerMoney
             string forename = args.Forename;
             Boolean useDoubleMetaphone = args.UseDoubleMetaphone;
             StudentStatus status = args.Status;
-            Tier tier = args.Tier;
-            YearGroup yearGroup = args.YearGroup;
-            RegistrationGroup registrationGroup = args.RegistrationGroup;
-            House house = args.House;
+            Entities.DinnerMoney.Tier tier = args.Tier;
+            Entities.DinnerMoney.YearGroup yearGroup = args.YearGroup;
+            Entities.DinnerMoney.RegistrationGroup registrationGroup = args.RegistrationGroup;
+            Entities.DinnerMoney.House house = args.House;
 
             // Values are passed by ref and may be replaced, so the parameters below use what
             // fillArguments leaves.

@@ -46,7 +46,7 @@ namespace SYMETRO.Processes.DinnerMoney
 		{
             Cache.Populate();
             // This reads DinnerMoney.Cache.Setup, so it must follow Cache.Populate().
-            mealChargesMappingCode = DinnerMoney.Cache.Setup.MealChargesMapping.Code;
+            mealChargesMappingCode = Entities.DinnerMoney.Cache.Setup.MealChargesMapping.Code;
 		}
 		
 
@@ -59,8 +59,8 @@ namespace SYMETRO.Processes.DinnerMoney
 			{
 				// Editing is refused for everyone while menu charging applies, whatever their
 				// permission.
-				return Cache.InformationDomains.UpdatePermitted(InformationDomainEnum.DinnerMoney)
-                    && !DinnerMoney.Cache.MenuChargingApplies;
+				return Entities.Cache.InformationDomains.UpdatePermitted(InformationDomainEnum.DinnerMoney)
+                    && !Entities.DinnerMoney.Cache.MenuChargingApplies;
 			}
 		}
 
@@ -83,7 +83,7 @@ namespace SYMETRO.Processes.DinnerMoney
         {
             // An ordinal comparison; any difference, including a null on one side only, counts as
             // changed.
-            return String.Compare(mealChargesMappingCode, DinnerMoney.Cache.Setup.MealChargesMapping.Code) != 0;                
+            return String.Compare(mealChargesMappingCode, Entities.DinnerMoney.Cache.Setup.MealChargesMapping.Code) != 0;                
         }
 	
 		
@@ -104,7 +104,7 @@ namespace SYMETRO.Processes.DinnerMoney
 				IDbCommand command = createDatabaseCommandFromAttribute();
 				command.CommandType = CommandType.StoredProcedure;
 				DatabaseCommandCreator.addCommandParameter(command, "@student_meal_definition_id", iidEntity.ID);
-				DataSet data = Cache.CurrentDatabase.RetrieveDataSet(command);
+				DataSet data = Entities.Cache.CurrentDatabase.RetrieveDataSet(command);
                 // The definition is rebuilt from the returned DataSet, and any edits held on the
                 // old instance are dropped.
                 mealDefinition = new StudentMealDefinition(data);
@@ -158,7 +158,7 @@ namespace SYMETRO.Processes.DinnerMoney
                                               mealDefinition.BaseGroups.GetBaseGroupIDsSaveXMLContent());
                 DatabaseCommandCreator.addCommandParameter(command, "@student_meal_charges_XML",
                                               mealDefinition.MealCharges.GetMealChargesSaveXMLContent());
-                DatabaseCommandCreator.addCommandParameter(command, "@user_id", Cache.CurrentUser.UserID);
+                DatabaseCommandCreator.addCommandParameter(command, "@user_id", Entities.Cache.CurrentUser.UserID);
 
                 try
                 {
@@ -166,7 +166,7 @@ namespace SYMETRO.Processes.DinnerMoney
                     {
                         // If this throws, Commit is never reached and the transaction is disposed
                         // without committing.
-                        DataSet data = Cache.CurrentDatabase.RetrieveDataSet(command);
+                        DataSet data = Entities.Cache.CurrentDatabase.RetrieveDataSet(command);
                         transaction.Commit();
                         // Replaced only after Commit, so a failed save keeps the user's edits on
                         // the existing instance.
@@ -322,7 +322,7 @@ namespace SYMETRO.Processes.DinnerMoney
             // New and Deleted statuses are kept; only an unchanged charge is marked Changed.
             if (existingMealCharge.Status == StatusEnum.Unchanged)
             {
-                existingMealCharge.Status = StatusEnum.Changed;
+                existingMealCharge.Status = StatusEnum.Updated;
             }
 		}
 

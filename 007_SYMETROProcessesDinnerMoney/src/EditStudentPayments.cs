@@ -75,7 +75,7 @@ namespace SYMETRO.Processes.DinnerMoney
 		// only a single permission code for whole Modify process
 		public bool CanUpdate
 		{
-			get { return Cache.InformationDomains.UpdatePermitted( InformationDomainEnum.DinnerMoneyModifyPayments ); }
+			get { return Entities.Cache.InformationDomains.UpdatePermitted( InformationDomainEnum.DinnerMoneyModifyPayments ); }
 		}
 
 		#endregion
@@ -106,7 +106,7 @@ namespace SYMETRO.Processes.DinnerMoney
 
 			// Paired with UnRegisterProcessFromCache, which the caller must invoke to remove the
 			// entry again.
-			Cache.AddProcessesInUse(PROCESS_NAME);
+			Entities.DinnerMoney.Cache.AddProcessesInUse(PROCESS_NAME);
 		}
 
 
@@ -160,7 +160,7 @@ namespace SYMETRO.Processes.DinnerMoney
 				addSharedCommandParameters(command);
 
 				// retrieve the data
-				DataSet dataSet = Cache.CurrentDatabase.RetrieveDataSet(command);
+				DataSet dataSet = Entities.Cache.CurrentDatabase.RetrieveDataSet(command);
 
 				if (dataSet == null)
 				{
@@ -225,7 +225,7 @@ namespace SYMETRO.Processes.DinnerMoney
 			{
 
 				// handle re-saving  - modify existing payment
-				if (saveMode == SaveModeEnum.ConfirmPayments)
+				if (saveMode == SaveModeEnum.SaveAndConfirm)
 				{
 					// update unconfirmed re-saves - mark previous payment as resaved and allocate versions to the payment
 					payments.UpdateUnconfirmedResaves();
@@ -245,10 +245,10 @@ namespace SYMETRO.Processes.DinnerMoney
 				// mismatch comes back as DatabaseExceptionTransactionIncorrectTotal.
 				addCommandParameter(command, "@transaction_lines_XML", payments.GetTransactionLinesSaveXMLContent());
 				addCommandParameter(command, "@free_school_meal_declined_XML", fsmDeclinableCollection.GetFsmDeclinableCollectionSaveXMLContent());
-				addCommandParameter(command, "@user_id", Cache.CurrentUser.UserID);
+				addCommandParameter(command, "@user_id", Entities.Cache.CurrentUser.UserID);
 				// 1 tells the procedure to confirm the payments; any other save mode sends 0 and
 				// saves them unconfirmed.
-				addCommandParameter(command, "@confirm_payments", (saveMode == SaveModeEnum.ConfirmPayments) ? 1 : 0);
+				addCommandParameter(command, "@confirm_payments", (saveMode == SaveModeEnum.SaveAndConfirm) ? 1 : 0);
 				
 				// Only the three exception types below are caught; any other database error
 				// propagates to the caller.
@@ -257,7 +257,7 @@ namespace SYMETRO.Processes.DinnerMoney
 					using (DatabaseTransaction transaction = new DatabaseTransaction())
 					{
 						// retrieve the data
-						DataSet dataSet = Cache.CurrentDatabase.RetrieveDataSet(command);
+						DataSet dataSet = Entities.Cache.CurrentDatabase.RetrieveDataSet(command);
 
 						// confirm database write
 						transaction.Commit();
@@ -327,10 +327,10 @@ namespace SYMETRO.Processes.DinnerMoney
 			String forename = selectStudentsArgs.Forename;
 			bool useDoubleMetaphone = selectStudentsArgs.UseDoubleMetaphone;
 			StudentStatus status = selectStudentsArgs.Status;
-			Tier tier = selectStudentsArgs.Tier;
-			YearGroup yearGroup = selectStudentsArgs.YearGroup;
-			RegistrationGroup registrationGroup = selectStudentsArgs.RegistrationGroup;
-			House house = selectStudentsArgs.House;
+			Entities.DinnerMoney.Tier tier = selectStudentsArgs.Tier;
+			Entities.DinnerMoney.YearGroup yearGroup = selectStudentsArgs.YearGroup;
+			Entities.DinnerMoney.RegistrationGroup registrationGroup = selectStudentsArgs.RegistrationGroup;
+			Entities.DinnerMoney.House house = selectStudentsArgs.House;
 
 			// fillArguments may replace the criteria values through ref before they are sent.
 			fillArguments(ref surname, ref forename, ref status, ref tier, ref yearGroup, ref registrationGroup, ref house);
@@ -455,7 +455,7 @@ namespace SYMETRO.Processes.DinnerMoney
 		/// </summary>
 		public void UnRegisterProcessFromCache()
 		{
-			Cache.RemoveProcessesInUse(PROCESS_NAME);
+			Entities.DinnerMoney.Cache.RemoveProcessesInUse(PROCESS_NAME);
 		}
 
 		#endregion

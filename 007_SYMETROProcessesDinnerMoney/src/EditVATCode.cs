@@ -4,7 +4,6 @@ namespace SYMETRO.Processes.DinnerMoney
 	using System.Collections.Generic;
 	using System.Data;
 	using System.Runtime.CompilerServices;
-	using DatabaseCommandCreator;
 	using SYMETRO.Entities;
 	using SYMETRO.Entities.DinnerMoney;
 
@@ -33,7 +32,7 @@ namespace SYMETRO.Processes.DinnerMoney
 		{
 			// The shared cache is filled before use, because CanUpdate, the current user and the
 			// VAT code cache in Save all read from it.
-			SYMETRO.Processes.Cache.Populate();
+			Cache.Populate();
 		}
 
 		#endregion
@@ -279,11 +278,11 @@ namespace SYMETRO.Processes.DinnerMoney
             existingVATRate.Assign(newVATRate);
             vatCode.VATRates.Sort();
 
-            // An Unknown status after Assign is set to Unchanged so the rate is still sent with
+            // An unchanged status after Assign is set to Updated so the rate is still sent with
             // the save.
-            if (existingVATRate.Status == StatusEnum.Unknown)
+            if (existingVATRate.Status == StatusEnum.Unchanged)
             {
-                existingVATRate.Status = StatusEnum.Unchanged;
+                existingVATRate.Status = StatusEnum.Updated;
             }
         }
 

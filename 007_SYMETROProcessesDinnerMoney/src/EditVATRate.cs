@@ -40,7 +40,7 @@ namespace SYMETRO.Processes.DinnerMoney
 			{
 				// Checked against the reports-activity domain, not the main DinnerMoney domain
 				// that the other edit processes use.
-				return Cache.InformationDomains.UpdatePermitted(InformationDomainEnum.DinnerMoneyReportsActivity);
+				return Entities.Cache.InformationDomains.UpdatePermitted(InformationDomainEnum.DinnerMoneyReportsActivity);
 			}
 		}
 

@@ -298,7 +298,7 @@ namespace SYMETRO.Processes.DinnerMoney
                 // The cheap root name and namespace check rejects other XML files before the full
                 // schema validation runs.
                 if ((this.document.DocumentElement.Name != "DinnerMoneyBankingCodesRoot") || 
-                    (this.document.DocumentElement.NamespaceURI != "http://www.symetro.co.uk/DYNBC"))
+                    (this.document.DocumentElement.NamespaceURI != XMLSchema.NAMESPACE_DNY_BC))
                 {
                     throw new System.Xml.XmlException("File type failure.");
                 }

@@ -80,15 +80,15 @@ public sealed class ImportMealDefinitionsWizard : AbstractProcess
     private ReadOnlyCollection<AdhocMealType> existingAdhocMealTypes;
     private ReadOnlyCollection<OtherSalesType> existingOtherSalesTypes;
 
-    private List<StudentMealTypePair> rejectedMatchStudentMealTypePairs = [];
-    private List<EmployeeMealTypePair> rejectedMatchEmployeeMealTypePairs = [];
-    private List<AdhocMealTypePair> rejectedMatchAdhocMealTypePairs = [];
-    private List<OtherSalesTypePair> rejectedMatchOtherSalesTypePairs = [];
+    private List<StudentMealTypePair> rejectedMatchStudentMealTypePairs = new();
+    private List<EmployeeMealTypePair> rejectedMatchEmployeeMealTypePairs = new();
+    private List<AdhocMealTypePair> rejectedMatchAdhocMealTypePairs = new();
+    private List<OtherSalesTypePair> rejectedMatchOtherSalesTypePairs = new();
 
-    private List<StudentMealTypePair> confirmedMatchStudentMealTypePairs = [];
-    private List<EmployeeMealTypePair> confirmedMatchEmployeeMealTypePairs = [];
-    private List<AdhocMealTypePair> confirmedMatchAdhocMealTypePairs = [];
-    private List<OtherSalesTypePair> confirmedMatchOtherSalesTypePairs = [];
+    private List<StudentMealTypePair> confirmedMatchStudentMealTypePairs = new();
+    private List<EmployeeMealTypePair> confirmedMatchEmployeeMealTypePairs = new();
+    private List<AdhocMealTypePair> confirmedMatchAdhocMealTypePairs = new();
+    private List<OtherSalesTypePair> confirmedMatchOtherSalesTypePairs = new();
 
     private ReadOnlyCollection<StudentMealDefinition> rejectedStudentMealDefinitions;
     private ReadOnlyCollection<EmployeeMealDefinition> rejectedEmployeeMealDefinitions;
@@ -406,7 +406,7 @@ public sealed class ImportMealDefinitionsWizard : AbstractProcess
         try
         {
             if (document.DocumentElement.Name != "DinnerMoneyMealDefinitionsRoot"
-                || document.DocumentElement.NamespaceURI != "http://www.mealschema.example/DYNMD")
+                || document.DocumentElement.NamespaceURI != XMLSchema.NAMESPACE_DNY_MD)
             {
                 throw new XmlException("File type failure.");
             }
@@ -1030,7 +1030,7 @@ public sealed class ImportMealDefinitionsWizard : AbstractProcess
     /// </summary>
     private void addImportedMealCharges(AbstractUsableDateRanges importedMealCharges, AbstractUsableDateRanges existingMealCharges, DateTime changeDate, int mealDefinitionID)
     {
-        foreach (AbstractMealCharge importedMealCharge in (ReadOnlyCollection<AbstractUsableDateRange>)importedMealCharges.Value)
+        foreach (AbstractMealCharge importedMealCharge in (List<AbstractUsableDateRange>)importedMealCharges.Value)
         {
             //Existing charges are set in the collection relative to this clone of the imported 
             //charge to be added, the mealdefinition id then needs updating to the fetched one.
@@ -1067,7 +1067,7 @@ public sealed class ImportMealDefinitionsWizard : AbstractProcess
     private bool mealChargeAlreadyAdded(AbstractUsableDateRange newValue, AbstractUsableDateRanges existingMealCharges)
     {
         //Determine whether a charge with the same date range id already exists
-        foreach (AbstractUsableDateRange aCharge in (ReadOnlyCollection<AbstractUsableDateRange>)existingMealCharges.Value)
+        foreach (AbstractUsableDateRange aCharge in (List<AbstractUsableDateRange>)existingMealCharges.Value)
         {
             if (aCharge.DateRangeID == newValue.DateRangeID)
             {
@@ -1085,7 +1085,7 @@ public sealed class ImportMealDefinitionsWizard : AbstractProcess
     /// </summary>
     private void updateExistingMealCharges(AbstractUsableDateRanges mealCharges, DateTime changeDate)
     {
-        foreach (AbstractMealCharge charge in (ReadOnlyCollection<AbstractUsableDateRange>)mealCharges.Value)
+        foreach (AbstractMealCharge charge in (List<AbstractUsableDateRange>)mealCharges.Value)
         {
             // Imported charges are expected to carry a DateRangeID of zero or less, which is what
             // separates them from database rows here.
@@ -1093,7 +1093,7 @@ public sealed class ImportMealDefinitionsWizard : AbstractProcess
             {
                 if (changeDate <= charge.StartDate)
                 {
-                    charge.Status = StatusEnum.Delete;
+                    charge.Status = StatusEnum.Deleted;
                 }
                 else if (charge.ContainsDate(changeDate))
                 {
@@ -1101,7 +1101,7 @@ public sealed class ImportMealDefinitionsWizard : AbstractProcess
                     // range then stops one minute before the new one starts, so the two never
                     // overlap.
                     charge.EndDate = changeDate.AddMinutes(-1.0);
-                    charge.Status = StatusEnum.Update;
+                    charge.Status = StatusEnum.Updated;
                 }
             }
         }

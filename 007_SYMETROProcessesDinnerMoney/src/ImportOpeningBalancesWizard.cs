@@ -7,7 +7,6 @@ using System.Collections.ObjectModel;
 using System.IO;
 using SYMETRO.Entities;
 using SYMETRO.Entities.DinnerMoney;
-using DatabaseCommandCreator;
 using Microsoft.Win32;
 using System.Data.OleDb;
 using System.Runtime.CompilerServices;
@@ -203,10 +202,10 @@ from    (tblPupils left join qryPupilBalanceAllMeals on tblPupils.PUPILID = qryP
         /// </summary>
         public string DefaultFileName()
         {
-            // The registry value is tried first. If the key or value is absent the read returns an
-            // empty string, which never matches an existing file, so the search falls through to
-            // the Program Files location.
-            string fileName = registryValueRead(Registry.CurrentUser, D140_REGISTRY_KEY_PATH, D140_VALUE_NAME);
+            // The folder the registry names (AppDir) is tried first. If the key or value is absent
+            // the read returns an empty string, so the search falls through to the Program Files
+            // location unless the file is in the current folder.
+            string fileName = Path.Combine(registryValueRead(Registry.CurrentUser, D140_REGISTRY_KEY_PATH, D140_VALUE_NAME), DM140_DATABASE_FILE_NAME);
             if (fileExists(fileName))
             {
                 return fileName;

@@ -73,13 +73,13 @@ namespace SYMETRO.Processes.DinnerMoney
                 XmlElement mealCode = doc.CreateElement("MealCode");
 
                 XmlElement code = doc.CreateElement("code");
-                code.InnerText = mealType.GetGridText(FormatType.Code);
+                code.InnerText = mealType.GetGridText(FormatType.CodesOnly);
                 mealCode.AppendChild(code);
 
                 code = doc.CreateElement("description");
                 // Inactive meal types get a suffix, so "Packed lunch" becomes "Packed lunch
                 // [Inactive]".
-                code.InnerText = mealType.GetGridText(FormatType.DescriptionOnly) + (!mealType.MealType.Active ? " [Inactive]" : "");
+                code.InnerText = mealType.GetGridText(FormatType.DescriptionsOnly) + (!mealType.MealType.Active ? " [Inactive]" : "");
                 mealCode.AppendChild(code);
 
                 code = doc.CreateElement("count");

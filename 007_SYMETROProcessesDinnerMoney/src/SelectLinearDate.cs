@@ -3,7 +3,6 @@
 
 using SYMETRO.Entities;
 using SYMETRO.Entities.DinnerMoney;
-using DatabaseCommandCreator;
 
 #endregion
 

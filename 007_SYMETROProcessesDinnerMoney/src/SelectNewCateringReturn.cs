@@ -43,7 +43,7 @@ namespace SYMETRO.Processes.DinnerMoney
             try
             {
                 // Get the data.
-                DataTable dataTable = Cache.CurrentDatabase.RetrieveDataTable(command);
+                DataTable dataTable = Entities.Cache.CurrentDatabase.RetrieveDataTable(command);
                 availableCateringReturns = new CateringReturnSummarys(dataTable);
                 success = true;
             }

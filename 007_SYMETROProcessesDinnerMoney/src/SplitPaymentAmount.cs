@@ -5,7 +5,6 @@ using System.Runtime.CompilerServices;
 
 using SYMETRO.Entities;
 using SYMETRO.Entities.DinnerMoney;
-using DatabaseCommandCreator;
 
 #endregion
 

@@ -1,6 +1,5 @@
 using System.Data;
 using System.Runtime.CompilerServices;
-using DatabaseCommandCreator;
 using SYMETRO.Entities;
 using SYMETRO.Entities.DinnerMoney;
 
@@ -52,10 +51,10 @@ namespace SYMETRO.Processes.DinnerMoney {
 
                 // The procedure takes a char flag: 'F' means unlocked and 'T' means locked.
                 addCommandParameter(command, "@locked", unlock ? 'F' : 'T');
-                addCommandParameter(command, "@user_id", Cache.CurrentUser.UserID);
+                addCommandParameter(command, "@user_id", Entities.Cache.CurrentUser.UserID);
 
                 using (DatabaseTransaction transaction = new DatabaseTransaction()) {
-                    Cache.CurrentDatabase.ExecuteNoResult(command);
+                    Entities.Cache.CurrentDatabase.ExecuteNoResult(command);
                     transaction.Commit();
                 }
             }
@@ -74,7 +73,7 @@ namespace SYMETRO.Processes.DinnerMoney {
                 
                 command.CommandType = CommandType.StoredProcedure;
                 
-                DataSet results = Cache.CurrentDatabase.RetrieveDataSet(command);
+                DataSet results = Entities.Cache.CurrentDatabase.RetrieveDataSet(command);
                 
                 if (results.Tables.Count > 0 && results.Tables[0].Rows.Count > 0) {
                     SqlBinding.BindAttribute(results.Tables[0].Rows[0], "locked", lockMealProcessing);

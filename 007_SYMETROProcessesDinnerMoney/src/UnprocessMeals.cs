@@ -17,7 +17,7 @@ namespace SYMETRO.Processes.DinnerMoney
 
         public static bool CanExecute
         {
-            get { return Cache.InformationDomains.UpdatePermitted((int)InformationDomainEnum.UnprocessMeals); }
+            get { return Entities.Cache.InformationDomains.UpdatePermitted((int)InformationDomainEnum.UnprocessMeals); }
         }
 
         public ValidationErrors ValidationErrors = new ValidationErrors();
@@ -46,14 +46,14 @@ namespace SYMETRO.Processes.DinnerMoney
 
                 DatabaseCommandCreator.addCommandParameter(command, "@from_meal_date", fromMealDate);
                 DatabaseCommandCreator.addCommandParameter(command, "@to_meal_date", toMealDate);
-                DatabaseCommandCreator.addCommandParameter(command, "@user_id", Cache.CurrentUser.UserID);
+                DatabaseCommandCreator.addCommandParameter(command, "@user_id", Entities.Cache.CurrentUser.UserID);
 
                 try
                 {
                     using (DatabaseTransaction t = new DatabaseTransaction())
                     {
                         // Execute the process.
-                        Cache.CurrentDatabase.ExecuteNoResult(command);
+                        Entities.Cache.CurrentDatabase.ExecuteNoResult(command);
                         t.Commit();
                     }
                 }

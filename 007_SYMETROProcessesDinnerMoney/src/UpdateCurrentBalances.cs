@@ -1,7 +1,5 @@
 using System.Data;
-using DatabaseCommandCreator;
 using SYMETRO.Entities;
-using SYMETRO.Entities.DatabaseException;
 using SYMETRO.Entities.DinnerMoney;
 
 namespace SYMETRO.Processes.DinnerMoney {
@@ -55,11 +53,11 @@ namespace SYMETRO.Processes.DinnerMoney {
         public bool Execute() {
             IDbCommand command = createDatabaseCommandFromAttribute();
             command.CommandType = System.Data.CommandType.StoredProcedure;
-            addCommandParameter(command, "@user_id", Cache.CurrentUser.UserID);
+            addCommandParameter(command, "@user_id", Entities.Cache.CurrentUser.UserID);
     
             try {
                 using (DatabaseTransaction transaction = new DatabaseTransaction()) {
-                    DataSet results = Cache.CurrentDatabase.RetrieveDataSet(command);
+                    DataSet results = Entities.Cache.CurrentDatabase.RetrieveDataSet(command);
         
                     // Commit happens before the error rows are wrapped, so rows reported as errors
                     // do not roll back the rest of the recalculation.

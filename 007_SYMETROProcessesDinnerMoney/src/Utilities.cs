@@ -21,7 +21,7 @@ namespace SYMETRO.Processes.DinnerMoney {
         /// messages. Any name not listed falls back to Cache.UnknownText.
         /// </summary>
         public static String EntityNameFromTableName(String tableName) {
-            String retVal = Cache.UnknownText;
+            String retVal = Entities.Cache.UnknownText;
 
             switch (tableName) {
                 case "symetro.dyn_banking_code":
@@ -121,17 +121,17 @@ namespace SYMETRO.Processes.DinnerMoney {
         /// code, including null, gives Cache.UnknownText.
         /// </summary>
         public static String EntityNameFromMealChargesMapping(String mealChargesMapping) {
-            String retVal = Cache.UnknownText;
+            String retVal = Entities.Cache.UnknownText;
 
             switch (mealChargesMapping) {
                 case "T":
-                    retVal = Tier.ENTITY_NAME;
+                    retVal = Entities.DinnerMoney.Tier.ENTITY_NAME;
                     break;
                 case "YG":
-                    retVal = YearGroup.ENTITY_NAME;
+                    retVal = Entities.DinnerMoney.YearGroup.ENTITY_NAME;
                     break;
                 case "RG":
-                    retVal = RegistrationGroup.ENTITY_NAME;
+                    retVal = Entities.DinnerMoney.RegistrationGroup.ENTITY_NAME;
                     break;
             }
 
@@ -291,7 +291,7 @@ namespace SYMETRO.Processes.DinnerMoney {
             var xmlContent = new DatabaseXMLParameter();
 
             foreach (var auditType in auditTypes) {
-                if (Cache.AuditCategorys.Contains(auditType)) {
+                if (Entities.DinnerMoney.Cache.AuditCategorys.Contains(auditType)) {
                     xmlContent.AppendData(auditType.CodeAttribute);
                 }
             }
@@ -348,15 +348,15 @@ namespace SYMETRO.Processes.DinnerMoney {
                 validatingFailed = false;
                 var templateDirectoryName  = getDinnerMoneyDirectoryName();
 
-                if (!schemaSet.Contains("http://www.schoolsuite.example/DYNMD")) {
+                if (!schemaSet.Contains(XMLSchema.NAMESPACE_DNY_MD)) {
                     schemaSet.Add(null, Path.Combine(templateDirectoryName, SCHEMA_MEALDEFINITIONS));
                 }
 
-                if (!schemaSet.Contains("http://www.schoolsuite.example/DYNBC")) {
+                if (!schemaSet.Contains(XMLSchema.NAMESPACE_DNY_BC)) {
                     schemaSet.Add(null, Path.Combine(templateDirectoryName, SCHEMA_BANKINGCODES));
                 }
 
-                if (!schemaSet.Contains("http://www.schoolsuite.example/DYNRL")) {
+                if (!schemaSet.Contains(XMLSchema.NAMESPACE_DNY_RL)) {
                     schemaSet.Add(null, Path.Combine(templateDirectoryName, SCHEMA_REPORTLAYOUTS));
                 }
 

@@ -8,7 +8,6 @@ using System.Runtime.CompilerServices;
 using SYMETRO.Entities;
 using SYMETRO.Entities.DinnerMoney;
 
-using DatabaseCommandCreator;
 
 #endregion
 
@@ -38,7 +37,7 @@ namespace SYMETRO.Processes.DinnerMoney
         /// <returns>A value indicating whether the edit was sucessful or not</returns>
         [MethodImpl(MethodImplOptions.NoInlining)]
         [DatabaseCommandAttribute("symetro.dyn_pix_ViewCateringReturnReport_Load")]
-        public bool Load(CateringReturn cateringReturn, BaseGroupType baseGroupType, ReadOnlyCollection<AbstractGroupLookup> baseGroups)
+        public bool Load(CateringReturn cateringReturn, Entities.DinnerMoney.BaseGroupType baseGroupType, ReadOnlyCollection<AbstractGroupLookup> baseGroups)
         {
             // A null catering return or a null group list is rejected. A null group type is
             // treated as all groups.
@@ -49,7 +48,7 @@ namespace SYMETRO.Processes.DinnerMoney
             
             if (baseGroupType == null)
             {
-                baseGroupType = Cache.BaseGroupTypeAll;
+                baseGroupType = Entities.DinnerMoney.Cache.BaseGroupTypeAll;
             }
 
             if (baseGroups == null)
@@ -66,13 +65,13 @@ namespace SYMETRO.Processes.DinnerMoney
             addCommandParameter(command, "@catering_return_id", cateringReturn.CateringReturnIDAttribute);
             addCommandParameter(command, "@base_group_type", this.ReplaceWildcards(baseGroupType.Code));
             addCommandParameter(command, "@base_groups_XML", Utilities.SerializeBaseGroups(baseGroups));
-            addCommandParameter(command, "@user_id", Cache.CurrentUser.UserID);
+            addCommandParameter(command, "@user_id", Entities.Cache.CurrentUser.UserID);
 
             // The procedure must return the whole report as one XML string. The transaction is
             // committed once that value has been read.
             using (var transaction = new DatabaseTransaction())
             {
-                var scalar = Cache.CurrentDatabase.RetrieveScalar(command);
+                var scalar = Entities.Cache.CurrentDatabase.RetrieveScalar(command);
                 transaction.Commit();
                 // LoadXml throws on a null or malformed string, so this method either returns true
                 // or throws.

@@ -41,7 +41,7 @@ namespace SYMETRO.Processes.DinnerMoney
       DateTime startDate,
       DateTime endDate,
       ReportSection section,
-      BaseGroupType baseGroupType,
+      Entities.DinnerMoney.BaseGroupType baseGroupType,
       ReadOnlyCollection<AbstractGroupLookup> baseGroups,
       PaymentType paymentType
     )

@@ -47,7 +47,7 @@ namespace SYMETRO.Processes.DinnerMoney
         /// <returns>Boolean value indicating whether it was successfully read</returns>
         [MethodImpl(MethodImplOptions.NoInlining)]
         [DatabaseCommandCreator.DatabaseCommand("symetro.dyn_pix_ViewCreditorLetter_Load")]
-        public bool Load(BaseGroupType baseGroupType, ReadOnlyCollection<AbstractGroupLookup> baseGroups,
+        public bool Load(Entities.DinnerMoney.BaseGroupType baseGroupType, ReadOnlyCollection<AbstractGroupLookup> baseGroups,
             ReadOnlyCollection<StudentEmployeeSummary> persons, double creditLevel)
         {
             // Validate arguments

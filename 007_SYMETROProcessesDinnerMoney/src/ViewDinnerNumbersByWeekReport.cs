@@ -38,7 +38,7 @@ namespace SYMETRO.Processes.DinnerMoney
     (
       DateTime startDate,
       DateTime endDate,
-      BaseGroupType baseGroupType,
+      Entities.DinnerMoney.BaseGroupType baseGroupType,
       ReadOnlyCollection<AbstractGroupLookup> baseGroups
     )
     {

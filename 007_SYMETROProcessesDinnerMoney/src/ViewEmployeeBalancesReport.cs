@@ -41,7 +41,7 @@ namespace SYMETRO.Processes.DinnerMoney
     (
       DateTime startDate,
       DateTime endDate,
-      BaseGroupType baseGroupType,
+      Entities.DinnerMoney.BaseGroupType baseGroupType,
       ReadOnlyCollection<StudentEmployeeSummary> persons,
       BalanceType balanceType,
       double debtLevel,

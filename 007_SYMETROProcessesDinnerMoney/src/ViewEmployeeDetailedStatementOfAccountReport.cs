@@ -8,7 +8,6 @@ using System.Runtime.CompilerServices;
 using SYMETRO.Entities;
 using SYMETRO.Entities.DinnerMoney;
 
-using DatabaseCommandCreator;
 
 #endregion
 
@@ -39,13 +38,13 @@ namespace SYMETRO.Processes.DinnerMoney
         /// <returns>A value indicating whether the edit was sucessful or not</returns>
         [MethodImpl(MethodImplOptions.NoInlining)]
         [DatabaseCommandAttribute("symetro.dyn_pix_ViewEmployeeDetailedStatementOfAccountReport_Load")]
-        public bool Load(DateTime startDate, DateTime endDate, BaseGroupType baseGroupType, ReadOnlyCollection<StudentEmployeeSummary> persons)
+        public bool Load(DateTime startDate, DateTime endDate, Entities.DinnerMoney.BaseGroupType baseGroupType, ReadOnlyCollection<StudentEmployeeSummary> persons)
         {
             // A null group type means all groups. A null persons collection is rejected before any
             // database work starts.
             if (baseGroupType == null)
             {
-                baseGroupType = Cache.BaseGroupTypeAll;
+                baseGroupType = Entities.DinnerMoney.Cache.BaseGroupTypeAll;
             }
 
             if (persons == null)
@@ -64,13 +63,13 @@ namespace SYMETRO.Processes.DinnerMoney
             // procedure.
             addCommandParameter(command, "@base_group_type", this.ReplaceWildcards(baseGroupType.Code));
             addCommandParameter(command, "@persons_XML", Utilities.SerializePersons(persons));         
-            addCommandParameter(command, "@user_id", Cache.CurrentUser.UserID);
+            addCommandParameter(command, "@user_id", Entities.Cache.CurrentUser.UserID);
 
             // The procedure must return the whole report as one XML string. The transaction is
             // committed once that value has been read.
             using (var transaction = new DatabaseTransaction())
             {
-                var scalar = Cache.CurrentDatabase.RetrieveScalar(command);
+                var scalar = Entities.Cache.CurrentDatabase.RetrieveScalar(command);
                 transaction.Commit();
                 // LoadXml throws on a null or malformed string, so this method either returns true
                 // or throws.

@@ -18,11 +18,11 @@ namespace SYMETRO.Processes.DinnerMoney
 
         [DatabaseCommandCreator.DatabaseCommand("symetro.dyn_pix_ViewKitchenStatisticsReport_Load")]
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public bool Load(DateTime startDate, DateTime endDate, BaseGroupType baseGroupType, ReadOnlyCollection<AbstractGroupLookup> baseGroups, bool specialMealReqs)
+        public bool Load(DateTime startDate, DateTime endDate, Entities.DinnerMoney.BaseGroupType baseGroupType, ReadOnlyCollection<AbstractGroupLookup> baseGroups, bool specialMealReqs)
         {
             // Null group type means all groups; a null group list is rejected because it is always
             // serialised.
-            if (baseGroupType == null) baseGroupType = Cache.BaseGroupTypeAll;
+            if (baseGroupType == null) baseGroupType = Entities.DinnerMoney.Cache.BaseGroupTypeAll;
             if (baseGroups == null) throw new System.ArgumentNullException("baseGroups");
 
             bool success = false;
@@ -35,10 +35,10 @@ namespace SYMETRO.Processes.DinnerMoney
             DatabaseCommandCreator.addCommandParameter(command, "@base_groups_XML", Utilities.SerializeBaseGroups(baseGroups));
             // The special meal requirements flag goes to the procedure unchanged, as a bool.
             DatabaseCommandCreator.addCommandParameter(command, "@special_meal_reqs", specialMealReqs);
-            DatabaseCommandCreator.addCommandParameter(command, "@user_id", Cache.CurrentUser.UserID);
+            DatabaseCommandCreator.addCommandParameter(command, "@user_id", Entities.Cache.CurrentUser.UserID);
             using (DatabaseTransaction t = new DatabaseTransaction())
             {
-                object result = Cache.CurrentDatabase.RetrieveScalar(command);
+                object result = Entities.Cache.CurrentDatabase.RetrieveScalar(command);
                 t.Commit();
                 // The report document is replaced only after the transaction commits.
                 reportDocument.LoadXml(result == null ? null : result.ToString());

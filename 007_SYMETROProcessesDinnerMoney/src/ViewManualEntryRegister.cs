@@ -45,7 +45,7 @@ namespace SYMETRO.Processes.DinnerMoney
         /// <returns>Boolean value indicating whether it was successfully read</returns>
         [MethodImpl(MethodImplOptions.NoInlining)]
         [DatabaseCommandCreator.DatabaseCommand("symetro.dyn_pix_ViewManualEntryRegister_Load")]
-        public bool Load(DateTime startDate, DateTime endDate, BaseGroupType baseGroupType,
+        public bool Load(DateTime startDate, DateTime endDate, Entities.DinnerMoney.BaseGroupType baseGroupType,
             ReadOnlyCollection<AbstractGroupLookup> baseGroups, ReadOnlyCollection<StudentEmployeeSummary> persons,
             bool existingMeals, bool defaultMealPattern, bool mealCodes, bool showCurrentBalances)
         {

@@ -42,7 +42,7 @@ namespace SYMETRO.Processes.DinnerMoney
     (
       DateTime startDate,
       DateTime endDate,
-      BaseGroupType baseGroupType,
+      Entities.DinnerMoney.BaseGroupType baseGroupType,
       ReadOnlyCollection<AbstractGroupLookup> baseGroups,
       ReadOnlyCollection<StudentEmployeeSummary> persons,
       BalanceType balanceType,

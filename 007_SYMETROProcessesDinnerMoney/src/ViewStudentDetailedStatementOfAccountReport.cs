@@ -19,11 +19,11 @@ namespace SYMETRO.Processes.DinnerMoney
 
         [DatabaseCommandCreator.DatabaseCommand("symetro.dyn_pix_ViewStudentDetailedStatementOfAccountReport_Load")]
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public bool Load(DateTime startDate, DateTime endDate, BaseGroupType baseGroupType, ReadOnlyCollection<AbstractGroupLookup> baseGroups, ReadOnlyCollection<StudentEmployeeSummary> persons)
+        public bool Load(DateTime startDate, DateTime endDate, Entities.DinnerMoney.BaseGroupType baseGroupType, ReadOnlyCollection<AbstractGroupLookup> baseGroups, ReadOnlyCollection<StudentEmployeeSummary> persons)
         {
             // A missing group type widens the report to every group rather than failing; the group
             // and person lists have no such default and must be supplied, even if empty.
-            if (baseGroupType == null) baseGroupType = Cache.BaseGroupTypeAll;
+            if (baseGroupType == null) baseGroupType = Entities.DinnerMoney.Cache.BaseGroupTypeAll;
             if (baseGroups == null) throw new System.ArgumentNullException("baseGroups");
             if (persons == null) throw new System.ArgumentNullException("persons");
 
@@ -36,12 +36,12 @@ namespace SYMETRO.Processes.DinnerMoney
             DatabaseCommandCreator.addCommandParameter(command, "@base_group_type", ReplaceWildcards(baseGroupType.Code));
             DatabaseCommandCreator.addCommandParameter(command, "@base_groups_XML", Utilities.SerializeBaseGroups(baseGroups));
             DatabaseCommandCreator.addCommandParameter(command, "@persons_XML", Utilities.SerializePersons(persons));
-            DatabaseCommandCreator.addCommandParameter(command, "@user_id", Cache.CurrentUser.UserID);
+            DatabaseCommandCreator.addCommandParameter(command, "@user_id", Entities.Cache.CurrentUser.UserID);
             // The scalar is read inside a transaction and committed before the document is parsed,
             // so a parse failure does not roll back the read.
             using (DatabaseTransaction t = new DatabaseTransaction())
             {
-                object result = Cache.CurrentDatabase.RetrieveScalar(command);
+                object result = Entities.Cache.CurrentDatabase.RetrieveScalar(command);
                 t.Commit();
                 // A null result is passed on to LoadXml as null rather than replaced with an empty
                 // report.

@@ -48,7 +48,7 @@ namespace SYMETRO.Processes.DinnerMoney
         /// <returns>Boolean value indicating whether it was successfully read</returns>
         [MethodImpl(MethodImplOptions.NoInlining)]
         [DatabaseCommandCreator.DatabaseCommand("symetro.dyn_pix_ViewSummaryStatementLetter_Load")]
-        public bool Load(DateTime startDate, DateTime endDate, BaseGroupType baseGroupType,
+        public bool Load(DateTime startDate, DateTime endDate, Entities.DinnerMoney.BaseGroupType baseGroupType,
             ReadOnlyCollection<AbstractGroupLookup> baseGroups, ReadOnlyCollection<StudentEmployeeSummary> persons)
         {
             // Validate arguments

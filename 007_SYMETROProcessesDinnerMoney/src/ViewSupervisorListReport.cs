@@ -37,7 +37,7 @@ namespace SYMETRO.Processes.DinnerMoney
     public bool Load
     (
       DateTime effectiveDate,
-      BaseGroupType baseGroupType,
+      Entities.DinnerMoney.BaseGroupType baseGroupType,
       ReadOnlyCollection<AbstractGroupLookup> baseGroups,
       bool ownProvidedMeals
     )

@@ -44,7 +44,7 @@ namespace SYMETRO.Processes.DinnerMoney
       DateTime startDate,
       DateTime endDate,
       ReportSection section,
-      BaseGroupType baseGroupType,
+      Entities.DinnerMoney.BaseGroupType baseGroupType,
       ReadOnlyCollection<AbstractGroupLookup> baseGroups,
       ReadOnlyCollection<StudentEmployeeSummary> selectedPersons
     )

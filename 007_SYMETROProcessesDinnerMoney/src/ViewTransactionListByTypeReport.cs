@@ -19,14 +19,14 @@ namespace SYMETRO.Processes.DinnerMoney
 
         [DatabaseCommandCreator.DatabaseCommand("symetro.dyn_pix_ViewTransactionListByTypeReport_Load")]
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public bool Load(DateTime startDate, DateTime endDate, BaseGroupType baseGroupType,
+        public bool Load(DateTime startDate, DateTime endDate, Entities.DinnerMoney.BaseGroupType baseGroupType,
             ReadOnlyCollection<AbstractGroupLookup> baseGroups, TransactionType transactionType)
         {
-            if (baseGroupType == null) baseGroupType = Cache.BaseGroupTypeAll;
+            if (baseGroupType == null) baseGroupType = Entities.DinnerMoney.Cache.BaseGroupTypeAll;
             if (baseGroups == null) throw new System.ArgumentNullException("baseGroups");
             // A missing transaction type falls back to the cached "any" type, so the report covers
             // every type instead of failing.
-            if (transactionType == null) transactionType = Cache.TransactionTypeAny;
+            if (transactionType == null) transactionType = Entities.DinnerMoney.Cache.TransactionTypeAny;
 
             bool success = false;
 
@@ -39,12 +39,12 @@ namespace SYMETRO.Processes.DinnerMoney
             // The type code goes through ReplaceWildcards like the group type code, so wildcard
             // input matches the way the procedure expects.
             DatabaseCommandCreator.addCommandParameter(command, "@transaction_type", ReplaceWildcards(transactionType.Code));
-            DatabaseCommandCreator.addCommandParameter(command, "@user_id", Cache.CurrentUser.UserID);
+            DatabaseCommandCreator.addCommandParameter(command, "@user_id", Entities.Cache.CurrentUser.UserID);
             using (DatabaseTransaction t = new DatabaseTransaction())
             {
                 // Success is only set once the XML has loaded and its texts are replaced; any
                 // exception before that propagates instead of returning false.
-                object result = Cache.CurrentDatabase.RetrieveScalar(command);
+                object result = Entities.Cache.CurrentDatabase.RetrieveScalar(command);
                 t.Commit();
                 reportDocument.LoadXml(result == null ? null : result.ToString());
                 Utilities.ReplaceAllTexts(reportDocument);

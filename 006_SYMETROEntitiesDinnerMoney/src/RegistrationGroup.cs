@@ -1,0 +1,53 @@
+using System;
+using System.Data;
+
+namespace SYMETRO.Entities.DinnerMoney
+{
+    /// <summary>
+    /// A registration group as the dinner money screens list it: a base group of the school, found in the cache by
+    /// its ID.
+    /// </summary>
+    public class RegistrationGroup
+        : 
+        AbstractGroupLookup
+    {
+        /// <summary>
+        /// The name of this entity as seen by the user, after spelling and occupation replacements have been made
+        /// </summary>
+		public static readonly string ENTITY_NAME = Text.ReplaceTexts("Registration Group");
+
+        public RegistrationGroup()
+        {
+        }
+
+        public RegistrationGroup ( DataRow dataRow ) : base ( dataRow )
+        {
+        }
+
+        #region "Properties"
+
+		public IntegerAttribute RegistrationGroupIDAttribute
+		{
+			get { return lookupValueID ; }
+		}
+
+		public int RegistrationGroupID
+		{
+			get { return lookupValueID.Value ; }
+		}
+
+        public override int Index
+        {
+            get 
+            {
+                // Gives -1 when the group is not in the cached list, otherwise its position in
+                // that list.
+                IIDCodeDescriptionEntity group = Cache.RegistrationGroups.ItemByID(RegistrationGroupID);
+                return (group == null) ? -1 :
+                    Cache.RegistrationGroups.Index(group);
+            }
+        }
+        #endregion
+
+    }
+}

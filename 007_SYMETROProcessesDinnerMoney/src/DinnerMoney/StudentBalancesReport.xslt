@@ -1,0 +1,17 @@
+<?xml version="1.0" encoding="utf-8"?>
+<!-- The default layout of the Student Balances report. -->
+<xsl:stylesheet version="1.0" xmlns:xsl="http://www.w3.org/1999/XSL/Transform">
+  <xsl:import href="Report.xslt" />
+  <xsl:template match="/">
+    <html>
+      <head>
+        <title>Student Balances</title>
+        <style type="text/css"></style>
+      </head>
+      <body>
+        <h1>Student Balances</h1>
+        <xsl:apply-templates select="*/*" />
+      </body>
+    </html>
+  </xsl:template>
+</xsl:stylesheet>
