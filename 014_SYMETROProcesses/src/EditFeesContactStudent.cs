@@ -18,7 +18,7 @@ namespace SYMETRO.Processes
 		public EditFeesContactStudent( SYMETRO.Entities.StudentRelationshipExt studentRelationshipExt, SYMETRO.Entities.Contact contact ) : base(studentRelationshipExt, contact)
 		{
 			// Fills the shared fees cache before any fees record is loaded by this step.
-			SYMETRO.Entities.FeesCache.Populate();
+			FeesCache.Populate();
 			this.contact = contact;
 		}
 
@@ -88,7 +88,7 @@ namespace SYMETRO.Processes
 			// can read ID without a null check.
 			if(payerStudentDataSet.Tables[0].Rows.Count > 0)
 			{
-				return (new FeesBillPayerStudent(payerStudentDataSet.Tables[0].Rows[0], FeesBillPayerStudentEnum.Detailed));
+				return (new FeesBillPayerStudent(payerStudentDataSet.Tables[0].Rows[0], FeesBillPayerStudentEnum.BillPayer));
 			}
 
 			return (new FeesBillPayerStudent());

@@ -33,7 +33,7 @@ namespace SYMETRO.Processes
 		public FeesAddDirectDebitNotesToBillDetail()
 		{
 			// Fills the shared fees cache before the notes entity is created.
-			SYMETRO.Entities.FeesCache.Populate();
+			FeesCache.Populate();
 
 			addDDNotes = new FeesAddDirectDebitNotesToBill();
 		}

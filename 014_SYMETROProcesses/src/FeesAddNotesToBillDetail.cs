@@ -76,7 +76,7 @@ namespace SYMETRO.Processes
 
 		public FeesAddNotesToBillDetail()
 		{
-			SYMETRO.Entities.FeesCache.Populate();
+			FeesCache.Populate();
 
 			addNotes = new FeesAddNotesToBill();
 
@@ -188,7 +188,7 @@ namespace SYMETRO.Processes
 			any.ID = -1;
 			paymentTypes.Add(any);
 
-			foreach(FeesPaymentType s in FeesCache.PaymentTypes.Value)
+			foreach(FeesPaymentType s in SYMETRO.Entities.FeesCache.PaymentTypes.Value)
 			{
 				paymentTypes.Add(s);
 			}

@@ -4,7 +4,6 @@ using System.Data.SqlClient;
 using System.Collections;
 using System.IO;
 using SYMETRO.Entities;
-using SYMETRO.Data;
 using System.Runtime.CompilerServices;
 
 namespace SYMETRO.Processes
@@ -28,8 +27,8 @@ namespace SYMETRO.Processes
 		private BoolAttribute telephoneNo = new BoolAttribute(InformationDomainEnum.Options);
 		private BoolAttribute address = new BoolAttribute(InformationDomainEnum.Options);
 		private BoolAttribute groupBy = new BoolAttribute(InformationDomainEnum.Options);
-		private EntityAttribute sortOrder = new EntityAttribute(InformationDomainEnum.Options, new AbstractCollectionReference(FeesCache.GetSortOrderAgedDebtors));
-		private EntityAttribute thenBy = new EntityAttribute(InformationDomainEnum.Options, new AbstractCollectionReference(FeesCache.GetSortOrderAgedDebtors));
+		private EntityAttribute sortOrder = new EntityAttribute(InformationDomainEnum.Options, new AbstractCollectionReference(SYMETRO.Entities.FeesCache.GetSortOrderAgedDebtors));
+		private EntityAttribute thenBy = new EntityAttribute(InformationDomainEnum.Options, new AbstractCollectionReference(SYMETRO.Entities.FeesCache.GetSortOrderAgedDebtors));
 		private BoolAttribute sortOrderDirection = new BoolAttribute(InformationDomainEnum.Options);
 		private BoolAttribute thenByDirection = new BoolAttribute(InformationDomainEnum.Options);
 		private DateAttribute reportAsOfDate = new DateAttribute(Cache.DBMinDate, Cache.DBMaxDate, InformationDomainEnum.Options);
@@ -395,9 +394,9 @@ namespace SYMETRO.Processes
 					FeesBillingTerm _tempBillingTerm;
 					FeesBillingTerm _tempBillingTermNext = null;
 					FeesBillingTerm _tempBillingTermLater = null;
-					for (int i = 0; i < FeesCache.ParametersBillingTerms.Count; i++)
+					for (int i = 0; i < SYMETRO.Entities.FeesCache.ParametersBillingTerms.Count; i++)
 					{
-						_tempBillingTerm = (FeesBillingTerm)FeesCache.ParametersBillingTerms.Item(i);
+						_tempBillingTerm = (FeesBillingTerm)SYMETRO.Entities.FeesCache.ParametersBillingTerms.Item(i);
 						// Takes the first billing term, in cache order, whose end date is on or
 						// before the report date and has a value. Periods 2 and 3 then come from
 						// the next two terms in that order. The code does not sort the terms, so
@@ -410,17 +409,17 @@ namespace SYMETRO.Processes
 							// The check on i > -1 always holds inside the loop. The real limit is
 							// that a next term exists; if none does, period 2 is set null and
 							// period 3 keeps whatever value it had.
-							if (i > -1 && i < FeesCache.ParametersBillingTerms.Count - 1)
+							if (i > -1 && i < SYMETRO.Entities.FeesCache.ParametersBillingTerms.Count - 1)
 							{
-								_tempBillingTermNext = (FeesBillingTerm)FeesCache.ParametersBillingTerms.Item(i + 1);
+								_tempBillingTermNext = (FeesBillingTerm)SYMETRO.Entities.FeesCache.ParametersBillingTerms.Item(i + 1);
 								FromDate2Attribute.Value = _tempBillingTermNext.DateTermEnd;
 								FromDate2Attribute.IsNull = _tempBillingTermNext.DateTermEndAttribute.IsNull;
 								// Period 3 is filled only when i is at least 1, so a match on the
 								// first term always leaves period 3 null, even when two more terms
 								// follow it.
-								if (i >= 1 && i < FeesCache.ParametersBillingTerms.Count - 2)
+								if (i >= 1 && i < SYMETRO.Entities.FeesCache.ParametersBillingTerms.Count - 2)
 								{
-									_tempBillingTermLater = (FeesBillingTerm)FeesCache.ParametersBillingTerms.Item(i + 2);
+									_tempBillingTermLater = (FeesBillingTerm)SYMETRO.Entities.FeesCache.ParametersBillingTerms.Item(i + 2);
 									FromDate3Attribute.Value = _tempBillingTermLater.DateTermEnd;
 									FromDate3Attribute.IsNull = _tempBillingTermLater.DateTermEndAttribute.IsNull;
 								}

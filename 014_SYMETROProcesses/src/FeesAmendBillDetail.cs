@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using SYMETRO.Entities;
 using System.Data;
 using System.Runtime.CompilerServices;
-using Common;
 
 namespace SYMETRO.Processes
 {

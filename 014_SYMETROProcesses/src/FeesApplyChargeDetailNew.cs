@@ -2,10 +2,7 @@ using System;
 using System.IO;
 using System.Data;
 using System.Collections;
-using Britevik.Symetro.BaseInterfaces;
 using SYMETRO.Entities;
-using SYMETRO.Data;
-using DatabaseCommandCreator;
 using System.Xml;
 using System.Reflection;
 using System.Xml.Schema;
@@ -96,10 +93,10 @@ namespace SYMETRO.Processes
                 #endregion
         #region Fields
 
-                private EntityAttribute currentEnterBy = new   EntityAttribute( InformationDomainEnum.None,  new AbstractCollectionReference (FeesCache.GetBatchEnterBysNew));
+                private EntityAttribute currentEnterBy = new   EntityAttribute( InformationDomainEnum.None,  new AbstractCollectionReference (SYMETRO.Entities.FeesCache.GetBatchEnterBysNew));
                 private FeesApplyChargeBillLines currentBillLines	= new FeesApplyChargeBillLines(InformationDomainEnum.None);
                 private FeesApplyChargeEntryHeader currentEntryHeader =  new FeesApplyChargeEntryHeader();
-                private EntityAttribute chargeCodeLookup = new EntityAttribute(InformationDomainEnum.None, new AbstractCollectionReference(FeesCache.GetChargeCodes),true);
+                private EntityAttribute chargeCodeLookup = new EntityAttribute(InformationDomainEnum.None, new AbstractCollectionReference(SYMETRO.Entities.FeesCache.GetChargeCodes),true);
                 FeesStudentSummarys studentSummarys = new FeesStudentSummarys();
                 /// <summary>
                 /// Static, so the payers loaded for one pupil are shared by every instance until
@@ -120,10 +117,10 @@ namespace SYMETRO.Processes
                 private StringAttribute surname = new StringAttribute (0, 60, InformationDomainEnum.None);
                 private StringAttribute forename = new StringAttribute (0, 60, InformationDomainEnum.None);
                 private EntityAttribute boarderStatuss = new EntityAttribute( InformationDomainEnum.None, new AbstractCollectionReference( getBoarderStatus ) );
-                private EntityAttribute pupilStatus = new EntityAttribute( InformationDomainEnum.None, new AbstractCollectionReference( FeesCache.GetStudentTypes ) );
+                private EntityAttribute pupilStatus = new EntityAttribute( InformationDomainEnum.None, new AbstractCollectionReference( SYMETRO.Entities.FeesCache.GetStudentTypes ) );
                 public DateAttribute EffectiveDateAttribute = new DateAttribute(Cache.DBMinDate, Cache.DBMaxDate, InformationDomainEnum.None);
                 public BoolAttribute AlwaysSplitAttribute = new BoolAttribute(InformationDomainEnum.None);
-                private EntityAttribute concessions = new EntityAttribute( InformationDomainEnum.None, new AbstractCollectionReference( FeesCache.GetAwards ) );
+                private EntityAttribute concessions = new EntityAttribute( InformationDomainEnum.None, new AbstractCollectionReference( SYMETRO.Entities.FeesCache.GetAwards ) );
                 private EntityAttribute transport = new EntityAttribute(InformationDomainEnum.None, new AbstractCollectionReference(GetTransportTypes));
     
                 private SYMETRO.Entities.FeesChargeImportLines chargeBatchentryLines;
@@ -280,9 +277,9 @@ namespace SYMETRO.Processes
                         string chargeprocessing = "";
                         
                         // A missing charge processing setting is sent as an empty string.
-                        if(!( FeesCache.ParameterCharging.ChargeProcessingAttribute.IsNull )
-                            && !( FeesCache.ParameterCharging.ChargeProcessing.CodeAttribute.IsNull)  ){
-                            chargeprocessing = FeesCache.ParameterCharging.ChargeProcessing.CodeAttribute.Value ;    
+                        if(!( SYMETRO.Entities.FeesCache.ParameterCharging.ChargeProcessingAttribute.IsNull )
+                            && !( SYMETRO.Entities.FeesCache.ParameterCharging.ChargeProcessing.CodeAttribute.IsNull)  ){
+                            chargeprocessing = SYMETRO.Entities.FeesCache.ParameterCharging.ChargeProcessing.CodeAttribute.Value ;    
                         }
                 
                         addCommandParameter(cmd, "@chargeprocessing", chargeprocessing );
@@ -337,7 +334,7 @@ namespace SYMETRO.Processes
                 {
                         setDelegates();
                         ApplyCharge = new FeesApplyCharge();
-                        ApplyCharge.BatchStatusAttribute.Value = FeesCache.BatchStatuss.ItemByCode("CREATED");
+                        ApplyCharge.BatchStatusAttribute.Value = SYMETRO.Entities.FeesCache.BatchStatuss.ItemByCode("CREATED");
                         currentEnterBy.Value = SYMETRO.Entities.FeesCache.BatchEnterBysNew.ItemByIndex(0);
                         setCurrentEntryHeader();
                         validationErrors.Clear();
@@ -384,7 +381,7 @@ namespace SYMETRO.Processes
                                                     // reused header is always reset to None.
                                                     if (!exisitngEntrybyintection)
                                                     {
-                                                            currentEntryHeader.Status = FeesChargeBatchEntryHeaderStatusEnum.None;
+                                                            currentEntryHeader.Status = FeesChargeBatchEntryHeaderStatusEnum.NotInitialized;
                                                     }
                                                     existingEntry = true;
                                                     break;
@@ -401,7 +398,7 @@ namespace SYMETRO.Processes
                         {
                                currentEntryHeader = new FeesApplyChargeEntryHeader (ApplyCharge.BatchId, CurrentEnterBy);
                                currentEntryHeader.ChargeBillEntryHeaderId = maxHeaderId;
-                               currentEntryHeader.Status =FeesChargeBatchEntryHeaderStatusEnum.None;
+                               currentEntryHeader.Status =FeesChargeBatchEntryHeaderStatusEnum.NotInitialized;
                                ApplyCharge.ChargeEntryHeaders.Add (currentEntryHeader);
                         }
 
@@ -441,7 +438,7 @@ namespace SYMETRO.Processes
                                 newChargeBatchEntry.Status = (int)ChargeStatus.UPDATE;
                         }
                         existingChargeBatchEntry.Assign(newChargeBatchEntry);
-                        currentEntryHeader.Status = FeesChargeBatchEntryHeaderStatusEnum.Updated;
+                        currentEntryHeader.Status = FeesChargeBatchEntryHeaderStatusEnum.Initialized;
                 } 
 
                 public void AddChargeBatchEntry(FeesApplyChargeBillLine newChargeBatchEntry)
@@ -690,10 +687,10 @@ namespace SYMETRO.Processes
 
                 private void fillStudentSearchLookups()
                 {
-                        YearGroups = GroupCache.GetYearGroups() as YearGroups;
-                        RegistrationGroups = GroupCache.GetRegistrationGroups() as RegistrationGroups;
-                        Houses = GroupCache.GetHouses() as Houses;
-                        Tiers = GroupCache.GetTiers() as Tiers;
+                        YearGroups = SYMETRO.Entities.GroupCache.GetYearGroups() as YearGroups;
+                        RegistrationGroups = SYMETRO.Entities.GroupCache.GetRegistrationGroups() as RegistrationGroups;
+                        Houses = SYMETRO.Entities.GroupCache.GetHouses() as Houses;
+                        Tiers = SYMETRO.Entities.GroupCache.GetTiers() as Tiers;
                         TierAny = new Tier();
                         // 2147483646 is Int32.MaxValue - 1. These IDs sit above real group IDs and
                         // stand for the Any and None choices, with the wildcard codes.
@@ -992,7 +989,7 @@ namespace SYMETRO.Processes
                                 users.Add (item);
                         }
 
-                        foreach (UserDefinedGroup lookup in FeesCache.UserDefinedGroups )
+                        foreach (UserDefinedGroup lookup in SYMETRO.Entities.FeesCache.UserDefinedGroups )
                         {
                                 if ( ! users.Exists(lookup) )
                                 {
@@ -1030,7 +1027,7 @@ namespace SYMETRO.Processes
                         item1.Active = true;
                         users.Add (item1);
 
-                        foreach (FeesTransportType lookup in LookupCache.GetTransportTypes())
+                        foreach (FeesTransportType lookup in SYMETRO.Entities.LookupCache.GetTransportTypes())
                         {
                                 users.Add (lookup);
                         }
@@ -1065,7 +1062,7 @@ namespace SYMETRO.Processes
                                 boarders.Add (item);
                         }
 
-                        foreach (Boarder boarder in GroupCache.Boarders )
+                        foreach (Boarder boarder in SYMETRO.Entities.GroupCache.Boarders )
                         {
                                 // Boarder statuses from the cache that are already in the list are
                                 // skipped.
@@ -1263,7 +1260,7 @@ namespace SYMETRO.Processes
                         // standard amount gives 200.00. A charge code type other than FEE, CREDIT,
                         // EXTRA or CEXTRA leaves the percentage at zero, so the amount is zero.
                         charge.Amount = percentage / 100.0 * subCode.StandardAmount;
-                        if (FeesCache.ParameterSetting.VatAppliedAttribute.Value)
+                        if (SYMETRO.Entities.FeesCache.ParameterSetting.VatAppliedAttribute.Value)
                         {
                                 // VAT is worked out from the payer's share and then rounded to two
                                 // places: at a 20% rate, 200.00 gives 40.00, and 33.33 gives
@@ -1318,7 +1315,7 @@ namespace SYMETRO.Processes
                         charge.ChargeDescription = subCode.Description;
                         charge.Amount = subCode.StandardAmount;
                         charge.Amount = charge.GetValueOfAmount();
-                        if (FeesCache.ParameterSetting.VatAppliedAttribute.Value)
+                        if (SYMETRO.Entities.FeesCache.ParameterSetting.VatAppliedAttribute.Value)
                         {
                                 charge.VatAmount = subCode.VatCode.VATRate / 100.0 * charge.Amount;
                                 charge.VatAmount = Math.Round(charge.VatAmount, 2);
@@ -1365,7 +1362,7 @@ namespace SYMETRO.Processes
                         }
 
                         charge.Amount = percentToPay  /  100.0 * subCode.StandardAmount;
-                        if (FeesCache.ParameterSetting.VatAppliedAttribute.Value)
+                        if (SYMETRO.Entities.FeesCache.ParameterSetting.VatAppliedAttribute.Value)
                         {
                                 charge.VatAmount = subCode.VatCode.VATRate / 100.0 * charge.Amount;
                                 charge.VatAmount = Math.Round(charge.VatAmount, 2);
@@ -1761,7 +1758,7 @@ namespace SYMETRO.Processes
                             cd.Interim = chargeToApplyParam.InterimOverride;
                             }                         
                         }else{
-                            foreach (ChargeCode med in FeesCache.ChargeCodes){
+                            foreach (ChargeCode med in SYMETRO.Entities.FeesCache.ChargeCodes){
                                        if (med.Code == chargeToApplyParam.Code){
                                             chargeToApply.Interim = med.Interim;
                                             break;
@@ -1866,7 +1863,7 @@ namespace SYMETRO.Processes
                                                 totalCharge = CurrentEntryHeader.StandardAmount;
                                                 summary.DebitAmount = totalCharge;
                                         }
-                                        if (FeesCache.ParameterSetting.VatAppliedAttribute.Value)
+                                        if (SYMETRO.Entities.FeesCache.ParameterSetting.VatAppliedAttribute.Value)
                                         {
                                                 // VAT here is taken from the header's full amount,
                                                 // not the payer's share: 500.00 at 20% gives 100.00.
@@ -1909,7 +1906,7 @@ namespace SYMETRO.Processes
                                                                         totalCharge = code.StandardAmount;
                                                                 }
 
-                                                                if (FeesCache.ParameterSetting.VatAppliedAttribute.Value)
+                                                                if (SYMETRO.Entities.FeesCache.ParameterSetting.VatAppliedAttribute.Value)
                                                                 {
                                                                         vatportion = code.StandardAmountAttribute.Value * code.VatCode.VATRateAttribute.Value / 100.0;
                                                                         vatportion = Math.Round(vatportion, 2);
@@ -2047,7 +2044,7 @@ namespace SYMETRO.Processes
                         }
 
                         chargeBatchentryLines.AssignChargeableStudents(ps);
-                        chargeBatchentryLines.AssignChargeCodes(FeesCache.ChargeCodes);
+                        chargeBatchentryLines.AssignChargeCodes(SYMETRO.Entities.FeesCache.ChargeCodes);
                         returnList = chargeBatchentryLines.Validate();
                         feesChargeImportLines = chargeBatchentryLines;
                         return returnList;

@@ -62,8 +62,8 @@ namespace SYMETRO.Processes
 
 		public DataSet DataSetBills = new DataSet();
 
-		private EntityAttribute sortOrder = new EntityAttribute(InformationDomainEnum.DataLoad, new AbstractCollectionReference(FeesCache.GetSortOrderBillAudit));
-		private EntityAttribute thenBy = new EntityAttribute(InformationDomainEnum.DataLoad, new AbstractCollectionReference(FeesCache.GetSortOrderBillAudit));
+		private EntityAttribute sortOrder = new EntityAttribute(InformationDomainEnum.DataLoad, new AbstractCollectionReference(SYMETRO.Entities.FeesCache.GetSortOrderBillAudit));
+		private EntityAttribute thenBy = new EntityAttribute(InformationDomainEnum.DataLoad, new AbstractCollectionReference(SYMETRO.Entities.FeesCache.GetSortOrderBillAudit));
 
 		private BoolAttribute sortOrderDirection = new BoolAttribute(InformationDomainEnum.DataLoad);
 		private BoolAttribute thenByDirection = new BoolAttribute(InformationDomainEnum.DataLoad);

@@ -1,7 +1,6 @@
 namespace SYMETRO.Processes
 {
     using System.Data;
-	using DatabaseCommandCreator;
 	using SYMETRO.Entities;
 
 	/// <summary>

@@ -2,7 +2,6 @@ namespace SYMETRO.Processes
 {
 	using System;
 	using System.Data;
-    using DatabaseCommandCreator;
     using SYMETRO.Entities;
 
 	

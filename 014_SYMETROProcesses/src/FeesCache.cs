@@ -2,7 +2,6 @@ namespace SYMETRO.Processes
 {
 	using System.Data;
 	using System.IO;
-    using DatabaseCommandCreator;
 	using SYMETRO.Entities;
 	using SYMETRO.Plugins;
 

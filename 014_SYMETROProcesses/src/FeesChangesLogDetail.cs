@@ -3,7 +3,6 @@ using System.Data;
 using System.IO;
 
 using SYMETRO.Entities;
-using DatabaseCommandCreator;
 
 namespace SYMETRO.Processes
 {

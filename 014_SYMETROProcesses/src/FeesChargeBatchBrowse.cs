@@ -1,9 +1,7 @@
 using System;
 using SYMETRO.Entities;
-using SYMETRO.Data;
 using System.Data;
 using System.Runtime.CompilerServices;
-using DatabaseCommandCreator;
 
 namespace SYMETRO.Processes
 {
@@ -277,7 +275,7 @@ namespace SYMETRO.Processes
             AbstractCollection col = new AbstractCollection();
             // Each known status is matched by its upper-cased code, so the code's case in the
             // cache does not matter. Statuses with other codes are left out.
-            foreach (FeesBatchStatus lookUp in FeesCache.BatchStatuss)
+            foreach (FeesBatchStatus lookUp in SYMETRO.Entities.FeesCache.BatchStatuss)
             {
                 if (lookUp.CodeAttribute.Value.ToUpper() == "CREATED")
                 {
@@ -326,7 +324,7 @@ namespace SYMETRO.Processes
         public static AbstractCollection GetBatchStatusForUpdateBill()
         {
             AbstractCollection col = new AbstractCollection();
-            foreach (FeesBatchStatus lookUp in FeesCache.BatchStatuss)
+            foreach (FeesBatchStatus lookUp in SYMETRO.Entities.FeesCache.BatchStatuss)
             {
                 //if batch status not equal to posted and closed, then it will add to the col.
                 if (lookUp.CodeAttribute.Value.ToUpper() == "CREATED")

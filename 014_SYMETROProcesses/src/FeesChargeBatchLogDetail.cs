@@ -1,9 +1,7 @@
 using System;
 using SYMETRO.Entities;
-using SYMETRO.Data;
 using System.Data;
 using System.Runtime.CompilerServices;
-using DatabaseCommandCreator;
 
 namespace SYMETRO.Processes
 {

@@ -1,9 +1,7 @@
 using System;
 using SYMETRO.Entities;
-using SYMETRO.Data;
 using System.Data;
 using System.Runtime.CompilerServices;
-using DatabaseCommandCreator;
 
 namespace SYMETRO.Processes
 {
@@ -19,7 +17,7 @@ namespace SYMETRO.Processes
         /// <summary>
         /// The sortbatch.
         /// </summary>
-        private EntityAttribute sortbatch = new EntityAttribute(InformationDomainEnum.I, new AbstractCollectionReference(FeesCache.GetChargeBatchSortWithinBatches));
+        private EntityAttribute sortbatch = new EntityAttribute(InformationDomainEnum.I, new AbstractCollectionReference(SYMETRO.Entities.FeesCache.GetChargeBatchSortWithinBatches));
 
         /// <summary>
         /// The include updated charges.

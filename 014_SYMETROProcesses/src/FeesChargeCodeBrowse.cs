@@ -162,7 +162,7 @@ namespace SYMETRO.Processes
 
                 // The report procedure runs only when the summary search found rows; a report
                 // browse with no matches leaves DSChargeCode empty.
-                if (browerType == FeesChargeCodeBrowserEnum.Report)
+                if (browerType == FeesChargeCodeBrowserEnum.ChargeCodeReport)
                 {
                     // The report query reuses the same filter attributes and on-hold and interim
                     // values, so the report rows follow the same criteria as the summary list.
@@ -263,7 +263,7 @@ namespace SYMETRO.Processes
 				results.Add(aoAny);
 			}
 
-			foreach (FeesChargeCodeType feesChargeCodeType in FeesCache.GetChargeCodeTypes() as FeesChargeCodeTypes)
+			foreach (FeesChargeCodeType feesChargeCodeType in SYMETRO.Entities.FeesCache.GetChargeCodeTypes() as FeesChargeCodeTypes)
 			{  
                 // Existence checks keep a cached type that matches an entry already in the list
                 // from being listed twice.
@@ -295,7 +295,7 @@ namespace SYMETRO.Processes
 				results.Add(aoAny);
 			}
 
-			foreach (FeesChargeCalculationMethod feesChargeCalcMethod in FeesCache.GetChargeCalculationMethods() as FeesChargeCalculationMethods)
+			foreach (FeesChargeCalculationMethod feesChargeCalcMethod in SYMETRO.Entities.FeesCache.GetChargeCalculationMethods() as FeesChargeCalculationMethods)
 			{  
 				if (!results.Exists(feesChargeCalcMethod))
 				{

@@ -160,7 +160,7 @@ namespace SYMETRO.Processes
             {
                 ChargeCode childCharge = new ChargeCode();
                 childCharge = chargeCode.Associations.GetItem(0).ChildChargeCode;
-                chargeCode.GlAccount.Assign((FeesGeneralLedger)FeesCache.GetGeneralLedgers().ItemByID(childCharge.GlAccount.ID));
+                chargeCode.GlAccount.Assign((FeesGeneralLedger)SYMETRO.Entities.FeesCache.GetGeneralLedgers().ItemByID(childCharge.GlAccount.ID));
             }
 
             IDbCommand command = createDatabaseCommandFromAttribute();

@@ -4,7 +4,6 @@ using System.IO;
 using System.Collections;
 
 using SYMETRO.Entities;
-using DatabaseCommandCreator;
 
 namespace SYMETRO.Processes
 {
@@ -136,9 +135,9 @@ namespace SYMETRO.Processes
 		public DataSet DataSetBills = new DataSet();
 
 		private EntityAttribute sortOrder = new EntityAttribute(InformationDomainEnum.Description, 
-			new AbstractCollectionReference(FeesCache.GetSortOrderBillAudit));
+			new AbstractCollectionReference(SYMETRO.Entities.FeesCache.GetSortOrderBillAudit));
 		private EntityAttribute thenBy = new EntityAttribute(InformationDomainEnum.Description, 
-			new AbstractCollectionReference(FeesCache.GetSortOrderBillAudit));
+			new AbstractCollectionReference(SYMETRO.Entities.FeesCache.GetSortOrderBillAudit));
 		private BoolAttribute sortOrderDirection = new BoolAttribute(InformationDomainEnum.Boolean);
 		private BoolAttribute thenByDirection = new BoolAttribute(InformationDomainEnum.Boolean);
 
@@ -577,7 +576,7 @@ namespace SYMETRO.Processes
 
         public void ClearChangeFlags()
         {
-            base.ClearChangeFlags();
+            AbstractAttribute.ClearChangeFlags(this);
         }
 
         #region IValidateable members

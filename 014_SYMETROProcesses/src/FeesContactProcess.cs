@@ -190,7 +190,7 @@ namespace SYMETRO.Processes
 				{
 					// Adds the contact role bit to any bits already set, without clearing them,
 					// and only when the process is editable.
-					this.contact.Role |= LookupCache.Roles[Role.ContactCode].RoleBit;
+					this.contact.Role |= SYMETRO.Entities.LookupCache.Roles[Role.ContactCode].RoleBit;
 				}
 			}
 
@@ -214,7 +214,7 @@ namespace SYMETRO.Processes
             FeesBillPayerStudents payerRelationshipStudents = new FeesBillPayerStudents();
             if (studEduDetTable.Rows.Count > 0)
             {
-                payerRelationshipStudents = new FeesBillPayerStudents(studEduDetTable, FeesBillPayerStudentEnum.Bill|FeesBillPayerStudentEnum.PercentageBreakdown, payerBankAccounts);
+                payerRelationshipStudents = new FeesBillPayerStudents(studEduDetTable, FeesBillPayerStudentEnum.BillPayer, payerBankAccounts);
             }
             // Replaces the contact's relationships with the merged list, so the relationships
             // carry fees data; the flags are cleared afterwards so the merge is not seen as an
@@ -434,7 +434,7 @@ namespace SYMETRO.Processes
             foreach (PersonAddress address in billingAddresses)
             {
                 if (address.AddressType != null &&
-                    address.State == AddressState.Inserted &&
+                    address.State == AddressState.New &&
                     address.AddressType.CodeAttribute.Value == "B" &&
                     !contact.ContResidencys.Contains(address))
                     contact.ContResidencys.Add(address);
@@ -462,9 +462,9 @@ namespace SYMETRO.Processes
                 {
                     // Only a payer that already exists is marked for change notification; one
                     // still in creation keeps that status.
-                    if (billPayerSummary.Status != FeesBillPayerStatusEnum.Creation)
+                    if (billPayerSummary.Status != (int)FeesEntityStatusEnum.New)
                     {
-                        billPayerSummary.Status = FeesBillPayerStatusEnum.ChangedNotification;
+                        billPayerSummary.Status = (int)FeesEntityStatusEnum.Updated;
                     }
                     DatabaseCommandCreator.addCommandParameter(command, PARAM_PAYER_REF, BillPayerSummary.PayerRef);
                     DatabaseCommandCreator.addCommandParameter(command, PARAM_PAYER_SUMMARY, BillPayerSummary.GetSaveXMLContent());
@@ -603,7 +603,7 @@ namespace SYMETRO.Processes
 		    // Direct-debit checks only run for a paying contact with a loaded payer-student.
 		    if ( FeesBillPayerStudent != null && paysFor() )
 			{
-                string feePaymentCategory = FeesBillPayerStudent.PaymentTypeAttribute.Value.PaymentTypeCategory.CodeAttribute.Value;
+                string feePaymentCategory = ((FeesPaymentType)FeesBillPayerStudent.PaymentTypeAttribute.Value).PaymentTypeCategory.CodeAttribute.Value;
                 if ( feePaymentCategory == "DD" || feePaymentCategory == "EQDD")
                 {
                     // The error appears only if the current student and at least one financial

@@ -4,7 +4,6 @@ using System.Xml;
 using System.Linq;
 
 using SYMETRO.Entities;
-using DatabaseCommandCreator;
 using System.Data;
 
 namespace SYMETRO.Processes
@@ -69,7 +68,7 @@ namespace SYMETRO.Processes
                 {
                     // Only newly added payers are marked Create. Entries already in the list keep
                     // their current status.
-                    fr.Status = FeesEntityStatusEnum.Create;
+                    fr.Status = FeesEntityStatusEnum.New;
                     CreditRefundEligiblePayers.Add(fr);
                 }
             }
@@ -237,7 +236,7 @@ namespace SYMETRO.Processes
             xmlElement.SetAttribute("amount", eligiblePayer.TotalCreditRefundAmount.ToString());
             xmlElement.SetAttribute("refund", "1");
             // The status is written as the numeric value of the enum, not its name.
-            xmlElement.SetAttribute("status", Convert.ToInt32(FeesEntityStatusEnum.Create).ToString());
+            xmlElement.SetAttribute("status", Convert.ToInt32(FeesEntityStatusEnum.New).ToString());
         }
 
         private void createXMLDocument(XmlDocument xmlDoc)

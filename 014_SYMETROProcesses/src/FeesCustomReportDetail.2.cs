@@ -4,23 +4,14 @@ using System.Text;
 using SYMETRO.Entities;
 using System.Collections;
 using SYMETRO.Processes;
-using SYMETRO.Processes.PersonProcesses;
-using SYMETRO.Processes.LookupProcesses;
-using SYMETRO.Entities.FeesEntities;
 using System.Data;
-using SYMETRO.Entities.PersonEntities;
 using System.Xml;
 using System.IO;
 using Microsoft.Win32;
 using SYMETRO;
-using PLATO.CompressionUtilities;
-using RDLReportingEntities;
 using System.Xml.Serialization;
-using ReportingEntities;
 using System.Collections.Specialized;
 using System.Management;
-using DocManagementProcesses;
-using SYMETRODocManagement;
 
 
 namespace SYMETRO.Processes
@@ -100,7 +91,7 @@ namespace SYMETRO.Processes
                 {
                     if (showPreview)
                     {
-                        OfficeApplication.Launch(xml_file_for_report_preview, OfficeDocumentTypeEnum.WORD);
+                        OfficeApplication.Launch(xml_file_for_report_preview, OfficeDocumentTypeEnum.Word);
                     }
                     else
                     {
@@ -549,7 +540,7 @@ namespace SYMETRO.Processes
                         finalTemplate.Insert(lastPos, INSERT_LINE_BREAK + rowIndentificationIdsForRmoveal[TAG_FOR_DETAILTAGS_IDENTIFICATION]);
                     }
                 }
-                else if (line >= FeesCache.ParameterBilling.BillLinesNumberAttribute.Value)  // Check if lines per bill has reached the intended lines
+                else if (line >= SYMETRO.Entities.FeesCache.ParameterBilling.BillLinesNumberAttribute.Value)  // Check if lines per bill has reached the intended lines
                 {
                     line = 1;
 

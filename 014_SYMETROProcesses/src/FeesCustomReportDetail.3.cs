@@ -9,32 +9,8 @@ namespace SYMETRO.Processes
 	using System.Collections.Generic;
 	
 	using SYMETRO.Entities;
-	using SYMETRO.Entities.FeesExpose;
-	using SYMETRO.Entities.BillingExpose;
-	using SYMETRO.Entities.FeesCache;
-	using SYMETRO.Entities.FeesValueObjects;
-	using BaseInterfaces;
-	using ErrorEvents;
-	using UserMessageEvents;
-	using ElsProcesses;
-	using ElsValueObjects;
-	using SymetroProcesses;
-	using Logging;
-	using UseCaseDefinition;
-	using FeesInformationEvents;
-	using ElsEntities;
-	using ReportingManagerEntities;
-	using SYMETROErrorPublications;
 
-	using ComponentFactory.Crypto;
 	using System.Management;
-	using CompressionUtilities;
-	using SYMETRO.Cache;
-	using SYMETRO.Entities.PersonExpose;
-	using SYMETRO.Processes.GroupExpose;
-	using SchoolSettingExpose;
-	using SYMETRO.Entities.ExternalExpose;
-	using SymetroProcesses.FeesCommunicationService;
 
 	public sealed partial class FeesCustomReportDetail:ProcessBase	,IValidateable
 	{

@@ -80,7 +80,7 @@ namespace SYMETRO.Processes
             XMLString.Remove(0, XMLString.Length);
 
             XMLString.Append("<EmailRecipients>");
-            XMLString.Append("<EmailDetails EmailServer='" + FeesCache.ParameterEmailSetting.FeesEmailServerAttribute.Value + "'");
+            XMLString.Append("<EmailDetails EmailServer='" + SYMETRO.Entities.FeesCache.ParameterEmailSetting.FeesEmailServerAttribute.Value + "'");
 
             // This is always true here, because an empty address list has already returned false.
             if (emails.Length > 0)
@@ -88,10 +88,10 @@ namespace SYMETRO.Processes
                 XMLString.Append(" EmailTo='" + emails + "'");
             }
 
-            string emailFrom = FeesCache.ParameterEmailSetting.FeesEmailFromAttribute.Value;
+            string emailFrom = SYMETRO.Entities.FeesCache.ParameterEmailSetting.FeesEmailFromAttribute.Value;
 
             //SYMETRO-2915 - The email server does not understand these characters.
-            string emailBody = SecurityElement.Escape(FeesCache.ParameterEmailSetting.FeesEmailBodySignatureAttribute.Value);
+            string emailBody = SecurityElement.Escape(SYMETRO.Entities.FeesCache.ParameterEmailSetting.FeesEmailBodySignatureAttribute.Value);
 
 
             // With no sender address configured the method returns false, but XMLString already
@@ -103,8 +103,8 @@ namespace SYMETRO.Processes
                 // apostrophes and angle brackets into entities. The other values are written into
                 // the single-quoted attributes as they are, so one of them containing an
                 // apostrophe would end its attribute early.
-                XMLString.Append(" EmailBody = '" + emailBody + "' EmailFrom = '" + emailFrom + "' EmailAttachmentPath = '" + PathOfDestFile + "' EmailSubject = '" + SecurityElement.Escape(FeesCache.ParameterEmailSetting.FeesEmailSubjectAttribute.Value) + "'" + " EmailServerUserName = '" + FeesCache.ParameterEmailSetting.FeesEmailServerUserNameAttribute.Value +
-                    "' EmailServerPwd = '" + FeesCache.ParameterEmailSetting.FeesEmailServerPasswordAttribute.Value + "' emailPortNumber = '" + FeesCache.ParameterEmailSetting.FeesEmailPortNumberAttribute.Value + "' emailUseEncryption = '" + FeesCache.ParameterEmailSetting.FeesEmailUseSTARTTLSAttribute.Value + "' /> </EmailRecipients>");
+                XMLString.Append(" EmailBody = '" + emailBody + "' EmailFrom = '" + emailFrom + "' EmailAttachmentPath = '" + PathOfDestFile + "' EmailSubject = '" + SecurityElement.Escape(SYMETRO.Entities.FeesCache.ParameterEmailSetting.FeesEmailSubjectAttribute.Value) + "'" + " EmailServerUserName = '" + SYMETRO.Entities.FeesCache.ParameterEmailSetting.FeesEmailServerUserNameAttribute.Value +
+                    "' EmailServerPwd = '" + SYMETRO.Entities.FeesCache.ParameterEmailSetting.FeesEmailServerPasswordAttribute.Value + "' emailPortNumber = '" + SYMETRO.Entities.FeesCache.ParameterEmailSetting.FeesEmailPortNumberAttribute.Value + "' emailUseEncryption = '" + SYMETRO.Entities.FeesCache.ParameterEmailSetting.FeesEmailUseSTARTTLSAttribute.Value + "' /> </EmailRecipients>");
             }
             else
             {

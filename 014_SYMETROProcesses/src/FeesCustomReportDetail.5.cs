@@ -5,14 +5,7 @@ using System.Data;
 using System.IO;
 using System.Text;
 using System.Text.RegularExpressions;
-using SYMETRO.Data;
 using SYMETRO.Entities;
-using SYMETRO.FeesProcesses;
-using UserMessages;
-using SYMETRO.LookupProcesses;
-using SYMETRO.SystemSecurity;
-using SYMETRO.SystemSecurity.Exceptions;
-using SYMETRO.Data.Utility;
 
 #endregion
 
@@ -785,7 +778,7 @@ namespace SYMETRO.Processes
 
                 // The constant PREVIEW and the trailing false and 1 are passed through unchanged.
                 // Their meaning lives in GetDefaultReport.
-                this.GetDefaultReport("Print Bills", dsTrans, false, ProcessBase.PREVIEW, 1);
+                this.GetDefaultReport("Print Bills", dsTrans, false, PREVIEW, 1);
             }
 
 

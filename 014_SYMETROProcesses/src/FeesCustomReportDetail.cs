@@ -6,7 +6,6 @@ using System.Text;
 using System.Collections.Specialized;
 
 using SYMETRO.Entities;
-using SYMETRO.EmailProcesses;
 
 namespace SYMETRO.Processes
 {
@@ -602,7 +601,7 @@ namespace SYMETRO.Processes
             // The types are copied into a new collection in cache order, so callers can change the
             // list without affecting the cache.
             AbstractCollection types = new AbstractCollection();
-            foreach (FeesCustomReportType Type in FeesCache.CustomReportTypes)
+            foreach (FeesCustomReportType Type in SYMETRO.Entities.FeesCache.CustomReportTypes)
             {
                 types.Add(Type);
             }
@@ -616,7 +615,7 @@ namespace SYMETRO.Processes
         public static AbstractCollection GetStationaryTypes()
         {
             AbstractCollection types = new AbstractCollection();
-            foreach (FeesParameterBillingStationarySetting Type in FeesCache.ParameterBillingStationarySettings)
+            foreach (FeesParameterBillingStationarySetting Type in SYMETRO.Entities.FeesCache.ParameterBillingStationarySettings)
             {
                 types.Add(Type);
             }

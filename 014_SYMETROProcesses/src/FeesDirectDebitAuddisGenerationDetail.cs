@@ -31,7 +31,7 @@ namespace SYMETRO.Processes
         
         private EntityAttribute auddisCode = new EntityAttribute(
             InformationDomainEnum.Unknown, 
-            new AbstractCollectionReference(FeesCache.GetDirectDebitAuddisCodes));
+            new AbstractCollectionReference(SYMETRO.Entities.FeesCache.GetDirectDebitAuddisCodes));
 
         #endregion
         #region Public properties

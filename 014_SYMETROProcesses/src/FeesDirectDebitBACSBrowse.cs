@@ -21,7 +21,7 @@ namespace SYMETRO.Processes
         
         private EntityAttribute paymentType = new EntityAttribute(
             InformationDomainEnum.Unknown, 
-            new AbstractCollectionReference(FeesCache.GetDirectDebitPaymentTypes));
+            new AbstractCollectionReference(SYMETRO.Entities.FeesCache.GetDirectDebitPaymentTypes));
 
         #endregion
 

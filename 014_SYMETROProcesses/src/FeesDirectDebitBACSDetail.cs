@@ -273,10 +273,10 @@ namespace SYMETRO.Processes
 		/// The calculation type and BACS file type must be one of the entries in the matching
 		/// FeesCache collections.
 		/// </summary>
-		private EntityAttribute calculationType   = new EntityAttribute(InformationDomainEnum.DomainIndependent, new AbstractCollectionReference(FeesCache.GetDirectDebitCalculationTypes));
+		private EntityAttribute calculationType   = new EntityAttribute(InformationDomainEnum.DomainIndependent, new AbstractCollectionReference(SYMETRO.Entities.FeesCache.GetDirectDebitCalculationTypes));
 		private DateAttribute processingDate      = new DateAttribute(Cache.DBMinDate, Cache.DBMaxDate, InformationDomainEnum.DomainIndependent);
 		private DateAttribute creationDate        = new DateAttribute(Cache.DBMinDate, Cache.DBMaxDate, InformationDomainEnum.DomainIndependent);
-		private EntityAttribute bacsFileType       = new EntityAttribute(InformationDomainEnum.DomainIndependent, new AbstractCollectionReference(FeesCache.GetDirectDebitBACSFileTypes));
+		private EntityAttribute bacsFileType       = new EntityAttribute(InformationDomainEnum.DomainIndependent, new AbstractCollectionReference(SYMETRO.Entities.FeesCache.GetDirectDebitBACSFileTypes));
 		/// <summary>
 		/// The reference number may be up to 32 characters and the batch description up to 30. Both
 		/// are also marked required in the constructor.
@@ -333,7 +333,7 @@ namespace SYMETRO.Processes
 					SqlBinding.BindAttribute(dataSetPayment.Tables[0].Rows[0], "processing_date", this.ProcessingDateAttribute);
 					// The reference number starts from the direct debit parameter default, not
 					// from the stored batch.
-					this.referenceNumber.Value = FeesCache.ParameterDirectDebit.BacsReferenceAttribute.Value;
+					this.referenceNumber.Value = SYMETRO.Entities.FeesCache.ParameterDirectDebit.BacsReferenceAttribute.Value;
 				}
 
 				// Clearing the flags means values just loaded do not count as user changes for
@@ -570,7 +570,7 @@ namespace SYMETRO.Processes
 						// The layout is chosen from the cached direct debit parameter, not from
 						// the BacsFileType property. The trailer count order below does use the
 						// property.
-						if (FeesCache.ParameterDirectDebit.BacsFileTypeAttribute.Value.Code.ToUpper() == "STANDARD")
+						if (SYMETRO.Entities.FeesCache.ParameterDirectDebit.BacsFileTypeAttribute.Value.Code.ToUpper() == "STANDARD")
 						{
 							// The VOL1, HDR1, HDR2 and UHL1 labels are fixed-width. Each part is
 							// padded to keep later fields at their column positions.
@@ -859,7 +859,7 @@ namespace SYMETRO.Processes
 			// left out.
 			if ( this.paymentType.ScheduleOfPaymentAttribute.Value ) 
 			{
-				foreach(FeesDirectDebitCalculationType type in FeesCache.DirectDebitCalculationTypes)
+				foreach(FeesDirectDebitCalculationType type in SYMETRO.Entities.FeesCache.DirectDebitCalculationTypes)
 				{
 					if (type.CodeAttribute.Value != "EXTRAS")
 					{
@@ -869,7 +869,7 @@ namespace SYMETRO.Processes
 			}
 			else
 			{
-				foreach(FeesDirectDebitCalculationType type in FeesCache.DirectDebitCalculationTypes)
+				foreach(FeesDirectDebitCalculationType type in SYMETRO.Entities.FeesCache.DirectDebitCalculationTypes)
 				{
 					types.Add(type);
 				}

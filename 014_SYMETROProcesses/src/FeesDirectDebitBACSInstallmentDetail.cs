@@ -5,9 +5,6 @@ using System.Linq;
 using System.Data.SqlClient;
 
 using SYMETRO.Entities;
-using StringUtilities;
-using DatabaseUtilities;
-using DatabaseCommandCreator;
 using System.Diagnostics;
 
 namespace SYMETRO.Processes
@@ -324,14 +321,14 @@ namespace SYMETRO.Processes
 
             // Only the "STANDARD" file type writes the labelled layout (VOL1, HDR, UHL, data,
             // contra, EOF, UTL). Any other code writes data records only.
-            if (FeesCache.ParameterDirectDebit.BacsFileTypeAttribute.Value.Code.ToString() == "STANDARD")
+            if (SYMETRO.Entities.FeesCache.ParameterDirectDebit.BacsFileTypeAttribute.Value.Code.ToString() == "STANDARD")
             {
                 //============================================= 
                 //Standard BACS File Format.
                 //==============================================
-                String file = FeesCache.ParameterDirectDebit.BacsDirectoryAttribute.Value +
+                String file = SYMETRO.Entities.FeesCache.ParameterDirectDebit.BacsDirectoryAttribute.Value +
                                         "/BACS" +
-                                        FeesCache.ParameterDirectDebit.BACSIDAttribute.Value +
+                                        SYMETRO.Entities.FeesCache.ParameterDirectDebit.BACSIDAttribute.Value +
                                         "." + fileNo.ToString("000");
                 // Opening with append set to false overwrites any file of the same name. The
                 // writer is closed only on the normal path, so an exception while formatting
@@ -345,7 +342,7 @@ namespace SYMETRO.Processes
                     newLine = newLine + fileNo.ToString("000"); 
                     newLine = newLine + "".PadRight(27);
                     newLine = newLine + "".PadRight(4);
-                    newLine = newLine + (FeesCache.ParameterDirectDebit.BACSBureauAttribute.Value == "" ? getAppendedValue(FeesCache.ParameterDirectDebit.BacsNoAttribute.Value.ToString(), 6) : getAppendedValue(FeesCache.ParameterDirectDebit.BACSBureauAttribute.Value, 6));
+                    newLine = newLine + (SYMETRO.Entities.FeesCache.ParameterDirectDebit.BACSBureauAttribute.Value == "" ? getAppendedValue(SYMETRO.Entities.FeesCache.ParameterDirectDebit.BacsNoAttribute.Value.ToString(), 6) : getAppendedValue(SYMETRO.Entities.FeesCache.ParameterDirectDebit.BACSBureauAttribute.Value, 6));
                     newLine = newLine + "".PadRight(4);
                     newLine = newLine + "".PadRight(28);
                     newLine = newLine + "1";
@@ -355,7 +352,7 @@ namespace SYMETRO.Processes
                 {
                     //RECORD 2 - HDR1
                     newLine = "HDR1";
-                    newLine = newLine + "A" + FeesCache.ParameterDirectDebit.BacsNoAttribute.Value + "S";
+                    newLine = newLine + "A" + SYMETRO.Entities.FeesCache.ParameterDirectDebit.BacsNoAttribute.Value + "S";
                     newLine = newLine + "".PadRight(2);
                     newLine = newLine + "1";
                     // Copies six characters from offset 41 of the VOL1 record, the bureau number
@@ -367,7 +364,7 @@ namespace SYMETRO.Processes
                     newLine = newLine + "".PadRight(1);
                     newLine = newLine + getDateJulianFormat(DateTime.Today.Date.ToString());
                     newLine = newLine + "".PadRight(1);
-                    newLine = newLine + getDateJulianFormat((currentBACSSummary.ProcessingDateAttribute.Value.AddDays(FeesCache.ParameterDirectDebit.DaysKeptAttribute.Value)).ToString());
+                    newLine = newLine + getDateJulianFormat((currentBACSSummary.ProcessingDateAttribute.Value.AddDays(SYMETRO.Entities.FeesCache.ParameterDirectDebit.DaysKeptAttribute.Value)).ToString());
                     newLine = newLine + "".PadRight(1);
                     newLine = newLine + "000000";
                     newLine = newLine + "".PadRight(20);
@@ -402,7 +399,7 @@ namespace SYMETRO.Processes
                     // When audit checking is on, this appends "AUD" plus the audit frequency as
                     // four digits, for example 25 becomes "AUD0025". Either branch adds exactly
                     // seven characters, so the fields after it do not move.
-                    if (FeesCache.ParameterDirectDebit.AuditCheckAttribute.Value == true)
+                    if (SYMETRO.Entities.FeesCache.ParameterDirectDebit.AuditCheckAttribute.Value == true)
                         newLine = newLine + "AUD" + currentBACSSummary.AuditFrequencyAttribute.Value.ToString("0000");
                     else
                         newLine = newLine + "".PadRight(7);
@@ -425,14 +422,14 @@ namespace SYMETRO.Processes
                                 newLine = newLine + getAppendedValue(o.AccountNoAttribute.Value, 8);
                                 newLine = newLine + "0";
                                 newLine = newLine + o.TransactionCodeAttribute.Value;
-                                newLine = newLine + FeesCache.ParameterBank.SortCode1 + FeesCache.ParameterBank.SortCode2 + FeesCache.ParameterBank.SortCode3;
-                                newLine = newLine + getAppendedValue(FeesCache.ParameterBank.AccountNo, 8);
+                                newLine = newLine + SYMETRO.Entities.FeesCache.ParameterBank.SortCode1 + SYMETRO.Entities.FeesCache.ParameterBank.SortCode2 + SYMETRO.Entities.FeesCache.ParameterBank.SortCode3;
+                                newLine = newLine + getAppendedValue(SYMETRO.Entities.FeesCache.ParameterBank.AccountNo, 8);
                                 newLine = newLine + "".PadRight(4);
                                 newLine = newLine + getTotalAmount(o.TotalAmountAttribute.Value).ToString("00000000000");
-                                newLine = newLine + getAppendedSpaces(FeesCache.ParameterBank.AccountName, 18);
-                                if (FeesCache.ParameterDirectDebit.UserReference.CodeAttribute.Value == "PUPIL")
+                                newLine = newLine + getAppendedSpaces(SYMETRO.Entities.FeesCache.ParameterBank.AccountName, 18);
+                                if (SYMETRO.Entities.FeesCache.ParameterDirectDebit.UserReference.CodeAttribute.Value == "PUPIL")
                                     newLine = newLine + getAppendedSpaces(o.PupilRefAttribute.Value + " " + o.PupilRefAttribute.Value + " ", 18);//pupil ref
-                                else if (FeesCache.ParameterDirectDebit.UserReference.CodeAttribute.Value == "PAYER")
+                                else if (SYMETRO.Entities.FeesCache.ParameterDirectDebit.UserReference.CodeAttribute.Value == "PAYER")
                                     newLine = newLine + getAppendedSpaces(o.PayerRefAttribute.Value + " " + o.PayerRefAttribute.Value + " ", 18);//payer ref
                                 else
                                     newLine = newLine + getAppendedSpaces(o.PayerRefAttribute.Value + " " + o.PupilRefAttribute.Value + " ", 18);//payer ref + pupil ref
@@ -461,14 +458,14 @@ namespace SYMETRO.Processes
                             newLine = newLine + getAppendedValue(o.AccountNoAttribute.Value, 8);
                             newLine = newLine + "0";
                             newLine = newLine + "99";//txnCode
-                            newLine = newLine + FeesCache.ParameterBank.SortCode1 + FeesCache.ParameterBank.SortCode2 + FeesCache.ParameterBank.SortCode3;
-                            newLine = newLine + getAppendedValue(FeesCache.ParameterBank.AccountNo, 8);
+                            newLine = newLine + SYMETRO.Entities.FeesCache.ParameterBank.SortCode1 + SYMETRO.Entities.FeesCache.ParameterBank.SortCode2 + SYMETRO.Entities.FeesCache.ParameterBank.SortCode3;
+                            newLine = newLine + getAppendedValue(SYMETRO.Entities.FeesCache.ParameterBank.AccountNo, 8);
                             newLine = newLine + "".PadRight(4);
                             newLine = newLine + getTotalAmount(o.TotalAmountAttribute.Value).ToString("00000000000");
-                            newLine = newLine + getAppendedSpaces(FeesCache.ParameterBank.AccountName, 18);
-                            if (FeesCache.ParameterDirectDebit.UserReference.CodeAttribute.Value == "PUPIL")
+                            newLine = newLine + getAppendedSpaces(SYMETRO.Entities.FeesCache.ParameterBank.AccountName, 18);
+                            if (SYMETRO.Entities.FeesCache.ParameterDirectDebit.UserReference.CodeAttribute.Value == "PUPIL")
                                 newLine = newLine + getAppendedSpaces(o.PupilRefAttribute.Value + " " + o.PupilRefAttribute.Value + " ", 18);//pupil ref
-                            else if (FeesCache.ParameterDirectDebit.UserReference.CodeAttribute.Value == "PAYER")
+                            else if (SYMETRO.Entities.FeesCache.ParameterDirectDebit.UserReference.CodeAttribute.Value == "PAYER")
                                 newLine = newLine + getAppendedSpaces(o.PayerRefAttribute.Value + " " + o.PayerRefAttribute.Value + " ", 18);//payer ref
                             else
                                 newLine = newLine + getAppendedSpaces(o.PayerRefAttribute.Value + " " + o.PupilRefAttribute.Value + " ", 18);//payer ref + pupil ref
@@ -526,9 +523,9 @@ namespace SYMETRO.Processes
                 //Create new debit file for instalment collection...
                 if (currentBACSSummary.DebitContraAmountAttribute.Value > 0 || pType == "Instalment")
                 {
-                    String file = FeesCache.ParameterDirectDebit.BacsDirectoryAttribute.Value +
+                    String file = SYMETRO.Entities.FeesCache.ParameterDirectDebit.BacsDirectoryAttribute.Value +
                                         "/BACS" +
-                                        FeesCache.ParameterDirectDebit.BACSIDAttribute.Value +
+                                        SYMETRO.Entities.FeesCache.ParameterDirectDebit.BACSIDAttribute.Value +
                                         "." + getAppendedValue(fileNo.ToString(), 3);
                     StreamWriter sw = new StreamWriter(file.Trim(), false);
 
@@ -542,14 +539,14 @@ namespace SYMETRO.Processes
                             newLine = newLine + getAppendedValue(o.AccountNoAttribute.Value, 8);
                             newLine = newLine + "0";
                             newLine = newLine + o.TransactionCodeAttribute.Value;
-                            newLine = newLine + FeesCache.ParameterBank.SortCode1 + FeesCache.ParameterBank.SortCode2 + FeesCache.ParameterBank.SortCode3;
-                            newLine = newLine + getAppendedValue(FeesCache.ParameterBank.AccountNo, 8);
+                            newLine = newLine + SYMETRO.Entities.FeesCache.ParameterBank.SortCode1 + SYMETRO.Entities.FeesCache.ParameterBank.SortCode2 + SYMETRO.Entities.FeesCache.ParameterBank.SortCode3;
+                            newLine = newLine + getAppendedValue(SYMETRO.Entities.FeesCache.ParameterBank.AccountNo, 8);
                             newLine = newLine + "".PadRight(4);
                             newLine = newLine + getTotalAmount(o.TotalAmountAttribute.Value).ToString("00000000000");
-                            newLine = newLine + getAppendedSpaces(FeesCache.ParameterBank.AccountName, 18);
-                            if (FeesCache.ParameterDirectDebit.UserReference.CodeAttribute.Value == "PUPIL")
+                            newLine = newLine + getAppendedSpaces(SYMETRO.Entities.FeesCache.ParameterBank.AccountName, 18);
+                            if (SYMETRO.Entities.FeesCache.ParameterDirectDebit.UserReference.CodeAttribute.Value == "PUPIL")
                                 newLine = newLine + getAppendedSpaces(o.PupilRefAttribute.Value + " " + o.PupilRefAttribute.Value + " ", 18);//pupil ref
-                            else if (FeesCache.ParameterDirectDebit.UserReference.CodeAttribute.Value == "PAYER")
+                            else if (SYMETRO.Entities.FeesCache.ParameterDirectDebit.UserReference.CodeAttribute.Value == "PAYER")
                                 newLine = newLine + getAppendedSpaces(o.PayerRefAttribute.Value + " " + o.PayerRefAttribute.Value + " ", 18);//payer ref
                             else
                                 newLine = newLine + getAppendedSpaces(o.PayerRefAttribute.Value + " " + o.PupilRefAttribute.Value + " ", 18);//payer ref + pupil ref
@@ -567,9 +564,9 @@ namespace SYMETRO.Processes
                 {
                     // This builds the same path as the debit file. When both blocks run, the
                     // refund file overwrites the debit file.
-                    String file = FeesCache.ParameterDirectDebit.BacsDirectoryAttribute.Value +
+                    String file = SYMETRO.Entities.FeesCache.ParameterDirectDebit.BacsDirectoryAttribute.Value +
                                         "/BACS" +
-                                        FeesCache.ParameterDirectDebit.BACSIDAttribute.Value +
+                                        SYMETRO.Entities.FeesCache.ParameterDirectDebit.BACSIDAttribute.Value +
                                         "." + getAppendedValue(fileNo.ToString(), 3);
                     StreamWriter sw = new StreamWriter(file.Trim(), false);
 
@@ -584,14 +581,14 @@ namespace SYMETRO.Processes
                             newLine = newLine + getAppendedValue(o.AccountNoAttribute.Value, 8);
                             newLine = newLine + "0";
                             newLine = newLine + "99";
-                            newLine = newLine + FeesCache.ParameterBank.SortCode1 + FeesCache.ParameterBank.SortCode2 + FeesCache.ParameterBank.SortCode3;
-                            newLine = newLine + getAppendedValue(FeesCache.ParameterBank.AccountNo, 8);
+                            newLine = newLine + SYMETRO.Entities.FeesCache.ParameterBank.SortCode1 + SYMETRO.Entities.FeesCache.ParameterBank.SortCode2 + SYMETRO.Entities.FeesCache.ParameterBank.SortCode3;
+                            newLine = newLine + getAppendedValue(SYMETRO.Entities.FeesCache.ParameterBank.AccountNo, 8);
                             newLine = newLine + "".PadRight(4);
                             newLine = newLine + getTotalAmount(o.TotalAmountAttribute.Value).ToString("00000000000");
-                            newLine = newLine + getAppendedSpaces(FeesCache.ParameterBank.AccountName, 18);
-                            if (FeesCache.ParameterDirectDebit.UserReference.CodeAttribute.Value == "PUPIL")
+                            newLine = newLine + getAppendedSpaces(SYMETRO.Entities.FeesCache.ParameterBank.AccountName, 18);
+                            if (SYMETRO.Entities.FeesCache.ParameterDirectDebit.UserReference.CodeAttribute.Value == "PUPIL")
                                 newLine = newLine + getAppendedSpaces(o.PupilRefAttribute.Value + " " + o.PupilRefAttribute.Value + " ", 18);//pupil ref
-                            else if (FeesCache.ParameterDirectDebit.UserReference.CodeAttribute.Value == "PAYER")
+                            else if (SYMETRO.Entities.FeesCache.ParameterDirectDebit.UserReference.CodeAttribute.Value == "PAYER")
                                 newLine = newLine + getAppendedSpaces(o.PayerRefAttribute.Value + " " + o.PayerRefAttribute.Value + " ", 18);//payer ref
                             else
                                 newLine = newLine + getAppendedSpaces(o.PayerRefAttribute.Value + " " + o.PupilRefAttribute.Value + " ", 18);//payer ref + pupil ref
@@ -613,12 +610,12 @@ namespace SYMETRO.Processes
             // The contra record uses the school's own sort code and account as both destination
             // and originator. Its code is "17" for a credit contra and "99" for a debit contra,
             // the reverse of the codes used on the individual lines it balances.
-            newLine = FeesCache.ParameterBank.SortCode1 + FeesCache.ParameterBank.SortCode2 + FeesCache.ParameterBank.SortCode3;
-            newLine = newLine + getAppendedValue(FeesCache.ParameterBank.AccountNo, 8);
+            newLine = SYMETRO.Entities.FeesCache.ParameterBank.SortCode1 + SYMETRO.Entities.FeesCache.ParameterBank.SortCode2 + SYMETRO.Entities.FeesCache.ParameterBank.SortCode3;
+            newLine = newLine + getAppendedValue(SYMETRO.Entities.FeesCache.ParameterBank.AccountNo, 8);
             newLine = newLine + "0";
             newLine = newLine + (type == "CREDIT" ? "17" : "99");
-            newLine = newLine + FeesCache.ParameterBank.SortCode1 + FeesCache.ParameterBank.SortCode2 + FeesCache.ParameterBank.SortCode3;
-            newLine = newLine + getAppendedValue(FeesCache.ParameterBank.AccountNo, 8);
+            newLine = newLine + SYMETRO.Entities.FeesCache.ParameterBank.SortCode1 + SYMETRO.Entities.FeesCache.ParameterBank.SortCode2 + SYMETRO.Entities.FeesCache.ParameterBank.SortCode3;
+            newLine = newLine + getAppendedValue(SYMETRO.Entities.FeesCache.ParameterBank.AccountNo, 8);
             newLine = newLine + "".PadRight(4);
             newLine = newLine + getTotalAmount(contraAmount).ToString("00000000000");
             // This 18-character reference reads like "BACS Run 007 24034", which is 18 characters
@@ -626,7 +623,7 @@ namespace SYMETRO.Processes
             newLine = newLine + getAppendedSpaces("BACS Run" + "".PadRight(1) + fileNo.ToString("000") + "".PadRight(1) + getDateJulianFormat(currentBACSSummary.ProcessingDateAttribute.Value.ToString()), 18);
             newLine = newLine + "CONTRA";
             newLine = newLine + "".PadRight(12);
-            newLine = newLine + getAppendedSpaces(FeesCache.ParameterBank.AccountName, 18);
+            newLine = newLine + getAppendedSpaces(SYMETRO.Entities.FeesCache.ParameterBank.AccountName, 18);
             return newLine;
 
         }
@@ -856,7 +853,7 @@ namespace SYMETRO.Processes
             // refund flag get one payment number, numbered 1, 2 and so on in first-seen order.
             // Links already numbered (non-zero) are skipped. Any other mode numbers each checked
             // link separately.
-            if (FeesCache.ParameterDirectDebit.UserReference.CodeAttribute.Value == "PAYER")
+            if (SYMETRO.Entities.FeesCache.ParameterDirectDebit.UserReference.CodeAttribute.Value == "PAYER")
             {
                 //FP-3258 - Set payment no based on payer. 
                 foreach (FeesDirectDebitPayerLink link in currentBACSSummary.PayerLinks.Value)

@@ -25,10 +25,10 @@ namespace SYMETRO.Processes
 		/// processed; it stays empty until Save runs.
 		/// </summary>
 		private DataSet invalidPayers = new DataSet();			
-		private EntityAttribute calculationType = new EntityAttribute(InformationDomainEnum.Public, new AbstractCollectionReference(FeesCache.GetDirectDebitCalculationTypes));
+		private EntityAttribute calculationType = new EntityAttribute(InformationDomainEnum.Public, new AbstractCollectionReference(SYMETRO.Entities.FeesCache.GetDirectDebitCalculationTypes));
 		private BoolAttribute annualCalculation = new BoolAttribute(InformationDomainEnum.Public);
-		private EntityAttribute calculationBase = new EntityAttribute(InformationDomainEnum.Public, new AbstractCollectionReference(FeesCache.GetDirectDebitCalculationBases));
-		private EntityAttribute calculationMethod = new EntityAttribute(InformationDomainEnum.Public, new AbstractCollectionReference(FeesCache.GetDirectDebitCalculationMethods));
+		private EntityAttribute calculationBase = new EntityAttribute(InformationDomainEnum.Public, new AbstractCollectionReference(SYMETRO.Entities.FeesCache.GetDirectDebitCalculationBases));
+		private EntityAttribute calculationMethod = new EntityAttribute(InformationDomainEnum.Public, new AbstractCollectionReference(SYMETRO.Entities.FeesCache.GetDirectDebitCalculationMethods));
 		private DateAttribute processingDate = new DateAttribute(Cache.DBMinDate, Cache.DBMaxDate, InformationDomainEnum.Public);
 		/// <summary>
 		/// Allows at most two decimal places and values up to just under one thousand million, for
@@ -120,12 +120,12 @@ namespace SYMETRO.Processes
 			// A payment type that is neither equal instalment nor schedule of payment is always
 			// saved with the CALCULATION method, whatever was chosen.
 			if (!this.paymentType.EqualInstalmentAttribute.Value && !this.paymentType.ScheduleOfPaymentAttribute.Value)
-				this.CalculationMethodAttribute.Value = FeesCache.DirectDebitCalculationMethods.ItemByCode("CALCULATION") as FeesDirectDebitCalculationMethod;
+				this.CalculationMethodAttribute.Value = SYMETRO.Entities.FeesCache.DirectDebitCalculationMethods.ItemByCode("CALCULATION") as FeesDirectDebitCalculationMethod;
 
 			// A refund is also forced to the CALCULATION method, so a refund never uses a fixed
 			// amount.
 			if (this.RefundAttribute.Value)
-				this.CalculationMethodAttribute.Value = FeesCache.DirectDebitCalculationMethods.ItemByCode("CALCULATION") as FeesDirectDebitCalculationMethod;
+				this.CalculationMethodAttribute.Value = SYMETRO.Entities.FeesCache.DirectDebitCalculationMethods.ItemByCode("CALCULATION") as FeesDirectDebitCalculationMethod;
 			
 			IDbCommand dbCommand = createDatabaseCommandFromAttribute();
 			dbCommand.CommandType = CommandType.StoredProcedure;
@@ -166,7 +166,7 @@ namespace SYMETRO.Processes
 			// An equal instalment payment type offers every base except CURRENTBAL.
 			if (this.paymentType.EqualInstalmentAttribute.Value && !refund.Value)
 			{
-				foreach (FeesDirectDebitCalculationBase calculationBase in FeesCache.DirectDebitCalculationBases)
+				foreach (FeesDirectDebitCalculationBase calculationBase in SYMETRO.Entities.FeesCache.DirectDebitCalculationBases)
 				{
 					if (calculationBase.CodeAttribute.Value != "CURRENTBAL")
 						calculationMethods.Add(calculationBase);
@@ -177,7 +177,7 @@ namespace SYMETRO.Processes
 			// twice, because each branch appends to the same collection.
 			if (this.paymentType.ScheduleOfPaymentAttribute.Value && !refund.Value)
 			{
-				foreach (FeesDirectDebitCalculationBase calculationBase in FeesCache.DirectDebitCalculationBases)
+				foreach (FeesDirectDebitCalculationBase calculationBase in SYMETRO.Entities.FeesCache.DirectDebitCalculationBases)
 				{
 					calculationMethods.Add(calculationBase);
 				}
@@ -185,7 +185,7 @@ namespace SYMETRO.Processes
 
 			if (!this.paymentType.EqualInstalmentAttribute.Value && !this.paymentType.ScheduleOfPaymentAttribute.Value && !refund.Value)
 			{
-				foreach (FeesDirectDebitCalculationBase calculationBase in FeesCache.DirectDebitCalculationBases)
+				foreach (FeesDirectDebitCalculationBase calculationBase in SYMETRO.Entities.FeesCache.DirectDebitCalculationBases)
 				{
 					calculationMethods.Add(calculationBase);
 				}
@@ -195,7 +195,7 @@ namespace SYMETRO.Processes
 			// Save.
 			if (refund.Value)
 			{
-				foreach (FeesDirectDebitCalculationBase calculationBase in FeesCache.DirectDebitCalculationBases)
+				foreach (FeesDirectDebitCalculationBase calculationBase in SYMETRO.Entities.FeesCache.DirectDebitCalculationBases)
 				{
 					if (calculationBase.CodeAttribute.Value == "CURRENTBAL")
 						calculationMethods.Add(calculationBase);
@@ -212,7 +212,7 @@ namespace SYMETRO.Processes
 			// A schedule of payment offers every calculation type except EXTRAS.
 			if (this.paymentType.ScheduleOfPaymentAttribute.Value)
 			{
-				foreach (FeesDirectDebitCalculationType calculationType in FeesCache.DirectDebitCalculationTypes)
+				foreach (FeesDirectDebitCalculationType calculationType in SYMETRO.Entities.FeesCache.DirectDebitCalculationTypes)
 				{
 					if (calculationType.CodeAttribute.Value != "EXTRAS")
 						calculationMethods.Add(calculationType);
@@ -220,7 +220,7 @@ namespace SYMETRO.Processes
 			}
 			else
 			{
-				foreach (FeesDirectDebitCalculationType calculationType in FeesCache.DirectDebitCalculationTypes)
+				foreach (FeesDirectDebitCalculationType calculationType in SYMETRO.Entities.FeesCache.DirectDebitCalculationTypes)
 				{
 					calculationMethods.Add(calculationType);
 				}

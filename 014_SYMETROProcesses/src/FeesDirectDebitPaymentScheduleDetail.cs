@@ -19,7 +19,7 @@ namespace SYMETRO.Processes
 		/// first.
 		/// </summary>
 		private FeesDirectDebitPaymentSchedules paymentSchedules;
-		private EntityAttribute calculationType = new EntityAttribute(InformationDomainEnum.Public, new AbstractCollectionReference(FeesCache.GetDirectDebitCalculationTypes));
+		private EntityAttribute calculationType = new EntityAttribute(InformationDomainEnum.Public, new AbstractCollectionReference(SYMETRO.Entities.FeesCache.GetDirectDebitCalculationTypes));
 		/// <summary>
 		/// Allows up to 999 instalments, where the calculation detail allows at most 255.
 		/// </summary>
@@ -122,7 +122,7 @@ namespace SYMETRO.Processes
 
 			if (this.paymentType.ScheduleOfPaymentAttribute.Value)
 			{
-				foreach (FeesDirectDebitCalculationType calculationType in FeesCache.DirectDebitCalculationTypes)
+				foreach (FeesDirectDebitCalculationType calculationType in SYMETRO.Entities.FeesCache.DirectDebitCalculationTypes)
 				{
 					if (calculationType.CodeAttribute.Value != "EXTRAS")
 						calculationMethods.Add(calculationType);
@@ -130,7 +130,7 @@ namespace SYMETRO.Processes
 			}
 			else
 			{
-				foreach (FeesDirectDebitCalculationType calculationType in FeesCache.DirectDebitCalculationTypes)
+				foreach (FeesDirectDebitCalculationType calculationType in SYMETRO.Entities.FeesCache.DirectDebitCalculationTypes)
 				{
 					calculationMethods.Add(calculationType);
 				}

@@ -3,7 +3,6 @@ using System.IO;
 using System.Collections.Generic;
 using System.Data;
 using SYMETRO.Entities;
-using DatabaseCommandCreator;
 
 
 namespace SYMETRO.Processes

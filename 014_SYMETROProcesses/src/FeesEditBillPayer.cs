@@ -87,7 +87,7 @@ namespace SYMETRO.Processes
 			PopulateContactInformation(BillPayer);
 			// The copy is marked Unchanged so that the loaded contact details are not treated as
 			// user edits.
-			BillPayer.BillPayer.Status = enumEntityState.Unchanged ;
+			BillPayer.BillPayer.Status = (int)FeesEntityStatusEnum.Unchanged ;
 			initBillingAddress() ;
 			matchingTelephonesProcess = new MaintainOtherTelephones(this);
 		}
@@ -364,7 +364,7 @@ namespace SYMETRO.Processes
 				// comes back, a blank pupil entity is returned.
 				feesBillPayerStudent = populateStudentInformation(studentId);
 			} 
-			else if (existingStudent.Status != enumEntityState.Deleted) 
+			else if (existingStudent.Status != (int)FeesEntityStatusEnum.Deleted) 
 			{
 				Cache.StatusMessage("A " + Cache.UserInterfaceLabel("Pupil") + " cannot be associated with the same Bill Payer more than once", UserMessageEventEnum.SevereError);
 			}
@@ -374,9 +374,9 @@ namespace SYMETRO.Processes
 				// if it was deleted from the start, it is marked Changed so the save still keeps
 				// the link.
 				existingStudent.StatusAttribute.UndoChanges();
-				if (existingStudent.Status == enumEntityState.Deleted)
+				if (existingStudent.Status == (int)FeesEntityStatusEnum.Deleted)
 				{
-					existingStudent.Status = enumEntityState.Changed;
+					existingStudent.Status = (int)FeesEntityStatusEnum.Updated;
 				}
 			}
 			// Null is returned both when the pupil is already linked and when a deleted link is
@@ -636,7 +636,7 @@ namespace SYMETRO.Processes
             {
                 if (personAddress.AddressType != null)
                 {
-                    if (personAddress.State == AddressState.New || personAddress.State == AddressState.Modified)
+                    if (personAddress.State == AddressState.New || personAddress.State == AddressState.Updated)
                     {
                         if (personAddress.AddressType.CodeAttribute.Value == "B")
                         {

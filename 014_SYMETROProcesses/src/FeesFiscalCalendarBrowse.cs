@@ -1,7 +1,6 @@
 using System;
 
 using SYMETRO.Entities;
-using DatabaseCommandCreator;
 using System.Data;
 using System.Data.SqlClient;
 
@@ -110,7 +109,7 @@ namespace SYMETRO.Processes
                 // Loading from the database must not count as a user change.
                 FiscalCalendarSummarys.ClearChangeFlag();
 
-                if(browserType == FeesFiscalYearBrowserEnum.REPORT)
+                if(browserType == FeesFiscalYearBrowserEnum.FiscalYearReport)
                 {
                    // The report data needs a second query for the same year and is fetched only
                    // for report browsing.

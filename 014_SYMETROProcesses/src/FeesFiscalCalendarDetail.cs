@@ -2,7 +2,6 @@ using System;
 using SYMETRO.Entities;
 using System.Data;
 using System.Xml;
-using DatabaseCommandCreator;
 using SYMETRO.Plugins;
 using System.IO;
 using System.Xml.Schema;
@@ -465,8 +464,8 @@ namespace SYMETRO.Processes
         // The last imported year must start the day after the second-last year's final period
         // ends, for example 31 Aug 2023 then 1 Sep 2023. Only these two years are compared, and
         // each must hold at least one period or the indexing throws.
-        if (((FeesFiscalCalendarPeriod)this.FiscalCalendarsForImportValidation.Value[this.FiscalCalendarsForImportValidation.Value.Count - 1].Periods.Value[0]).StartDate !=
-          ((FeesFiscalCalendarPeriod)this.FiscalCalendarsForImportValidation.Value[this.FiscalCalendarsForImportValidation.Value.Count - 2].Periods.Value[this.FiscalCalendarsForImportValidation.Value[this.FiscalCalendarsForImportValidation.Value.Count - 2].Periods.Value.Count - 1]).EndDate.AddDays(1))
+        if (((FeesFiscalCalendarPeriod)((FeesFiscalCalendar)this.FiscalCalendarsForImportValidation.Value[this.FiscalCalendarsForImportValidation.Value.Count - 1]).Periods.Value[0]).StartDate !=
+          ((FeesFiscalCalendarPeriod)((FeesFiscalCalendar)this.FiscalCalendarsForImportValidation.Value[this.FiscalCalendarsForImportValidation.Value.Count - 2]).Periods.Value[((FeesFiscalCalendar)this.FiscalCalendarsForImportValidation.Value[this.FiscalCalendarsForImportValidation.Value.Count - 2]).Periods.Value.Count - 1]).EndDate.AddDays(1))
         {
           Cache.StatusMessage("The Current Year and the Next Year are not sequential.", UserMessageEventEnum.Error);
           return false;
@@ -590,7 +589,7 @@ namespace SYMETRO.Processes
         // Active true means the period is closed, since the import maps status "C" to true. Only
         // periods whose flag changed are checked, so untouched closed or open periods never block
         // a save.
-        if (i == 0 && calendar.Periods.Value[i].ActiveAttribute.Changed())
+        if (i == 0 && ((FeesFiscalCalendarPeriod)calendar.Periods.Value[i]).ActiveAttribute.Changed())
         {
           // Neighbouring years are looked up in FiscalCalendars, so that list must be loaded
           // before this runs. An empty list gives no previous year for any calendar.
@@ -600,12 +599,12 @@ namespace SYMETRO.Processes
           if (previousCalendar == null)
               return true;
 
-          if (calendar.Periods.Value[i].ActiveAttribute.Value)
+          if (((FeesFiscalCalendarPeriod)calendar.Periods.Value[i]).ActiveAttribute.Value)
           {
             // This blocks closing the first period while today falls between its start and the
             // next period's start, meaning it is the current period. In a one-period year there is
             // no next start, so this test never fires.
-            if (calendar.Periods.Value[i].StartDate < DateTime.Now && calendar.Periods.Value.Count > i + 1 && DateTime.Now < calendar.Periods.Value[i + 1].StartDate)
+            if (((FeesFiscalCalendarPeriod)calendar.Periods.Value[i]).StartDate < DateTime.Now && calendar.Periods.Value.Count > i + 1 && DateTime.Now < ((FeesFiscalCalendarPeriod)calendar.Periods.Value[i + 1]).StartDate)
             {
               Cache.StatusMessage("It is not possible to close current or future fiscal period", UserMessageEventEnum.Error);
               return false;
@@ -613,18 +612,18 @@ namespace SYMETRO.Processes
 
             // Closing the first period of a year requires the last period of the previous year to
             // be closed already.
-            if ((previousCalendar.Periods.Value[previousCalendar.Periods.Value.Count - 1].ActiveAttribute.Value == false))
+            if ((((FeesFiscalCalendarPeriod)previousCalendar.Periods.Value[previousCalendar.Periods.Value.Count - 1]).ActiveAttribute.Value == false))
             {
               Cache.StatusMessage("The periods are not closed in sequence", UserMessageEventEnum.Error);
               return false;
             }
 
           }
-          if (!calendar.Periods.Value[i].ActiveAttribute.Value)
+          if (!((FeesFiscalCalendarPeriod)calendar.Periods.Value[i]).ActiveAttribute.Value)
           {
             // Reopening the first period is refused while period two is still closed. Closures
             // must roll back from the end.
-            if (calendar.Periods.Value.Count > i + 1 && calendar.Periods.Value[i + 1].ActiveAttribute.Value)
+            if (calendar.Periods.Value.Count > i + 1 && ((FeesFiscalCalendarPeriod)calendar.Periods.Value[i + 1]).ActiveAttribute.Value)
             {
               Cache.StatusMessage("The periods are not closed in sequence", UserMessageEventEnum.Error);
               return false;
@@ -635,11 +634,11 @@ namespace SYMETRO.Processes
 
         // Closing the last period needs the next year to exist. Its first period's start date
         // marks where this period ends.
-        if (i == calendar.Periods.Value.Count - 1 && calendar.Periods.Value[i].ActiveAttribute.Changed())
+        if (i == calendar.Periods.Value.Count - 1 && ((FeesFiscalCalendarPeriod)calendar.Periods.Value[i]).ActiveAttribute.Changed())
         {
           FeesFiscalCalendar nextCalendar = FiscalCalendars.GetNextFiscalYear(calendar);
 
-          if (calendar.Periods.Value[i].ActiveAttribute.Value)
+          if (((FeesFiscalCalendarPeriod)calendar.Periods.Value[i]).ActiveAttribute.Value)
           {
             if (nextCalendar == null)
             {
@@ -648,26 +647,26 @@ namespace SYMETRO.Processes
             }
             // Here today between this period's start and the next year's first start means the
             // final period is the current one.
-            if (calendar.Periods.Value[i].StartDate < DateTime.Now && DateTime.Now < nextCalendar.Periods.Value[0].StartDate)
+            if (((FeesFiscalCalendarPeriod)calendar.Periods.Value[i]).StartDate < DateTime.Now && DateTime.Now < ((FeesFiscalCalendarPeriod)nextCalendar.Periods.Value[0]).StartDate)
             {
               Cache.StatusMessage("It is not possible to close current or future fiscal period", UserMessageEventEnum.Error);
               return false;
             }
 
-            if ((i - 1 > 0) && (calendar.Periods.Value[i - 1].ActiveAttribute.Value == false))
+            if ((i - 1 > 0) && (((FeesFiscalCalendarPeriod)calendar.Periods.Value[i - 1]).ActiveAttribute.Value == false))
             {
               Cache.StatusMessage("The periods are not closed in sequence", UserMessageEventEnum.Error);
               return false;
             }
           }
 
-          if (!calendar.Periods.Value[i].ActiveAttribute.Value)
+          if (!((FeesFiscalCalendarPeriod)calendar.Periods.Value[i]).ActiveAttribute.Value)
           {
             if (nextCalendar == null)
               return true;
 
             // Reopening the final period is refused while the next year's first period is closed.
-            if (nextCalendar.Periods.Value[0].ActiveAttribute.Value)
+            if (((FeesFiscalCalendarPeriod)nextCalendar.Periods.Value[0]).ActiveAttribute.Value)
             {
               Cache.StatusMessage("The periods are not closed in sequence", UserMessageEventEnum.Error);
               return false;
@@ -676,28 +675,28 @@ namespace SYMETRO.Processes
         }
 
         // Middle periods always have both neighbours, so i - 1 and i + 1 stay in range here.
-        if (i != calendar.Periods.Value.Count - 1 && i != 0 && calendar.Periods.Value[i].ActiveAttribute.Changed())
+        if (i != calendar.Periods.Value.Count - 1 && i != 0 && ((FeesFiscalCalendarPeriod)calendar.Periods.Value[i]).ActiveAttribute.Changed())
         {
-          if (calendar.Periods.Value[i].ActiveAttribute.Value)
+          if (((FeesFiscalCalendarPeriod)calendar.Periods.Value[i]).ActiveAttribute.Value)
           {
             // The current period is the one whose start is before now and whose successor starts
             // after now.
-            if (calendar.Periods.Value[i].StartDate < DateTime.Now && DateTime.Now < calendar.Periods.Value[i + 1].StartDate)
+            if (((FeesFiscalCalendarPeriod)calendar.Periods.Value[i]).StartDate < DateTime.Now && DateTime.Now < ((FeesFiscalCalendarPeriod)calendar.Periods.Value[i + 1]).StartDate)
             {
               Cache.StatusMessage("It is not possible to close current or future fiscal period", UserMessageEventEnum.Error);
               return false;
             }
-            if (calendar.Periods.Value[i - 1].ActiveAttribute.Value == false)
+            if (((FeesFiscalCalendarPeriod)calendar.Periods.Value[i - 1]).ActiveAttribute.Value == false)
             {
               Cache.StatusMessage("The periods are not closed in sequence", UserMessageEventEnum.Error);
               return false;
             }
           }
 
-          if (!calendar.Periods.Value[i].ActiveAttribute.Value)
+          if (!((FeesFiscalCalendarPeriod)calendar.Periods.Value[i]).ActiveAttribute.Value)
           {
             // Reopening a middle period is refused if the following period is still closed.
-            if (calendar.Periods.Value[i + 1].ActiveAttribute.Value)
+            if (((FeesFiscalCalendarPeriod)calendar.Periods.Value[i + 1]).ActiveAttribute.Value)
             {
               Cache.StatusMessage("The periods are not closed in sequence", UserMessageEventEnum.Error);
               return false;

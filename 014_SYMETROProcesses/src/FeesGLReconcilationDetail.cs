@@ -4,7 +4,6 @@ using System.IO;
 
 using SYMETRO.Entities;
 
-using DatabaseCommandCreator;
 
 namespace SYMETRO.Processes {
 	/// <summary>Fees Functionality process to generating GL Reconcliation report. </summary>
@@ -61,8 +60,8 @@ namespace SYMETRO.Processes {
 
 		private BoolAttribute splArrangements			= new BoolAttribute( SYMETRO.Entities.InformationDomainEnum.ReadWrite );
 		private BoolAttribute groupBy			= new BoolAttribute( SYMETRO.Entities.InformationDomainEnum.ReadWrite );
-		private EntityAttribute sortOrder		= new EntityAttribute( SYMETRO.Entities.InformationDomainEnum.ReadWrite, new AbstractCollectionReference( FeesCache.GetSortOrderAgedDebtors ) );
-		private EntityAttribute thenBy			= new EntityAttribute( SYMETRO.Entities.InformationDomainEnum.ReadWrite, new AbstractCollectionReference( FeesCache.GetSortOrderAgedDebtors ) );	
+		private EntityAttribute sortOrder		= new EntityAttribute( SYMETRO.Entities.InformationDomainEnum.ReadWrite, new AbstractCollectionReference( SYMETRO.Entities.FeesCache.GetSortOrderAgedDebtors ) );
+		private EntityAttribute thenBy			= new EntityAttribute( SYMETRO.Entities.InformationDomainEnum.ReadWrite, new AbstractCollectionReference( SYMETRO.Entities.FeesCache.GetSortOrderAgedDebtors ) );	
 		private BoolAttribute sortOrderDirection	= new BoolAttribute( SYMETRO.Entities.InformationDomainEnum.ReadWrite );
 		private BoolAttribute thenByDirection	= new BoolAttribute( SYMETRO.Entities.InformationDomainEnum.ReadWrite );
 		
@@ -281,8 +280,8 @@ namespace SYMETRO.Processes {
 					ReportEndFiscalPeriodAttribute.Value = periodsForReportEnd.ItemByIndex( periodsForReportEnd.Count - 1 );
 				}
 
-				if ( FeesCache.ParametersBillingTerms.Count > 0 ) { 
-					FeesBillingTerm billTerms = (FeesBillingTerm) FeesCache.ParametersBillingTerms.Item( 0 );
+				if ( SYMETRO.Entities.FeesCache.ParametersBillingTerms.Count > 0 ) { 
+					FeesBillingTerm billTerms = (FeesBillingTerm) SYMETRO.Entities.FeesCache.ParametersBillingTerms.Item( 0 );
 					if ( !billTerms.DateTermEndAttribute.IsNull ) {
 						foreach ( FeesFiscalCalendarPeriod fiscalCalendarPeriod in GetPeriodsForPeriodDate() ) {
 							if ( fiscalCalendarPeriod.StartDate <= billTerms.DateTermEnd && fiscalCalendarPeriod.EndDate >= billTerms.DateTermEnd ) {

@@ -2,7 +2,6 @@ using System.Data;
 using System.Data.SqlClient;                    // ADO.NET
 using System.Runtime.CompilerServices;
 using SYMETRO.Entities;
-using DatabaseCommandCreator;
 
 namespace SYMETRO.Processes
 {

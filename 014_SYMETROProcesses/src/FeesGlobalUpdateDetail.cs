@@ -1,7 +1,6 @@
 using System;
 using System.Data.SqlClient;
 using System.Runtime.CompilerServices;
-using DatabaseCommandCreator;
 using SYMETRO.Entities;
 using System.Data;
 using System.Data.Common;
@@ -15,15 +14,15 @@ namespace SYMETRO.Processes
 		/// <summary>
 		/// Old and new charge codes are both picked from the same cached charge code list.
 		/// </summary>
-		private EntityAttribute oldChargeCode = new EntityAttribute(InformationDomainEnum.NotSet, new AbstractCollectionReference(FeesCache.GetChargeCodes));
-		private EntityAttribute newChargeCode = new EntityAttribute(InformationDomainEnum.NotSet, new AbstractCollectionReference(FeesCache.GetChargeCodes));
+		private EntityAttribute oldChargeCode = new EntityAttribute(InformationDomainEnum.NotSet, new AbstractCollectionReference(SYMETRO.Entities.FeesCache.GetChargeCodes));
+		private EntityAttribute newChargeCode = new EntityAttribute(InformationDomainEnum.NotSet, new AbstractCollectionReference(SYMETRO.Entities.FeesCache.GetChargeCodes));
 
 		private FeesStudentSummarys students = new FeesStudentSummarys();
 		private FeesStudentSummarys studentsForCalculations = new FeesStudentSummarys();
 		private ValidationErrors errors = new ValidationErrors();
 		private DataSet chargeDataset = new DataSet();
-		private EntityAttribute action = new EntityAttribute(InformationDomainEnum.NotSet,new AbstractCollectionReference(FeesCache.GetGlobalUpdateActionTypes));
-		private EntityAttribute amountUpdateType = new EntityAttribute(InformationDomainEnum.NotSet,new AbstractCollectionReference(FeesCache.GetGlobalUpdateTypes));
+		private EntityAttribute action = new EntityAttribute(InformationDomainEnum.NotSet,new AbstractCollectionReference(SYMETRO.Entities.FeesCache.GetGlobalUpdateActionTypes));
+		private EntityAttribute amountUpdateType = new EntityAttribute(InformationDomainEnum.NotSet,new AbstractCollectionReference(SYMETRO.Entities.FeesCache.GetGlobalUpdateTypes));
 		/// <summary>
 		/// Amount accepts 0 to 9999999.99 with two decimal places; it holds either a money amount
 		/// or a percentage, depending on the update type.

@@ -6,16 +6,13 @@ using System.Reflection;
 using System.Xml.Schema;
 using SYMETRO.Plugins;
 using SYMETRO.Entities;
-using AdmissionsEntities;
 using SYMETRO.Processes;
-using DatabaseCommandCreator;
-using Britevik.Common.DocumentResourceManager;
 using System.Collections.Generic;
 using System.Text;
 
 namespace SYMETRO.Processes
 {
-    [ThirdPartyPublicationAttribute(publishMethod = ThirdPartyPublicationAttribute.enumType.Public)]
+    [ThirdPartyPublicationAttribute(ThirdPartyPublicationAttribute.enumType.Public)]
     public sealed class FeesImportChartOfAccountsDetail : ProcessBase
     {
         /// <summary>
@@ -99,7 +96,7 @@ namespace SYMETRO.Processes
             //Populate Lookup Cache
             LookupCache.Populate();
             FeesCache.Repopulate();
-            glAccountsInSystem = FeesCache.GeneralLedgers;
+            glAccountsInSystem = SYMETRO.Entities.FeesCache.GeneralLedgers;
         }
 
         [DatabaseCommandAttribute(SpName = "symetro.Fees_pix_FeesImportChartOfAccountsDetail_Save")]
@@ -131,7 +128,7 @@ namespace SYMETRO.Processes
                 copyOfGlAccountsToSave = new FeesGeneralLedgers();
 
 
-                glAccountsInSystem = FeesCache.GeneralLedgers;
+                glAccountsInSystem = SYMETRO.Entities.FeesCache.GeneralLedgers;
                 saveStatus = true;
                 // This clears the flags on the new empty list, so Changed() reports false right
                 // after a successful save.

@@ -3,7 +3,6 @@ using System.Xml;
 using System.Data;
 using System.IO;
 using System.Xml.Serialization;
-using SYMETRO.DatabaseCommandCreator;
 using System.Xml.Schema;
 using System.Reflection;
 using System.Runtime.CompilerServices;

@@ -9,14 +9,6 @@ using System.ComponentModel;
 using System.Data;
 using System.IO;
 using System.Text;
-using DatabaseCommandCreator;
-using STL.Common.Constants.ActionResults;
-using STL.Common.Constants.CommandParameters;
-using STL.Common.Constants.DatabaseExceptionMessage.FeesDatabaseExceptionMessages;
-using STL.Common.Constants.MessageIdentifiers;
-using STL.Common.Constants.WebServices;
-using STL.DataAccessLayer.Queries.FEES.InstalmentSchedule.GetAuddisRequest;
-using STL.Common.Constants.Tables.Columns.FEES;
 using SYMETRO.Entities;
 using SYMETRO.Processes;
 
@@ -144,7 +136,7 @@ namespace SYMETRO.Processes
             InstalmentArrangements = new FeesFinancialRelationships(InformationDomainEnum.Dummy);
             // This is the number of letters merged into one PDF and sent to the printer as one
             // file.
-            filesToPrint = FeesCache.ParameterBilling.PrintBatchSize; //The data is sent to printer, in batches. This variable holds the no. of files to be sent in 1 batch
+            filesToPrint = SYMETRO.Entities.FeesCache.ParameterBilling.PrintBatchSize; //The data is sent to printer, in batches. This variable holds the no. of files to be sent in 1 batch
         }
 
         #endregion
@@ -1166,21 +1158,21 @@ namespace SYMETRO.Processes
             rowElement = document.CreateElement("Row");
             rowsElement.AppendChild(rowElement);
             rowsElement = document.CreateElement("bank_name");
-            rowsElement.InnerText = FeesCache.ParameterBank.BankNameAttribute.Value;
+            rowsElement.InnerText = SYMETRO.Entities.FeesCache.ParameterBank.BankNameAttribute.Value;
             rowElement.AppendChild(rowsElement);
 
             rowsElement = document.CreateElement("bank_sort_code");
             // The three sort code parts are joined without separators.
-            rowsElement.InnerText = FeesCache.ParameterBank.SortCode1 + FeesCache.ParameterBank.SortCode2 + FeesCache.ParameterBank.SortCode3;
+            rowsElement.InnerText = SYMETRO.Entities.FeesCache.ParameterBank.SortCode1 + SYMETRO.Entities.FeesCache.ParameterBank.SortCode2 + SYMETRO.Entities.FeesCache.ParameterBank.SortCode3;
             rowElement.AppendChild(rowsElement);
 
 
             rowsElement = document.CreateElement("bank_account_name");
-            rowsElement.InnerText = FeesCache.ParameterBank.AccountName;
+            rowsElement.InnerText = SYMETRO.Entities.FeesCache.ParameterBank.AccountName;
             rowElement.AppendChild(rowsElement);
 
             rowsElement = document.CreateElement("bank_account_number");
-            rowsElement.InnerText = FeesCache.ParameterBank.AccountNo;
+            rowsElement.InnerText = SYMETRO.Entities.FeesCache.ParameterBank.AccountNo;
             rowElement.AppendChild(rowsElement);
             document.AppendChild(dataElement);
         }
@@ -1283,7 +1275,7 @@ namespace SYMETRO.Processes
         private void generateAUDDISFile(FeesDirectDebitAuddisLinks AuddisLinks, AuddisIndicatorEnum auddisIndicator)
         {
             string fileDir, vol1Header, hdr1Header, hdr2Header, uhl1Header, dataLine, eof1Line, eof2Line, utl1Line;
-            int auddisFileNumber = FeesCache.ParameterDirectDebit.FileNumberAttribute.Value;
+            int auddisFileNumber = SYMETRO.Entities.FeesCache.ParameterDirectDebit.FileNumberAttribute.Value;
             string auddisUpdateIndicator = string.Empty;
             if (auddisIndicator == AuddisIndicatorEnum.Send)
             {
@@ -1314,14 +1306,14 @@ namespace SYMETRO.Processes
             // Only the "STANDARD" file type gets the VOL1, HDR1, HDR2 and UHL1 header records and
             // the EOF1, EOF2 and UTL1 trailers. Every other type writes the bare data records
             // alone, with the same file name.
-            if (FeesCache.ParameterDirectDebit.BacsFileTypeAttribute.Value.Code.ToString() == "STANDARD")
+            if (SYMETRO.Entities.FeesCache.ParameterDirectDebit.BacsFileTypeAttribute.Value.Code.ToString() == "STANDARD")
             {
 			
                 // The file is named AUDDIS plus the BACS ID, a dot, and the file number padded to
                 // three digits. For example, file number 7 gives the ".007" extension. The writer
                 // opens with append set to false, so an existing file of the same name is
                 // overwritten.
-                fileDir = FeesCache.ParameterDirectDebit.BacsDirectoryAttribute.Value + "/" + "AUDDIS" + FeesCache.ParameterDirectDebit.BACSIDAttribute.Value + "." + auddisFileNumber.ToString("000");
+                fileDir = SYMETRO.Entities.FeesCache.ParameterDirectDebit.BacsDirectoryAttribute.Value + "/" + "AUDDIS" + SYMETRO.Entities.FeesCache.ParameterDirectDebit.BACSIDAttribute.Value + "." + auddisFileNumber.ToString("000");
 
                 StreamWriter writer = new StreamWriter(fileDir.Trim(), false);
                
@@ -1340,10 +1332,10 @@ namespace SYMETRO.Processes
                 // The bureau number takes precedence when it is set. Otherwise the BACS user
                 // number is used. Either way it is zero-padded on the left, or cut, to exactly six
                 // characters.
-                if (FeesCache.ParameterDirectDebit.BACSBureauAttribute.Value != "")
-                    vol1Header += this.appended_Zero_Value(FeesCache.ParameterDirectDebit.BACSBureauAttribute.Value, 6, 0);
+                if (SYMETRO.Entities.FeesCache.ParameterDirectDebit.BACSBureauAttribute.Value != "")
+                    vol1Header += this.appended_Zero_Value(SYMETRO.Entities.FeesCache.ParameterDirectDebit.BACSBureauAttribute.Value, 6, 0);
                 else
-                    vol1Header += this.appended_Zero_Value((FeesCache.ParameterDirectDebit.BacsNoAttribute.Value).ToString(), 6, 0);
+                    vol1Header += this.appended_Zero_Value((SYMETRO.Entities.FeesCache.ParameterDirectDebit.BacsNoAttribute.Value).ToString(), 6, 0);
                 vol1Header += new String(' ', 4);
                 vol1Header += new String(' ', 28);
                 vol1Header += "1";
@@ -1351,7 +1343,7 @@ namespace SYMETRO.Processes
 
                 //line 2
                 hdr1Header = "HDR1";
-                hdr1Header += "A" + FeesCache.ParameterDirectDebit.BacsNoAttribute.Value + "S";
+                hdr1Header += "A" + SYMETRO.Entities.FeesCache.ParameterDirectDebit.BacsNoAttribute.Value + "S";
                 hdr1Header += new String(' ', 2);
                 hdr1Header += "1";
                 // This copies the six-character owner field from VOL1 positions 41 to 46. Changing
@@ -1372,7 +1364,7 @@ namespace SYMETRO.Processes
                
                 // The expiry date is today plus the configured number of days kept, also moved off
                 // a weekend.
-                hdr1Header += this.getDateJulianFormat(System.DateTime.Today.AddDays(FeesCache.ParameterDirectDebit.DaysKeptAttribute.Value).Date.ToString());
+                hdr1Header += this.getDateJulianFormat(System.DateTime.Today.AddDays(SYMETRO.Entities.FeesCache.ParameterDirectDebit.DaysKeptAttribute.Value).Date.ToString());
                 hdr1Header += new String(' ', 1);
                 hdr1Header += new String('0', 6);
                 hdr1Header += new String(' ', 20);
@@ -1404,8 +1396,8 @@ namespace SYMETRO.Processes
                 uhl1Header += new String(' ', 7);
                 // A non-zero audit frequency writes "AUD" plus four digits, which is 7 characters.
                 // Zero writes 7 spaces instead, so the record length stays the same either way.
-                if (FeesCache.ParameterDirectDebit.AuddisAuditFrequencyAttribute.Value != 0)
-                    uhl1Header += "AUD" + FeesCache.ParameterDirectDebit.AuddisAuditFrequencyAttribute.Value.ToString("0000");
+                if (SYMETRO.Entities.FeesCache.ParameterDirectDebit.AuddisAuditFrequencyAttribute.Value != 0)
+                    uhl1Header += "AUD" + SYMETRO.Entities.FeesCache.ParameterDirectDebit.AuddisAuditFrequencyAttribute.Value.ToString("0000");
                 else
                     uhl1Header += new String(' ', 7);
                 uhl1Header += new String(' ', 26);
@@ -1427,19 +1419,19 @@ namespace SYMETRO.Processes
                     dataLine += this.appended_Zero_Value(AuddisLink.AccountNoAttribute.Value, 8, 0);
                     dataLine += "0";
                     dataLine += auddisUpdateIndicator;
-                    dataLine += FeesCache.ParameterBank.SortCode1 + FeesCache.ParameterBank.SortCode2 + FeesCache.ParameterBank.SortCode3;// sort code is always 6 digits
-                    dataLine += this.appended_Zero_Value(FeesCache.ParameterBank.AccountNo, 8, 0);
+                    dataLine += SYMETRO.Entities.FeesCache.ParameterBank.SortCode1 + SYMETRO.Entities.FeesCache.ParameterBank.SortCode2 + SYMETRO.Entities.FeesCache.ParameterBank.SortCode3;// sort code is always 6 digits
+                    dataLine += this.appended_Zero_Value(SYMETRO.Entities.FeesCache.ParameterBank.AccountNo, 8, 0);
                     dataLine += new String(' ', 4);
                     dataLine += new String('0', 11);
                     // Text fields are space-padded on the right or cut to 18 characters. For
                     // example, "SMITH" becomes "SMITH" followed by 13 spaces.
-                    dataLine += this.appended_Zero_Value(FeesCache.ParameterBank.AccountName, 18, 1);
+                    dataLine += this.appended_Zero_Value(SYMETRO.Entities.FeesCache.ParameterBank.AccountName, 18, 1);
                     // The user reference setting selects which references make up the 18-character
                     // reference field. Anything other than "PUPIL" or "PAYER" combines the payer
                     // and pupil references.
-                    if (FeesCache.ParameterDirectDebit.UserReference.CodeAttribute.Value == "PUPIL")
+                    if (SYMETRO.Entities.FeesCache.ParameterDirectDebit.UserReference.CodeAttribute.Value == "PUPIL")
                         dataLine += this.appended_Zero_Value(AuddisLink.PupilRefAttribute.Value + " " + AuddisLink.PupilRefAttribute.Value + " ", 18, 1);
-                    else if (FeesCache.ParameterDirectDebit.UserReference.CodeAttribute.Value == "PAYER")
+                    else if (SYMETRO.Entities.FeesCache.ParameterDirectDebit.UserReference.CodeAttribute.Value == "PAYER")
                         dataLine += this.appended_Zero_Value(AuddisLink.PayerRefAttribute.Value + " " + AuddisLink.PayerRefAttribute.Value + " ", 18, 1);
                     else
                         dataLine += this.appended_Zero_Value(AuddisLink.PayerRefAttribute.Value + " " + AuddisLink.PupilRefAttribute.Value + " ", 18, 1);
@@ -1486,7 +1478,7 @@ namespace SYMETRO.Processes
             }
             else
             {
-                fileDir = FeesCache.ParameterDirectDebit.BacsDirectoryAttribute.Value + "/" + "AUDDIS" + FeesCache.ParameterDirectDebit.BACSIDAttribute.Value + "." + auddisFileNumber.ToString("000");
+                fileDir = SYMETRO.Entities.FeesCache.ParameterDirectDebit.BacsDirectoryAttribute.Value + "/" + "AUDDIS" + SYMETRO.Entities.FeesCache.ParameterDirectDebit.BACSIDAttribute.Value + "." + auddisFileNumber.ToString("000");
 
                 StreamWriter writer = new StreamWriter(fileDir.Trim(), false);
                 
@@ -1502,14 +1494,14 @@ namespace SYMETRO.Processes
                     dataLine += this.appended_Zero_Value(AuddisLink.AccountNoAttribute.Value, 8, 0);
                     dataLine += "0";
                     dataLine += auddisUpdateIndicator;
-                    dataLine += FeesCache.ParameterBank.SortCode1 + FeesCache.ParameterBank.SortCode2 + FeesCache.ParameterBank.SortCode3;// sort code is always 6 digits
-                    dataLine += this.appended_Zero_Value(FeesCache.ParameterBank.AccountNo, 8, 0);
+                    dataLine += SYMETRO.Entities.FeesCache.ParameterBank.SortCode1 + SYMETRO.Entities.FeesCache.ParameterBank.SortCode2 + SYMETRO.Entities.FeesCache.ParameterBank.SortCode3;// sort code is always 6 digits
+                    dataLine += this.appended_Zero_Value(SYMETRO.Entities.FeesCache.ParameterBank.AccountNo, 8, 0);
                     dataLine += new String(' ', 4);
                     dataLine += new String('0', 11);
-                    dataLine += this.appended_Zero_Value(FeesCache.ParameterBank.AccountName, 18, 1);
-                    if (FeesCache.ParameterDirectDebit.UserReference.CodeAttribute.Value == "PUPIL")
+                    dataLine += this.appended_Zero_Value(SYMETRO.Entities.FeesCache.ParameterBank.AccountName, 18, 1);
+                    if (SYMETRO.Entities.FeesCache.ParameterDirectDebit.UserReference.CodeAttribute.Value == "PUPIL")
                         dataLine += this.appended_Zero_Value(AuddisLink.PupilRefAttribute.Value + " " + AuddisLink.PupilRefAttribute.Value + " ", 18, 1);
-                    else if (FeesCache.ParameterDirectDebit.UserReference.CodeAttribute.Value == "PAYER")
+                    else if (SYMETRO.Entities.FeesCache.ParameterDirectDebit.UserReference.CodeAttribute.Value == "PAYER")
                         dataLine += this.appended_Zero_Value(AuddisLink.PayerRefAttribute.Value + " " + AuddisLink.PayerRefAttribute.Value + " ", 18, 1);
                     else
                         dataLine += this.appended_Zero_Value(AuddisLink.PayerRefAttribute.Value + " " + AuddisLink.PupilRefAttribute.Value + " ", 18, 1);

@@ -1,6 +1,5 @@
 using System;
 using System.Data;
-using SYMETRO.DatabaseCommandCreator;
 using System.Runtime.CompilerServices;
 
 namespace SYMETRO.Processes

@@ -1,5 +1,4 @@
 using System.Data;
-using SYMETRO.DatabaseCommandCreator;
 using System.Runtime.CompilerServices;
 
 namespace SYMETRO.Processes

@@ -2,7 +2,6 @@ using System;
 using System.Data;
 using System.Runtime.CompilerServices;
 using SYMETRO.Entities;
-using DatabaseCommandCreator;
 namespace SYMETRO.Processes
 {
 	#region  FeesMiscChargeSheetDetail 

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 
 using SYMETRO.Entities;
-using DatabaseCommandCreator;
 using System.Text;
 using System.IO;
 
@@ -51,8 +50,8 @@ namespace SYMETRO.Processes
         }
 		public FeesParameterDetail() //Initiliasation
         {
-            SYMETRO.Entities.LookupCache.Populate();
-            SYMETRO.Entities.FeesCache.Populate();
+            LookupCache.Populate();
+            FeesCache.Populate();
         }
 
 		#endregion

@@ -119,17 +119,17 @@ namespace SYMETRO.Processes
             int batchNo = 0;
             // New batches start with number zero; no number is fetched here.
             StandingOrderBatch.BatchNoAttribute.Value = batchNo;
-            StandingOrderBatch.BatchStatusAttribute.Value = FeesCache.BatchStatuss.ItemByCode("CREATED");
+            StandingOrderBatch.BatchStatusAttribute.Value = SYMETRO.Entities.FeesCache.BatchStatuss.ItemByCode("CREATED");
             // The transaction type and ledger account are filled only when the standing order
             // parameter and the type's ledger account are set, otherwise they stay at the header
             // defaults.
-            StandingOrderBatch.TransactionEntryType = FeesCache.GetTransactionBatchEnterBys().ItemByCode("1") as FeesBatchEnterBy;
+            StandingOrderBatch.TransactionEntryType = SYMETRO.Entities.FeesCache.GetTransactionBatchEnterBys().ItemByCode("1") as FeesBatchEnterBy;
             // Use the parameter's Transaction Type
 
-            if (FeesCache.ParameterStandingOrder != null && !FeesCache.ParameterStandingOrder.TransactionTypeAttribute.IsNull)
+            if (SYMETRO.Entities.FeesCache.ParameterStandingOrder != null && !SYMETRO.Entities.FeesCache.ParameterStandingOrder.TransactionTypeAttribute.IsNull)
             {
-                int transactionTypeId = FeesCache.ParameterStandingOrder.TransactionTypeAttribute.Value.ID;
-                StandingOrderBatch.TransactionType = FeesCache.GetTransactionTypeSummarys().ItemByID(transactionTypeId) as FeesTransactionTypeSummary;
+                int transactionTypeId = SYMETRO.Entities.FeesCache.ParameterStandingOrder.TransactionTypeAttribute.Value.ID;
+                StandingOrderBatch.TransactionType = SYMETRO.Entities.FeesCache.GetTransactionTypeSummarys().ItemByID(transactionTypeId) as FeesTransactionTypeSummary;
             }
 
             // Reference is default based on Transaction Type
@@ -141,7 +141,7 @@ namespace SYMETRO.Processes
                 if (!StandingOrderBatch.TransactionType.GlAccountIDAttribute.IsNull)
                 {
                     int glAccountId = StandingOrderBatch.TransactionType.GlAccountIDAttribute.Value;
-                    StandingOrderBatch.GlAccount = FeesCache.GetGeneralLedgers().ItemByID(glAccountId) as FeesGeneralLedger;
+                    StandingOrderBatch.GlAccount = SYMETRO.Entities.FeesCache.GetGeneralLedgers().ItemByID(glAccountId) as FeesGeneralLedger;
                 }
             }
             // The date carries no time part.

@@ -7,7 +7,6 @@ using System.Management;
 using System.Security;
 using System.Text;
 using System.Xml;
-using Application_Error_Handling;
 using iTextSharp.text.pdf;
 using SYMETRO.Entities;
 
@@ -79,7 +78,7 @@ namespace SYMETRO.Processes
         public FeesErrors EmailExceptionErrors = new FeesErrors(InformationDomainEnum.UNMODIFIABLE);
         #endregion
 
-        private  EntityAttribute rdlTemplateNames = new EntityAttribute(InformationDomainEnum.UNMODIFIABLE, FeesCache.GetRdlTemplateNames);
+        private  EntityAttribute rdlTemplateNames = new EntityAttribute(InformationDomainEnum.UNMODIFIABLE, SYMETRO.Entities.FeesCache.GetRdlTemplateNames);
 
         /// <summary>
         /// <see cref="SYMETRO.Entities.FeesStatementDetail.RdlTemplateNames"/>
@@ -511,7 +510,7 @@ namespace SYMETRO.Processes
             foreach (FeesDocument doc in ProcessStatements.EmailFeesDocuments.Documents)
             {
                 // Deleted documents are neither attached nor cleaned up.
-                if (doc.State != DocumentState.DELETED)
+                if (doc.State != DocumentState.Deleted)
                 {
                     if (doc.LocalFilename != "" && doc.Selected)
                     {
@@ -538,7 +537,7 @@ namespace SYMETRO.Processes
                 // encrypted with AES-128. The payer's PayerRef serves as both the user and the
                 // owner password. Printing is the only permission granted, and the metadata stays
                 // unencrypted.
-                if (FeesCache.ParameterBilling.PasswordProtectPdfDocuments)
+                if (SYMETRO.Entities.FeesCache.ParameterBilling.PasswordProtectPdfDocuments)
                 {
                     string PPath = Path.GetTempPath() + FEES_PP_STATEMENT + feesStatement.pupils[0].PayerStudentLinkID.ToString() + ".pdf";
                     PdfReader reader = new PdfReader(attachmments[attachmentIndex]);

@@ -5,8 +5,6 @@ using System.ComponentModel;
 using System.Net.Mail;
 using System.Net.Mime;
 using SYMETRO.Entities;
-using DatabaseCommandCreator;
-using KeyValue = DatabaseCommandCreator.KeyValue;
 using Group = SYMETRO.Entities.AbstractGroup;
 using Cache = SYMETRO.Entities.Cache;
 
@@ -107,10 +105,10 @@ namespace SYMETRO.Processes
         void fillLookups()
         {
                   // Populate the lookups from the group cache.
-            YearGroups = GroupCache.GetYearGroups() as YearGroups;
-            RegistrationGroups = GroupCache.GetRegistrationGroups() as RegistrationGroups;
-            Houses = GroupCache.GetHouses() as Houses;
-            Tiers = GroupCache.GetTiers() as Tiers;
+            YearGroups = SYMETRO.Entities.GroupCache.GetYearGroups() as YearGroups;
+            RegistrationGroups = SYMETRO.Entities.GroupCache.GetRegistrationGroups() as RegistrationGroups;
+            Houses = SYMETRO.Entities.GroupCache.GetHouses() as Houses;
+            Tiers = SYMETRO.Entities.GroupCache.GetTiers() as Tiers;
                                                                      
             TierAny = new Tier();
             // Any and None take IDs at the top of the int range so they should not clash with

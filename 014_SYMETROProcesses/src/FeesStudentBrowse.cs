@@ -2,8 +2,6 @@ using System;
 using System.Data;
 
 using SYMETRO.Entities;
-using DatabaseCommandCreator;
-using SYMETRO.Processes.Custom;
 
 namespace SYMETRO.Processes
 {
@@ -130,7 +128,7 @@ namespace SYMETRO.Processes
             get { return this.pupilRef; }
         }
         //Private
-        private EntityAttribute pupilStatus = new EntityAttribute(InformationDomainEnum.Both, new AbstractCollectionReference(FeesCache.GetStudentTypes));
+        private EntityAttribute pupilStatus = new EntityAttribute(InformationDomainEnum.Both, new AbstractCollectionReference(SYMETRO.Entities.FeesCache.GetStudentTypes));
         /// <summary>
         /// Reference filters accept 0 to 20 characters, so empty is allowed.
         /// </summary>
@@ -161,7 +159,7 @@ namespace SYMETRO.Processes
         private DoubleAttribute osGreaterThan = new DoubleAttribute(-9.999999999999998e+06, 9.999999999999998e+06, 2, InformationDomainEnum.Both);
         private DateAttribute leavingDateFrom = new DateAttribute(Cache.DBMinDate, Cache.DBMaxDate, InformationDomainEnum.Both);
         private DateAttribute leavingDateTo = new DateAttribute(Cache.DBMinDate, Cache.DBMaxDate, InformationDomainEnum.Both);
-        private EntityAttribute type = new EntityAttribute(InformationDomainEnum.Both, new AbstractCollectionReference(FeesCache.GetDepositAdvPaymentTypes));
+        private EntityAttribute type = new EntityAttribute(InformationDomainEnum.Both, new AbstractCollectionReference(SYMETRO.Entities.FeesCache.GetDepositAdvPaymentTypes));
         
         #endregion
 
@@ -401,7 +399,7 @@ namespace SYMETRO.Processes
             {
                 result.Add(bg);
             }
-            foreach (UserDefinedGroup r in FeesCache.UserDefinedGroups)
+            foreach (UserDefinedGroup r in SYMETRO.Entities.FeesCache.UserDefinedGroups)
             {
                 if (!result.Exists(r))
                 {
@@ -586,7 +584,7 @@ namespace SYMETRO.Processes
         {
             AbstractCollection result = new AbstractCollection();
 
-            foreach (FeesStudentType r in FeesCache.StudentTypes)
+            foreach (FeesStudentType r in SYMETRO.Entities.FeesCache.StudentTypes)
             {
                 if (!result.Exists(r))
                 {
@@ -634,7 +632,7 @@ namespace SYMETRO.Processes
         private static AbstractCollection GetPupilStatusForFeesDetails()
         {
             AbstractCollection result = new AbstractCollection();
-            foreach (FeesStudentType r in FeesCache.StudentTypes)
+            foreach (FeesStudentType r in SYMETRO.Entities.FeesCache.StudentTypes)
             {
                 // The match is on exact code text, so a cached type with any other spelling is
                 // left out.

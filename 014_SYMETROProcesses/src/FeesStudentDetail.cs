@@ -20,7 +20,7 @@ namespace SYMETRO.Processes
 		FeesPersons associatedContactsWithPerson = new FeesPersons();
 		EntityAttribute associatedContactsForPerson = new EntityAttribute( InformationDomainEnum.Constant );
 		public SYMETRO.Entities.FeesStudentDetail feesStudentDetail = new SYMETRO.Entities.FeesStudentDetail();
-		public SYMETRO.Entities.FeesStudentDetail.StudentDetailProcessMode Mode = SYMETRO.Entities.FeesStudentDetail.StudentDetailProcessMode.none;
+		public SYMETRO.Entities.FeesStudentDetail.StudentDetailProcessMode Mode = SYMETRO.Entities.FeesStudentDetail.StudentDetailProcessMode.NONE;
 		public ValidationErrors validationErrors = new ValidationErrors();
 		DateAttribute transactionFromDate = new DateAttribute(InformationDomainEnum.Constant);
 		DateAttribute transactionToDate = new DateAttribute(InformationDomainEnum.Constant);
@@ -52,13 +52,13 @@ namespace SYMETRO.Processes
 			// registration process is available, so the constructor never completes with Mode
 			// none.
 			checkPermissions();
-			if ( this.Mode != SYMETRO.Entities.FeesStudentDetail.StudentDetailProcessMode.none)
+			if ( this.Mode != SYMETRO.Entities.FeesStudentDetail.StudentDetailProcessMode.NONE)
 			{
 				GroupCache.Populate();
 				FeesCache.Populate();
 				// Date validators are only attached when fee data is shown; RA-only mode has no
 				// transaction or bill date ranges.
-				if (this.Mode != SYMETRO.Entities.FeesStudentDetail.StudentDetailProcessMode.ra)
+				if (this.Mode != SYMETRO.Entities.FeesStudentDetail.StudentDetailProcessMode.RA_ONLY)
 				{
 					setDelegates();
 				}
@@ -81,19 +81,19 @@ namespace SYMETRO.Processes
 			{
 				if ( raAccessible == true)
 				{
-					this.Mode = SYMETRO.Entities.FeesStudentDetail.StudentDetailProcessMode.feesra;
+					this.Mode = SYMETRO.Entities.FeesStudentDetail.StudentDetailProcessMode.FEES_AND_RA;
 					return;
 				}
 			}
 
 			if ( this.feesAccessible == true)
 			{
-				this.Mode = SYMETRO.Entities.FeesStudentDetail.StudentDetailProcessMode.fees;
+				this.Mode = SYMETRO.Entities.FeesStudentDetail.StudentDetailProcessMode.FEES_ONLY;
 				return;
 			}
 			if ( raAccessible == true)
 			{
-				this.Mode = SYMETRO.Entities.FeesStudentDetail.StudentDetailProcessMode.ra;
+				this.Mode = SYMETRO.Entities.FeesStudentDetail.StudentDetailProcessMode.RA_ONLY;
 				return;
 			}
 			throw new ProcessUnavailableException( this.GetType().Name );
@@ -192,15 +192,15 @@ namespace SYMETRO.Processes
 		public void Populate( IIDEntity iid )
 		{			
 			// Each mode has its own stored procedure and table layout; Mode none loads nothing.
-			if (this.Mode == SYMETRO.Entities.FeesStudentDetail.StudentDetailProcessMode.fees)
+			if (this.Mode == SYMETRO.Entities.FeesStudentDetail.StudentDetailProcessMode.FEES_ONLY)
 			{
 				populateFeesInformation(iid);
 			}
-			else if (this.Mode == SYMETRO.Entities.FeesStudentDetail.StudentDetailProcessMode.ra)
+			else if (this.Mode == SYMETRO.Entities.FeesStudentDetail.StudentDetailProcessMode.RA_ONLY)
 			{
 				populateRAInformation(iid);
 			}
-			else if (this.Mode == SYMETRO.Entities.FeesStudentDetail.StudentDetailProcessMode.feesra)
+			else if (this.Mode == SYMETRO.Entities.FeesStudentDetail.StudentDetailProcessMode.FEES_AND_RA)
 			{
 				populateFeesRAInformation(iid);
 			}
@@ -422,13 +422,13 @@ namespace SYMETRO.Processes
 			// From dates default to the current term's creation date; when there is no current
 			// term, no billing terms, or the term has no creation date, today is used. To dates
 			// are always today.
-			if (!FeesCache.ParameterSetting.CurrentTermAttribute.IsNull)
+			if (!SYMETRO.Entities.FeesCache.ParameterSetting.CurrentTermAttribute.IsNull)
 			{
-				if (FeesCache.ParametersBillingTerms.Count  > 0)
+				if (SYMETRO.Entities.FeesCache.ParametersBillingTerms.Count  > 0)
 				{
 					// ItemByCode is assumed to find the current term; the cast result is used
 					// without a null check.
-					FeesBillingTerm defaultBillingTerm = (FeesBillingTerm)FeesCache.ParametersBillingTerms.ItemByCode(FeesCache.ParameterSetting.CurrentTermAttribute.Value);
+					FeesBillingTerm defaultBillingTerm = (FeesBillingTerm)SYMETRO.Entities.FeesCache.ParametersBillingTerms.ItemByCode(SYMETRO.Entities.FeesCache.ParameterSetting.CurrentTermAttribute.Value);
 					if ( !(defaultBillingTerm.DateCreatedAttribute.IsNull))
 					{
 						TransactionFromDateAttribute.Value = defaultBillingTerm.DateCreated;
@@ -503,9 +503,9 @@ namespace SYMETRO.Processes
 		{
 			this.validationErrors.Clear();
 			bool valid = false;
-			if (this.Mode != SYMETRO.Entities.FeesStudentDetail.StudentDetailProcessMode.none)
+			if (this.Mode != SYMETRO.Entities.FeesStudentDetail.StudentDetailProcessMode.NONE)
 			{
-				if (this.Mode != SYMETRO.Entities.FeesStudentDetail.StudentDetailProcessMode.ra)
+				if (this.Mode != SYMETRO.Entities.FeesStudentDetail.StudentDetailProcessMode.RA_ONLY)
 				{
 					valid = this.feesStudentDetail.Valid();
 					if ( valid == false )
@@ -515,7 +515,7 @@ namespace SYMETRO.Processes
 						return valid;
 					}
 				}
-				if (this.Mode != SYMETRO.Entities.FeesStudentDetail.StudentDetailProcessMode.fees)
+				if (this.Mode != SYMETRO.Entities.FeesStudentDetail.StudentDetailProcessMode.FEES_ONLY)
 				{
 					valid = AbstractAttribute.Valid(this,this.validationErrors);
 					if ( this.validationErrors.Count > 0 )
@@ -563,7 +563,7 @@ namespace SYMETRO.Processes
 			}
 		}
 
-		public ApplicationId ApplicationID
+		public SYMETRO.Entities.ApplicationId ApplicationID
 		{
 			get
 			{
@@ -669,9 +669,9 @@ namespace SYMETRO.Processes
 				this.billsToDate = value;
 			}
 		}
-		public Communication CreateCommunication (CommunicationPerson communicatee)
+		public SYMETRO.Entities.Admissions.Communication CreateCommunication (CommunicationPerson communicatee)
 		{
-			Communication communication = new Communication();
+			SYMETRO.Entities.Admissions.Communication communication = new SYMETRO.Entities.Admissions.Communication();
 			if ( communicatee != null)
 			{
 				communication.Communicatee = communicatee;

@@ -129,7 +129,7 @@ namespace SYMETRO.Processes
 			// checked against the current one.
 			bool yearCheckFailed = false;
 			//Loop over FinYears within FeesFiscalCalendarSummarys
-			foreach (FeesFiscalCalendarSummary fiscYear in FeesCache.FiscalCalendarSummarys.Value)
+			foreach (FeesFiscalCalendarSummary fiscYear in SYMETRO.Entities.FeesCache.FiscalCalendarSummarys.Value)
 			{
 				//if the IDs are the same then check on year comparisons
 				if (fiscYear.ID == termEnd.NewGLYearAttribute.Value.ID)
@@ -157,7 +157,7 @@ namespace SYMETRO.Processes
 			if (yearCheckFailed)
 			{
 				//loop over FinPeriods within FeesFiscalCalendarPeriods
-				foreach (FeesFiscalCalendarPeriod finPeriod in FeesCache.FiscalCalendarPeriods.Value)
+				foreach (FeesFiscalCalendarPeriod finPeriod in SYMETRO.Entities.FeesCache.FiscalCalendarPeriods.Value)
 				{
 					//if the IDs are the same we can check on the period comparison
 					if (finPeriod.ID == termEnd.NewGLPeriodAttribute.Value.ID)

@@ -229,7 +229,7 @@ namespace SYMETRO.Processes
 			AbstractCollection result = new AbstractCollection();
 			
 			
-			foreach (FeesBatchStatus entity in FeesCache.BatchStatuss)
+			foreach (FeesBatchStatus entity in SYMETRO.Entities.FeesCache.BatchStatuss)
 			{
 				// The comparison ignores case, and a status matching none of these four codes is
 				// left out.

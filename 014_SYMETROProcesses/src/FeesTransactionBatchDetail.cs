@@ -10,7 +10,6 @@ using System.Diagnostics;
 using System.IO;
 using iTextSharp.text.pdf;
 using SYMETRO.Entities;
-using DatabaseCommandCreator;
 using System.Security;
 
 namespace SYMETRO.Processes
@@ -254,7 +253,7 @@ namespace SYMETRO.Processes
             currentBatchLines = new FeesTransactionBatchLines(InformationDomainEnum.Server);
             // This is the number of receipts merged into one PDF per print job. With a size of 10,
             // 25 receipts give three files holding 10, 10 and 5 receipts.
-            filesToPrint = FeesCache.ParameterBilling.PrintBatchSize; 
+            filesToPrint = SYMETRO.Entities.FeesCache.ParameterBilling.PrintBatchSize; 
         }
 
         /// <summary>
@@ -312,7 +311,7 @@ namespace SYMETRO.Processes
             {
                 // A new batch starts with status CREATED and receipt type "R", the same defaults
                 // as in AddNew.
-                TransactionBatch.BatchStatusAttribute.Value = FeesCache.BatchStatuss.ItemByCode("CREATED".ToUpper());
+                TransactionBatch.BatchStatusAttribute.Value = SYMETRO.Entities.FeesCache.BatchStatuss.ItemByCode("CREATED".ToUpper());
                 TransactionBatch.BatchReceiptTypeAttribute.Value = "R";
             }
             
@@ -423,7 +422,7 @@ namespace SYMETRO.Processes
             // A fresh batch object replaces the current one entirely, and any unsaved lines are
             // dropped.
             TransactionBatch = new FeesTransactionBatch();
-            TransactionBatch.BatchStatusAttribute.Value = FeesCache.BatchStatuss.ItemByCode("CREATED".ToUpper());
+            TransactionBatch.BatchStatusAttribute.Value = SYMETRO.Entities.FeesCache.BatchStatuss.ItemByCode("CREATED".ToUpper());
             TransactionBatch.BatchReceiptTypeAttribute.Value = "R";
 
             currentEnterBy = GetEnterBy().ItemByCode("1") as FeesBatchEnterBy;
@@ -440,7 +439,7 @@ namespace SYMETRO.Processes
         {
             // The header status is reset before reloading, because Populate keeps the current
             // header object when it matches.
-            currentEntryHeader.Status = FeesChargeBatchEntryHeaderStatusEnum.New;
+            currentEntryHeader.Status = FeesChargeBatchEntryHeaderStatusEnum.Initialized;
             Populate(TransactionBatch.BatchId, false);
             currentEnterBy = GetEnterBy().ItemByCode("1") as FeesBatchEnterBy;
             setCurrentEntryHeader();
@@ -475,13 +474,13 @@ namespace SYMETRO.Processes
                             transactionBatchLine.Status != FeesEntityStatusEnum.Deleted)
                         {
                             anyLines = true;
-                            currentEntryHeader.Status = FeesChargeBatchEntryHeaderStatusEnum.Edit;
+                            currentEntryHeader.Status = FeesChargeBatchEntryHeaderStatusEnum.Initialized;
                             break;
                         }
                     }
 
                     if (!anyLines)
-                        currentEntryHeader.Status = FeesChargeBatchEntryHeaderStatusEnum.New;  
+                        currentEntryHeader.Status = FeesChargeBatchEntryHeaderStatusEnum.Initialized;  
 
                     found = true;
                     break;
@@ -498,7 +497,7 @@ namespace SYMETRO.Processes
             {
                 
                 currentEntryHeader = new FeesTransactionBatchEntryHeader(TransactionBatch.BatchId, currentEnterBy, maxId);
-                currentEntryHeader.Status = FeesChargeBatchEntryHeaderStatusEnum.New;
+                currentEntryHeader.Status = FeesChargeBatchEntryHeaderStatusEnum.Initialized;
                 TransactionBatch.BatchEntryHeaders.Value.Add(currentEntryHeader);
             }
         }
@@ -569,10 +568,10 @@ namespace SYMETRO.Processes
 
             if (existingBatchLine.Status == FeesEntityStatusEnum.Unchanged)
             {
-                existingBatchLine.Status = FeesEntityStatusEnum.Changed;
+                existingBatchLine.Status = FeesEntityStatusEnum.Updated;
             }
 
-            currentEntryHeader.Status = FeesChargeBatchEntryHeaderStatusEnum.Edit;
+            currentEntryHeader.Status = FeesChargeBatchEntryHeaderStatusEnum.Initialized;
         }
 
         /// <summary>
@@ -596,7 +595,7 @@ namespace SYMETRO.Processes
                 TransactionBatch.TotalAmount = TransactionBatch.TotalAmount - newBatchLine.Amount; 
             }
 
-            currentEntryHeader.Status = FeesChargeBatchEntryHeaderStatusEnum.Edit;
+            currentEntryHeader.Status = FeesChargeBatchEntryHeaderStatusEnum.Initialized;
             }
 
         /// <summary>
@@ -656,7 +655,7 @@ namespace SYMETRO.Processes
                 // Under MANUAL cash allocation, the allocation links held for a line's transaction
                 // are dropped when the header type is DEBIT and the line's own base type differs.
                 // Both codes must be non-empty for this to happen.
-                if (!FeesCache.ParameterIncome.CashAllocationAttribute.IsNull && batchLineCredit.CodeAttribute.Value.ToUpper() != "" && entryTypeCredit.CodeAttribute.Value.ToUpper() != "" && FeesCache.ParameterIncome.CashAllocationAttribute.Value.Code.ToUpper() == "MANUAL" && batchLineCredit.CodeAttribute.Value.ToUpper() != entryTypeCredit.CodeAttribute.Value.ToUpper() && entryTypeCredit.CodeAttribute.Value.ToUpper() == "DEBIT")
+                if (!SYMETRO.Entities.FeesCache.ParameterIncome.CashAllocationAttribute.IsNull && batchLineCredit.CodeAttribute.Value.ToUpper() != "" && entryTypeCredit.CodeAttribute.Value.ToUpper() != "" && SYMETRO.Entities.FeesCache.ParameterIncome.CashAllocationAttribute.Value.Code.ToUpper() == "MANUAL" && batchLineCredit.CodeAttribute.Value.ToUpper() != entryTypeCredit.CodeAttribute.Value.ToUpper() && entryTypeCredit.CodeAttribute.Value.ToUpper() == "DEBIT")
                 {
                     TransactionBatch.TransactionLinks.RemoveForCredit(batchLine.PayerTransactionIDAttribute.Value);
                 }
@@ -695,7 +694,7 @@ namespace SYMETRO.Processes
                 // differs.
                 if (batchLine.Status == FeesEntityStatusEnum.Unchanged)
                 {
-                    batchLine.Status = FeesEntityStatusEnum.Changed;
+                    batchLine.Status = FeesEntityStatusEnum.Updated;
                 }
             }             
         }
@@ -705,7 +704,7 @@ namespace SYMETRO.Processes
         /// </summary>
         public static AbstractCollection GetEnterBy()
         {
-            FeesBatchEnterBys batchEnterBys = FeesCache.GetTransactionBatchEnterBys() as FeesBatchEnterBys;
+            FeesBatchEnterBys batchEnterBys = SYMETRO.Entities.FeesCache.GetTransactionBatchEnterBys() as FeesBatchEnterBys;
             return batchEnterBys;
         }
 
@@ -976,7 +975,7 @@ namespace SYMETRO.Processes
             billPayerStudents = new FeesBillPayerStudents();
             if (dataset.Tables[0].Rows.Count > 0)
             {
-                billPayerStudents.Populate(dataset.Tables[0], FeesBillPayerStudentEnum.OutstandingBalance);
+                billPayerStudents.Populate(dataset.Tables[0], FeesBillPayerStudentEnum.BillPayer);
             }
         }
 
@@ -1186,7 +1185,7 @@ namespace SYMETRO.Processes
                 TransactionBatch.TempTransactionLinks.ClearChangeFlags();
                 // Only debit transactions are listed for allocation, and their change flags are
                 // cleared so that loading them does not count as an edit.
-                TransactionBatch.CurrentAllocations = transactionstemp.LoadTransactions(FeesCache.defaultTransactionTypes.ItemByCode("DEBIT").Code.Trim());
+                TransactionBatch.CurrentAllocations = transactionstemp.LoadTransactions(SYMETRO.Entities.FeesCache.defaultTransactionTypes.ItemByCode("DEBIT").Code.Trim());
                 TransactionBatch.CurrentAllocations.ClearChangeFlag();
                 // For each debit, allocated is the sum over these lines' credits, and outstanding
                 // is the amount less every allocation against it. Example: for a debit of 300 with
@@ -1611,7 +1610,7 @@ namespace SYMETRO.Processes
                     // The password is the payer reference, used as both the user and owner
                     // password. Only printing is allowed, AES-128 is used, and metadata stays
                     // unencrypted. The protected copy then replaces the plain file in the path.
-                    if (FeesCache.ParameterBilling.PasswordProtectPdfDocuments)
+                    if (SYMETRO.Entities.FeesCache.ParameterBilling.PasswordProtectPdfDocuments)
                     {
                         string protectedFile = Path.GetTempPath() + FEES_PP_RECEIPT + receipt.TransactionLines.Item(0).ReceiptNo.ToString() + ".pdf";
                         string payerRef = receipt.TransactionLines.Item(0).Payer.PayerRef;
@@ -1759,7 +1758,7 @@ namespace SYMETRO.Processes
                 foreach (DataRow r in dr)
                 {
                     temppath = Path.GetTempPath() + "FeesReprintReceipt" + r["receipt_number"].ToString() + ".pdf";
-                    if (FeesCache.ParameterBilling.PasswordProtectPdfDocuments)
+                    if (SYMETRO.Entities.FeesCache.ParameterBilling.PasswordProtectPdfDocuments)
                     {
                         string protectedFile = Path.GetTempPath() + "FeesPPReprintReceipt" + r["receipt_number"].ToString() + ".pdf";
                         PdfReader reader = new PdfReader(temppath);
@@ -1903,14 +1902,14 @@ namespace SYMETRO.Processes
            
             XMLString.Remove(0, XMLString.Length);
             XMLString.Append("<EmailRecipients>");
-            XMLString.Append("<EmailDetails EmailServer='" + FeesCache.ParameterEmailSetting.FeesEmailServerAttribute.Value + "'");
+            XMLString.Append("<EmailDetails EmailServer='" + SYMETRO.Entities.FeesCache.ParameterEmailSetting.FeesEmailServerAttribute.Value + "'");
             if (strEmailTo.Length > 0)
             {
                 XMLString.Append(" EmailTo='" + strEmailTo + "'");
             }
-            string strEmailFrom = FeesCache.ParameterEmailSetting.FeesEmailFromAttribute.Value;
-            string strEmailFromSignature = SecurityElement.Escape(FeesCache.ParameterEmailSetting.FeesReceiptEmailBodySignatureAttribute.Value);
-            string strEmailBcc = FeesCache.ParameterEmailSetting.FeesEmailBccAttribute.Value;
+            string strEmailFrom = SYMETRO.Entities.FeesCache.ParameterEmailSetting.FeesEmailFromAttribute.Value;
+            string strEmailFromSignature = SecurityElement.Escape(SYMETRO.Entities.FeesCache.ParameterEmailSetting.FeesReceiptEmailBodySignatureAttribute.Value);
+            string strEmailBcc = SYMETRO.Entities.FeesCache.ParameterEmailSetting.FeesEmailBccAttribute.Value;
             if (strEmailFrom.Length > 0)
             {
                 // Values go into single-quoted XML attributes. Only the signature and the subject
@@ -1919,11 +1918,11 @@ namespace SYMETRO.Processes
                                          + "' EmailFrom = '" + strEmailFrom
                                          + "' EmailBcc = '" + strEmailBcc
                                          + "' EmailAttachmentPath = '" + PathOfDestFile
-                                         + "' EmailSubject = '" + SecurityElement.Escape(FeesCache.ParameterEmailSetting.FeesReceiptEmailSubjectAttribute.Value)
-                                         + "' EmailServerUserName = '" + FeesCache.ParameterEmailSetting.FeesEmailServerUserNameAttribute.Value
-                                         + "' EmailServerPwd = '" + FeesCache.ParameterEmailSetting.FeesEmailServerPasswordAttribute.Value
-                                         + "' emailPortNumber = '" + FeesCache.ParameterEmailSetting.FeesEmailPortNumberAttribute.Value
-                                         + "' emailUseEncryption = '" + FeesCache.ParameterEmailSetting.FeesEmailUseSTARTTLSAttribute.Value
+                                         + "' EmailSubject = '" + SecurityElement.Escape(SYMETRO.Entities.FeesCache.ParameterEmailSetting.FeesReceiptEmailSubjectAttribute.Value)
+                                         + "' EmailServerUserName = '" + SYMETRO.Entities.FeesCache.ParameterEmailSetting.FeesEmailServerUserNameAttribute.Value
+                                         + "' EmailServerPwd = '" + SYMETRO.Entities.FeesCache.ParameterEmailSetting.FeesEmailServerPasswordAttribute.Value
+                                         + "' emailPortNumber = '" + SYMETRO.Entities.FeesCache.ParameterEmailSetting.FeesEmailPortNumberAttribute.Value
+                                         + "' emailUseEncryption = '" + SYMETRO.Entities.FeesCache.ParameterEmailSetting.FeesEmailUseSTARTTLSAttribute.Value
                                          + "' /> </EmailRecipients>");
             }
             else

@@ -1,5 +1,4 @@
 using Database = SYMETRO.Entities.Database;
-using DatabaseCommandCreator;
 using SYMETRO.Entities;
 using Cache = SYMETRO.Entities.Cache;
 using System.Data;

@@ -1,5 +1,4 @@
 using Database = SYMETRO.Entities.Database;
-using DatabaseCommandCreator;
 using SYMETRO.Entities;
 using Cache = SYMETRO.Entities.Cache;
 
@@ -212,7 +211,7 @@ namespace SYMETRO.Processes
 			if (ds.Tables[0].Rows.Count > 0)
 			{
 				// Populate batches and give entities a LoadedState!
-				billPayerStudents.Populate(ds.Tables[0], FeesBillPayerStudentEnum.OutstandingBalance);
+				billPayerStudents.Populate(ds.Tables[0], FeesBillPayerStudentEnum.BillPayer);
 			}
 		}
 
@@ -424,7 +423,7 @@ namespace SYMETRO.Processes
 
 			//Now populate this pupil's DEBITS with their amounts
 
-			currentAllocations = thisStudentDebits.LoadTransactions(FeesCache.defaultTransactionTypes.ItemByCode("DEBIT").Code.Trim());
+			currentAllocations = thisStudentDebits.LoadTransactions(SYMETRO.Entities.FeesCache.defaultTransactionTypes.ItemByCode("DEBIT").Code.Trim());
 			currentAllocations.ClearChangeFlag();
 
 			foreach (SYMETRO.Entities.FeesTransaction transaction in currentAllocations.Value)
@@ -528,7 +527,7 @@ namespace SYMETRO.Processes
 		public void DeleteTransactionBatchLine(SYMETRO.Entities.FeesTransactionBatchLine batchLine)
 		{
 			// reset line sequence numbers
-			if (batchLine.Status == FeesEntityStatusEnum.CREATED)
+			if (batchLine.Status == FeesEntityStatusEnum.New)
 			{
 				// Removes from the BatchLines collection this process was given.
 				BatchLines.Value.Remove(batchLine);
@@ -545,7 +544,7 @@ namespace SYMETRO.Processes
 			else
 			{
 				// to be deleted for reals when the save is called.
-				batchLine.Status = FeesEntityStatusEnum.DELETED;
+				batchLine.Status = FeesEntityStatusEnum.Deleted;
 			}
 
 

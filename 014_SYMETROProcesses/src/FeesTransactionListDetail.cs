@@ -2,8 +2,6 @@ using System;
 using System.IO;
 using System.Data;
 using SYMETRO.Entities;
-using Symetro.Db;
-using DatabaseCommandCreator;
 
 namespace SYMETRO.Processes
 {
@@ -208,7 +206,7 @@ namespace SYMETRO.Processes
 			int iFirstCol = 0;
             
             //Remove VAT column if VAT is not applied
-            if (!(FeesCache.ParameterSetting.VatAppliedAttribute.IsNull) && !FeesCache.ParameterSetting.VatAppliedAttribute.Value)
+            if (!(SYMETRO.Entities.FeesCache.ParameterSetting.VatAppliedAttribute.IsNull) && !SYMETRO.Entities.FeesCache.ParameterSetting.VatAppliedAttribute.Value)
 			{
 				dt.Columns.Remove(VAT_AMOUNT);
 			}
@@ -355,10 +353,10 @@ namespace SYMETRO.Processes
         private void initialiseTransactionDates()
         {
             TransactionTo = DateTime.Now;
-            if (FeesCache.GetParametersBillingTerms().Count > 0)
+            if (SYMETRO.Entities.FeesCache.GetParametersBillingTerms().Count > 0)
             {
                 TransactionFrom =
-                    ((FeesBillingTerm)FeesCache.GetParametersBillingTerms().ItemByIndex(0)).DateCreated;
+                    ((FeesBillingTerm)SYMETRO.Entities.FeesCache.GetParametersBillingTerms().ItemByIndex(0)).DateCreated;
             }
             transactionFrom.Required = true;
             transactionTo.Required = true;

@@ -1,9 +1,6 @@
-using Symetro.Db;
 using System;
 using System.Data;
 using System.Data.SqlClient;
-using DatabaseCommandCreator;
-using Group.Entities;
 using SYMETRO.Entities;
 
 namespace SYMETRO.Processes

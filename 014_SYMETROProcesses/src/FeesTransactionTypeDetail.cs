@@ -1,7 +1,4 @@
 using System.Data;
-using Symetro.Db;
-using DatabaseCommandCreator;
-using Group.Entities;
 using SYMETRO.Entities;
 
 namespace SYMETRO.Processes 

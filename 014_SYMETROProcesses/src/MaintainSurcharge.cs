@@ -3,7 +3,6 @@ using System.Data;
 using System.Collections;
 using System.Runtime.CompilerServices;
 using SYMETRO.Entities;
-using DatabaseCommandCreator;
 namespace SYMETRO.Processes 
 {	
 	[ThirdPartyPublicationAttribute( ThirdPartyPublicationAttribute.enumType.EXCLUDE )]
@@ -16,8 +15,8 @@ namespace SYMETRO.Processes
 
         public FeesApplyCharge ApplyCharge;
 
-        private EntityAttribute chargeCodeLookup = new EntityAttribute(InformationDomainEnum.DATABASE, new AbstractCollectionReference(FeesCache.GetChargeCodes));
-        private EntityAttribute currentEnterBy = new EntityAttribute(InformationDomainEnum.DATABASE, new AbstractCollectionReference(FeesCache.GetBatchEnterBysNew));
+        private EntityAttribute chargeCodeLookup = new EntityAttribute(InformationDomainEnum.DATABASE, new AbstractCollectionReference(SYMETRO.Entities.FeesCache.GetChargeCodes));
+        private EntityAttribute currentEnterBy = new EntityAttribute(InformationDomainEnum.DATABASE, new AbstractCollectionReference(SYMETRO.Entities.FeesCache.GetBatchEnterBysNew));
         private FeesApplyChargeBillLines currentBillLines = new FeesApplyChargeBillLines(InformationDomainEnum.DATABASE);
         private SurchargeEntry currentEntryHeader = new SurchargeEntry();
 
@@ -169,11 +168,11 @@ namespace SYMETRO.Processes
             databaseCommand.CommandType = CommandType.StoredProcedure;
             // An empty string is sent when charge processing is not configured.
             string chargeProcessing = "";
-            if (FeesCache.ParameterCharging.ChargeProcessingAttribute.IsNull == false)
+            if (SYMETRO.Entities.FeesCache.ParameterCharging.ChargeProcessingAttribute.IsNull == false)
             {
-                if (FeesCache.ParameterCharging.ChargeProcessingAttribute.IsNull == false && FeesCache.ParameterCharging.ChargeProcessing.CodeAttribute.IsNull == false)
+                if (SYMETRO.Entities.FeesCache.ParameterCharging.ChargeProcessingAttribute.IsNull == false && SYMETRO.Entities.FeesCache.ParameterCharging.ChargeProcessing.CodeAttribute.IsNull == false)
                 {
-                    chargeProcessing = FeesCache.ParameterCharging.ChargeProcessing.CodeAttribute.Value.ToString();
+                    chargeProcessing = SYMETRO.Entities.FeesCache.ParameterCharging.ChargeProcessing.CodeAttribute.Value.ToString();
                 }
             }
             addCommandParameter(databaseCommand, "@chargeprocessing", chargeProcessing);
@@ -244,8 +243,8 @@ namespace SYMETRO.Processes
             setDelegates();
             ApplyCharge = new FeesApplyCharge();
             // A new batch starts as CREATED with the first enter-by option.
-            ApplyCharge.BatchStatusAttribute.Value = FeesCache.BatchStatuss.ItemByCode("CREATED");
-            currentEnterBy.Value = FeesCache.BatchEnterBysNew.ItemByIndex(0);
+            ApplyCharge.BatchStatusAttribute.Value = SYMETRO.Entities.FeesCache.BatchStatuss.ItemByCode("CREATED");
+            currentEnterBy.Value = SYMETRO.Entities.FeesCache.BatchEnterBysNew.ItemByIndex(0);
 
             setCurrentEntryHeader();
             validationErrors.Clear();
@@ -523,7 +522,7 @@ namespace SYMETRO.Processes
             // payer ref and percentages, come from the first one.
             FinancialRelationshipSummary relationship = payer.FinancialRelationships[0];
 
-            ChargeSummary charge = new ChargeSummary(ChargeTypeEnum.SURCHARGE, chargeToApply);
+            ChargeSummary charge = new ChargeSummary(ApplyCharge.BatchId, chargeToApply);
 
             charge.ChargeCode.Assign(subCode);
             charge.Interim = subCode.Interim;

@@ -183,7 +183,7 @@ namespace SYMETRO.Processes
 
 				if ( preview )
 				{
-					OfficeApplication.Launch( fileToBeLauched, OfficeDocumentTypeEnum.None );
+					OfficeApplication.Launch( fileToBeLauched, OfficeDocumentTypeEnum.Word );
 
 				}
 				else
@@ -440,7 +440,7 @@ namespace SYMETRO.Processes
 			this.FillRowTemplates( allTableRowTemplates, allTableTemplatesReplace );
 
 			int locStartHeading = xBodyNode.InnerXml.IndexOf( OMLTags.TAG_FOR_HEADER_TEMPLATE_IDENTIFICATION );
-			int totalLines = ( FeesCache.ParameterBilling ).BillLinesNumberAttribute.Value;
+			int totalLines = ( SYMETRO.Entities.FeesCache.ParameterBilling ).BillLinesNumberAttribute.Value;
 
 			if (locStartHeading > -1)
 			{

@@ -15,7 +15,7 @@ namespace SYMETRO.Processes
 		/// <summary>
 		/// This is batch's 'sortWithinBatchcode'.
 		/// </summary>
-		private EntityAttribute sortbatch = new EntityAttribute(InformationDomainEnum.DataLoad, new AbstractCollectionReference(FeesCache.GetChargeBatchSortWithinBatches));
+		private EntityAttribute sortbatch = new EntityAttribute(InformationDomainEnum.DataLoad, new AbstractCollectionReference(SYMETRO.Entities.FeesCache.GetChargeBatchSortWithinBatches));
 
         private DataSet data = new DataSet();
 

@@ -1,11 +1,11 @@
-using Spine;
+using SYMETRO.Entities;
 
 namespace SYMETRO.Processes
 {
 	/// <summary>
 	/// Processes related to request for processing rule changes.
 	/// </summary>
-	[ThirdPartyPublication(ThirdPartyPublication.enumType.CCS)]
+	[ThirdPartyPublication(ThirdPartyPublicationAttribute.enumType.CCS)]
 	public sealed class B2BProcessRule : AbstractProcess
 	{
 		private const string NO_CHANGES_TO_SAVE = "There are no changes to save";

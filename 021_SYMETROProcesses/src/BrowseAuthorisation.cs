@@ -1,4 +1,4 @@
-using Spine;
+using SYMETRO.Entities;
 
 
 namespace SYMETRO.Processes
@@ -6,7 +6,7 @@ namespace SYMETRO.Processes
 	/// <summary>
 	/// An employee summary from BB.
 	/// </summary>
-	[ThirdPartyPublication(ThirdPartyPublication.enumType.CCS)]
+	[ThirdPartyPublication(ThirdPartyPublicationAttribute.enumType.CCS)]
 	public sealed class BrowseAuthorisation : AbstractProcess
 
 	{

@@ -1,11 +1,11 @@
-using Spine;
+using SYMETRO.Entities;
 using System.Data;
 namespace SYMETRO.Processes
 {
 	/// <summary>
 	/// A employee summary from BB.
 	/// </summary>
-	[ThirdPartyPublication(ThirdPartyPublication.enumType.CCS)]
+	[ThirdPartyPublication(ThirdPartyPublicationAttribute.enumType.CCS)]
 	public sealed class BrowseSuspense : AbstractProcess
 	{
 		#region Properties

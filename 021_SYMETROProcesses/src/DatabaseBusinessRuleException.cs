@@ -1,4 +1,3 @@
-using Spine;
 
 namespace SYMETRO.Processes
 {

@@ -1,5 +1,6 @@
 using System.Data;
 using System.Data.SqlTypes;
+using SYMETRO.Entities;
 
 namespace SYMETRO.Processes
 {

@@ -1,9 +1,8 @@
 using System.Data;
 using System.Runtime.CompilerServices;
-using DatabaseCommandCreator;
 using SYMETRO.Entities;
 using SYMETRO.Processes;
-using ThirdPartyPublicationAttribute = Publications.ThirdPartyPublicationAttribute;
+using ThirdPartyPublicationAttribute = SYMETRO.Entities.ThirdPartyPublicationAttribute;
 
 
 namespace SYMETRO.Processes
@@ -52,9 +51,9 @@ namespace SYMETRO.Processes
 			DataTable runTable = Cache.CurrentDatabase.RetrieveDataTable(cmd);
 			DataRow r = runTable.Rows[0];
 			
-			r.BindAttribute("has_data_in_suspense", hasDataInSuspense);
-			r.BindAttribute("has_data_in_export", hasDataInExport);
-			r.BindAttribute("has_data_in_import", hasDataInImport);	
+			SqlBinding.BindAttribute(r, "has_data_in_suspense", hasDataInSuspense);
+			SqlBinding.BindAttribute(r, "has_data_in_export", hasDataInExport);
+			SqlBinding.BindAttribute(r, "has_data_in_import", hasDataInImport);	
 		}
 		
 		[MethodImpl(MethodImplOptions.NoInlining)]

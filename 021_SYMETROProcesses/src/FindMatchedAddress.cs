@@ -1,9 +1,8 @@
 using System.Data;
 using System.Runtime.CompilerServices;
-using DatabaseCommandCreator;
 using SYMETRO.Entities;
 using SYMETRO.Processes;
-using ThirdPartyPublicationAttribute = Publications.ThirdPartyPublicationAttribute;
+using ThirdPartyPublicationAttribute = SYMETRO.Entities.ThirdPartyPublicationAttribute;
 
 
 namespace SYMETRO.Processes
@@ -39,7 +38,7 @@ namespace SYMETRO.Processes
 			{
 				resultTable.ImportRow(dr);	
 			}
-			pacreturn.Load(resultTable, dataset.Tables[1], PersonType.Employee);		
+			pacreturn.Load(resultTable, dataset.Tables[1], PersonType.Staff);		
 			return pacreturn;
 		}
 	}

@@ -1,10 +1,9 @@
 using System.Data;
 using System.Data.Common;
 using System.Runtime.CompilerServices;
-using DatabaseCommandCreator;
 using SYMETRO.Entities;
 using SYMETRO.Processes;
-using ThirdPartyPublicationAttribute = Publications.ThirdPartyPublicationAttribute;
+using ThirdPartyPublicationAttribute = SYMETRO.Entities.ThirdPartyPublicationAttribute;
 
 
 namespace SYMETRO.Processes
@@ -36,7 +35,7 @@ namespace SYMETRO.Processes
 			DataRow r = runTable.Rows[0];
 			
 			// Exposes the status column as HasAllDataMessage. An empty result throws on Rows[0].
-			r.BindAttribute("import_all_data_status", hasAllDataMessage);
+			SqlBinding.BindAttribute(r, "import_all_data_status", hasAllDataMessage);
 		}
 		
 		[MethodImpl(MethodImplOptions.NoInlining)]

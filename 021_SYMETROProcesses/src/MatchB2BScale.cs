@@ -1,10 +1,9 @@
 using System.Data;
 using System.Data.SqlClient;
 using System.Runtime.CompilerServices;
-using DatabaseCommandCreator;
 using SYMETRO.Entities;
 using SYMETRO.Processes;
-using ThirdPartyPublicationAttribute = Publications.ThirdPartyPublicationAttribute;
+using ThirdPartyPublicationAttribute = SYMETRO.Entities.ThirdPartyPublicationAttribute;
 
 namespace SYMETRO.Processes
 {

@@ -1,14 +1,13 @@
 using System.Data;
 using System.Runtime.CompilerServices;
-using DatabaseCommandCreator;
 using SYMETRO.Entities;
 using SYMETRO.Processes;
-using ThirdPartyPublicationAttribute = Publications.ThirdPartyPublicationAttribute;
+using ThirdPartyPublicationAttribute = SYMETRO.Entities.ThirdPartyPublicationAttribute;
 
 namespace SYMETRO.Processes
 {
 	[ThirdPartyPublication(ThirdPartyPublicationAttribute.enumType.TPP_PUBLIC)]	
-	public sealed class P7B2BEmployeeCache : DatabaseCommandCreator.DatabaseCommandCreator
+	public sealed class P7B2BEmployeeCache : DatabaseCommandCreator
 	{
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		[DatabaseCommand("symetro.per_pix_P7B2BEmployeeCache_Populate")]

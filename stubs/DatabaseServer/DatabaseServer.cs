@@ -9,6 +9,7 @@ using System.Data;
 using System.Data.SqlClient;
 using System.Globalization;
 using System.Linq;
+using System.Reflection;
 using System.Xml;
 using SYMETRO.Entities;
 
@@ -197,7 +198,7 @@ namespace SYMETRO.StandIn
                 Record(new Call("LOGIN " + login, new Dictionary<string, object> { { "@server", serverName }, { "@database", databaseName } }, 0));
                 if (!logins.Any(known => known[0] == login && known[1] == password))
                 {
-                    throw new DatabaseServerException(LoginFailed, "Login failed for user '" + login + "'.");
+                    throw ServerError(LoginFailed, "Login failed for user '" + login + "'.");
                 }
             }
         }
@@ -220,7 +221,7 @@ namespace SYMETRO.StandIn
                 List<Answer> fitting = answers.Where(candidate => candidate.Procedure == procedure && candidate.Fits(parameters)).ToList();
                 if (fitting.Count == 0)
                 {
-                    throw new DatabaseServerException(MissingProcedure, "Could not find stored procedure '" + procedure + "'.");
+                    throw ServerError(MissingProcedure, "Could not find stored procedure '" + procedure + "'.");
                 }
                 answer = fitting[0];
                 if (fitting.Count > 1)
@@ -254,6 +255,22 @@ namespace SYMETRO.StandIn
         }
 
         #endregion
+
+        /// <summary>
+        /// The error as SqlClient raises a server's errors: a SqlException carrying one SqlError
+        /// (SqlClient makes these only from what a server sends, so they are built the same way here).
+        /// </summary>
+        internal static SqlException ServerError(int number, string message)
+        {
+            BindingFlags inside = BindingFlags.NonPublic | BindingFlags.Instance;
+            SqlErrorCollection errors = (SqlErrorCollection)typeof(SqlErrorCollection).GetConstructor(inside, null, Type.EmptyTypes, null).Invoke(null);
+            SqlError error = (SqlError)typeof(SqlError).GetConstructor(inside, null,
+                new[] { typeof(int), typeof(byte), typeof(byte), typeof(string), typeof(string), typeof(string), typeof(int), typeof(Exception) }, null)
+                .Invoke(new object[] { number, (byte)1, (byte)16, "stand-in", message, string.Empty, 0, null });
+            typeof(SqlErrorCollection).GetMethod("Add", inside).Invoke(errors, new object[] { error });
+            return (SqlException)typeof(SqlException).GetMethod("CreateException", BindingFlags.NonPublic | BindingFlags.Static, null,
+                new[] { typeof(SqlErrorCollection), typeof(string) }, null).Invoke(null, new object[] { errors, "stand-in" });
+        }
 
         /// <summary>The procedure a command calls: its text, or the name after EXEC in command text.</summary>
         private static string ProcedureName(SqlCommand command)
@@ -294,7 +311,8 @@ namespace SYMETRO.StandIn
         private readonly List<DataTable> tables = new List<DataTable>();
         private readonly Dictionary<string, object> outputs = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
         private int returnValue;
-        private DatabaseServerException error;
+        private int errorNumber;
+        private string errorMessage;
 
         internal Answer(string procedure)
         {
@@ -350,10 +368,11 @@ namespace SYMETRO.StandIn
             return this;
         }
 
-        /// <summary>Raises a server error; the message carries the error's parameters, separated by '|'.</summary>
+        /// <summary>Raises a server error (a SqlException); the message carries the error's parameters, separated by '|'.</summary>
         public Answer Error(int number, string message)
         {
-            error = new DatabaseServerException(number, message);
+            errorNumber = number;
+            errorMessage = message;
             return this;
         }
 
@@ -372,9 +391,9 @@ namespace SYMETRO.StandIn
 
         internal DataSet Give(SqlCommand command)
         {
-            if (error != null)
+            if (errorMessage != null)
             {
-                throw error;
+                throw DatabaseServer.ServerError(errorNumber, errorMessage);
             }
             foreach (SqlParameter parameter in command.Parameters)
             {

@@ -123,6 +123,11 @@ namespace SYMETRO.Entities
                 StatusMessage(error.Message, UserMessageEventEnum.Error);
                 return false;
             }
+            catch (System.Data.SqlClient.SqlException error)
+            {
+                StatusMessage(error.Message, UserMessageEventEnum.Error);
+                return false;
+            }
             if (signIn.Tables.Count == 0 || signIn.Tables[0].Rows.Count == 0)
             {
                 database.Close();
@@ -392,6 +397,48 @@ namespace SYMETRO.Entities
         public bool UpdatePermitted(int domain)
         {
             return UpdatePermitted((InformationDomainEnum)domain);
+        }
+
+        /// <summary>The user's rights to one domain; a process may widen them for its own work.</summary>
+        [System.Runtime.CompilerServices.IndexerName("Domain")]
+        public InformationDomainPermission this[InformationDomainEnum domain]
+        {
+            get { return new InformationDomainPermission(this, domain); }
+        }
+
+        internal void SetUpdatePermitted(InformationDomainEnum domain, bool update)
+        {
+            updatable[domain] = update;
+        }
+    }
+
+    /// <summary>The signed-in user's rights to one information domain.</summary>
+    public class InformationDomainPermission
+    {
+        private readonly InformationDomainPermissions permissions;
+        private readonly InformationDomainEnum domain;
+
+        internal InformationDomainPermission(InformationDomainPermissions permissions, InformationDomainEnum domain)
+        {
+            this.permissions = permissions;
+            this.domain = domain;
+        }
+
+        public InformationDomainEnum Domain
+        {
+            get { return domain; }
+        }
+
+        public bool ViewPermitted
+        {
+            get { return permissions.ViewPermitted(domain); }
+        }
+
+        /// <summary>Setting it gives (or takes away) the right to change the domain for the rest of the session.</summary>
+        public bool UpdatePermitted
+        {
+            get { return permissions.UpdatePermitted(domain); }
+            set { permissions.SetUpdatePermitted(domain, value); }
         }
     }
 }

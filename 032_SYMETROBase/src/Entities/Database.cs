@@ -57,9 +57,14 @@ namespace SYMETRO.Entities
             {
                 server.Open(databaseName, login, password);
             }
-            catch (DatabaseServerException error)
+            catch (SqlException error)
             {
-                throw DatabaseException.FromServerError(error);
+                DatabaseException registered = DatabaseException.FromServerError(error);
+                if (registered != null)
+                {
+                    throw registered;
+                }
+                throw;
             }
             return new Database(server, serverName, databaseName, login, password);
         }
@@ -196,13 +201,18 @@ namespace SYMETRO.Entities
             {
                 return server.Execute((SqlCommand)command);
             }
-            catch (DatabaseServerException error)
+            catch (SqlException error)
             {
                 if (transactionDepth > 0)
                 {
                     transactionDoomed = true;
                 }
-                throw DatabaseException.FromServerError(error);
+                DatabaseException registered = DatabaseException.FromServerError(error);
+                if (registered != null)
+                {
+                    throw registered;
+                }
+                throw;
             }
         }
 

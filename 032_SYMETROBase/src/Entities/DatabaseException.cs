@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Data.SqlClient;
 using System.Reflection;
 
 namespace SYMETRO.Entities
@@ -8,41 +9,31 @@ namespace SYMETRO.Entities
     /// An error the database raised. A process registers the exception types it expects in
     /// RegisteredDatabaseExceptions; each has a static ExceptionID, the number the server raises
     /// it with, and a constructor taking the error's parameters (string[]). A server error whose
-    /// number matches a registered type reaches the caller as that type, any other as a plain
-    /// DatabaseException.
+    /// number matches a registered type reaches the caller as that type; any other reaches it as
+    /// the server raised it (SqlException).
     /// </summary>
     public class DatabaseException : Exception
     {
         public static readonly ArrayList RegisteredDatabaseExceptions = ArrayList.Synchronized(new ArrayList());
 
-        private readonly int number;
-
         public DatabaseException()
         {
         }
 
-        public DatabaseException(int number, string message) : base(message)
+        /// <summary>The registered exception for a server error, or null when none is registered for it.</summary>
+        internal static DatabaseException FromServerError(SqlException error)
         {
-            this.number = number;
-        }
-
-        /// <summary>The server's error number.</summary>
-        public int Number
-        {
-            get { return number; }
-        }
-
-        internal static DatabaseException FromServerError(DatabaseServerException error)
-        {
+            string message = error.Errors.Count > 0 ? error.Errors[0].Message : error.Message;
+            string[] parameters = string.IsNullOrEmpty(message) ? new string[0] : message.Split('|');
             foreach (Type type in RegisteredDatabaseExceptions.ToArray())
             {
                 FieldInfo id = type.GetField("ExceptionID", BindingFlags.Public | BindingFlags.Static | BindingFlags.DeclaredOnly);
                 if (id != null && Convert.ToInt32(id.GetValue(null)) == error.Number)
                 {
-                    return (DatabaseException)Activator.CreateInstance(type, new object[] { error.Parameters });
+                    return (DatabaseException)Activator.CreateInstance(type, new object[] { parameters });
                 }
             }
-            return new DatabaseException(error.Number, error.Message);
+            return null;
         }
     }
 }

@@ -10,12 +10,14 @@ namespace SYMETRO.Entities
     /// </summary>
     public interface IDatabaseServer
     {
-        /// <summary>Connects to a database as a login; a refused login raises DatabaseServerException.</summary>
+        /// <summary>Connects to a database as a login; a refused login raises the server's SqlException.</summary>
         void Open(string databaseName, string login, string password);
 
         /// <summary>
         /// Runs a command and returns its result tables, after setting its output parameters and
-        /// return value. A server error raises DatabaseServerException.
+        /// return value. A server error raises the server's SqlException; the procedures of this
+        /// product raise their own errors with the error's parameters as the message, separated
+        /// by '|'.
         /// </summary>
         DataSet Execute(SqlCommand command);
 
@@ -26,32 +28,6 @@ namespace SYMETRO.Entities
         void RollbackTransaction();
 
         void Close();
-    }
-
-    /// <summary>
-    /// An error the server raised: its number and its message. The procedures of this product
-    /// raise their own errors with the error's parameters as the message, separated by '|'.
-    /// </summary>
-    public class DatabaseServerException : Exception
-    {
-        public const char ParameterSeparator = '|';
-
-        private readonly int number;
-
-        public DatabaseServerException(int number, string message) : base(message)
-        {
-            this.number = number;
-        }
-
-        public int Number
-        {
-            get { return number; }
-        }
-
-        public string[] Parameters
-        {
-            get { return string.IsNullOrEmpty(Message) ? new string[0] : Message.Split(ParameterSeparator); }
-        }
     }
 
     /// <summary>
@@ -76,7 +52,7 @@ namespace SYMETRO.Entities
             settings.UserID = login;
             settings.Password = password;
             connection = new SqlConnection(settings.ConnectionString);
-            Run(delegate { connection.Open(); return null; });
+            connection.Open();
         }
 
         public DataSet Execute(SqlCommand command)
@@ -84,42 +60,30 @@ namespace SYMETRO.Entities
             command.Connection = connection;
             command.Transaction = transaction;
             DataSet results = new DataSet();
-            Run(delegate { new SqlDataAdapter(command).Fill(results); return null; });
+            new SqlDataAdapter(command).Fill(results);
             return results;
         }
 
         public void BeginTransaction()
         {
-            transaction = (SqlTransaction)Run(delegate { return connection.BeginTransaction(); });
+            transaction = connection.BeginTransaction();
         }
 
         public void CommitTransaction()
         {
-            Run(delegate { transaction.Commit(); return null; });
+            transaction.Commit();
             transaction = null;
         }
 
         public void RollbackTransaction()
         {
-            Run(delegate { transaction.Rollback(); return null; });
+            transaction.Rollback();
             transaction = null;
         }
 
         public void Close()
         {
             connection.Close();
-        }
-
-        private static object Run(Func<object> work)
-        {
-            try
-            {
-                return work();
-            }
-            catch (SqlException error)
-            {
-                throw new DatabaseServerException(error.Number, error.Message);
-            }
         }
     }
 }
