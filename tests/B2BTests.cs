@@ -269,7 +269,9 @@ namespace SYMETRO.Tests
             DatabaseServer.Answer("symetro.per_pix_MatchB2BScale_LoadPossibleMatches").When("@bb_per_suspense_contract_scale_id", "82")
                 .Table("p7_id:Int32,description", new object[] { 800, "MPS point 3" }, new object[] { 801, "MPS point 4" });
             DatabaseServer.Answer("symetro.per_pix_MatchB2BScale_Match");
-            DatabaseServer.Answer("symetro.per_pix_MatchB2BContract_LoadPossibleMatches").Error(50000, "Timeout");
+            // The suspense screen the matches are made from registers the B2B business-rule error.
+            DatabaseException.RegisteredDatabaseExceptions.Add(typeof(DatabaseBusinessRuleException));
+            DatabaseServer.Answer("symetro.per_pix_MatchB2BContract_LoadPossibleMatches").Error(DatabaseBusinessRuleException.ExceptionID, "Timeout");
             var scales = new MatchB2BScale();
 
             scales.LoadPossibleMatches(82);

@@ -10,7 +10,7 @@ namespace SYMETRO.Tests
 {
     /// <summary>
     /// Dinner money (parts 006 and 007): each job run from its process on the database stand-in.
-    /// The dinner money lookups load once per run, so every test answers the load the same way.
+    /// The dinner money lookups load once per run, so every test signs in loading them afresh from the same answers.
     /// </summary>
     public class DinnerMoneyTests
     {
@@ -20,11 +20,16 @@ namespace SYMETRO.Tests
         static readonly DateTime YearStart = new DateTime(DateTime.Today.Month >= 9 ? DateTime.Today.Year : DateTime.Today.Year - 1, 9, 1);
         static readonly DateTime YearEnd = YearStart.AddYears(1).AddDays(-1);
 
-        /// <summary>Signs in with update rights to the dinner money processes and domains named, and answers the lookups' load.</summary>
+        /// <summary>
+        /// Signs in with update rights to the dinner money processes and domains named, and loads the lookups
+        /// afresh from this class's answers, as the program does at its start (other tests load them with theirs).
+        /// </summary>
         static void SignIn(string[] processes, params InformationDomainEnum[] domains)
         {
             Server.SignIn(processes.Select(p => "DinnerMoney." + p).ToArray(), domains.Concat(new[] { InformationDomainEnum.Finance, InformationDomainEnum.TransactionOnly }).ToArray());
             AnswerLookups();
+            typeof(DM.Cache).GetField("initialised", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false);
+            SYMETRO.Processes.DinnerMoney.Cache.Populate();
         }
 
         static void SignIn(string process, params InformationDomainEnum[] domains)
@@ -151,6 +156,7 @@ namespace SYMETRO.Tests
                 SYMETRO.Processes.DinnerMoney.Cache.SetDefaultBankingCodesExportDirectory("/exports/banking");
 
                 Assert.True(DM.Cache.Initialised);
+                Assert.Single(DatabaseServer.CallsTo(Populate));
                 Assert.Equal("School meal", DM.Cache.StudentMealTypes.FindStudentMealTypeByCode("SM").Description);
                 Assert.Equal(YearStart, DM.Cache.AcademicYears.CurrentAcademicYear.StartDate);
                 Assert.Equal("/exports/banking", DM.Cache.DefaultBankingCodesExportDirectory);

@@ -7,10 +7,8 @@ using SYMETRO.Entities;
 using System.Xml.Xsl;
 using SYMETRO.XMLServices;
 using System.Reflection;
-using DatabaseCommandCreator;
 using System.IO;
 using SYMETRO.Entities.Admissions;
-using SYMETRO.Entities.VisualElements;
 
 namespace SYMETRO.Processes
 {
@@ -111,7 +109,7 @@ namespace SYMETRO.Processes
             this.m_ComparisonDateAttribute.ValidationDelegate += new Valid(checkIfComparisonDateIsValid);
 
             //populate dictionary to search for academic year based on comparison date selected
-            foreach (ExclusionEvent academicYear in StudentCache.AcademicYears)
+            foreach (ExclusionEvent academicYear in SYMETRO.Entities.StudentCache.AcademicYears)
             {
                 academicYearAdmissionYearPairs.Add(academicYear.StartDate.Year.ToString(), academicYear);
             }
@@ -148,7 +146,7 @@ namespace SYMETRO.Processes
                         this.AdmissionSeasons = new Entities.Admissions.Seasons(data_lookup.Tables[TABLE_ADMISSION_SEASONS]);
                         // Year groups are linked to the admission years that were just created, so
                         // this call has to follow their construction.
-                        AdmissionYears.AssociateYearGroups(data_lookup.Tables[TABLE_ADMISSION_YEAR_LINK], GroupCache.YearGroups);
+                        AdmissionYears.AssociateYearGroups(data_lookup.Tables[TABLE_ADMISSION_YEAR_LINK], SYMETRO.Entities.GroupCache.YearGroups);
 
                         ApplicationStatusCategorys = new TrueLookupCategorys();
                         ApplicationStatusCategorys.Populate(data_lookup.Tables[TABLE_APPLICATION_STATUS_CATEGORY]);
@@ -172,8 +170,8 @@ namespace SYMETRO.Processes
                     // The tier-to-year-group table is kept for FilterYearGroups after the using
                     // block ends. That method only reads it through Select.
                     m_SchoolTier_YearGroup = SchoolTier_YearGroup;
-                    SchoolTiers = new AbstractGroups(BaseGroupTypeEnum.TierCode);
-                    BaseGroupType TierBaseGroup = GroupCache.BaseGroupTypes.ItemByCode(BaseGroupTypeCodesFixed.BaseGroupTypeCodes[BaseGroupTypeEnum.TierCode]) as BaseGroupType;
+                    SchoolTiers = new AbstractGroups(BaseGroupTypeEnum.TIER);
+                    BaseGroupType TierBaseGroup = SYMETRO.Entities.GroupCache.BaseGroupTypes.ItemByCode(BaseGroupTypeCodesFixed.BaseGroupTypeCodes[BaseGroupTypeEnum.TIER]) as BaseGroupType;
 
                     Tier aTrier;
                     foreach (DataRow rowSchoolTier in SchoolTier_YearGroup.Rows)
@@ -280,7 +278,7 @@ namespace SYMETRO.Processes
                     DataRow[] foundRows = m_SchoolTier_YearGroup.Select("id=" + school_tier_id);
                     foreach (DataRow row in foundRows)
                     {
-                        yearGroup = GroupCache.YearGroups.ItemByID(Convert.ToInt32(row[COLUMN_YEAR_GROUP_ID]));
+                        yearGroup = SYMETRO.Entities.GroupCache.YearGroups.ItemByID(Convert.ToInt32(row[COLUMN_YEAR_GROUP_ID]));
                         filterdYearGroups.Add(yearGroup);
                     }
                 }
@@ -598,7 +596,7 @@ namespace SYMETRO.Processes
             // The prospective row is added only for independent schools when every active status
             // has been selected. This is tested by count, so a selection of the same size that
             // includes inactive statuses also qualifies.
-            int activeAppStatusCount = LookupCache.ApplicationStatuses.Cast<ApplicationStatus>().Count(status => status.Active == true);
+            int activeAppStatusCount = SYMETRO.Entities.LookupCache.ApplicationStatuses.Cast<ApplicationStatus>().Count(status => status.Active == true);
             //generate XML for prospective count if the user HAS selected all of the active application statuses and 
             //if InstallationType is Independent School.            
             if (SystemConfigurationCache.IsIndependentSchool == true && SelectedApplicationStatues.Count == activeAppStatusCount)
@@ -825,7 +823,7 @@ namespace SYMETRO.Processes
 
             if (boarder_status_id > 0)
             {
-                Boarder boarderStatus = GroupCache.Boarders.ItemByID(boarder_status_id) as Boarder;
+                Boarder boarderStatus = SYMETRO.Entities.GroupCache.Boarders.ItemByID(boarder_status_id) as Boarder;
                 if (!string.IsNullOrEmpty(filterName))
                 {
                     filterName += "; ";

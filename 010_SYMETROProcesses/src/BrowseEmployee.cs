@@ -170,7 +170,7 @@ namespace SYMETRO.Processes
 
             // The current user's person id and staff type are sent only when staff performance is
             // licensed and a positive type is given; otherwise both go as 0.
-            if (EmployeeCache.IsStaffPerformanceLicensed && myStaffTypeId > 0)
+            if (SYMETRO.Entities.EmployeeCache.IsStaffPerformanceLicensed && myStaffTypeId > 0)
             {
                 DatabaseCommandCreator.addCommandParameter(dbSelectCommand,
                     "@users_person_id", Cache.CurrentUser.PersonID);

@@ -7,6 +7,7 @@ using SYMETRO.Entities;
 using SYMETRO.Entities.DinnerMoney;
 
 using SYMETRO.Processes.DinnerMoney;
+using Cache = SYMETRO.Entities.Cache;
 
 namespace SYMETRO.Processes 
 {
@@ -211,8 +212,8 @@ namespace SYMETRO.Processes
             DatabaseCommandCreator.addCommandParameter(dbCommand, "@b2b_changed_address_xml", getChangedAddresssXML());
             // The enable flag is always sent, while the detailed export parameters below are only
             // added when export is enabled and the base person has a state other than STATE_NONE.
-            DatabaseCommandCreator.addCommandParameter(dbCommand, "@enable_b2b", P7B2BEmployeeCache.EnableB2B);
-            if (P7B2BEmployeeCache.EnableB2B && b2bOutEmployee.BasePerson.State != B2BEntityStateEnum.STATE_NONE)
+            DatabaseCommandCreator.addCommandParameter(dbCommand, "@enable_b2b", SYMETRO.Entities.P7B2BEmployeeCache.EnableB2B);
+            if (SYMETRO.Entities.P7B2BEmployeeCache.EnableB2B && b2bOutEmployee.BasePerson.State != B2BEntityStateEnum.STATE_NONE)
             {
                 // Contract activity is passed as 1 or 0.
                 int isContractsActiveInt = IsContractsActive ? 1 : 0;                

@@ -5,6 +5,9 @@ using System.Diagnostics;
 
 using SYMETRO.Entities;
 using SYMETRO.Entities.DinnerMoney;
+using Cache = SYMETRO.Entities.Cache;
+using Tier = SYMETRO.Entities.Tier;
+using Tiers = SYMETRO.Entities.Tiers;
 
 namespace SYMETRO.Processes
 {
@@ -12,26 +15,8 @@ namespace SYMETRO.Processes
     /// Class containing all logic to edit an Employee. When the process method is finished the employee data will be savedinto the database.
     /// </summary>
     [ThirdPartyPublicationAttribute(ThirdPartyPublicationAttribute.enumType.None)]
-    public sealed class EditEmployee : AbstractProcess
+    public sealed partial class EditEmployee : AbstractProcess
 	{
-        #region Private fields
-        /// <summary>
-        /// Process for handling matching of the employees contact telephone numbers
-        /// </summary>
-        private MaintainOtherTelephones matchingTelephonesProcess;
-        /// <summary>
-        /// The employee being edited
-        /// </summary>
-        private Employee employee;
-
-        // Whether the user has permission to use the EditEmployee process and whether the process available
-        private static bool initialised;
-        private static bool canCreateEmployee;
-        private static bool canEditEmployee;
-
-        private B2BEmployee b2bOutEmployee;
-        
-        #endregion
         #region Private Methods
         private void buildB2BQualificationSaveXML(B2BQualification b2bqualification, DatabaseXMLParameter xmlParameter)
         {
@@ -147,7 +132,7 @@ namespace SYMETRO.Processes
             {
                 foreach (Cohabitee coh in address.Cohabitees)
                 {
-                    if (coh.Status != ResidencyStatus.Unchanged)
+                    if (coh.Status != ResidencyStatus.Existing)
                     {
                         // A cohabitee row is written only when it is open-ended or its start date
                         // is strictly before its end date. A range where start equals end, or
@@ -439,7 +424,7 @@ namespace SYMETRO.Processes
                 newMealPattern.AssignTypeDefaults();
             }
             // The status is set last, so that the clearing of change flags above cannot reset it.
-            newMealPattern.Status = StatusEnum.Added;
+            newMealPattern.Status = StatusEnum.New;
             return newMealPattern;
         }
 
@@ -522,7 +507,7 @@ namespace SYMETRO.Processes
             employee.MealPatterns.ConsequentialChangesDelete(existingMealPattern, EmployeeMealPattern.ENTITY_NAME);
             // A pattern that has never been saved is dropped from the collection outright. A saved
             // pattern is flagged Deleted so that the save can remove its row.
-            if (existingMealPattern.Status == StatusEnum.Added)
+            if (existingMealPattern.Status == StatusEnum.New)
             {
                 employee.MealPatterns.Remove(existingMealPattern);
             } 

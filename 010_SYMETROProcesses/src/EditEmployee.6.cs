@@ -3,23 +3,6 @@ using System.Data;
 using System.Runtime.CompilerServices;
 
 using SYMETRO.Entities;
-using SYMETRO.ProcessExceptions;
-
-using DocManagementEntities;
-using P7B2BProcesses;
-using P7B2BEntities;
-using PersonEntities;
-using PersonProcesses;
-using DocManagementProcesses;
-
-using PersonEvents;
-using EmployeeEvents;
-using DocManagementEvents;
-
-using System.Data;
-
-using ServiceTermEntities;
-using ServiceTermProcess;
 
 namespace SYMETRO.Processes
 {

@@ -228,11 +228,11 @@ namespace SYMETRO.Processes
             
             // The B2B switch is always sent, so the procedure knows whether the B2B parameters
             // that follow may be present.
-            DatabaseCommandCreator.addCommandParameter(command, "@enable_b2b", P7B2BEmployeeCache.EnableB2B);
+            DatabaseCommandCreator.addCommandParameter(command, "@enable_b2b", SYMETRO.Entities.P7B2BEmployeeCache.EnableB2B);
             // Payroll-interface data is added only when B2B is on and the base person has a
             // defined state. If either is not true, every @b2b_ parameter except the ones before
             // this block is left out.
-            if (P7B2BEmployeeCache.EnableB2B && b2bOutEmployee.BasePerson.State != B2BEntityStateEnum.Undefined)
+            if (SYMETRO.Entities.P7B2BEmployeeCache.EnableB2B && b2bOutEmployee.BasePerson.State != B2BEntityStateEnum.Undefined)
             {
                 // The active-contracts flag is turned into 1 or 0 for the procedure.
                 int B2BisContractActive = (IsContractsActive ? (int)1 : (int)0);

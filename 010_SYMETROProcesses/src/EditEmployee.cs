@@ -1,12 +1,7 @@
 using System;
 using System.Data;
 using System.Runtime.CompilerServices;
-using DatabaseCommandCreator;
 using SYMETRO.Entities;
-using SYMETRO.Entities.DocManagement;
-using SYMETRO.Entities.DocManagement.Interface;
-using SYMETRO.Processes.P7B2Export;
-using P7B2BEmployee;
 
 namespace SYMETRO.Processes
 {
@@ -248,7 +243,7 @@ namespace SYMETRO.Processes
             // The employee role bit is added after Assign so that roles copied from the person are
             // kept and extended, not overwritten.
             employee.RoleAttribute.Value |=
-                LookupCache.Roles[Role.EmployeeCode].RoleBit;
+                SYMETRO.Entities.LookupCache.Roles[Role.EmployeeCode].RoleBit;
         }
 
         public void Clear()
@@ -277,9 +272,9 @@ namespace SYMETRO.Processes
 
             // The flag is only sent when B2B is enabled, so the procedure must treat a missing
             // @enable_b2b as disabled.
-            if (P7B2BEmployeeCache.EnableB2B)
+            if (SYMETRO.Entities.P7B2BEmployeeCache.EnableB2B)
             {
-                addCommandParameter(cmd, "@enable_b2b", P7B2BEmployeeCache.EnableB2B);
+                addCommandParameter(cmd, "@enable_b2b", SYMETRO.Entities.P7B2BEmployeeCache.EnableB2B);
             }
             addCommandParameter(cmd, "@users_person_id",
                                 Cache.CurrentUser.PersonID);
@@ -321,12 +316,12 @@ namespace SYMETRO.Processes
             // loaded and not the one this method adds. Note it masks with the ex-employee role
             // bit, not TEACHER_EMPLOYEE_ROLE.
             int isTeacher = employee.RoleAttribute.Value &
-                LookupCache.Roles[Role.ExEmployeeCode].RoleBit;
+                SYMETRO.Entities.LookupCache.Roles[Role.ExEmployeeCode].RoleBit;
 
             // Every loaded record, including personID <= 0, always ends up with the employee role
             // bit set, whatever the stored roles were.
             employee.RoleAttribute.Value |=
-                LookupCache.Roles[Role.EmployeeCode].RoleBit;
+                SYMETRO.Entities.LookupCache.Roles[Role.EmployeeCode].RoleBit;
 
             // When the loaded record already carried that bit, the role change made just below is
             // not reported as an edit. Otherwise the forced employee bit stays flagged as changed
@@ -340,7 +335,7 @@ namespace SYMETRO.Processes
             // collections of the previous Employee instance.
             initiateTelephoneMatching();
 
-            if (P7B2BEmployeeCache.EnableB2B)
+            if (SYMETRO.Entities.P7B2BEmployeeCache.EnableB2B)
             {
                 b2bOutEmployee = new B2BEmployee(false);
                 b2bOutEmployee.IsExportSuspense = true;

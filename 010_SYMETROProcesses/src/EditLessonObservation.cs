@@ -210,7 +210,7 @@ namespace SYMETRO.Processes
                 }
                 // The first table holds the standards and the second their aspects; both must be
                 // present in the result set.
-                this.lessonObservation.StandardObservations.Populate(ds.Tables[0].Select(), ds.Tables[1].Select(), SPCache.GetPerformanceGrades());
+                this.lessonObservation.StandardObservations.Populate(ds.Tables[0].Select(), ds.Tables[1].Select(), SYMETRO.Entities.SPCache.GetPerformanceGrades());
                 success = true;
 
                 return success;

@@ -5,7 +5,6 @@ using System.Xml;
 
 using SYMETRO.Processes;
 using SYMETRO.Entities;
-using SYMETRO.ProcessExceptions;
 
 namespace SYMETRO.Processes
 {

@@ -282,7 +282,7 @@ namespace SYMETRO.Processes {
             // The first result table holds the standards and the second holds their aspects. The
             // performance grades are the choices offered for each.
             staffReview.StandardObservations.Populate(ds.Tables[0].Select(), ds.Tables[1].Select(),
-                                                                                       SPCache.GetPerformanceGrades());
+                                                                                       SYMETRO.Entities.SPCache.GetPerformanceGrades());
 
             success = true;
             return success;

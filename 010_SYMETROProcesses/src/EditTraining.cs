@@ -1,5 +1,6 @@
 using System.Data;
 using System.Runtime.CompilerServices;
+using SYMETRO.Entities;
 
 namespace SYMETRO.Processes
 {

@@ -1,6 +1,5 @@
 using System.Data;
 using System.Xml.Xsl;
-using DatabaseCommandCreator;
 using SYMETRO.Entities;
 
 namespace SYMETRO.Processes
@@ -9,7 +8,7 @@ namespace SYMETRO.Processes
 	/// A cache of Staffing Profile data which changes rarely and all the data of which will be required during normal use.
 	/// </summary>
 	[ThirdPartyPublication(ThirdPartyPublicationAttribute.enumType.Full)]
-    public sealed class SPCache : DatabaseCommandCreator.DatabaseCommandCreator
+    public sealed class SPCache : DatabaseCommandCreator
 	{
         /// <summary>
         /// Populate the cache if it has not yet bee populated.
@@ -18,7 +17,7 @@ namespace SYMETRO.Processes
         {
             // The shared lookup cache is filled first, presumably because the staffing profile
             // data relies on it.
-            if (!LookupCache.Initialised)
+            if (!SYMETRO.Entities.LookupCache.Initialised)
                 LookupCache.Populate();
             // Loads only once per process; Repopulate forces a reload.
             if (!SYMETRO.Entities.SPCache.Initialised)

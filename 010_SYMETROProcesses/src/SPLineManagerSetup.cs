@@ -4,7 +4,6 @@ using System.Data;
 using System.Data.SqlClient;
 using System.Xml.Xsl;
 
-using DatabaseCommandCreator;
 using SYMETRO.Entities;
 using SYMETRO.XMLServices;
 

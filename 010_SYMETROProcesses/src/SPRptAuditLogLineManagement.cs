@@ -1,7 +1,6 @@
 using System;
 using System.Data;
 
-using DatabaseCommandCreator;
 using SYMETRO.Entities;
 using SYMETRO.XMLServices;
 

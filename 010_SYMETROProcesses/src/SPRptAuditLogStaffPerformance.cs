@@ -6,7 +6,6 @@ using System.Text;
 using System.Xml;
 using System.Xml.Xsl;
 using System.Xml.XPath;
-using DatabaseCommandCreator;
 using SYMETRO.Entities;
 
 namespace SYMETRO.Processes

@@ -4,7 +4,6 @@ using System.IO;
 using System.Xml;
 using System.Xml.Xsl;  
 using System.Xml.XPath;
-using DatabaseCommandCreator;
 
 using SYMETRO.Entities;
 using SYMETRO.XMLServices;

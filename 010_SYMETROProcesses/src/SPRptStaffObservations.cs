@@ -5,10 +5,7 @@ using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Xml;
 using System.Xml.Xsl;
-using DatabaseCommandCreator;
-using SYMETRO.Core;
 using SYMETRO.Entities;
-using SYMETRO.Entities.Employee;
 using SYMETRO.XMLServices;
 
 namespace SYMETRO.Processes

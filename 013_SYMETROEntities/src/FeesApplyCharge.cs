@@ -218,7 +218,7 @@ namespace SYMETRO.Entities
 			// Entries marked TO_DELETE are not validated, so their errors never block the save.
 			foreach(StudentChargeSummary studentChargeSummary in studentChargeSummarys)
 			{   
-				if (studentChargeSummary.Status != Status.TO_DELETE)
+				if (studentChargeSummary.Status != (int)FeesEntityStatusEnum.Deleted)
 				{				
 					studentChargeSummary.ValidationErrors(validationErrors);
 				}

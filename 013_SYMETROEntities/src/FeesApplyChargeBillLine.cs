@@ -1,4 +1,3 @@
-using SYMETRO.SystemCommon;
 using System;
 using System.Data;
 using System.Xml;

@@ -3,7 +3,6 @@ using System.Data;
 using System.Collections;
 using System.Xml;
 
-using Entities;
 
 namespace SYMETRO.Entities
 {
@@ -30,6 +29,8 @@ namespace SYMETRO.Entities
         {
             return new ArrayList();
         }
+
+        public FeesApplyChargeBillLines() {}
 
         public FeesApplyChargeBillLines(InformationDomainEnum domain) : base(domain) {}
 

@@ -36,7 +36,7 @@ public class FeesBaseInstalmentSchedule : IIDEntity
     protected EntityAttribute paymentType = new EntityAttribute(
         InformationDomainEnum.InformationFees,
         new AbstractCollectionReference(
-            new AbstractCollectionHandlerPointer(
+            new AbstractCollectionReference(
                 GetPaymentTypes
                 )
             )

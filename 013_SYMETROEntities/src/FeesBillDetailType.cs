@@ -1,4 +1,3 @@
-using Entities;
 
 namespace SYMETRO.Entities
 {

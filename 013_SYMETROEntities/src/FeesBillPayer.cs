@@ -556,7 +556,7 @@ namespace SYMETRO.Entities
     {
       // The status is set before the flags are cleared so that any commands are still sent to the
       // server on save.
-      billPayer.Status = EntityStatus.AnyChanges;  //(Ensure that any commands are sent to server)  
+      billPayer.Status = (int)FeesEntityStatusEnum.Updated;  //(Ensure that any commands are sent to server)  
       AbstractAttribute.ClearChangeFlags(this);
       this.billPayer.ClearChangeFlags();
       this.billPayerStudents.ClearChangeFlag();
@@ -631,7 +631,7 @@ namespace SYMETRO.Entities
         foreach (PersonAddress address in this.billPayerAddressCollection)
         {
           // Addresses in any other state, such as deleted, are not validated.
-          if (address.State == AddressState.New || address.State == AddressState.Normal)
+          if (address.State == AddressState.New || address.State == AddressState.Unchanged)
           {
             errors.Add(address.Validate());
           }
@@ -692,7 +692,7 @@ namespace SYMETRO.Entities
       {
         foreach (FeesBillPayerStudent student in this.billPayerStudents.Value)
         {
-          if (student.Status != EntityStatus.Deleted && student.EmailBills)
+          if (student.Status != (int)FeesEntityStatusEnum.Deleted && student.EmailBills)
           {
             emailBills = true;
             break;
@@ -740,11 +740,11 @@ namespace SYMETRO.Entities
         // If payer ref No has previously been null and has been updated to non null 
         // force an update on the billPayer table
         if (payerReferenceNumberChanged && this.billPayer.PayerRefAttribute.PreviousIsNull && !this.billPayer.PayerRefAttribute.IsNull)
-          this.billPayer.Status = EntityStatus.Inserted;
+          this.billPayer.Status = (int)FeesEntityStatusEnum.New;
         // For FF393, we need to always run the procedure for a BillPayer Save
-        if (billPayerChanged && billPayer.Status != EntityStatus.Inserted && billPayer.Status != EntityStatus.Deleted)
+        if (billPayerChanged && billPayer.Status != (int)FeesEntityStatusEnum.New && billPayer.Status != (int)FeesEntityStatusEnum.Deleted)
         {
-          billPayer.Status = EntityStatus.Updated;
+          billPayer.Status = (int)FeesEntityStatusEnum.Updated;
         }
 
         changed = changed ? true : billPayerChanged;
@@ -760,9 +760,9 @@ namespace SYMETRO.Entities
       // These checks run even when changed is already true, but short-circuiting skips them once
       // it is set.
       changed = changed ||
-                this.communication.Emails.State == EMailState.Changed ||
-                this.communication.Phones.State == TelephoneState.Changed ||
-                this.billPayerAddressCollection.State != AddressState.Normal ||
+                this.communication.Emails.State == EMailState.Updated ||
+                this.communication.Phones.State == TelephoneState.Updated ||
+                this.billPayerAddressCollection.State != AddressState.Unchanged ||
                 this.paymentType.Changed();
 
       changed = changed || this.insatlments.Changed();
@@ -820,7 +820,7 @@ namespace SYMETRO.Entities
       }
 
       // Set last because the undo calls above may reset the status.
-      billPayer.Status = EntityStatus.AnyChanges; //(Ensure that any commands are sent to server)  
+      billPayer.Status = (int)FeesEntityStatusEnum.Updated; //(Ensure that any commands are sent to server)  
     }
 
     public string Description

@@ -687,7 +687,7 @@ namespace SYMETRO.Entities
         {
             // Starts as UpToDate; displayNew switches this to New when Populate finds no link ID,
             // and a row with an ID keeps UpToDate.
-            status.Value = SaveStatus.UpToDate;
+            status.Value = (int)FeesEntityStatusEnum.Unchanged;
 
             relationship.Value = "Not Related";
 
@@ -1070,7 +1070,7 @@ namespace SYMETRO.Entities
                     this.PupilRef = this.adno.Value;
                 }
                 //Make sure status is set up as new
-                status.Value = SaveStatus.New;
+                status.Value = (int)FeesEntityStatusEnum.New;
 
             }
             else
@@ -1087,7 +1087,7 @@ namespace SYMETRO.Entities
                 */
                 (this.PupilRefAttribute).ReadOnly = this.PupilRefAttribute.Valid();
                 // the form disables it - but it doesnt keep the state in sync with all the screens!
-                status.Value = SaveStatus.UpToDate;
+                status.Value = (int)FeesEntityStatusEnum.Unchanged;
 
             }
  
@@ -1263,7 +1263,7 @@ namespace SYMETRO.Entities
             changed = AbstractAttribute.Changed( this ) ||
                 ddDetails.Changed();
             // A New, Update or Delete status counts as changed even when no attribute was edited.
-            if ( this.status.Value != SaveStatus.UpToDate )
+            if ( this.status.Value != (int)FeesEntityStatusEnum.Unchanged )
                 changed = true;
             return changed;
         }
@@ -1275,9 +1275,9 @@ namespace SYMETRO.Entities
         {
             // New and Delete are kept, so a new link is still inserted and a deleted one is still
             // removed. Any other status becomes Update.
-            status.Value = status.Value == SaveStatus.New ||
-                status.Value == SaveStatus.Delete ? status.Value :
-                SaveStatus.Update;
+            status.Value = status.Value == (int)FeesEntityStatusEnum.New ||
+                status.Value == (int)FeesEntityStatusEnum.Deleted ? status.Value :
+                (int)FeesEntityStatusEnum.Updated;
         }
         #endregion
 
@@ -1347,10 +1347,10 @@ namespace SYMETRO.Entities
         {
             get
             {
-                // The text shown depends on the role: a DomainA link shows the pupil's name, a
+                // The text shown depends on the role: a BillPayer link shows the pupil's name, a
                 // Student or RAStudent link shows the payer's name, and any other role shows an
                 // empty string.
-                if ( this.billPayerStudentEnum == FeesBillPayerStudentEnum.DomainA ) //billpayer
+                if ( this.billPayerStudentEnum == FeesBillPayerStudentEnum.BillPayer ) //billpayer
                 {
                     return this.PupilForenameAttribute.Value.ToString() + " " + this.PupilSurnameAttribute.Value.ToString();
                 }

@@ -1,5 +1,3 @@
-using Tribal.RentaVel;
-using Tribal.GalraTec;
 
 namespace SYMETRO.Entities
 {

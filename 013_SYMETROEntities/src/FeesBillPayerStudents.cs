@@ -1,7 +1,4 @@
 using System.Collections;
-using Tribal.GalraTec;
-using Tribal.RensaZo;
-using Tribal.RentaVel;
 
 namespace SYMETRO.Entities
 {

@@ -2,10 +2,7 @@ using System;
 using System.Data;
 using System.Xml.Serialization;
 
-using SYMETRO.LookupEntities;
-using SYMETRO.PersonEntities;
 using SYMETRO.Entities.Admissions;
-using SYMETRO.Entities.Student;
 
 
 namespace SYMETRO.Entities
@@ -286,7 +283,7 @@ namespace SYMETRO.Entities
 			// The default billing name is built here, before a title or surname is set, so on a
 			// new empty payer it is normally an empty string.
 			billingName.Value = GenerateDefaultBillingName();
-			status.Value = (int)enumStatus.New;
+			status.Value = (int)FeesEntityStatusEnum.New;
 
 			// Clearing the flags also sets status to Current, overriding the New value set just
 			// above, so a blank payer reports no fees change.
@@ -301,7 +298,7 @@ namespace SYMETRO.Entities
 		{
 			// Unlike the parameterless constructor, this one does not clear the fees change flags,
 			// so status stays New and FeesComponentChanged returns true until a save or populate.
-			status.Value = (int)enumStatus.New;
+			status.Value = (int)FeesEntityStatusEnum.New;
 			AssignByReference(contact);
 
 			// Set the default value for the ability to bill to parents or home
@@ -368,7 +365,7 @@ namespace SYMETRO.Entities
 			archived.ClearChangeFlag();
 			billTo.ClearChangeFlag();
 			// Record as being current!
-			status.Value = (int)enumStatus.Current;
+			status.Value = (int)FeesEntityStatusEnum.Unchanged;
 		}
 
 		/// <summary>

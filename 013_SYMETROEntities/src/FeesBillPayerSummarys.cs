@@ -2,8 +2,6 @@ using System.Data;
 using System.Collections;
 using System.Xml.Serialization;
 
-using SYMETRO.LookupEntities;
-using SYMETRO.PersonEntities;
 
 namespace SYMETRO.Entities
 {

@@ -1,4 +1,3 @@
-using SYMETRO.LookupEntities;
 
 namespace SYMETRO.Entities
 {

@@ -1,12 +1,6 @@
 using System;
 using System.Data;
 
-using SYMETRO.BasePluginManager; 
-using SYMETRO.BasePlugins;
-using SYMETRO.Cache;
-using SYMETRO.DataAccess;
-using SYMETRO.DocManagementCache;
-using SYMETRO.DocManagementEntities;
 using SYMETRO.Utilities;
 
 namespace SYMETRO.Entities

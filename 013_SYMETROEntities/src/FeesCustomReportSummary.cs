@@ -1,11 +1,6 @@
 using System;
 
-using SYMETRO.Cache;
-using SYMETRO.BasePluginManager; 
-using SYMETRO.BasePlugins;
-using SYMETRO.DataAccess;
 
-using DataDictionary = SYMETRO.BasePluginManager.DataDictionaryAttribute;
 
 namespace SYMETRO.Entities
 {

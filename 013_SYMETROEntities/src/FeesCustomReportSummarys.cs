@@ -2,9 +2,6 @@ using System.Collections;
 using System.Data;
 
 using SYMETRO.Entities;
-using SYMETRO.BasePluginManager; 
-using SYMETRO.BasePlugins;
-using SYMETRO.DataAccess;
 
 namespace SYMETRO.Entities
 {

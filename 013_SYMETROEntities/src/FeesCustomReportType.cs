@@ -1,9 +1,5 @@
 using System.Data;
 
-using SYMETRO.BasePluginManager; 
-using SYMETRO.BasePlugins;
-using SYMETRO.DataAccess;
-using SYMETRO.Cache;
 
 namespace SYMETRO.Entities
 {

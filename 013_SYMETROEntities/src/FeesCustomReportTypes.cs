@@ -1,8 +1,6 @@
 using System;
 using SYMETRO.Entities;
 using System.Data;
-using SYMETRO.BasePluginManager; 
-using SYMETRO.BasePlugins;
 
 namespace SYMETRO.Entities
 {

@@ -1,9 +1,4 @@
-using SYMETRO.DataAccess;
 
-using SYMETRO.BasePlugins;
-using SYMETRO.BasePluginManager;
-using SYMETRO.CommonObjects;
-using SYMETRO.Cache;
 
 namespace SYMETRO.Entities
 {

@@ -1,9 +1,6 @@
 using System.Data;
 using System.Xml;
 
-using SYMETRO.BasePlugins;
-using SYMETRO.DataAccess;
-using SYMETRO.BasePluginManager;
 
 namespace SYMETRO.Entities
 {

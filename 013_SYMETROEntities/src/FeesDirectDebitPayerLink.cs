@@ -8,8 +8,6 @@ using System.Runtime.Remoting.Lifetime;
 using System.Runtime.Remoting.Proxies;
 
 
-using CA.CommonAreas.Domain;
-using CA.Domain.Utils;
 
 using System.Configuration.Assemblies;
 
@@ -342,12 +340,12 @@ namespace SYMETRO.Entities
         // methods
 		public virtual void ClearChangeFlags()
 		{
-			CA.CommonAreas.Domain.AbstractAttribute.ClearChangeFlags(this);
+			AbstractAttribute.ClearChangeFlags(this);
 		}
 
 		public virtual bool Valid()
 		{
-			return CA.CommonAreas.Domain.AbstractAttribute.Valid(this);
+			return AbstractAttribute.Valid(this);
 		}
 
 		/// <summary>
@@ -355,13 +353,13 @@ namespace SYMETRO.Entities
 		/// </summary>
 		public virtual bool Changed()
 		{
-			bool result = CA.CommonAreas.Domain.AbstractAttribute.Changed(this);
+			bool result = AbstractAttribute.Changed(this);
 			return result;
 		}
 
 		public virtual void UndoChanges()
 		{
-			CA.CommonAreas.Domain.AbstractAttribute.UndoChanges(this);
+			AbstractAttribute.UndoChanges(this);
 		}
 	}
 }

@@ -11,8 +11,6 @@ using System.Runtime.Remoting.Proxies;
 
 using System.Configuration.Assemblies;
 
-using CA.CommonAreas.Domain;
-using CA.Domain.Utils;
 
 namespace SYMETRO.Entities
 {

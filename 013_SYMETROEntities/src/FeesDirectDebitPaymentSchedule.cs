@@ -1,5 +1,4 @@
 using System;
-using SYMETRO.Database;
 using SYMETRO.Entities;
 using System.Data;
 

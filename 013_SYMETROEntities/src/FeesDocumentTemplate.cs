@@ -7,9 +7,6 @@ using System.Runtime.Remoting.Lifetime;
 using System.Runtime.Remoting.Proxies;
 
 
-using CA.Collections;
-using CA.CommonAreas.Domain;
-using CA.Domain.Utils;
 
 namespace SYMETRO.Entities
 {

@@ -1,6 +1,4 @@
 using System.Collections;
-using WWF.BaseInterfaces;
-using WWF.BaseEntities;
 using System.Data;
 
 namespace SYMETRO.Entities
@@ -117,7 +115,7 @@ namespace SYMETRO.Entities
                 // Documents with an empty local filename or attachment name are never written.
                 if ((a.LocalFilename != "") && (a.AttachmentName != ""))
                 {
-                    if (a.State == DocumentState.eDeleted) 
+                    if (a.State == DocumentState.Deleted) 
                     {
                         // Deleted documents are written only when BFromDelete is set; otherwise
                         // the deletion is not saved.
@@ -161,10 +159,10 @@ namespace SYMETRO.Entities
             {
                 // New documents are collected and removed after the loop, because removing them
                 // while enumerating this list would break the foreach.
-                if (a.State == DocumentState.eNew )
+                if (a.State == DocumentState.New )
                     deleteDocuments.Add(a);
-                if (a.State == DocumentState.eDeleted )
-                    a.State = DocumentState.eUnchanged;
+                if (a.State == DocumentState.Deleted )
+                    a.State = DocumentState.Unchanged;
                 a.UndoChanges();
             }
             foreach(FeesDocument a in deleteDocuments)
@@ -192,7 +190,7 @@ namespace SYMETRO.Entities
                 // Only selected, non-deleted documents with both a local filename and an
                 // attachment name are written.
                 if ((a.Selected) &&
-                    (a.State != DocumentState.eDeleted) &&
+                    (a.State != DocumentState.Deleted) &&
                     (a.LocalFilename != "") && (a.AttachmentName != ""))
                 {
                     a.WriteXMLSelectedDocumentsSaveParameter(param);

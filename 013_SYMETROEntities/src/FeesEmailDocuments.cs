@@ -1,7 +1,5 @@
 using System;
 using System.Data;
-using WWF.BaseInterfaces;
-using WWF.BaseEntities;
 
 namespace SYMETRO.Entities
 {
@@ -102,7 +100,7 @@ namespace SYMETRO.Entities
             {
                 if (doc.LocalFilename != "")
                 {
-                    if ((doc.State != DocumentState.eDeleted))
+                    if ((doc.State != DocumentState.Deleted))
                     {
                         size += doc.SizeOfFile;
                     }
@@ -121,7 +119,7 @@ namespace SYMETRO.Entities
             {
                 if (doc.LocalFilename != "")
                 {
-                    if ((doc.State != DocumentState.eDeleted))
+                    if ((doc.State != DocumentState.Deleted))
                     {
                         count++;
                     }
@@ -140,7 +138,7 @@ namespace SYMETRO.Entities
             {
                 if (doc.LocalFilename != "")
                 {
-                    if ((doc.State != DocumentState.eDeleted) && (doc.Selected))
+                    if ((doc.State != DocumentState.Deleted) && (doc.Selected))
                     {
                         size += doc.SizeOfFile;
                     }
@@ -159,7 +157,7 @@ namespace SYMETRO.Entities
             {
                 if (doc.LocalFilename != "")
                 {
-                    if ((doc.State != DocumentState.eDeleted) && (doc.Selected))
+                    if ((doc.State != DocumentState.Deleted) && (doc.Selected))
                     {
                         count++;
                     }

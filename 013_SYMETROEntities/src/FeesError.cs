@@ -1,9 +1,5 @@
 namespace SYMETRO.Entities
 {
-	using WWF.BaseLogUtils;
-	using WWF.BaseExceptions;
-	using WWF.BaseInterfaces;
-	using WWF.BaseEntities;
 
 	/// <summary>
 	/// One validation error with bounded text fields, as set in each StringAttribute's constructor

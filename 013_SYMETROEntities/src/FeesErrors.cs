@@ -1,10 +1,6 @@
 namespace SYMETRO.Entities
 {
 	using System.Collections;
-	using WWF.BaseLogUtils;
-	using WWF.BaseExceptions;
-	using WWF.BaseInterfaces;
-	using WWF.BaseEntities;
 
 	/// <summary>
 	/// List of FeesError items, saved to XML as one row per error.

@@ -16,6 +16,8 @@ namespace SYMETRO.Entities
 		///<summary>
 		///</summary>
         ///<param name="domain"></param>
+        public FeesFinancialRelationships() { }
+
         public FeesFinancialRelationships(InformationDomainEnum domain) : base(domain) { }
         ///<summary>
         ///</summary>

@@ -1,7 +1,5 @@
 using System;
 using System.Data;
-using Converter;
-using Logging;
 
 namespace SYMETRO.Entities
 {

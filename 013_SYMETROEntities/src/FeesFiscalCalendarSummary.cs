@@ -17,15 +17,15 @@ namespace SYMETRO.Entities
         /// The year range follows the database date limits, so any year must fall within the years
         /// of DBMinDate through DBMaxDate.
         /// </summary>
-        private readonly IntegerAttribute fiscalYear = new IntegerAttribute(Cache.Cache.DBMinDate.Year, Cache.Cache.DBMaxDate.Year, InformationDomainEnum.DomainString);
+        private readonly IntegerAttribute fiscalYear = new IntegerAttribute(Cache.DBMinDate.Year, Cache.DBMaxDate.Year, InformationDomainEnum.DomainString);
         private readonly StringAttribute fiscalDescription = new StringAttribute(0,32, InformationDomainEnum.DomainString);
         /// <summary>
         /// A calendar holds 1 to 18 periods, while a period number is capped at 16 in
         /// FeesFiscalCalendarPeriod.
         /// </summary>
         private readonly IntegerAttribute noOfPeriods = new IntegerAttribute(1, 18, InformationDomainEnum.DomainString);
-        private readonly DateAttribute startDate = new DateAttribute(Cache.Cache.DBMinDate, Cache.Cache.DBMaxDate, InformationDomainEnum.DomainString);
-        private readonly DateAttribute endDate = new DateAttribute(Cache.Cache.DBMinDate, Cache.Cache.DBMaxDate, InformationDomainEnum.DomainString);
+        private readonly DateAttribute startDate = new DateAttribute(Cache.DBMinDate, Cache.DBMaxDate, InformationDomainEnum.DomainString);
+        private readonly DateAttribute endDate = new DateAttribute(Cache.DBMinDate, Cache.DBMaxDate, InformationDomainEnum.DomainString);
         private readonly BoolAttribute isEndDateEditable = new BoolAttribute(InformationDomainEnum.DomainString);
         private readonly BoolAttribute isDeleteEnabled = new BoolAttribute(InformationDomainEnum.DomainString);
         private readonly BoolAttribute isImported = new BoolAttribute(InformationDomainEnum.DomainString);

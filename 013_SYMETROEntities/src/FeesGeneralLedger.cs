@@ -1,6 +1,6 @@
 using System.Data;
 using SYMETRO.Entities;
-using SYMETRO.SystemLibrary;
+using AttributeDomains = SYMETRO.Entities.InformationDomainEnum;
 
 namespace SYMETRO.Entities
 {

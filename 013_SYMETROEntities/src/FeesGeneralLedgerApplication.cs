@@ -1,6 +1,5 @@
 using SYMETRO.Entities;
 using System.Data;
-using SYMETRO.SystemLibrary;
 
 namespace SYMETRO.Entities
 {

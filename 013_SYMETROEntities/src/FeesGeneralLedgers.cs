@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using SYMETRO.Entities;
 using System.Data;
+using AttributeDomains = SYMETRO.Entities.InformationDomainEnum;
 
 namespace SYMETRO.Entities
 {

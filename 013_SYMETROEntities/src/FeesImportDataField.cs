@@ -1,5 +1,6 @@
 using System;
 using SYMETRO.Entities;
+using AttributeDomains = SYMETRO.Entities.InformationDomainEnum;
 
 namespace SYMETRO.Entities
 {

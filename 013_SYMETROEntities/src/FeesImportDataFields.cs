@@ -1,5 +1,6 @@
 using System.Collections;
 using SYMETRO.Entities;
+using AttributeDomains = SYMETRO.Entities.InformationDomainEnum;
 
 namespace SYMETRO.Entities
 {

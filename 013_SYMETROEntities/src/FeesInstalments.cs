@@ -12,6 +12,10 @@ namespace SYMETRO.Entities
     {
         #region Constructors
 
+        public FeesInstalments()
+        {
+        }
+
         /// <summary>
         /// Initializes a new instance of the FeesInstalments class.
         /// </summary>

@@ -3,13 +3,13 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Data;
 using SYMETRO.Entities;
-using SYMETRO.SystemLibrary;
+using AttributeDomains = SYMETRO.Entities.InformationDomainEnum;
 
 namespace SYMETRO.Entities
 {
     public class FeesInterestRate : IIDEntity
     {
-        private IntegerAttribute interestRateId = new IntegerAttribute(1);
+        private IntegerAttribute interestRateId = new IntegerAttribute();
         private DateAttribute interestRateStartDate = new DateAttribute();
         /// <summary>
         /// Range 0 to 100, rounded to 2 decimals by initialiseAttributes.

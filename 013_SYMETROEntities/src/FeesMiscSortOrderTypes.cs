@@ -1,4 +1,3 @@
-using SYMETRO.SystemLibrary;
 
 namespace SYMETRO.Entities
 {

@@ -1,7 +1,5 @@
 using System;
 using System.Data;
-using SYMETRO.Entities.FilterComponent;
-using Utils;
 
 namespace SYMETRO.Entities
 {

@@ -1,4 +1,3 @@
-using Utils;
 using System.Data;
 
 namespace SYMETRO.Entities

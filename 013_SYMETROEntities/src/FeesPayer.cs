@@ -1,5 +1,4 @@
 using System.Data;
-using Utils;
 
 namespace SYMETRO.Entities
 {
@@ -59,7 +58,7 @@ namespace SYMETRO.Entities
 			bool changed = false;
 			foreach(AbstractAttribute attribute in Attributes)
 				changed = changed || attribute.Changed();
-			if(changed || Status == WHATCHANGEDEnum.NEW)
+			if(changed || Status == (int)FeesEntityStatusEnum.New)
 				changed = true;
 			return changed;
 		}

@@ -1,5 +1,4 @@
 using System;
-using EntityDataSetMapper;
 
 
 namespace SYMETRO.Entities

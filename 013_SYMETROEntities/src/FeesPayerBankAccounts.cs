@@ -1,6 +1,5 @@
 using System.Data;
 using System.Collections;
-using EntityDataSetMapper;
 
 namespace SYMETRO.Entities
 {

@@ -1,6 +1,5 @@
 using System;
 using System.Data;
-using EntityDataSetMapper;
 
 namespace SYMETRO.Entities
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Data;
 using System.Collections;
-using EntityDataSetMapper;
 
 namespace SYMETRO.Entities
 {
@@ -129,14 +128,6 @@ namespace SYMETRO.Entities
 		{
 			return new ArrayList();
 		}
-
-		#region IValidateable Members
-
-		bool IValidateable.Changed()
-		{
-			return Changed();
-		}
-		#endregion
 
 	}
 }

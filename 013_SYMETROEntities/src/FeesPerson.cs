@@ -1,6 +1,5 @@
 using System;
 using System.Data;
-using SYMETRO.Data;
 
 namespace SYMETRO.Entities
 {

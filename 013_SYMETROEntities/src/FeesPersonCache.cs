@@ -1,5 +1,4 @@
 using System.Data;
-using SYMETRO.Data;
 
 namespace SYMETRO.Entities
 {

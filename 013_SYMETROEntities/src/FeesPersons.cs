@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Data;
-using SYMETRO.Data;
 
 namespace SYMETRO.Entities
 {

@@ -1,4 +1,3 @@
-using SYMETRO.Data;
 
 
 namespace SYMETRO.Entities

@@ -1,4 +1,3 @@
-using WWF.BaseEntities;
 using System.Data;
 
 namespace SYMETRO.Entities

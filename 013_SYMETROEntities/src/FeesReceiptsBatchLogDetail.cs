@@ -1,7 +1,6 @@
 using System;
 using System.Data;
 
-using SYMETRO.Cache;
 
 namespace SYMETRO.Entities
 {

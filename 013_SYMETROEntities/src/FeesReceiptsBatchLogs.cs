@@ -1,7 +1,6 @@
 using System.Data;
 using System.Collections;
 
-using SYMETRO.Cache;
 
 namespace SYMETRO.Entities
 {

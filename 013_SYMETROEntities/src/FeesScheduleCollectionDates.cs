@@ -11,6 +11,10 @@ namespace SYMETRO.Entities
 	public class FeesScheduleCollectionDates : ListAttribute
 	{
 		#region Constructors
+		public FeesScheduleCollectionDates()
+		{
+		}
+
 		public FeesScheduleCollectionDates(InformationDomainEnum domain):
 			base(domain)
 		{

@@ -1,6 +1,5 @@
 using System.Data;
 using System.Data.SqlClient;
-using SYMETRO.Entities.DataAccess;
 
 namespace SYMETRO.Entities
 {

@@ -27,9 +27,8 @@ namespace SYMETRO.Entities
             if (Mode== StudentDetailProcessMode.FEES_ONLY)
             {
                 // In FEES_ONLY mode the result set is packed more tightly. Instalments start at
-                // index 5, not 10, and siblings sit at 10, not 15. These indexes are static, so
-                // the new values stay for every later instance in the process, FEES_AND_RA
-                // included. RA_ONLY and NONE load no fee data.
+                // index 5, not 10, and siblings sit at 10, not 15. RA_ONLY and NONE load no fee
+                // data.
                 TABLE_BILLS = 1;
                 TABLE_BILLPAYER = 2;
                 TABLE_TRANSACTION = 3;
@@ -246,10 +245,10 @@ namespace SYMETRO.Entities
         #endregion
 
         /// <summary>
-        /// These are the default positions, used in FEES_AND_RA mode. They are static and not
-        /// readonly, so FEES_ONLY mode overwrites them for the whole type.
+        /// These are the default positions, used in FEES_AND_RA mode; FEES_ONLY mode changes them
+        /// for this instance.
         /// </summary>
-        private static int
+        private int
             TABLE_STUDENT = 0, 
             TABLE_BILLS = 1, 
             TABLE_BILLPAYER = 2,

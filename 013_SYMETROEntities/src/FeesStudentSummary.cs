@@ -5,7 +5,6 @@ using System.Drawing;
 using System.Text.RegularExpressions;
 
 using SYMETRO.Entities.Admissions;
-using SYMETRO.Entities.GroupWork;
 
 namespace SYMETRO.Entities
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Data;
 using SYMETRO.Entities;
-using EntityDataAccessHelper;
 			
 namespace SYMETRO.Entities
 {

@@ -12,6 +12,10 @@ namespace SYMETRO.Entities
 	/// </summary>
 	public class FeesTransactions : ListAttribute
 	{
+        public FeesTransactions()
+        {
+        }
+
         /// <summary>
         /// Constructor - sets the domain of the underlying list attribute. Does not populate from any source
         /// </summary>

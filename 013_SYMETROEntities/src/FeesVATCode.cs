@@ -46,7 +46,7 @@ namespace SYMETRO.Entities
         private EntityAttribute glAccount = new EntityAttribute(
             InformationDomainEnum.InformationFees,
             new AbstractCollectionReference(
-                new AbstractCollectionHandlerPointer(
+                new AbstractCollectionReference(
                     FeesCache.GetGeneralLedgers
                     )
                 ),

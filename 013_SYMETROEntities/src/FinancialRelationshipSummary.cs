@@ -323,7 +323,7 @@ public class FinancialRelationshipSummary : ExtendedAbstractEntity, IIDEntity
         foreach (ChargeSummary charge in this.chargeSummarys)
         {
             if (charge.ChargeCode.ChargeCodeID == chargeCodeId && charge.Interim == interim &&
-                charge.Status != FeesEntityStatusEnum.Deleted)
+                charge.Status != (int)FeesEntityStatusEnum.Deleted)
             {
                 return true;
             }
@@ -371,14 +371,14 @@ public class FinancialRelationshipSummary : ExtendedAbstractEntity, IIDEntity
             {
                 if (authorised)
                 {
-                    if (charge.Authorised == authorised && charge.Status != FeesEntityStatusEnum.Deleted)
+                    if (charge.Authorised == authorised && charge.Status != (int)FeesEntityStatusEnum.Deleted)
                     {
                         amt += charge.Amount;
                     }
                 }
                 else
                 {
-                    if (charge.Status != FeesEntityStatusEnum.Deleted)
+                    if (charge.Status != (int)FeesEntityStatusEnum.Deleted)
                     {
                         amt += charge.Amount;
                     }

@@ -1,5 +1,4 @@
 using SYMETRO.Entities;
-using Logging;
 
 
 namespace SYMETRO.Entities

@@ -70,7 +70,7 @@ namespace SYMETRO.Entities
             }
             else
             {
-                if (charge.Status != DomainObjectState.deleted)
+                if (charge.Status != (int)FeesEntityStatusEnum.Deleted)
                 {
                     // When authorised is true, unauthorised leaves contribute 0; when false, every
                     // non-deleted leaf counts.
@@ -194,11 +194,11 @@ namespace SYMETRO.Entities
                             summary.VatAmount = -summary.VatAmount;
                         }
                     }
-                    if (summary.Status != DomainObjectState.deleted)
+                    if (summary.Status != (int)FeesEntityStatusEnum.Deleted)
                     {
-                        if (summary.Status != DomainObjectState.added)
+                        if (summary.Status != (int)FeesEntityStatusEnum.New)
                         {
-                            summary.Status = DomainObjectState.updated;
+                            summary.Status = (int)FeesEntityStatusEnum.Updated;
                         }
                     }
                 }
@@ -231,11 +231,11 @@ namespace SYMETRO.Entities
                                 s.DebitAmount = s.Amount;
                             }
                         }
-                        if (s.Status != DomainObjectState.deleted)
+                        if (s.Status != (int)FeesEntityStatusEnum.Deleted)
                         {
-                            if (s.Status != DomainObjectState.added)
+                            if (s.Status != (int)FeesEntityStatusEnum.New)
                             {
-                                s.Status = DomainObjectState.updated;
+                                s.Status = (int)FeesEntityStatusEnum.Updated;
                             }
                         }
                     }
@@ -302,7 +302,7 @@ namespace SYMETRO.Entities
                                         if ((childCharge.ChargeCode.CalculationMethodAttribute.Value.Code == "FP") ||
                         (childCharge.ChargeCode.CalculationMethodAttribute.Value.Code == "VP"))
                                         {
-                                            if ((!childCharge.TempRecalculated) && (childCharge.Status != DomainObjectState.deleted) &&
+                                            if ((!childCharge.TempRecalculated) && (childCharge.Status != (int)FeesEntityStatusEnum.Deleted) &&
                                                 (!childCharge.Recalculated))
                                             {
                                                 // Any unsettled FP or VP child defers this charge to
@@ -358,11 +358,11 @@ namespace SYMETRO.Entities
                                     }
                                 }
 
-                                if (charge.Status != DomainObjectState.deleted)
+                                if (charge.Status != (int)FeesEntityStatusEnum.Deleted)
                                 {
-                                    if (charge.Status != DomainObjectState.added)
+                                    if (charge.Status != (int)FeesEntityStatusEnum.New)
                                     {
-                                        charge.Status = DomainObjectState.updated;
+                                        charge.Status = (int)FeesEntityStatusEnum.Updated;
                                     }
                                 }
 
@@ -420,7 +420,7 @@ namespace SYMETRO.Entities
                                         if ((childCharge.ChargeCode.CalculationMethodAttribute.Value.Code == "FP") ||
                         (childCharge.ChargeCode.CalculationMethodAttribute.Value.Code == "VP"))
                                         {
-                                            if ((!childCharge.TempRecalculated) && (childCharge.Status != DomainObjectState.deleted) &&
+                                            if ((!childCharge.TempRecalculated) && (childCharge.Status != (int)FeesEntityStatusEnum.Deleted) &&
                                                 (!childCharge.Recalculated))
                                             {
                                                 hasAssociation = true;
@@ -464,11 +464,11 @@ namespace SYMETRO.Entities
                                         charge.VatAmount = -charge.VatAmount;
                                     }
                                 }
-                                if (charge.Status != DomainObjectState.deleted)
+                                if (charge.Status != (int)FeesEntityStatusEnum.Deleted)
                                 {
-                                    if (charge.Status != DomainObjectState.added)
+                                    if (charge.Status != (int)FeesEntityStatusEnum.New)
                                     {
-                                        charge.Status = DomainObjectState.updated;
+                                        charge.Status = (int)FeesEntityStatusEnum.Updated;
                                     }
                                 }                                
                                 charge.TempRecalculated = true;
@@ -504,14 +504,14 @@ namespace SYMETRO.Entities
                     if (authorised)
                     {
                         if ((charge.Authorised == authorised)
-                            && (charge.Status != DomainObjectState.deleted))
+                            && (charge.Status != (int)FeesEntityStatusEnum.Deleted))
                         {
                             returnValue = returnValue + charge.Amount;
                         }
                     }
                     else
                     {
-                        if (charge.Status != DomainObjectState.deleted)
+                        if (charge.Status != (int)FeesEntityStatusEnum.Deleted)
                         {
                             returnValue = returnValue + charge.Amount;
                         }

@@ -37,9 +37,9 @@ namespace SYMETRO.Entities
         {
             foreach (ChargeSummary charge in Charges)
             {
-                if (charge.Status != EntityStatus.New)
+                if (charge.Status != (int)FeesEntityStatusEnum.New)
                 {
-                    charge.Status = EntityStatus.Deleted;
+                    charge.Status = (int)FeesEntityStatusEnum.Deleted;
                 }
             }
         }
@@ -71,7 +71,7 @@ namespace SYMETRO.Entities
                 {
                     fixedAmount = -fixedAmount;
                 }
-                if (Status != EntityStatus.Deleted)
+                if (Status != (int)FeesEntityStatusEnum.Deleted)
                 {
                     // An exact double comparison, so shares like 333.33 + 333.33 + 333.34 must sum
                     // to exactly the fixed amount.
@@ -136,7 +136,7 @@ namespace SYMETRO.Entities
             double vatTotal = 0;
             foreach (ChargeSummary charge in Charges)
             {
-                if (charge.Status != EntityStatus.Deleted)
+                if (charge.Status != (int)FeesEntityStatusEnum.Deleted)
                 {
                     #region Bugfix 2884
                     // For FEE and EXTRA charges a negative share and its VAT are set to zero

@@ -230,13 +230,13 @@ namespace SYMETRO.Entities
             // A summary whose first charge was added and never saved is dropped from the list
             // outright, while a saved one stays in the list as deleted so the save can remove it.
             // A summary with no charges is always kept as deleted.
-            if ((studentStudentChargeSummary.Charges.Count > 0) && (studentStudentChargeSummary.Charges[0].Status == DomainObjectState.added))
+            if ((studentStudentChargeSummary.Charges.Count > 0) && (studentStudentChargeSummary.Charges[0].Status == (int)FeesEntityStatusEnum.New))
             {
                 List.Remove(studentStudentChargeSummary);
             }
             else
             {
-                studentStudentChargeSummary.Status = DomainObjectState.deleted;
+                studentStudentChargeSummary.Status = (int)FeesEntityStatusEnum.Deleted;
             }
         }
 
@@ -286,7 +286,7 @@ namespace SYMETRO.Entities
                 if (summary.Payer.PupilRef == pupilRef
                     && summary.ChargeCode.ID == chargeCodeId
                     && summary.Interim == interim
-                    && summary.Status != DomainObjectState.deleted
+                    && summary.Status != (int)FeesEntityStatusEnum.Deleted
                     )
                 {
                     return true;
@@ -322,7 +322,7 @@ namespace SYMETRO.Entities
                         && charge.ChargeCode.ID == chargeCodeId
                         && charge.Interim == interim
                         && charge.Payer.PayerRef == payerRef
-                        && charge.Status != DomainObjectState.deleted
+                        && charge.Status != (int)FeesEntityStatusEnum.Deleted
                         )
                         {
                             return true;
@@ -333,7 +333,7 @@ namespace SYMETRO.Entities
                     && summary.ChargeCode.ID == chargeCodeId
                     && summary.Interim == interim
                     && summary.Payer.PayerRef == payerRef
-                    && summary.Status != DomainObjectState.deleted
+                    && summary.Status != (int)FeesEntityStatusEnum.Deleted
                     )
                 {
                     return true;
@@ -356,12 +356,12 @@ namespace SYMETRO.Entities
                 foreach (ChargeSummary chargeSummary in studentChargeSummary.Charges)
                 {
                     // Deleted charges never count toward a payer's linked charges.
-                    if (chargeSummary.Status != DomainObjectState.deleted
+                    if (chargeSummary.Status != (int)FeesEntityStatusEnum.Deleted
                         && chargeSummary.Payer.PayerPayForLinkIDAttribute.Value == financialRelationId)
                     {
                         // Charges already saved in the given batch are left out, while new unsaved
                         // charges are always included whatever their batch id.
-                        if (chargeSummary.Status != DomainObjectState.added)
+                        if (chargeSummary.Status != (int)FeesEntityStatusEnum.New)
                         {
                             if(chargeSummary.ChargeBillBatchId != batchNo)
                             {
@@ -388,7 +388,7 @@ namespace SYMETRO.Entities
                 {
                     // Anything already present in chargeSummarysColl is excluded, so calling this
                     // with an earlier result returns only the charges not yet collected.
-                    if (chargeSummary.Status != DomainObjectState.deleted
+                    if (chargeSummary.Status != (int)FeesEntityStatusEnum.Deleted
                         && chargeSummary.Payer.PayerPayForLinkIDAttribute.Value == financialRelationId
                         && !chargeSummarysColl.Exists(chargeSummary))
                     {
@@ -410,7 +410,7 @@ namespace SYMETRO.Entities
             foreach (StudentChargeSummary summary in this.List)
             {
                 // Only include summaries which haven't been deleted
-                if (summary.Status != DomainObjectState.deleted)
+                if (summary.Status != (int)FeesEntityStatusEnum.Deleted)
                 {
                     // CREDIT and CEXTRA always subtract their magnitude whatever sign is stored:
                     // Amount 50 or -50 both reduce the total by 50.
@@ -469,7 +469,7 @@ namespace SYMETRO.Entities
             int sequence = 0;
             foreach (StudentChargeSummary studentChargeSummary in this.List)
             {
-                if (studentChargeSummary.Status != DomainObjectState.deleted)
+                if (studentChargeSummary.Status != (int)FeesEntityStatusEnum.Deleted)
                 {
                     foreach (ChargeSummary chargeSummary in studentChargeSummary.Charges)
                     {
@@ -477,9 +477,9 @@ namespace SYMETRO.Entities
                         // Renumbering changes saved rows, so they are marked updated; added and
                         // deleted states are left as they are so the save still inserts or deletes
                         // them.
-                        if ((chargeSummary.Status != DomainObjectState.added) && (chargeSummary.Status != DomainObjectState.deleted))
+                        if ((chargeSummary.Status != (int)FeesEntityStatusEnum.New) && (chargeSummary.Status != (int)FeesEntityStatusEnum.Deleted))
                         {
-                            chargeSummary.Status = DomainObjectState.updated;
+                            chargeSummary.Status = (int)FeesEntityStatusEnum.Updated;
                         }
                     }
                 }
@@ -496,7 +496,7 @@ namespace SYMETRO.Entities
                 int toDelete = 0;
                 foreach (StudentChargeSummary studentGeneratedCharge in List)
                 {
-                    if (studentGeneratedCharge.Status == DomainObjectState.deleted)
+                    if (studentGeneratedCharge.Status == (int)FeesEntityStatusEnum.Deleted)
                     {
                         toDelete++;
                     }
@@ -540,14 +540,14 @@ namespace SYMETRO.Entities
 				{
 					// A new line with a zero amount is skipped entirely because there is nothing
 					// to save or delete.
-					if ((summary.Status != DomainObjectState.added) ||
+					if ((summary.Status != (int)FeesEntityStatusEnum.New) ||
 						(summary.Amount != 0.0))
 					{						
 						// A saved line that is now zero is turned into a delete. This mutates the
 						// charge's Status as a side effect of building the XML.
 						if (summary.Amount == 0.0)
 						{
-							summary.Status = DomainObjectState.deleted;
+							summary.Status = (int)FeesEntityStatusEnum.Deleted;
 						}
 						summary.BuildSaveXML(saveXML);
 					}
@@ -593,7 +593,7 @@ namespace SYMETRO.Entities
             {
                 foreach (ChargeSummary charge in studentCharge.Charges)
                 {
-                    if (charge.Status != DomainObjectState.deleted)
+                    if (charge.Status != (int)FeesEntityStatusEnum.Deleted)
                     {
                         {
                             double amount = charge.Amount;

@@ -1,6 +1,4 @@
 using System;
-using BaseInterfaces ;
-using GroupEntities;
 namespace SYMETRO.Entities
 {
 	/// <summary>

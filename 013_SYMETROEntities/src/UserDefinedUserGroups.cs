@@ -1,5 +1,4 @@
 using System.Data;
-using GroupEntities;
 
 namespace SYMETRO.Entities
 {
@@ -12,7 +11,7 @@ namespace SYMETRO.Entities
         /// Constructs a new, empty, UserDefinedGroup
         /// </summary>
         public UserDefinedGroup()
-            : base(BaseGroupTypeEnum.UserDefined)
+            : base(BaseGroupTypeEnum.USERDEF)
         {
         }
 
@@ -39,7 +38,7 @@ namespace SYMETRO.Entities
         /// </summary>
         /// <param name="table">The given DataTable</param>
 		public UserDefinedGroups(DataTable table)
-            : base(BaseGroupTypeEnum.UserDefined)
+            : base(BaseGroupTypeEnum.USERDEF)
 		{
 			// iterate through the DataRows of the table
             foreach (DataRow row in table.Rows)

@@ -3,7 +3,6 @@ using System.ComponentModel;
 using DataDynamics.ActiveReports;
 using DataDynamics.ActiveReports.Document;
 using SYMETRO.Entities;
-using SYMETRO.Entities.Resources;
 using SYMETRO.Processes;
 namespace SYMETRO.UserInterfaces.Reports
 {

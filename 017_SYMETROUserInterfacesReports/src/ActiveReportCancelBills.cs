@@ -75,7 +75,7 @@ namespace SYMETRO.UserInterfaces.Reports
 		/// </summary>
 		public void InitializeReport()
 		{
-			this.LoadLayout(this.GetType(), "Project1.ActiveReportCancelBills.rpx");
+			this.LoadLayout(this.GetType(), "SYMETRO.UserInterfaces.Reports.ActiveReportCancelBills.rpx");
 			
 			this.PageHeader = ((DataDynamics.ActiveReports.PageHeader)(this.Sections["PageHeader"]));
 			this.Detail = ((DataDynamics.ActiveReports.Detail)(this.Sections["Detail"]));

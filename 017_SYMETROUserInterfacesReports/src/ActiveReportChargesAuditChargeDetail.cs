@@ -3,7 +3,6 @@ using DataDynamics.ActiveReports;
 using DataDynamics.ActiveReports.Document;
 using System.Data;
 using SYMETRO.Entities;
-using SYMETRO.Entities.FinanceEntities;
 using SYMETRO.Processes;
 
 namespace SYMETRO.UserInterfaces.Reports

@@ -5,7 +5,6 @@ using DataDynamics.ActiveReports;
 using DataDynamics.ActiveReports.Document;
 
 using SYMETRO.Entities;
-using SYMETRO.Entities.Reporting;
 
 namespace SYMETRO.UserInterfaces.Reports
 {

@@ -4,8 +4,6 @@ using System.Drawing.Drawing2D;
 
 using DataDynamics.ActiveReports;
 using DataDynamics.ActiveReports.Document;
-using DataDynamics.ActiveReports.Export.Xls;
-using DataDynamics.ActiveReports.Export.Pdf;
 
 namespace SYMETRO.UserInterfaces.Reports
 {

@@ -5,8 +5,6 @@ using System.Drawing.Drawing2D;
 
 using DataDynamics.ActiveReports;
 using DataDynamics.ActiveReports.Document;
-using DataDynamics.ActiveReports.Export.Xls;
-using DataDynamics.ActiveReports.Export.Pdf;
 
 using SYMETRO.Entities;
 

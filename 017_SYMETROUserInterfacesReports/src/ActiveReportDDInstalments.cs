@@ -167,7 +167,7 @@ namespace SYMETRO.UserInterfaces.Reports
         /// </summary>
         public void InitializeReport()
         {
-            this.LoadLayout(this.GetType(), "Project1.ActiveReportDDInstalments.rpx");
+            this.LoadLayout(this.GetType(), "SYMETRO.UserInterfaces.Reports.ActiveReportDDInstalments.rpx");
             ReportHeader = ((DataDynamics.ActiveReports.ReportHeader)(this.Sections["ReportHeader"]));
             PageHeader = ((DataDynamics.ActiveReports.PageHeader)(this.Sections["PageHeader"]));
             Detail = ((DataDynamics.ActiveReports.Detail)(this.Sections["Detail"]));

@@ -67,14 +67,14 @@ namespace SYMETRO.UserInterfaces.Reports
 
 			// For invalid payers the third column holds payment_type text, not a number. The
 			// numeric output format is cleared and the column is left-aligned.
-			if (report == FeesEntityReportEnum.InvalidPayerReport)
+			if (report == FeesEntityReportEnum.InvalidPayersPaymentType)
 			{
 				TextBoxAmount.OutputFormat = "";
 				TextBoxAmount.Alignment = DataDynamics.ActiveReports.TextAlignment.Left;
 				labelAmount.Alignment = DataDynamics.ActiveReports.TextAlignment.Left;
 				textBoxHeader.Text = "Invalid Payers";
 			}
-			else if (report == FeesEntityReportEnum.InvalidPayerTransactionsReport)
+			else if (report == FeesEntityReportEnum.InvalidPayersAmount)
 			{
 				textBoxHeader.Text = "Invalid Payer Transactions";
 			}
@@ -104,7 +104,7 @@ namespace SYMETRO.UserInterfaces.Reports
 				Fields["pupilref"].Value = dataSetImport.Tables[0].Rows[rowCount]["pupil_ref"].ToString();
 				// Only the transactions report shows a real amount. The other two show
 				// payment_type in the same field.
-				if (report ==  FeesEntityReportEnum.InvalidPayerTransactionsReport)
+				if (report ==  FeesEntityReportEnum.InvalidPayersAmount)
 				{
 					Fields["amount"].Value = dataSetImport.Tables[0].Rows[rowCount]["amount"];
 				}

@@ -195,7 +195,7 @@ namespace SYMETRO.UserInterfaces.Reports
 		{
 			// The resource name must match the embedded .rpx exactly, or loading fails before any
 			// control is bound.
-			this.LoadLayout(this.GetType(), "Project1.ActiveReportListOfInstalmentsByDate.rpx");
+			this.LoadLayout(this.GetType(), "SYMETRO.UserInterfaces.Reports.ActiveReportListOfInstalmentsByDate.rpx");
             this.ReportHeader = ((DataDynamics.ActiveReports.ReportHeader)(this.Sections["ReportHeader"]));
             this.PageHeader = ((DataDynamics.ActiveReports.PageHeader)(this.Sections["PageHeader"]));
             this.GroupHeader1 = ((DataDynamics.ActiveReports.GroupHeader)(this.Sections["GroupHeader1"]));

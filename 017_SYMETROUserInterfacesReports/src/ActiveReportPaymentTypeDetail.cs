@@ -1,5 +1,4 @@
 using System;
-using SYMETRO.Entities.FeesBase;
 using SYMETRO.Entities;
 using DataDynamics.ActiveReports;
 using System.Data;

@@ -1,11 +1,9 @@
 using System;
-using SYMETRO.Entities.FeesBase;
 using SYMETRO.Entities;
-using SYMETRO.Entities.FeesLookupBase;
 using DataDynamics.ActiveReports;
 using DataDynamics.ActiveReports.Document;
 using System.Data;
-using SYMETRO.Entities.FeesCache;
+using static SYMETRO.Entities.FeesCache;
 
 
 namespace SYMETRO.UserInterfaces.Reports

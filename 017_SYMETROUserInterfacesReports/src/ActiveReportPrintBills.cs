@@ -2,9 +2,7 @@ using System;
 using System.Data.SqlClient;
 using System.Data;
 using SYMETRO.Entities;
-using SYMETRO.DataProcess;
 using DataDynamics.ActiveReports;
-using DataDynamics.ActiveReports.Toc;
 using DataDynamics.ActiveReports.Document;
 namespace SYMETRO.UserInterfaces.Reports
 {

@@ -377,9 +377,9 @@ namespace SYMETRO.UserInterfaces.Reports
 		{
 			vatApplied = false;
 
-			if (!FeesCache.ParameterSetting.VatAppliedAttribute.IsNull)
+			if (!SYMETRO.Entities.FeesCache.ParameterSetting.VatAppliedAttribute.IsNull)
 			{
-				vatApplied = FeesCache.ParameterSetting.VatAppliedAttribute.Value;
+				vatApplied = SYMETRO.Entities.FeesCache.ParameterSetting.VatAppliedAttribute.Value;
 			}
 		}
 	}

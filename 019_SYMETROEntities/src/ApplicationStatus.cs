@@ -16,7 +16,20 @@ namespace SYMETRO.Entities
         public ApplicationStatus( DataRow thisRow )
             : base( thisRow )
         {
+            // the admissions lists also carry the category each status belongs to.
+            SqlBinding.BindAttribute( thisRow, "category_id",   categoryID );
+            SqlBinding.BindAttribute( thisRow, "category_code", categoryCode );
+            categoryID.ClearChangeFlag();
+            categoryCode.ClearChangeFlag();
         }
+
+        private IntegerAttribute categoryID   = new IntegerAttribute( InformationDomainEnum.INVALID );
+        private StringAttribute  categoryCode = new StringAttribute ( 0, 10, InformationDomainEnum.INVALID );
+
+        public IntegerAttribute CategoryIDAttribute   { get { return categoryID; } }
+        public StringAttribute  CategoryCodeAttribute { get { return categoryCode; } }
+        public Int32  CategoryID   { get { return categoryID.Value; } set { categoryID.Value = value; } }
+        public String CategoryCode { get { return categoryCode.Value; } set { categoryCode.Value = value; } }
     }
     /// <summary>
     /// ApplicationStatuses ...is a collection of ordered ApplicationStatus instances.

@@ -1,7 +1,6 @@
 using System;
 using System.Data;
 using System.Runtime.CompilerServices;
-using DatabaseCommandCreator;
 using SYMETRO.Entities;
 
 namespace SYMETRO.Processes
@@ -36,8 +35,8 @@ namespace SYMETRO.Processes
 		ObjectAttribute photoAttribute;
 		string yearGroup;
 		string regGroup;
-		DateAttribute latestAdmissionDOA = new DateAttribute(Cache.DBMinDate, DateTime.Today, (int)InformationDomainEnum.AnyDate);
-		DateAttribute latestAdmissionDOL = new DateAttribute(Cache.DBMinDate, DateTime.Today, (int)InformationDomainEnum.AnyDate);
+		DateAttribute latestAdmissionDOA = new DateAttribute(Cache.DBMinDate, DateTime.Today, InformationDomainEnum.AnyDate);
+		DateAttribute latestAdmissionDOL = new DateAttribute(Cache.DBMinDate, DateTime.Today, InformationDomainEnum.AnyDate);
 
 		// Deleted Attributes
 		private bool canDelete = false;
@@ -55,10 +54,10 @@ namespace SYMETRO.Processes
 			LookupCache.Populate();
 
 			// Set Selected Role 
-			selectedRole.Value = LookupCache.Roles[role];
+			selectedRole.Value = SYMETRO.Entities.LookupCache.Roles[role];
 
 			// Ensure Person Browser Fields Defaulted
-			gender.Value  = LookupCache.Genders.ItemByCode ( "U" );
+			gender.Value  = SYMETRO.Entities.LookupCache.Genders.ItemByCode ( "U" );
 			
 			// Cleared here so callers can read ErrorMessage before any delete runs.
 			ErrorMessage = string.Empty;
@@ -303,7 +302,7 @@ namespace SYMETRO.Processes
 		/// </summary>
 		private void setOtherRoles() 
 		{
-			otherRoles = LookupCache.Roles.GetRoles( person.Role );
+			otherRoles = SYMETRO.Entities.LookupCache.Roles.GetRoles( person.Role );
 			if ((otherRoles != null) && (otherRoles.Count > 0) )
 				foreach(Role role in otherRoles)
 				if (role.RoleBit == (SelectedRole.Value as Role).RoleBit)

@@ -6,7 +6,6 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Text;
 using SYMETRO.Entities;
-using DatabaseCommandCreator;
 
 namespace SYMETRO.Processes
 {
@@ -83,9 +82,9 @@ namespace SYMETRO.Processes
 
 				// Passes the day after the year's last day, e.g. an end of 31 Aug 2018 is sent as
 				// 1 Sep 2018.
-				DatabaseCommandCreator.DatabaseCommandCreator.addCommandParameter(Command, "@left_before_date", SelectedAcademicYear.EventEnd.AddDays(1));
-				DatabaseCommandCreator.DatabaseCommandCreator.addCommandParameter(Command, "@delete_student_record", deleteStudentRecord);
-				DatabaseCommandCreator.DatabaseCommandCreator.addCommandParameter(Command, "@data_domain_xml", domainXmlParameter());
+				DatabaseCommandCreator.addCommandParameter(Command, "@left_before_date", SelectedAcademicYear.EventEnd.AddDays(1));
+				DatabaseCommandCreator.addCommandParameter(Command, "@delete_student_record", deleteStudentRecord);
+				DatabaseCommandCreator.addCommandParameter(Command, "@data_domain_xml", domainXmlParameter());
 				Command.CommandTimeout = 300; // timeout after 5 minutes
 				DataTable results = Cache.CurrentDatabase.RetrieveDataTable(Command);
 
@@ -116,11 +115,11 @@ namespace SYMETRO.Processes
 
 				// Start year plus the next year's last two digits: a start in 2017 gives
 				// "2017/18", and one in 2008 gives "2008/9".
-				DatabaseCommandCreator.DatabaseCommandCreator.addCommandParameter(Command, "@academic_year", string.Format("{0}/{1}", SelectedAcademicYear.EventStart.Year, (SelectedAcademicYear.EventStart.Year + 1) % 100));
-				DatabaseCommandCreator.DatabaseCommandCreator.addCommandParameter(Command, "@student_xml", studentXmlParameter());
-				DatabaseCommandCreator.DatabaseCommandCreator.addCommandParameter(Command, "@data_domain_xml", domainXmlParameter());
-				DatabaseCommandCreator.DatabaseCommandCreator.addCommandParameter(Command, "@user_id", Cache.CurrentUser.UserID);
-				DatabaseCommandCreator.DatabaseCommandCreator.addCommandParameter(Command, "@delete_student_record", deleteStudentRecord);
+				DatabaseCommandCreator.addCommandParameter(Command, "@academic_year", string.Format("{0}/{1}", SelectedAcademicYear.EventStart.Year, (SelectedAcademicYear.EventStart.Year + 1) % 100));
+				DatabaseCommandCreator.addCommandParameter(Command, "@student_xml", studentXmlParameter());
+				DatabaseCommandCreator.addCommandParameter(Command, "@data_domain_xml", domainXmlParameter());
+				DatabaseCommandCreator.addCommandParameter(Command, "@user_id", Cache.CurrentUser.UserID);
+				DatabaseCommandCreator.addCommandParameter(Command, "@delete_student_record", deleteStudentRecord);
 
 				// Runs in the background with a 24-hour timeout, so this method returns before any
 				// data is deleted.

@@ -3,7 +3,6 @@ using System.Data;
 using System.Data.SqlClient;
 using System.Data.Sql;
 using System.Runtime.CompilerServices;
-using DatabaseCommandCreator;
 using SYMETRO.Entities;
 
 namespace SYMETRO.Processes
@@ -45,8 +44,8 @@ namespace SYMETRO.Processes
 		private PersonSummaryCollection persons = new PersonSummaryCollection();
 
 		// Search Parameters
-		private EntityAttribute selectedRole = new EntityAttribute(InformationDomainEnum.AnyString, new AbstractCollectionReference(LookupCache.GetRoles));
-		private EntityAttribute gender = new EntityAttribute(InformationDomainEnum.AnyString, new AbstractCollectionReference(LookupCache.GetGenders));
+		private EntityAttribute selectedRole = new EntityAttribute(InformationDomainEnum.AnyString, new AbstractCollectionReference(SYMETRO.Entities.LookupCache.GetRoles));
+		private EntityAttribute gender = new EntityAttribute(InformationDomainEnum.AnyString, new AbstractCollectionReference(SYMETRO.Entities.LookupCache.GetGenders));
 
 		// Selection
 		private int selectedPerson;
@@ -78,10 +77,10 @@ namespace SYMETRO.Processes
 			LookupCache.Populate();
 
 			// Set Selected Role 
-			selectedRole.Value = LookupCache.Roles[role];
+			selectedRole.Value = SYMETRO.Entities.LookupCache.Roles[role];
 
 			// Ensure Person Browser Fields Defaulted
-			gender.Value  = LookupCache.Genders.ItemByCode ( "U" );
+			gender.Value  = SYMETRO.Entities.LookupCache.Genders.ItemByCode ( "U" );
 		}
 
 		public EntityAttribute SelectedRole
@@ -183,7 +182,7 @@ namespace SYMETRO.Processes
 
 		private void setOtherRoles() 
 		{
-			otherRoles = LookupCache.Roles.GetRoles( person.Role );
+			otherRoles = SYMETRO.Entities.LookupCache.Roles.GetRoles( person.Role );
 			if ((otherRoles != null) && (otherRoles.Count > 0) )
 				foreach(Role role in otherRoles)
 				if (role.RoleBit == (SelectedRole.Value as Role).RoleBit)

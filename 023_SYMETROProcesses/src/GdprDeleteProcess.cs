@@ -2,7 +2,6 @@ using System.Data;
 using System.Runtime.CompilerServices;
 using SYMETRO.Entities;
 
-using DatabaseCommandCreator;
 
 namespace SYMETRO.Processes
 {
@@ -45,7 +44,7 @@ namespace SYMETRO.Processes
 			{
 				IDbCommand Command = this.createDatabaseCommandFromAttribute();
 				Command.CommandType = CommandType.StoredProcedure;
-				DatabaseCommandCreator.DatabaseCommandCreator.addCommandParameter(Command, "@job_id", CurrentJob.Id);
+				DatabaseCommandCreator.addCommandParameter(Command, "@job_id", CurrentJob.Id);
 				DataTable results = Cache.CurrentDatabase.RetrieveDataTable(Command);
 				// Fields are copied onto the existing instance so that anything holding CurrentJob
 				// sees the new progress. If no row comes back, the old values stay.
@@ -72,7 +71,7 @@ namespace SYMETRO.Processes
 			{			
 				IDbCommand Command = this.createDatabaseCommandFromAttribute();
 				Command.CommandType = CommandType.StoredProcedure;
-				DatabaseCommandCreator.DatabaseCommandCreator.addCommandParameter(Command, "@jobid", job.Id);
+				DatabaseCommandCreator.addCommandParameter(Command, "@jobid", job.Id);
 				Cache.CurrentDatabase.ExecuteNoResult(Command);
 			}
 			// While a deletion started from this session is still running, the job stays tracked

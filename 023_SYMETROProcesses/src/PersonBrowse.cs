@@ -27,7 +27,7 @@ namespace SYMETRO.Processes
 
         [DatabaseCommandCreator.DatabaseCommandAttribute("symetro.sta_pix_PersonBrowse_Browse_byRole", ID = "BY_ROLE")]
         [DatabaseCommandCreator.DatabaseCommandAttribute("symetro.sta_pix_PersonBrowse_Browse_AnyRole", ID = "ANY_ROLE")]
-        [DatabaseCommandCreator.DatabaseCommandAttribute("symetro.sta_pix_PersonBrowse_Browse, ID = BROWSE")]
+        [DatabaseCommandCreator.DatabaseCommandAttribute("symetro.sta_pix_PersonBrowse_Browse", ID = "BROWSE")]
         public PersonSummaryCollection GetPersons(string surname, string forename, Role role, DateTime effectiveDate)
         {
             persons.Clear();
@@ -77,7 +77,7 @@ namespace SYMETRO.Processes
 
         [DatabaseCommandCreator.DatabaseCommandAttribute("symetro.sta_pix_PersonBrowse_Browse_byRole", ID = "BY_ROLE")]
         [DatabaseCommandCreator.DatabaseCommandAttribute("symetro.sta_pix_PersonBrowse_Browse_AnyRole", ID = "ANY_ROLE")]
-        [DatabaseCommandCreator.DatabaseCommandAttribute("symetro.sta_pix_PersonBrowse_Browse, ID = BROWSE")]
+        [DatabaseCommandCreator.DatabaseCommandAttribute("symetro.sta_pix_PersonBrowse_Browse", ID = "BROWSE")]
         public PersonSummaryCollection GetPersons(string surname, string forename, Role role, DateTime effectiveDate, bool onlyStaff)
         {
             return GetPersonsWithStaff(surname, forename, role, effectiveDate, onlyStaff);
@@ -85,7 +85,7 @@ namespace SYMETRO.Processes
 
         [DatabaseCommandCreator.DatabaseCommandAttribute("symetro.sta_pix_PersonBrowse_Browse_AnyRole", ID = "ANY_ROLE")]
         [DatabaseCommandCreator.DatabaseCommandAttribute("symetro.sta_pix_PersonBrowse_Browse_byRole", ID = "BY_ROLE")]
-        [DatabaseCommandCreator.DatabaseCommandAttribute("symetro.sta_pix_PersonBrowse_Browse, ID = BROWSE")]
+        [DatabaseCommandCreator.DatabaseCommandAttribute("symetro.sta_pix_PersonBrowse_Browse", ID = "BROWSE")]
         public PersonSummaryCollection GetPersonsWithStaff(string surname, string forename, Role role, DateTime effectiveDate, bool onlyStaff)
         {
             persons.Clear();
@@ -183,7 +183,7 @@ namespace SYMETRO.Processes
         }
 
 
-        [DatabaseCommandCreator.DatabaseCommandAttribute("symetro.sta_pix_PersonBrowse_Browse_byRoleNoDate")]
+        [DatabaseCommandCreator.DatabaseCommandAttribute("symetro.sta_pix_PersonBrowse_Browse_byRoleNoDate", ID = "BY_ROLE")]
         public PersonSummaryCollection GetPersonsByRole(string surname, string forename, Role role)
         {
             persons.Clear();
@@ -197,7 +197,6 @@ namespace SYMETRO.Processes
             surname = surname.Replace(Cache.WildcardSingle, Cache.CurrentDatabase.WildcardSingle);
             forename = forename.Replace(Cache.WildcardSingle, Cache.CurrentDatabase.WildcardSingle);
 
-            // Asks for ID BY_ROLE, but the only attribute on this method has no ID.
             IDbCommand dbCommand = dbCommand = createDatabaseCommandFromAttribute("BY_ROLE");
             dbCommand.CommandType = CommandType.StoredProcedure;
 
@@ -211,5 +210,32 @@ namespace SYMETRO.Processes
 
             return persons;
         } 
+
+        /// <summary>
+        /// The people with the same surname and forename as the person given, for the duplicate
+        /// check before a student is added.
+        /// </summary>
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        [DatabaseCommandCreator.DatabaseCommandAttribute("symetro.sta_pix_PersonBrowse_BrowseDuplicates")]
+        public Persons GetDuplicates(Person p)
+        {
+            Persons duplicates = new Persons();
+
+            IDbCommand dbCommand = createDatabaseCommandFromAttribute();
+            dbCommand.CommandType = CommandType.StoredProcedure;
+            // Names are passed exactly as held on the Person, with no wildcard handling.
+            DatabaseCommandCreator.addCommandParameter(dbCommand, "@surname", p.Surname);
+            DatabaseCommandCreator.addCommandParameter(dbCommand, "@forename", p.Forename);
+
+            DataTable dataTable = Cache.CurrentDatabase.RetrieveDataTable(dbCommand);
+            foreach (DataRow row in dataTable.Rows)
+            {
+                Person person = new Person();
+                person.Populate(row);
+                duplicates.Add(person);
+            }
+
+            return duplicates;
+        }
     }
 }

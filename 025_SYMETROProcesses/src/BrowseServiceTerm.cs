@@ -3,6 +3,7 @@ using System;
 using System.Management.Instrumentation;
 using System.Data;
 using System.Data.SqlClient;
+using SYMETRO.Entities;
 
 
 namespace SYMETRO.Processes

@@ -1,7 +1,6 @@
 using System.Data;
 using System.Data.SqlClient;
 using SYMETRO.Entities;
-using SYMETRO.Entities.DataLookups;
 using System;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;

@@ -1,6 +1,5 @@
 using System.Data.SqlClient;
 using SYMETRO.Entities;
-using SYMETRO.Entities.DataLookups;
 
 namespace SYMETRO.Processes
 {

@@ -2,8 +2,6 @@ using System;
 using System.Data;
 using SYMETRO.Entities;
 
-using DatabaseCommandCreator;
-using Marshalling;
 
 namespace SYMETRO.Processes
 {
@@ -208,7 +206,7 @@ namespace SYMETRO.Processes
             EntityAttribute attr = student.DRAVITECEnrolmentStatusAttribute;
             // This uses += so it adds to any delegate already attached. Repeated initialisation
             // attaches the lookup again.
-            attr.ValidValuesDelegate += new AbstractCollectionReference(LookupCache.GetCurrentEnrolmentStatuses);
+            attr.ValidValuesDelegate += new AbstractCollectionReference(SYMETRO.Entities.LookupCache.GetCurrentEnrolmentStatuses);
 		} // initialiseAttributesForNewStudent
 
 		/// <summary>

@@ -2,8 +2,6 @@ using System;
 using System.Data;
 
 using SYMETRO.Entities;
-using DatabaseCommandCreator;
-using Marshalling;
 
 namespace SYMETRO.Processes
 {
@@ -121,7 +119,7 @@ namespace SYMETRO.Processes
 		private void getConcessionTypes()
 		{
 			// The `as` cast yields null if the cache returns another collection type.
-			this.concessionTypes = StudentCache.GetConcessionTypes() as ConcessionTypes;
+			this.concessionTypes = SYMETRO.Entities.StudentCache.GetConcessionTypes() as ConcessionTypes;
 
 			concessionTypeAny = new ConcessionType();
 			// MaxValue - 1 keeps this ID clear of ordinary concession type IDs. Its code is the

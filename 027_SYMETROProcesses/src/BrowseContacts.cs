@@ -1,8 +1,6 @@
 using System.Data;
 using SYMETRO.Entities;
 
-using DatabaseCommandCreator;
-using Marshalling;
 
 namespace SYMETRO.Processes
 {

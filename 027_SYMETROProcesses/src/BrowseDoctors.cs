@@ -1,6 +1,5 @@
 using System.Data;
 using SYMETRO.Entities;
-using DatabaseCommandCreator;
 
 namespace SYMETRO.Processes
 {

@@ -2,9 +2,6 @@ using System.Data;
 
 using SYMETRO.Entities;
 
-using DatabaseCommandCreator;
-using Marshalling;
-using SYMETRO.Entities.MetaObjects;
 
 namespace SYMETRO.Processes
 {

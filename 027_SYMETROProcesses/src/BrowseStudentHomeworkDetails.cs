@@ -4,7 +4,6 @@ using System.Data.SqlTypes;
 
 using SYMETRO.Entities;
 
-using DatabaseCommandCreator;
 
 namespace SYMETRO.Processes
 {

@@ -4,7 +4,6 @@ using System.Data;
 
 using SYMETRO.Entities;
 
-using DatabaseCommandCreator;
 
 namespace SYMETRO.Processes
 {

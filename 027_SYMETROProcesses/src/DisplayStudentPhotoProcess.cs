@@ -4,7 +4,6 @@ using System.Data;
 using System.Xml;
 
 using SYMETRO.Entities;
-using SYMETRO.Entities.Default;
 
 namespace SYMETRO.Processes
 {

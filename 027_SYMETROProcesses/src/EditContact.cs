@@ -78,7 +78,7 @@ namespace SYMETRO.Processes
 				Contact.Phones.ReadOnly = ReadOnly;
 				// The contact role bit is added only when the process can edit.
 				if( !ReadOnly )
-					Contact.Role |= LookupCache.Roles[ Role.ContactCode ].RoleBit;
+					Contact.Role |= SYMETRO.Entities.LookupCache.Roles[ Role.ContactCode ].RoleBit;
 			}
 		}
 		[DatabaseCommandAttribute( CHECKEXISTING_CONTACT_PROCEDURE )]

@@ -2,9 +2,7 @@ using System;
 using System.Data;
 
 using SYMETRO.Entities;
-using SYMETRO.Entities.Default;
 using SYMETRO.Entities.Admissions;
-using SYMETRO.Entities.AdmissionsEntities.Lookup;
 
 namespace SYMETRO.Processes
 {
@@ -101,7 +99,7 @@ namespace SYMETRO.Processes
 
 		public AbstractCollection GetYearGroups()
 		{
-			return GroupCache.YearGroups;
+			return SYMETRO.Entities.GroupCache.YearGroups;
 		}
 		#endregion Properties
 
@@ -441,7 +439,7 @@ namespace SYMETRO.Processes
 						}
 					}
 					// A mismatch is logged with exception id 104.
-					if( !StudentCache.ValidYearGroupAsOnAge( yearGroupID, leaver.DateOfAdmissionAttribute.Value, leaver.DateOfBirth ) )
+					if( !SYMETRO.Entities.StudentCache.ValidYearGroupAsOnAge( yearGroupID, leaver.DateOfAdmissionAttribute.Value, leaver.DateOfBirth ) )
 					{
 						errorData.Rows.Add( new object[] { exceptionId, leaver.Surname, leaver.Forename, leaver.PersonID, "The curriculum year selected doesn’t match with the student's age", "Application" } );
 					}

@@ -2,6 +2,7 @@ using SYMETRO.Entities;
 using System;
 using SYMETRO.Processes;
 using SYMETRO.Entities.DinnerMoney;
+using Cache = SYMETRO.Entities.Cache;
 using System.Data;
 namespace SYMETRO.Processes
 {
@@ -144,9 +145,9 @@ namespace SYMETRO.Processes
 		public void UpdateSibling(Sibling existingSibling, Sibling newSibling)
 		{
 			existingSibling.Assign(newSibling);
-			if (existingSibling.Status == SiblingStatus.Clean) 
+			if (existingSibling.Status == SiblingStatus.Unchanged) 
 			{
-				existingSibling.Status = SiblingStatus.Modified;
+				existingSibling.Status = SiblingStatus.Updated;
 			}
 		}
 		public void DeleteStudentContact(StudentContact contact)
@@ -168,7 +169,7 @@ namespace SYMETRO.Processes
 			}
 			else
 			{
-				sibling.Status = SiblingStatus.Destroyed;
+				sibling.Status = SiblingStatus.Deleted;
 			}
 		}
 		/// <summary>
@@ -278,7 +279,7 @@ namespace SYMETRO.Processes
 			
 			// The first current enrolment status is used as the default; this assumes the lookup
 			// is not empty.
-			t_new_history.RollMode = LookupCache.GetCurrentEnrolmentStatuses().Item(0) as DRAVITECEnrolmentStatus;
+			t_new_history.RollMode = SYMETRO.Entities.LookupCache.GetCurrentEnrolmentStatuses().Item(0) as DRAVITECEnrolmentStatus;
 			t_new_history.Status = SchoolHistoryStatus.New;
 			student.SchoolHistories.Add(t_new_history);
 			// The new history and the pupil share the same admission number.
@@ -358,37 +359,37 @@ namespace SYMETRO.Processes
 				// are ignored.
 				if (String.Compare("Ethnic",groupTypeCode,true) == 0)
 				{
-					Student.EthnicityAttribute.Value = GroupCache.Ethnicities.ItemByID(baseGroupId);			
+					Student.EthnicityAttribute.Value = SYMETRO.Entities.GroupCache.Ethnicities.ItemByID(baseGroupId);			
 					Student.SetEthnicity(dtStart,GetNullEndDate());
 				}
 				else if (String.Compare("Ethnic Src",groupTypeCode,true) == 0)
 				{
-					Student.EthnicDatasourceAttribute.Value = GroupCache.EthnicDataSources.ItemByID(baseGroupId);										
+					Student.EthnicDatasourceAttribute.Value = SYMETRO.Entities.GroupCache.EthnicDataSources.ItemByID(baseGroupId);										
 					Student.SetEthnicSource(dtStart,GetNullEndDate());
 				}
 				else if (String.Compare("LangSrc",groupTypeCode,true) == 0)
 				{
-					Student.LanguageSourceAttribute.Value = GroupCache.LanguageSources.ItemByID(baseGroupId);															
+					Student.LanguageSourceAttribute.Value = SYMETRO.Entities.GroupCache.LanguageSources.ItemByID(baseGroupId);															
 					Student.SetLanguageSource(dtStart,GetNullEndDate());	
 				}
 				else if (String.Compare("Religion",groupTypeCode,true) == 0)
 				{
-					Student.ReligionAttribute.Value = GroupCache.Religions.ItemByID(baseGroupId);															
+					Student.ReligionAttribute.Value = SYMETRO.Entities.GroupCache.Religions.ItemByID(baseGroupId);															
 					Student.SetReligion(dtStart,GetNullEndDate());
 				}
 				else if (String.Compare("Language",groupTypeCode,true) == 0)
 				{
-					Student.HomeLanguageAttribute.Value = GroupCache.Languages.ItemByID(baseGroupId);
+					Student.HomeLanguageAttribute.Value = SYMETRO.Entities.GroupCache.Languages.ItemByID(baseGroupId);
 					Student.SetLanguage(dtStart,GetNullEndDate());
 				}
 				else if (String.Compare("DravitecTongue",groupTypeCode,true) == 0)
 				{
-					Student.DRAVITECMotherTongueAttribute.Value = GroupCache.DRAVITECMotherTongues.ItemByID(baseGroupId);
+					Student.DRAVITECMotherTongueAttribute.Value = SYMETRO.Entities.GroupCache.DRAVITECMotherTongues.ItemByID(baseGroupId);
 					Student.SetMotherTongue(dtStart,GetNullEndDate());
 				}
 				else if (String.Compare("DravitecEAL",groupTypeCode,true) == 0)
 				{
-					Student.DRAVITECEalAttribute.Value = GroupCache.DRAVITECEals.ItemByID(baseGroupId);
+					Student.DRAVITECEalAttribute.Value = SYMETRO.Entities.GroupCache.DRAVITECEals.ItemByID(baseGroupId);
 					Student.SetEngAsAditionalLanguage(dtStart,GetNullEndDate());
 				}
 			}
@@ -396,7 +397,7 @@ namespace SYMETRO.Processes
 
 		private void AddAllDayAttMode()
 		{
-			AttendanceMode t_mode = GroupCache.AttendanceModes.ItemByCode("X") as AttendanceMode;
+			AttendanceMode t_mode = SYMETRO.Entities.GroupCache.AttendanceModes.ItemByCode("X") as AttendanceMode;
 			if (t_mode == null)
 			{
 				t_mode = new AttendanceMode();
@@ -406,16 +407,16 @@ namespace SYMETRO.Processes
 				t_mode.Description = "All day";
 				t_mode.Code = "X";
 				int attModeGroupTypeID = 0;
-				if (GroupCache.AttendanceModes.Count>0)
+				if (SYMETRO.Entities.GroupCache.AttendanceModes.Count>0)
 				{
-					AbstractGroup t_att = GroupCache.AttendanceModes.ItemByIndex(0) as AbstractGroup;
+					AbstractGroup t_att = SYMETRO.Entities.GroupCache.AttendanceModes.ItemByIndex(0) as AbstractGroup;
 					if (t_att != null)
 					{
 						attModeGroupTypeID = t_att.BaseGroupTypeID;
 					}
 				}
 				t_mode.BaseGroupTypeID = attModeGroupTypeID;
-				GroupCache.AttendanceModes.Add(t_mode);
+				SYMETRO.Entities.GroupCache.AttendanceModes.Add(t_mode);
 			}
 		}
 
@@ -442,7 +443,7 @@ namespace SYMETRO.Processes
 
 			// If no NC year start day or month is configured, the check is skipped and counts as
 			// valid.
-			if (StudentCache.NCYearStartDate.CalcDay == 0 || StudentCache.NCYearStartDate.CalcMonth == 0)
+			if (SYMETRO.Entities.StudentCache.NCYearStartDate.CalcDay == 0 || SYMETRO.Entities.StudentCache.NCYearStartDate.CalcMonth == 0)
 			{
 				return t_valid;
 			}
@@ -454,7 +455,7 @@ namespace SYMETRO.Processes
 			// The NC year starts in the admission's calendar year if admission falls in or after
 			// the start month. For example, with a September start, admission in March 2010 gives
 			// a start date in September 2009.
-			if (t_intMonth >= StudentCache.NCYearStartDate.CalcMonth)
+			if (t_intMonth >= SYMETRO.Entities.StudentCache.NCYearStartDate.CalcMonth)
 			{
 				t_intYear = t_intAdmissionDateYear;
 			}
@@ -463,11 +464,11 @@ namespace SYMETRO.Processes
 				t_intYear = t_intAdmissionDateYear - 1;
 			}
 
-			nCYearStart = new DateTime(t_intYear, StudentCache.NCYearStartDate.CalcMonth, StudentCache.NCYearStartDate.CalcDay);
+			nCYearStart = new DateTime(t_intYear, SYMETRO.Entities.StudentCache.NCYearStartDate.CalcMonth, SYMETRO.Entities.StudentCache.NCYearStartDate.CalcDay);
 			t_intAge = getAgeInYearsAsOn(student.DateOfBirth, nCYearStart);
 
 			NationalCurriculumYear t_NcYear = student.NationalCurriculumYear;
-			int t_mappedAge = StudentCache.NCYearAgeMappings.GetAgeForNCYear(t_NcYear);
+			int t_mappedAge = SYMETRO.Entities.StudentCache.NCYearAgeMappings.GetAgeForNCYear(t_NcYear);
 
 			if (t_intAge <= t_mappedAge)
 			{
@@ -511,7 +512,7 @@ namespace SYMETRO.Processes
 		{
 			// Goes through the property so that a loaded student also gets the date.
 			EffectiveDate = effectiveDate;
-			ExclusionEvent schoolYear = StudentCache.AcademicYears.GetEventOnDate(effectiveDate,effectiveDate);
+			ExclusionEvent schoolYear = SYMETRO.Entities.StudentCache.AcademicYears.GetEventOnDate(effectiveDate,effectiveDate);
 			if (schoolYear != null)
 			{
 				endOfAcadYear = schoolYear.EndDate.Date.AddHours(23).AddMinutes(59);

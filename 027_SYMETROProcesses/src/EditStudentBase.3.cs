@@ -55,10 +55,10 @@ namespace SYMETRO.Processes
 				// only calc if the NCYear date is null
 				if (currentYearGroup != null && currentYearGroup.StartDateAttribute.PreviousIsNull)
                 {
-                    NCYearMappings t_conversions = StudentCache.GetNCYearMappings;
+                    NCYearMappings t_conversions = SYMETRO.Entities.StudentCache.GetNCYearMappings;
 					int t_ncyearId = t_conversions.GetNCYear(Student.YearGroup.BaseGroupID);
 					NationalCurriculumYear year_group = 
-						(NationalCurriculumYear)GroupCache.NationalCurriculumYears.ItemByID(t_ncyearId);
+						(NationalCurriculumYear)SYMETRO.Entities.GroupCache.NationalCurriculumYears.ItemByID(t_ncyearId);
 					if (year_group != null)
 					{
 						Student.NationalCurriculumYearAttribute.Value = year_group;
@@ -79,7 +79,7 @@ namespace SYMETRO.Processes
 			DateTimeAttribute endDate = new DateTimeAttribute();
 			DateTime t_end;
 			// DL1252
-			ExclusionEvent schoolYear = StudentCache.AcademicYears.GetEventOnDate(startDate,startDate);
+			ExclusionEvent schoolYear = SYMETRO.Entities.StudentCache.AcademicYears.GetEventOnDate(startDate,startDate);
 			if (schoolYear != null)
 			{
 				endDate.Value = schoolYear.EndDate;
@@ -296,9 +296,9 @@ namespace SYMETRO.Processes
             // Consequential changes are applied before the existing record is overwritten.
             existingMealPattern.Assign(newMealPattern);
             student.MealPatterns.Sort();
-            if(existingMealPattern.Status == StatusEnum.Clean)
+            if(existingMealPattern.Status == StatusEnum.Unchanged)
             {
-                existingMealPattern.Status = StatusEnum.Modified;
+                existingMealPattern.Status = StatusEnum.Updated;
             }
         }
 
@@ -337,7 +337,7 @@ namespace SYMETRO.Processes
             }
             else
             {
-                existingMealPattern.Status = StatusEnum.Destroyed;
+                existingMealPattern.Status = StatusEnum.Deleted;
             }
         }
 	}

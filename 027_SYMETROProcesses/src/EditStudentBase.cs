@@ -163,7 +163,7 @@ namespace SYMETRO.Processes
 			// we have to include the parents/carers tel. in the matching too
 			if (student.FamilyDetails.StudentContacts.Value.Count>0)
 			{
-				TelephoneCollection phones = new TelephoneCollection();
+				TelephoneCollection phones = new TelephoneCollection(InformationDomainEnum.StudentPersonal);
 				for (int i=0; i<student.FamilyDetails.StudentContacts.Value.Count;++i)
 				{
 					// Contacts with no main telephone are skipped; the contact list itself is not

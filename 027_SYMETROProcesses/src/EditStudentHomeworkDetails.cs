@@ -1,7 +1,6 @@
 using System.Data;
 
 using SYMETRO.Entities;
-using DatabaseCommandCreator;
 
 namespace SYMETRO.Processes
 {
@@ -278,8 +277,7 @@ namespace SYMETRO.Processes
                 // Own-only managers are given update permission on the shared homework domain, and
                 // the per-record check in GetHomeworkDetails then limits them to their own
                 // records.
-                InformationDomain inf = Cache.InformationDomains[InformationDomainEnum.HomeworkBaseDomain] 
-                    as InformationDomain;
+                InformationDomainPermission inf = Cache.InformationDomains[InformationDomainEnum.HomeworkBaseDomain];
                 
                 inf.UpdatePermitted = true; 
 			}

@@ -1,6 +1,5 @@
 using System;
 using System.Data;
-using DatabaseCommandCreator;
 using SYMETRO.Entities;
 
 namespace SYMETRO.Processes
@@ -49,7 +48,7 @@ namespace SYMETRO.Processes
                     {
                         // A missing attendance mode defaults to code "X", and the change flags are
                         // cleared so the default does not count as an unsaved edit.
-                        student.AttendanceMode = GroupCache.AttendanceModes.ItemByCode("X") as AttendanceMode;
+                        student.AttendanceMode = SYMETRO.Entities.GroupCache.AttendanceModes.ItemByCode("X") as AttendanceMode;
                         student.AttendanceModeAttribute.ClearChangeFlag(); 
                         student.RegDetails.ClearChangedFlags(); 
                     }

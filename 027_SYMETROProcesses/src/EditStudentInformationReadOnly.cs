@@ -1,6 +1,5 @@
 using System;
 using System.Data;
-using DatabaseCommandCreator;
 using SYMETRO.Entities;
 
 namespace SYMETRO.Processes
@@ -44,7 +43,7 @@ namespace SYMETRO.Processes
                     {
                         // The default mode applies as in the editable view; only the attendance
                         // mode flag is cleared, since nothing here is saved.
-                        student.AttendanceMode = GroupCache.AttendanceModes.ItemByCode("X") as AttendanceMode;
+                        student.AttendanceMode = SYMETRO.Entities.GroupCache.AttendanceModes.ItemByCode("X") as AttendanceMode;
                         student.AttendanceModeAttribute.ClearChangeFlag(); 
                     }
 

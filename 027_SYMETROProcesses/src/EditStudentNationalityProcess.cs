@@ -1,5 +1,4 @@
 using SYMETRO.Entities;
-using DatabaseCommandCreator;
 using System.Data;
 using System.Data.SqlClient;
 

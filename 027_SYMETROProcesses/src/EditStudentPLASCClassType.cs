@@ -3,7 +3,6 @@ namespace SYMETRO.Processes
     using System;
     using System.Data;
     using SYMETRO.Entities;
-    using DatabaseCommandCreator;
 
     /// <summary>
     /// Holds the class-type census rows for one term, plus a filtered view of them and the

@@ -3,7 +3,6 @@ namespace SYMETRO.Processes
 using System;
 using System.Data;
 using SYMETRO.Entities;
-using DatabaseCommandCreator;
 
 	/// <summary>
 	/// Holds funded-hours rows for one term, with a filtered visible view and the census terms.

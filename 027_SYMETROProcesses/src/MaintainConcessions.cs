@@ -3,7 +3,6 @@ namespace SYMETRO.Processes
 using System;
 using System.Data;
 using SYMETRO.Entities;
-using DatabaseCommandCreator;
 
 	/// <summary>
 	/// Access is resolved when the object is created: the constructor throws if the user has

@@ -1,10 +1,8 @@
 using System;
 using System.Data;
 
-using DatabaseCommandCreator;
 
 using SYMETRO.Entities;
-using ErrorMessages = SYMETRO.Entities.AdditionalInformation.ErrorMessages;
 
 namespace SYMETRO.Processes
 {
@@ -116,7 +114,7 @@ namespace SYMETRO.Processes
             {
                 if ( currAcademicYear == null )
                 {
-                    currAcademicYear = StudentCache.AcademicYears.GetEventOnDate( DateTime.Today, DateTime.Today );
+                    currAcademicYear = SYMETRO.Entities.StudentCache.AcademicYears.GetEventOnDate( DateTime.Today, DateTime.Today );
                 }
                 return currAcademicYear;
             }
@@ -128,8 +126,8 @@ namespace SYMETRO.Processes
             // and the student's date of admission and date of leaving
             IDbCommand command = createDatabaseCommandFromAttribute();
             command.CommandType = CommandType.StoredProcedure;
-            this.addCommandParameter( command, "@student_id", StudentId );
-            this.addCommandParameter( command, "@effective_date", DateTime.Today );
+            addCommandParameter( command, "@student_id", StudentId );
+            addCommandParameter( command, "@effective_date", DateTime.Today );
             DataSet data = Cache.CurrentDatabase.RetrieveDataSet( command );
             // The procedure returns exactly three tables (person, exclusions, admission/leaving
             // dates); any other count is rejected before rows are read.
@@ -175,22 +173,22 @@ namespace SYMETRO.Processes
         {
             IDbCommand command = createDatabaseCommandFromAttribute();
             command.CommandType = CommandType.StoredProcedure;
-            this.addCommandParameter( command, "@start_date", startDate );
+            addCommandParameter( command, "@start_date", startDate );
             // An end date at or before the database minimum counts as open-ended and is sent as
             // NULL.
-            this.addCommandParameter( command, "@end_date", endDate <= Cache.DBMinDate ? ( object ) DBNull.Value : endDate );
-            this.addCommandParameter( command, "@exclusion_type_id", exclusionType.ID );
+            addCommandParameter( command, "@end_date", endDate <= Cache.DBMinDate ? ( object ) DBNull.Value : endDate );
+            addCommandParameter( command, "@exclusion_type_id", exclusionType.ID );
             // A null session is sent as id 0.
-            this.addCommandParameter( command, "@start_session_id", startSession == null ? 0 : startSession.ID );
-            this.addCommandParameter( command, "@end_session_id", endSession == null ? 0 : endSession.ID );
+            addCommandParameter( command, "@start_session_id", startSession == null ? 0 : startSession.ID );
+            addCommandParameter( command, "@end_session_id", endSession == null ? 0 : endSession.ID );
 
-            IDbDataParameter duration = this.addCommandParameter( command, "@duration" );
+            IDbDataParameter duration = addCommandParameter( command, "@duration" );
             duration.DbType = DbType.Int32;
             duration.Direction = ParameterDirection.Output;
-            IDbDataParameter firstdayValid = this.addCommandParameter( command, "@first_day_valid" );
+            IDbDataParameter firstdayValid = addCommandParameter( command, "@first_day_valid" );
             firstdayValid.DbType = DbType.Boolean;
             firstdayValid.Direction = ParameterDirection.Output;
-            IDbDataParameter validEndDateParameter = this.addCommandParameter( command, "@valid_end_date" );
+            IDbDataParameter validEndDateParameter = addCommandParameter( command, "@valid_end_date" );
             validEndDateParameter.DbType = DbType.DateTime;
             validEndDateParameter.Direction = ParameterDirection.Output;
 
@@ -328,9 +326,9 @@ namespace SYMETRO.Processes
                 // student's date of admission and date of leaving
                 IDbCommand command = createDatabaseCommandFromAttribute();
                 command.CommandType = CommandType.StoredProcedure;
-                this.addCommandParameter( command, "@student_id", this.exclusion.PersonID );
-                this.addCommandParameter( command, "@exclusion_id", this.exclusion.ExclusionId );
-                this.addCommandParameter( command, "@effective_date", DateTime.Today );
+                addCommandParameter( command, "@student_id", this.exclusion.PersonID );
+                addCommandParameter( command, "@exclusion_id", this.exclusion.ExclusionId );
+                addCommandParameter( command, "@effective_date", DateTime.Today );
                 DataSet data = Cache.CurrentDatabase.RetrieveDataSet( command, false );
                 // This procedure returns two tables: the exclusion details and the
                 // admission/leaving dates.

@@ -1,6 +1,5 @@
 using System;
 using SYMETRO.Entities;
-using ErrorMessages = SYMETRO.Entities.AdditionalInformation.ErrorMessages;
 
 namespace SYMETRO.Processes
 {

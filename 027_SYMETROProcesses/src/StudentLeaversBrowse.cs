@@ -68,8 +68,8 @@ namespace SYMETRO.Processes
         /// </summary>
         private void fillLookups()
         {
-            YearGroups = GroupCache.GetYearGroups() as YearGroups;
-            RegistrationGroups = GroupCache.GetRegistrationGroups() as RegistrationGroups;
+            YearGroups = SYMETRO.Entities.GroupCache.GetYearGroups() as YearGroups;
+            RegistrationGroups = SYMETRO.Entities.GroupCache.GetRegistrationGroups() as RegistrationGroups;
 
             // No Reg
             noReg = new RegistrationGroup();

@@ -1,8 +1,5 @@
 using System;
-using Connection;
-using XMLServices;
 using System.Xml.Serialization;
-using AdmissionsEntities;
 
 namespace SYMETRO.Entities {
 	/// <summary>
@@ -58,7 +55,7 @@ namespace SYMETRO.Entities {
 		/// <summary>
 		/// copy collection into array
 		/// </summary>
-		public void CopyTo(AgentSummary[] array, int index)
+		public void CopyTo(BAVAgencySummary[] array, int index)
 		{
 			this.InnerList.CopyTo(array, index);
 		}

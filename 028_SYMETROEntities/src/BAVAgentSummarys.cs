@@ -1,9 +1,6 @@
 using System;
-using Connection;
 using System.Data;
-using XMLServices;
 using System.Xml.Serialization;
-using AdmissionsEntities;
 
 namespace SYMETRO.Entities {
 	/// <summary>

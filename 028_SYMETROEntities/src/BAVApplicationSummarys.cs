@@ -1,16 +1,13 @@
 using System;
-using Connection;
 using System.Data;
-using XMLServices;
 using System.Xml.Serialization;
-using AdmissionsEntities;
 
 namespace SYMETRO.Entities {
 	/// <summary>
 	/// Application summaries whose attributes check values against reference lookups. The member
 	/// type is also reused for report data.
 	/// </summary>
-	public class BAVApplicationSummarys : SYMETRO.Entities.Admissions.AbstractCollectionBase
+	public class BAVApplicationSummarys : SYMETRO.Entities.AbstractCollectionBase
 	{
 		//Delegates for reference data object controls
 		private AbstractCollectionReference m_delegateAdmissionYears;

@@ -1,8 +1,5 @@
 using System;
-using Connection;
-using XMLServices;
 using System.Xml.Serialization;
-using AdmissionsEntities;
 
 namespace SYMETRO.Entities {
 	/// <summary>

@@ -1,4 +1,3 @@
-using DatabaseCommandCreator;
 using SYMETRO.Entities;
 
 namespace SYMETRO.Processes
@@ -35,7 +34,7 @@ namespace SYMETRO.Processes
             System.Data.IDbCommand cmdDb = createDatabaseCommandFromAttribute();
             cmdDb.CommandType = System.Data.CommandType.StoredProcedure;
             cmdDb.CommandTimeout = 600;
-            DatabaseCommandCreator.DatabaseCommandCreator.addCommandParameter(cmdDb, PARAMCATEGORY, category_id);
+            DatabaseCommandCreator.addCommandParameter(cmdDb, PARAMCATEGORY, category_id);
             System.Data.DataSet dataSet = Cache.CurrentDatabase.RetrieveDataSet(cmdDb);
             // A fresh empty collection is assigned before the row check, so a search with no
             // matches clears earlier results and leaves BavBatches empty rather than null.

@@ -7,9 +7,7 @@ using System.Xml;
 using System.Reflection;
 
 using SYMETRO.Entities;
-using SYMETRO.Entities.Updating;
 using SYMETRO.XMLServices;
-using DatabaseCommandCreator;
 
 #endregion
 namespace SYMETRO.Processes
@@ -98,7 +96,7 @@ namespace SYMETRO.Processes
             cmdDb.CommandTimeout = 600;
 
             // Set parameter values
-            DatabaseCommandCreator.DatabaseCommandCreator.addCommandParameter(cmdDb, PARAM_BATCHID, batchID);
+            DatabaseCommandCreator.addCommandParameter(cmdDb, PARAM_BATCHID, batchID);
 
             // Call database update method
             System.Data.DataSet dataSet = SYMETRO.Entities.Cache.CurrentDatabase.RetrieveDataSet(cmdDb);
@@ -120,12 +118,12 @@ namespace SYMETRO.Processes
             cmdDb.CommandType = System.Data.CommandType.StoredProcedure;
             cmdDb.CommandTimeout = 600;
             // Set parameters
-            DatabaseCommandCreator.DatabaseCommandCreator.addCommandParameter(cmdDb, PARAM_BATCHID, batchID);
+            DatabaseCommandCreator.addCommandParameter(cmdDb, PARAM_BATCHID, batchID);
             // Both collections must be loaded first; calling SaveData before LoadBAVData fails
             // here on a null collection. Unvalidated addresses are never sent, so changes to them
             // are not saved.
-            DatabaseCommandCreator.DatabaseCommandCreator.addCommandParameter(cmdDb, PARAM_BAV_SINGLE_ADDRESS, singleAddresses.GetSaveXML());
-            DatabaseCommandCreator.DatabaseCommandCreator.addCommandParameter(cmdDb, PARAM_BAV_MULTIPLE_ADDRESS, multipleAddresses.GetSaveXML());
+            DatabaseCommandCreator.addCommandParameter(cmdDb, PARAM_BAV_SINGLE_ADDRESS, singleAddresses.GetSaveXML());
+            DatabaseCommandCreator.addCommandParameter(cmdDb, PARAM_BAV_MULTIPLE_ADDRESS, multipleAddresses.GetSaveXML());
             
             try
             {
@@ -387,7 +385,7 @@ namespace SYMETRO.Processes
             cmdDb.CommandType = System.Data.CommandType.StoredProcedure;
 
             // Parameters
-            DatabaseCommandCreator.DatabaseCommandCreator.addCommandParameter(cmdDb, PARAM_BATCHID, batchId);
+            DatabaseCommandCreator.addCommandParameter(cmdDb, PARAM_BATCHID, batchId);
 
             // Call database update method
             Cache.CurrentDatabase.ExecuteNoResult(cmdDb);

@@ -1,5 +1,4 @@
 using System;
-using DatabaseCommandCreator;
 using SYMETRO.Entities;
 
 namespace SYMETRO.Processes
@@ -77,10 +76,10 @@ namespace SYMETRO.Processes
             cmdDb.CommandType = System.Data.CommandType.StoredProcedure;
             // Another '%' is appended after ReplaceWildcards, so the value ends in "%%", which
             // LIKE treats the same as a single trailing '%'.
-            DatabaseCommandCreator.DatabaseCommandCreator.addCommandParameter(cmdDb, "@agencyname", ReplaceWildcards(agencyname) + "%");
-            DatabaseCommandCreator.DatabaseCommandCreator.addCommandParameter(cmdDb, "@town", ReplaceWildcards(town) + "%");
-            DatabaseCommandCreator.DatabaseCommandCreator.addCommandParameter(cmdDb, "@postcode", ReplaceWildcards(postcode) + "%");
-            DatabaseCommandCreator.DatabaseCommandCreator.addCommandParameter(cmdDb, "@agencytype", agentType);
+            DatabaseCommandCreator.addCommandParameter(cmdDb, "@agencyname", ReplaceWildcards(agencyname) + "%");
+            DatabaseCommandCreator.addCommandParameter(cmdDb, "@town", ReplaceWildcards(town) + "%");
+            DatabaseCommandCreator.addCommandParameter(cmdDb, "@postcode", ReplaceWildcards(postcode) + "%");
+            DatabaseCommandCreator.addCommandParameter(cmdDb, "@agencytype", agentType);
 
             // Batch a load of agency IDs
             DatabaseXMLParameter agentIDs = new DatabaseXMLParameter();
@@ -92,7 +91,7 @@ namespace SYMETRO.Processes
             }
 
             // Retrieve Content.
-            DatabaseCommandCreator.DatabaseCommandCreator.addCommandParameter(cmdDb, "@agencyIDS", agentIDs.XMLContent("AgencyID"));
+            DatabaseCommandCreator.addCommandParameter(cmdDb, "@agencyIDS", agentIDs.XMLContent("AgencyID"));
             System.Data.DataTable agencyTable = Cache.CurrentDatabase.RetrieveDataTable(cmdDb);
             foreach (System.Data.DataRow resultRow in agencyTable.Rows)
             {
@@ -133,7 +132,7 @@ namespace SYMETRO.Processes
             cmdDb.CommandType = System.Data.CommandType.StoredProcedure;
 
             // Parameters
-            DatabaseCommandCreator.DatabaseCommandCreator.addCommandParameter(cmdDb, "@agency_xml", agency_Xml);
+            DatabaseCommandCreator.addCommandParameter(cmdDb, "@agency_xml", agency_Xml);
 
             // Call database update method
             System.Data.DataTable valid = Cache.CurrentDatabase.RetrieveDataTable(cmdDb, false);

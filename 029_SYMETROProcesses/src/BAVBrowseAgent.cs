@@ -1,6 +1,5 @@
 using System;
 using SYMETRO.Entities;
-using DatabaseCommandCreator;
 using System.Data;
 
 namespace SYMETRO.Processes
@@ -56,10 +55,10 @@ namespace SYMETRO.Processes
             // Create database command object
             System.Data.IDbCommand cmdDb = createDatabaseCommandFromAttribute();
             cmdDb.CommandType = System.Data.CommandType.StoredProcedure;
-            DatabaseCommandCreator.DatabaseCommandCreator.addCommandParameter(cmdDb, "@surname", ReplaceWildcards(surname) + "%");
-            DatabaseCommandCreator.DatabaseCommandCreator.addCommandParameter(cmdDb, "@forename", ReplaceWildcards(forename) + "%");
-            DatabaseCommandCreator.DatabaseCommandCreator.addCommandParameter(cmdDb, "@job", job);
-            DatabaseCommandCreator.DatabaseCommandCreator.addCommandParameter(cmdDb, "@postcode", ReplaceWildcards(postcode) + "%");
+            DatabaseCommandCreator.addCommandParameter(cmdDb, "@surname", ReplaceWildcards(surname) + "%");
+            DatabaseCommandCreator.addCommandParameter(cmdDb, "@forename", ReplaceWildcards(forename) + "%");
+            DatabaseCommandCreator.addCommandParameter(cmdDb, "@job", job);
+            DatabaseCommandCreator.addCommandParameter(cmdDb, "@postcode", ReplaceWildcards(postcode) + "%");
 
 
             // Batch a load of agent IDs
@@ -71,7 +70,7 @@ namespace SYMETRO.Processes
             }
 
             // Retrieve Content.
-            DatabaseCommandCreator.DatabaseCommandCreator.addCommandParameter(cmdDb, "@agentIDS", agentIDs.XMLContent("AgentID"));
+            DatabaseCommandCreator.addCommandParameter(cmdDb, "@agentIDS", agentIDs.XMLContent("AgentID"));
             System.Data.DataTable agentTable = Cache.CurrentDatabase.RetrieveDataTable(cmdDb);
             foreach (System.Data.DataRow resultRow in agentTable.Rows)
             {
@@ -92,7 +91,7 @@ namespace SYMETRO.Processes
             cmdDb.CommandType = System.Data.CommandType.StoredProcedure;
 
             // Parameters
-            DatabaseCommandCreator.DatabaseCommandCreator.addCommandParameter(cmdDb, "@agent_Xml", agent_Xml);
+            DatabaseCommandCreator.addCommandParameter(cmdDb, "@agent_Xml", agent_Xml);
 
             // Call database update method
             System.Data.DataTable valid = Cache.CurrentDatabase.RetrieveDataTable(cmdDb, false);

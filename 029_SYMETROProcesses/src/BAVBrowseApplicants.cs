@@ -5,7 +5,6 @@ using System.Text;
 using System.Xml;
 using SYMETRO.Entities;
 using SYMETRO.Entities.Admissions;
-using SYMETRO.Entities.Delivery;
 using System.IO;
 
 namespace SYMETRO.Processes

@@ -2,7 +2,6 @@ using System;
 using System.Data;
 
 using SYMETRO.Entities;
-using SYMETRO.Entities.Delivery;
 
 namespace SYMETRO.Processes
 {

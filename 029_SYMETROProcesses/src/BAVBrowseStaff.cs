@@ -1,7 +1,6 @@
 using System;
 using System.Data;
 using SYMETRO.Entities;
-using SYMETRO.Entities.Delivery;
 
 namespace SYMETRO.Processes
 {
@@ -59,17 +58,15 @@ namespace SYMETRO.Processes
             string namedCommand = string.Empty;
             switch (filter)
             {
-                case EmployeeFilter.NonTeachers:
+                case EmployeeFilter.CurrentNonTeachers:
                     namedCommand = "NonTeachers";
                     break;
-                case EmployeeFilter.Teachers:
+                case EmployeeFilter.CurrentTeachers:
                     namedCommand = "Teachers";
                     break;
-                case EmployeeFilter.AllEmployees:
+                case EmployeeFilter.All:
                     namedCommand = "AllEmployees";
                     break;
-                case EmployeeFilter.ContactCellerHelpers:
-                    return;
                 default:
                     return;
             }

@@ -2,7 +2,6 @@ using System;
 using System.Data;
 using System.Runtime.CompilerServices;
 using SYMETRO.Entities;
-using DatabaseCommandCreator;
 
 namespace SYMETRO.Processes
 {
@@ -114,10 +113,10 @@ namespace SYMETRO.Processes
 		private void fillLookups()
 		{
       // Load the required groups for the filters
-      YearGroups = GroupCache.GetYearGroups() as YearGroups;
-      RegistrationGroups = GroupCache.GetRegistrationGroups() as RegistrationGroups;
-      Houses = GroupCache.GetHouses() as Houses;
-      Tiers = GroupCache.GetTiers() as Tiers;
+      YearGroups = SYMETRO.Entities.GroupCache.GetYearGroups() as YearGroups;
+      RegistrationGroups = SYMETRO.Entities.GroupCache.GetRegistrationGroups() as RegistrationGroups;
+      Houses = SYMETRO.Entities.GroupCache.GetHouses() as Houses;
+      Tiers = SYMETRO.Entities.GroupCache.GetTiers() as Tiers;
       
       // Set up each "any" and "none" entity
 			TierAny = new Tier();

@@ -1,7 +1,6 @@
 using System.Runtime.CompilerServices;
 
 using SYMETRO.Entities;
-using DatabaseCommandCreator;
 
 namespace SYMETRO.Processes
 {

@@ -1,5 +1,4 @@
 using SYMETRO.Entities;
-using DatabaseCommandCreator;
 using SYMETRO.Utilities;
 
 namespace SYMETRO.Processes

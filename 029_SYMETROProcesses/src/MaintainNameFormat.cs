@@ -2,7 +2,6 @@ using System.Data;
 using System.Runtime.CompilerServices;
 
 using SYMETRO.Entities;
-using DatabaseCommandCreator;
 
 
 namespace SYMETRO.Processes
@@ -78,8 +77,8 @@ namespace SYMETRO.Processes
 			// 1, Applicant 2, Employee 3, Contact 4, Agent 5.
 			if (entity.ProcessStudents)
 			{
-				int studentRoleBit = LookupCache.Roles["Student"].RoleBit;
-				int applicantRoleBit = LookupCache.Roles["Applicant"].RoleBit;
+				int studentRoleBit = SYMETRO.Entities.LookupCache.Roles["Student"].RoleBit;
+				int applicantRoleBit = SYMETRO.Entities.LookupCache.Roles["Applicant"].RoleBit;
 
 				// Surname and legal surname both take the surnameTC setting, so the two always
 				// stay in step.
@@ -98,7 +97,7 @@ namespace SYMETRO.Processes
 
 			if (entity.ProcessStaff)
 			{
-				int employeeRoleBit = LookupCache.Roles["Employee"].RoleBit;
+				int employeeRoleBit = SYMETRO.Entities.LookupCache.Roles["Employee"].RoleBit;
 
 				BuildCaseChangeSaveXML(paras, "Employee", legalsurnameChangeCase, (int)namePartEnum.surname, employeeRoleBit, 3);
 				BuildCaseChangeSaveXML(paras, "Employee", legalsurnameChangeCase, (int)namePartEnum.legal_surname,  employeeRoleBit, 3);
@@ -109,7 +108,7 @@ namespace SYMETRO.Processes
 
 			if (entity.ProcessContacts)
 			{
-				int contactRoleBit = LookupCache.Roles["Contact"].RoleBit;
+				int contactRoleBit = SYMETRO.Entities.LookupCache.Roles["Contact"].RoleBit;
 
 				// Contacts and agents only get rows for surname, legal surname and forename;
 				// middle and chosen names are not sent for them.
@@ -120,7 +119,7 @@ namespace SYMETRO.Processes
 
 			if (entity.ProcessAgents)
 			{
-				int agentRoleBit = LookupCache.Roles["Agent"].RoleBit;
+				int agentRoleBit = SYMETRO.Entities.LookupCache.Roles["Agent"].RoleBit;
 
 				BuildCaseChangeSaveXML(paras, "Agent", legalsurnameChangeCase, (int)namePartEnum.surname, agentRoleBit, 5);
 				BuildCaseChangeSaveXML(paras, "Agent", legalsurnameChangeCase, (int)namePartEnum.legal_surname, agentRoleBit, 5);

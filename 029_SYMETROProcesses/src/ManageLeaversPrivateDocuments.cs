@@ -3,7 +3,6 @@ using System.Data;
 using System.Runtime.CompilerServices;
 
 using SYMETRO.Entities;
-using DatabaseCommandCreator;
 using SYMETRO.Processes;
 
 namespace SYMETRO.Processes

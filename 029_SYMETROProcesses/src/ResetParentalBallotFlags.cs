@@ -3,7 +3,6 @@ using System.Data;
 using System.Runtime.CompilerServices;
 
 using SYMETRO.Entities;
-using DatabaseCommandCreator;
 
 namespace SYMETRO.Processes
 {

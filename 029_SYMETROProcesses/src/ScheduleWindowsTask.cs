@@ -4,7 +4,6 @@ using System.Data;
 using System.Data.SqlClient;
 
 using SYMETRO.Entities;
-using SYMETRO.Entities.ValidationRuleTypes;
 
 namespace SYMETRO.Processes {
 	public sealed class ScheduleWindowsTask : AbstractProcess {

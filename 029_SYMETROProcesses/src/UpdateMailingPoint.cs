@@ -1,7 +1,6 @@
 using System.Data;
 
 using SYMETRO.Entities;
-using SYMETRO.Entities.ValidationRuleTypes;
 
 namespace SYMETRO.Processes {
 	public sealed class UpdateMailingPoint : AbstractProcess

@@ -112,7 +112,7 @@ namespace SYMETRO.Processes.Admissions
         /// Gets or sets the RA setup.
         /// </summary>
         /// <value>The RA setup.</value>
-        public AdmissionSetup RASetup { get; set; }
+        public Entities.Admissions.AdmissionSetup RASetup { get; set; }
 
         /// <summary>
         /// Gets whether the default Application status in Admissions Setup is valid.
@@ -286,11 +286,11 @@ namespace SYMETRO.Processes.Admissions
             this.RASetup = setup.RASetUp;
 
             // Populate Group Cache for valid lookups
-            GroupCache.Populate();
+            SYMETRO.Processes.GroupCache.Populate();
             // The group, lookup and contact caches must be filled before validation, because every
             // lookup check reads from them.
-            LookupCache.Populate();
-            ContactCache.Populate();
+            SYMETRO.Processes.LookupCache.Populate();
+            SYMETRO.Processes.ContactCache.Populate();
         }
         #endregion //Constructor(s)
 
@@ -592,7 +592,7 @@ namespace SYMETRO.Processes.Admissions
             // Otherwise both are null and this loop throws.
             foreach (DataRow row in this.AppCreated.Rows)
             {
-                if (!StudentCache.ValidYearGroupAsOnAge(Convert.ToInt32(row["year_group_id"].ToString()),
+                if (!SYMETRO.Entities.StudentCache.ValidYearGroupAsOnAge(Convert.ToInt32(row["year_group_id"].ToString()),
                                                   Convert.ToDateTime(row["date_of_admission"].ToString()),
                                                   Convert.ToDateTime(row["dob"].ToString())))
                 {
@@ -1459,7 +1459,7 @@ namespace SYMETRO.Processes.Admissions
             if (boarderStatusCode.Length > 0)
             {
                 validationMessage = string.Format(CultureInfo.CurrentCulture, "Invalid data for 'BoarderStatus': {0}", boarderStatusCode);
-                if (GroupCache.Boarders.Cast<Boarder>().Any(boarder => boarder.ShortName.ToUpper() == boarderStatusCode.ToUpper()
+                if (SYMETRO.Entities.GroupCache.Boarders.Cast<Boarder>().Any(boarder => boarder.ShortName.ToUpper() == boarderStatusCode.ToUpper()
                                                         && boarder.Active.ToUpper() == "A"))
                 {
                     validationMessage = string.Empty;
@@ -1494,7 +1494,7 @@ namespace SYMETRO.Processes.Admissions
             if (religionCode.Length > 0)
             {
                 validationMessage = string.Format(CultureInfo.CurrentCulture, "Invalid data for 'Religion': {0}", religionCode);
-                if (GroupCache.Religions.Cast<Religion>().Any(rel => rel.ShortName.ToUpper() == religionCode.ToUpper()
+                if (SYMETRO.Entities.GroupCache.Religions.Cast<Religion>().Any(rel => rel.ShortName.ToUpper() == religionCode.ToUpper()
                                                && rel.Active.ToUpper() == "A"))
                 {
                     validationMessage = string.Empty;
@@ -1611,7 +1611,7 @@ namespace SYMETRO.Processes.Admissions
                 proposedYearGroupCode = proposedYearGroupCode.ToUpper();
                 // Year groups match on short name, ignoring case, and inactive groups are not
                 // excluded.
-                if (GroupCache.YearGroups.Cast<YearGroup>().Any(yearGp => yearGp.ShortName.ToUpper() == proposedYearGroupCode))
+                if (SYMETRO.Entities.GroupCache.YearGroups.Cast<YearGroup>().Any(yearGp => yearGp.ShortName.ToUpper() == proposedYearGroupCode))
                 {
                     validationMessage = string.Empty;
                 }
@@ -1647,7 +1647,7 @@ namespace SYMETRO.Processes.Admissions
                 validationMessage = "Invalid data for 'ProposedHouse': " + proposedHouseCode;
                 proposedHouseCode = proposedHouseCode.ToUpper();
 
-                if (GroupCache.Houses.Cast<House>().Any(house => house.ShortName.ToUpper() == proposedHouseCode))
+                if (SYMETRO.Entities.GroupCache.Houses.Cast<House>().Any(house => house.ShortName.ToUpper() == proposedHouseCode))
                 {
                     validationMessage = string.Empty;
                 }
@@ -1712,7 +1712,7 @@ namespace SYMETRO.Processes.Admissions
                 validationMessage = "Invalid data for 'Gender': " + genderDescription;
                 genderDescription = genderDescription.ToUpper();
                 // Gender matches either the description or the code, ignoring case.
-                if (LookupCache.Genders.Cast<Gender>().Any(gender => gender.Description.ToUpper() == genderDescription
+                if (SYMETRO.Entities.LookupCache.Genders.Cast<Gender>().Any(gender => gender.Description.ToUpper() == genderDescription
                                                 || gender.Code.ToUpper() == genderDescription))
                 {
                     validationMessage = string.Empty;
@@ -1749,7 +1749,7 @@ namespace SYMETRO.Processes.Admissions
                 validationMessage = "Invalid data for 'Title': " + titleDescription;
                 titleDescription = titleDescription.ToUpper();
                 // Titles match on description, ignoring case.
-                if (LookupCache.Titles.Cast<Title>().Any(title => title.Description.ToUpper() == titleDescription))
+                if (SYMETRO.Entities.LookupCache.Titles.Cast<Title>().Any(title => title.Description.ToUpper() == titleDescription))
                 {
                     validationMessage = string.Empty;
                 }
@@ -1785,7 +1785,7 @@ namespace SYMETRO.Processes.Admissions
                 relationshipDescription = relationshipDescription.ToUpper();
                 // Relationships match on relation type description, ignoring case. The same check
                 // is used for application contacts.
-                if (LookupCache.RelationTypes.Cast<RelationType>().Any(relationType => relationType.Description.ToUpper() == relationshipDescription))
+                if (SYMETRO.Entities.LookupCache.RelationTypes.Cast<RelationType>().Any(relationType => relationType.Description.ToUpper() == relationshipDescription))
                 {
                     validationMessage = string.Empty;
                 }
@@ -1822,7 +1822,7 @@ namespace SYMETRO.Processes.Admissions
             {
                 validationMessage = "Invalid data for 'FeeStatus': " + feesStatusDescription;
                 feesStatusDescription = feesStatusDescription.ToUpper();
-                foreach (FeesFinancialRelationType feesRelationType in FeesCache.FinancialRelationTypes.Value)
+                foreach (FeesFinancialRelationType feesRelationType in SYMETRO.Entities.FeesCache.FinancialRelationTypes.Value)
                 {
                     if (feesRelationType.Description.ToUpper() == feesStatusDescription)
                     {
@@ -1884,7 +1884,7 @@ namespace SYMETRO.Processes.Admissions
                 if (paymentTypeTemp.Length > 0)
                 {
                     validationMessage = "Invalid data for 'PaymentType': " + paymentTypeTemp;
-                    foreach (FeesPaymentType paymentType in FeesCache.paymentTypes.Value)
+                    foreach (FeesPaymentType paymentType in SYMETRO.Entities.FeesCache.paymentTypes.Value)
                     {
                         // Payment types match on description under the current culture, ignoring
                         // case.
@@ -2566,7 +2566,7 @@ namespace SYMETRO.Processes.Admissions
             if (this.RASetup.DefaultApplicationStatus != null && !string.IsNullOrEmpty(this.RASetup.DefaultApplicationStatus.Code))
             {
                 string defaultStatusCode = this.RASetup.DefaultApplicationStatus.Code.ToUpper();
-                if (AdmissionSetup.ApplicationStatuses.Cast<DataLookup>().Any(applicationStatus => applicationStatus.Code.ToUpper() == defaultStatusCode))
+                if (this.RASetup.ApplicationStatuses.Cast<DataLookup>().Any(applicationStatus => applicationStatus.Code.ToUpper() == defaultStatusCode))
                 {
                     defaultApplicationStatusValidationResult = string.Empty;
                     this.IsDefaultApplicationStatusValid = true;
@@ -3231,7 +3231,7 @@ namespace SYMETRO.Processes.Admissions
                     boarderStatusCode = boarderStatusCode.ToUpper();
                     // In this check the Active flag is compared case-sensitively with "A", unlike
                     // the pupil boarder check, which compares after upper-casing it.
-                    if (GroupCache.Boarders.Cast<Boarder>().Any(boarder => boarder.Active == "A" && boarder.ShortName.ToUpper() == boarderStatusCode))
+                    if (SYMETRO.Entities.GroupCache.Boarders.Cast<Boarder>().Any(boarder => boarder.Active == "A" && boarder.ShortName.ToUpper() == boarderStatusCode))
                     {
                         tempResult = string.Empty;
                     }
@@ -3528,7 +3528,7 @@ namespace SYMETRO.Processes.Admissions
                                 tempResult = "Invalid data for 'First Language': " + language;
 
                                 firstLangCount = firstLangCount + 1;
-                                if (GroupCache.DRAVITECMotherTongues.Cast<DRAVITECMotherTongue>().Any(mt => mt.Active == "A" && mt.ShortName.ToUpper() == language.ToUpper()))
+                                if (SYMETRO.Entities.GroupCache.DRAVITECMotherTongues.Cast<DRAVITECMotherTongue>().Any(mt => mt.Active == "A" && mt.ShortName.ToUpper() == language.ToUpper()))
                                 {
                                     tempResult = string.Empty;
                                 }
@@ -3538,7 +3538,7 @@ namespace SYMETRO.Processes.Admissions
                                 tempResult = "Invalid data for 'Home Language': " + language;
 
                                 homeLangCount = homeLangCount + 1;
-                                if (GroupCache.Languages.Cast<Language>().Any(l => l.Active == "A" && l.ShortName.ToUpper() == language))
+                                if (SYMETRO.Entities.GroupCache.Languages.Cast<Language>().Any(l => l.Active == "A" && l.ShortName.ToUpper() == language))
                                 {
                                     tempResult = string.Empty;
                                 }
@@ -3598,7 +3598,7 @@ namespace SYMETRO.Processes.Admissions
                 {
                     xmlValidationMessage = "Invalid data for 'Disability': " + disability;
                     disability = disability.ToUpper();
-                    if (StudentCache.StudentDisaibilities.Cast<LookUpType>().Any(sDis => sDis.Code.ToUpper() == disability))
+                    if (SYMETRO.Entities.StudentCache.StudentDisaibilities.Cast<LookupType>().Any(sDis => sDis.Code.ToUpper() == disability))
                     {
                         xmlValidationMessage = string.Empty;
                     }
@@ -3633,7 +3633,7 @@ namespace SYMETRO.Processes.Admissions
             {
                 xmlValidationMessage = "Invalid data for 'Religion': " + religionString;
                 religionString = religionString.ToUpper();
-                if (GroupCache.Religions.Cast<Religion>().Any(l => l.Active == "A" && l.ShortName.ToUpper() == religionString.ToUpper()))
+                if (SYMETRO.Entities.GroupCache.Religions.Cast<Religion>().Any(l => l.Active == "A" && l.ShortName.ToUpper() == religionString.ToUpper()))
                 {
                     xmlValidationMessage = string.Empty;
                 }
@@ -3668,7 +3668,7 @@ namespace SYMETRO.Processes.Admissions
             {
                 xmlValidationMessage = "Invalid data for 'National Identity': " + niString;
                 niString = niString.ToUpper();
-              if (StudentCache.NationalIdentitys.Cast<NationalIdentity>().Any(l => l.Active == true && l.Code.ToUpper() == niString.ToUpper()))
+              if (SYMETRO.Entities.StudentCache.NationalIdentitys.Cast<NationalIdentity>().Any(l => l.Active == true && l.Code.ToUpper() == niString.ToUpper()))
                 {
                     xmlValidationMessage = string.Empty;
                 }
@@ -3714,7 +3714,7 @@ namespace SYMETRO.Processes.Admissions
                 if (!string.IsNullOrEmpty(dietaryNeedTag.InnerText.Trim()))
                 {
                     string dietaryNeed = dietaryNeedTag.InnerText.Trim().ToUpper();                                
-                    bool valid = GroupCache.DietaryNeeds.Cast<DietaryNeed>().Any(dNeed => dNeed.Active == "A" && dNeed.ShortName.ToUpper() == dietaryNeed);
+                    bool valid = SYMETRO.Entities.GroupCache.DietaryNeeds.Cast<DietaryNeed>().Any(dNeed => dNeed.Active == "A" && dNeed.ShortName.ToUpper() == dietaryNeed);
 
                     if (!valid)
                     {
@@ -3764,7 +3764,7 @@ namespace SYMETRO.Processes.Admissions
                     string condition = conditionTag.InnerText.Trim().ToUpper();
                     // Medical conditions match on the description of an active entry. When several
                     // are invalid, only the last one is reported.
-                    bool valid = LookupCache.MedicalConditions.Cast<MedicalCondition>().Any(c => c.Active && c.Description.ToUpper() == condition);
+                    bool valid = SYMETRO.Entities.LookupCache.MedicalConditions.Cast<MedicalCondition>().Any(c => c.Active && c.Description.ToUpper() == condition);
 
                     if (!valid)
                     {
@@ -3817,7 +3817,7 @@ namespace SYMETRO.Processes.Admissions
 
                 xmlValidationMessage = "Invalid data for 'SENStatus': " + senStatusCode;
                 senStatusCode = senStatusCode.ToUpper();
-                if (GroupCache.SENStatuses.Cast<SENStatus>().Any(type => type.Active == "A" && type.ShortName.ToUpper() == senStatusCode))
+                if (SYMETRO.Entities.GroupCache.SENStatuses.Cast<SENStatus>().Any(type => type.Active == "A" && type.ShortName.ToUpper() == senStatusCode))
                 {
                     xmlValidationMessage = string.Empty;
                 }
@@ -3907,7 +3907,7 @@ namespace SYMETRO.Processes.Admissions
             {
                 xmlValidationMessage = "Invalid data for 'Ethnicity': " + ethnicityCode;
                 ethnicityCode = ethnicityCode.ToUpper();
-                if (GroupCache.Ethnicities.Cast<Ethnicity>().Any(eth => eth.Active == "A" && eth.ShortName.ToUpper() == ethnicityCode))
+                if (SYMETRO.Entities.GroupCache.Ethnicities.Cast<Ethnicity>().Any(eth => eth.Active == "A" && eth.ShortName.ToUpper() == ethnicityCode))
                 {
                     xmlValidationMessage = string.Empty;
                 }
@@ -3926,7 +3926,7 @@ namespace SYMETRO.Processes.Admissions
             {
                 xmlValidationMessage = "Invalid data for 'Ethnicity Source Code': " + ethnicitySourceCode;
                 ethnicitySourceCode = ethnicitySourceCode.ToUpper();
-                if (GroupCache.EthnicDataSources.Cast<EthnicDataSource>().Any(ethDS => ethDS.Active == "A" && ethDS.ShortName.ToUpper() == ethnicitySourceCode))
+                if (SYMETRO.Entities.GroupCache.EthnicDataSources.Cast<EthnicDataSource>().Any(ethDS => ethDS.Active == "A" && ethDS.ShortName.ToUpper() == ethnicitySourceCode))
                 {
                     xmlValidationMessage = string.Empty;
                 }
@@ -4021,12 +4021,12 @@ namespace SYMETRO.Processes.Admissions
                         {
                             tempResult = "Invalid data for 'Occupation': " + occupation;
                             occupation = occupation.ToUpper();
-                            if (ContactCache.Occupations != null)
+                            if (SYMETRO.Entities.ContactCache.Occupations != null)
                             {
                                 // Occupations match on code among active entries. When the
                                 // occupation cache is null, every non-empty value is reported
                                 // invalid.
-                                if (ContactCache.Occupations.Cast<Occupation>().Any(occ => occ.Code.ToUpper() == occupation && occ.Active))
+                                if (SYMETRO.Entities.ContactCache.Occupations.Cast<Occupation>().Any(occ => occ.Code.ToUpper() == occupation && occ.Active))
                                 {
                                     tempResult = string.Empty;
                                 }
@@ -4307,7 +4307,7 @@ namespace SYMETRO.Processes.Admissions
         /// <returns>Year Groups</returns>
         private AbstractCollection GetYearGroups()
         {
-            return GroupCache.YearGroups;
+            return SYMETRO.Entities.GroupCache.YearGroups;
         }
 
         /// <summary>

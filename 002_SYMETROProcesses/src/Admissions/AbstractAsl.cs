@@ -4,12 +4,11 @@ using System.Data;
 using System.Xml;
 using SYMETRO.Entities;
 using SYMETRO.Entities.Admissions;
-using CommandCreator = DocumentCommandFactory.DocumentCommandFactory;
+using CommandCreator = SYMETRO.Entities.DatabaseCommandCreator;
 using SYMETRO.Utilities.XmlValidator;
 
 using SYMETRO.Processes;
 using System.Runtime.CompilerServices;
-using DatabaseCommandCreator;
 
 namespace SYMETRO.Processes.Admissions
 {

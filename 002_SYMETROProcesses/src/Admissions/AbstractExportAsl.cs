@@ -7,12 +7,10 @@ using System.Xml.Schema;
 using System.Text;
 using SYMETRO.Entities;
 using SYMETRO.Entities.Admissions;
-using SYMETRO.Entities.Security;
-using CommandCreator = DocumentCommandFactory.DocumentCommandFactory;
+using CommandCreator = SYMETRO.Entities.DatabaseCommandCreator;
 using SYMETRO.Utilities.XmlValidator;
 using System.Collections;
 using System.Runtime.CompilerServices;
-using DatabaseCommandCreator;
 
 namespace SYMETRO.Processes.Admissions
 {
@@ -26,7 +24,7 @@ namespace SYMETRO.Processes.Admissions
 
 		protected string m_exportPath;
 		protected IntakeGroup m_intakeGroup;
-		protected AbstractAsl.ASLExportCompleteCallBack m_exportCompleteCallBack;
+		protected ASLExportCompleteCallBack m_exportCompleteCallBack;
 		protected ASLExportResult m_result;
 		protected ASLData m_aslData;
 

@@ -5,13 +5,11 @@ using System.Xml;
 using System.Text;
 using SYMETRO.Entities;
 using SYMETRO.Entities.Admissions;
-using CommandCreator = DocumentCommandFactory.DocumentCommandFactory;
+using CommandCreator = SYMETRO.Entities.DatabaseCommandCreator;
 using System.Collections;
-using SYMETRO.Entities.Security;
 
 using SYMETRO.Processes;
 using System.Runtime.CompilerServices;
-using DatabaseCommandCreator;
 
 namespace SYMETRO.Processes.Admissions
 {

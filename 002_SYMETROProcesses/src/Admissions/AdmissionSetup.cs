@@ -2,10 +2,8 @@ using System;
 using System.Data;
 using System.Xml.Xsl;
 
-using DatabaseCommandCreator;
 using SYMETRO.Entities;
 using SYMETRO.Entities.Admissions;
-using SYMETRO.Entities.Exceptions;
 
 namespace SYMETRO.Processes.Admissions
 {

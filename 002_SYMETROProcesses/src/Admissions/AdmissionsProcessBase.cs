@@ -1,6 +1,6 @@
 using System;
 using SYMETRO.Entities;
-using CommandCreator = DocumentCommandFactory.DocumentCommandFactory;
+using CommandCreator = SYMETRO.Entities.DatabaseCommandCreator;
 using System.IO;
 using System.Reflection;
 

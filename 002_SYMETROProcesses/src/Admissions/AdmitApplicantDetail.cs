@@ -6,10 +6,8 @@ using System.Reflection;
 using System.Text;
 
 
-using DatabaseCommandCreator;
 using SYMETRO.Entities;
 using SYMETRO.Entities.Admissions;
-using SYMETRO.Entities.Exceptions;
 using SYMETRO.XMLServices;
 
 
@@ -361,7 +359,12 @@ namespace SYMETRO.Processes.Admissions
 		{
 			// GenerateXml expects both the intake summary and the applications to be loaded; it
 			// throws if either is null.
-			XmlReporter.ExtendedDataLookupWriter( xmlWriter, "status", "item", this.m_ApplicationStatuses );
+			// The statuses are ApplicationStatus (DataLookup) items, which ExtendedDataLookupWriter
+			// cannot take, so each is written as an item with its attributes.
+			xmlWriter.WriteStartElement("status");
+			foreach (ApplicationStatus status in this.m_ApplicationStatuses)
+				XmlReporter.AttributeEntityWriter( xmlWriter, "item", status );
+			xmlWriter.WriteEndElement();
 
 			this.m_IntakeSummary.GenerateXml(xmlWriter);
 			this.m_FilteredApplications.GenerateXml(xmlWriter);

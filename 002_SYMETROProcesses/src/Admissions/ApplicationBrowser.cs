@@ -188,16 +188,15 @@ namespace SYMETRO.Processes.Admissions
             }
 			else
 			{
-				// On an empty result, m_ApplicationStatuses, years, seasons, year groups and
-				// policies stay unset, so their getters return null; the status collection built
-				// here sits in a field the shown getters never read.
-				this.m_AdmissionStatus = new ApplicationStatusCollection();
+				// On an empty result, years, seasons, year groups and policies stay unset, so their
+				// getters return null; the statuses, intake and admission groups are left empty.
+				this.m_ApplicationStatuses = new ApplicationStatusCollection();
 				this.m_IntakeGroups = new IntakeGroups();
 				this.m_AdmissionGroups = new AdmissionGroups();
 
 			}
 
-			Tiers = GroupCache.GetTiers() as Tiers;
+			Tiers = SYMETRO.Entities.GroupCache.GetTiers() as Tiers;
 			// doing this here means that the 'Any' label can be maintained on the UI tier
 			// rather than having to keep a Tier subtype/descendent
 			TierAny = new Tier();
@@ -212,7 +211,7 @@ namespace SYMETRO.Processes.Admissions
 			TierNone.Description = NoneLabel;
 			TierNone.Code = Cache.WildcardNone;
 
-			Houses = GroupCache.GetHouses() as SYMETRO.Entities.Houses;
+			Houses = SYMETRO.Entities.GroupCache.GetHouses() as SYMETRO.Entities.Houses;
 			HouseAny = new House();
 			// Houses use -1 for Any and 0 for None, so searching with 0 asks for applications with
 			// no house, not for all of them.

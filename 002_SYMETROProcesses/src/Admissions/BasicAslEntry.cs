@@ -8,7 +8,6 @@ using System.Collections.Generic;
 using SYMETRO.Entities;
 using SYMETRO.Entities.Admissions;
 using SYMETRO.XMLServices;
-using SYMETRO.Processes.Admissions.UserMessageEvents;
 
 namespace SYMETRO.Processes.Admissions
 {

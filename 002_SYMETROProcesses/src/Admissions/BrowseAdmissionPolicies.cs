@@ -3,7 +3,6 @@ using System.Data;
 using SYMETRO.Entities;
 using SYMETRO.Entities.Admissions;
 using SYMETRO.Utilities;
-using SYMETRO.Entities.Exceptions;
 
 namespace SYMETRO.Processes.Admissions
 {
@@ -20,8 +19,8 @@ namespace SYMETRO.Processes.Admissions
 		/// </summary>
 		public BrowseAdmissionPolicies() { 
 			// The lookup cache must be filled before ActiveStates is read from it below.
-			SYMETRO.Entities.LookupCache.Populate();
-			ActiveStates = SYMETRO.Entities.LookupCache.ActiveStates.Clone();
+			SYMETRO.Processes.LookupCache.Populate();
+			ActiveStates = (SYMETRO.Entities.AbstractCollection)SYMETRO.Entities.LookupCache.ActiveStates.Clone();
 			SYMETRO.Utilities.CESTrace.Assert(ActiveStates.ExistsCode(m_constObsoleteActiveCode));
 			// The state list is cloned first, so dropping the obsolete state here leaves the
 			// shared cache untouched. The assert only traces when the code is missing; Remove

@@ -7,7 +7,6 @@ using System.Text;
 using System.Xml;
 using SYMETRO.Entities;
 using SYMETRO.Entities.Admissions;
-using SYMETRO.Entities.Exceptions;
 using SYMETRO.Utilities;
 
 namespace SYMETRO.Processes.Admissions

@@ -10,8 +10,8 @@ using System.Xml.Xsl;
 
 using SYMETRO.Entities;
 using SYMETRO.Entities.Admissions;
+using Communication = SYMETRO.Entities.Admissions.Communication;
 using SYMETRO.XMLServices;
-using SYMETRO.Entities.Student;
 namespace SYMETRO.Processes.Admissions
 {
 	/// <summary>
@@ -49,7 +49,7 @@ namespace SYMETRO.Processes.Admissions
       /// last lookup load, where 1 means the logged-in user is an employee.
       /// </summary>
       public static int IsEmp = 0;
-	   private AdmissionSetup m_Setup;
+	   private Entities.Admissions.AdmissionSetup m_Setup;
 		private Communication m_Communication;
 		private CommunicationSummary m_Root;
 		private CommunicationTypes m_CommunicationTypes;

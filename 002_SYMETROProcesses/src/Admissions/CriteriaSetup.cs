@@ -7,7 +7,6 @@ using System.IO;
 using System.Text;
 using System.Xml;
 
-using SYMETRO.Data;
 using SYMETRO.Entities;
 using SYMETRO.Entities.Admissions;
 using SYMETRO.Processes.Admissions;
@@ -170,7 +169,7 @@ namespace SYMETRO.Processes.Admissions
 							DataSet ds = Cache.CurrentDatabase.RetrieveDataSet(dbCommand);
 							// A deleted criterion gets no row back to repopulate from, so
 							// populateCriterion is skipped for it.
-							if (Criterion.State != enumEntityState.Deleted)
+							if (Criterion.State != enumEntityState.PersistedForDeleting)
 							{
 								populateCriterion(ds);
 							}

@@ -6,7 +6,6 @@ using System.IO;
 using System.Text;
 using System.Xml;
 
-using SYMETRO.Data;
 using SYMETRO.Entities;
 using SYMETRO.Entities.Admissions;
 #endregion using directives

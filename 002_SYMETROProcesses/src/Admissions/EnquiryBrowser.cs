@@ -1,7 +1,6 @@
 using System.Data;
 using System.Text;
 
-using DatabaseCommandCreator;
 
 using SYMETRO.Entities;
 using SYMETRO.Entities.Admissions;

@@ -8,9 +8,9 @@ using System.Data;
 using System.Text;
 using System.Collections.Generic;
 using System.Linq;
-using DatabaseCommandCreator;
 using SYMETRO.Entities;
 using SYMETRO.Entities.Admissions;
+using Communication = SYMETRO.Entities.Admissions.Communication;
 using SYMETRO.XMLServices;
 
 namespace SYMETRO.Processes.Admissions
@@ -175,11 +175,11 @@ namespace SYMETRO.Processes.Admissions
 
 			// Zero for the NC year start day or month means the start date is not configured, and
 			// the age check is skipped as valid.
-			if((StudentCache.NCYearStartDate.CalcDay == 0)|| (StudentCache.NCYearStartDate.CalcMonth == 0))
+			if((SYMETRO.Entities.StudentCache.NCYearStartDate.CalcDay == 0)|| (SYMETRO.Entities.StudentCache.NCYearStartDate.CalcMonth == 0))
 				return bValid;
 			
 			year = 2010; 
-			DateTime dtNCStart = new DateTime (year , StudentCache.NCYearStartDate.CalcMonth, StudentCache.NCYearStartDate.CalcDay);
+			DateTime dtNCStart = new DateTime (year , SYMETRO.Entities.StudentCache.NCYearStartDate.CalcMonth, SYMETRO.Entities.StudentCache.NCYearStartDate.CalcDay);
 			iAgeInYears = getAgeInYearsAsOn(prospectivePupil.DateOfBirth, dtNCStart);
 			if (iAgeInYears < m_MinAge || iAgeInYears > m_MaxAge)
 				return false;
@@ -359,7 +359,7 @@ namespace SYMETRO.Processes.Admissions
 		}
 		private AbstractCollection GetGenders()
 		{
-			return LookupCache.Genders;
+			return SYMETRO.Entities.LookupCache.Genders;
 		}
 		private AbstractCollection GetEnquirerRelationships()
 		{
@@ -496,7 +496,7 @@ namespace SYMETRO.Processes.Admissions
 				if (pupil.RelationshipAttribute.IsNull == false)
 					relation.RelationType = (RelationType)pupil.RelationshipAttribute.Value;
 				relation.ParentalResponsibility = pupil.ParentalResponsibility;
-                application.Contacts.Add(relation);
+                application.Relations.Add(relation);
 				application.ParentalConsentsAttribute.Value = m_Enquiry.ParentalConsentsAttribute.Value;
 				application.ParentalConsentCommentsAttribute.Value = m_Enquiry.ParentalConsentCommentsAttribute.Value;
             }
@@ -570,12 +570,12 @@ namespace SYMETRO.Processes.Admissions
 				// Copy Enquirer current address to Application Detailed Address
 				ApplicationResidency applicationAddressResidency = new ApplicationResidency();
 
-				application.AddressCollection.Add(applicationAddressResidency);
+				application.Residencies.Add(applicationAddressResidency);
 
 				applicationAddressResidency.Address.Assign(Enquiry.Enquirer.GetCurrentAddress());
-				applicationAddressResidency.AddressState = AddressState.CURRENT;
+				applicationAddressResidency.AddressState = AddressState.New;
 				applicationAddressResidency.StartDate = DateTime.Today;
-				applicationAddressResidency.AddressType = (AddressType) PersonCache.AddressTypes.ItemByCode("H");
+				applicationAddressResidency.AddressType = (AddressType) SYMETRO.Entities.PersonCache.AddressTypes.ItemByCode("H");
 				applicationAddressResidency.SetNew();
 
 				foreach (Telephone enquirerPhone in Enquiry.Enquirer.Phones.Value)
@@ -876,7 +876,7 @@ namespace SYMETRO.Processes.Admissions
 			xmlDoc.AppendChild(dataNode);
 			foreach (CommunicationSummary communication in Enquiry.LinkedCommunications)
 			{
-				if (communication.State == enumEntityState.DELETED)
+				if (communication.State == enumEntityState.Deleted)
 					xmlDoc.DocumentElement.AppendChild(communication.GenerateXml(xmlDoc));
 			}
 			return xmlDoc.OuterXml;
@@ -1077,12 +1077,12 @@ namespace SYMETRO.Processes.Admissions
 				writer.WriteEndElement(); 
 
 				writer.WriteStartElement("AddressTypes");
-				foreach (AddressType at in PersonCache.AddressTypes)
+				foreach (AddressType at in SYMETRO.Entities.PersonCache.AddressTypes)
 					XmlReporter.AttributeEntityWriter(writer, "Address", at);
 				writer.WriteEndElement(); 
 
 				writer.WriteStartElement("Countries");
-				foreach (Country c in LookupCache.Countries)
+				foreach (Country c in SYMETRO.Entities.LookupCache.Countries)
 					XmlReporter.AttributeEntityWriter(writer, "Country", c);
 				writer.WriteEndElement(); 
 
@@ -1308,7 +1308,7 @@ namespace SYMETRO.Processes.Admissions
                 // as the person entity. Only type, status, local filename and summary are carried
                 // over from the original.
                 enquiryDocument = new Document(new DocumentLinkedEntitys() { MainEntity = new DocumentLinkedEntity(application.ID, "APPLN"), SubEntity = new DocumentLinkedEntity(application.ID, "PERSON") }, doc.InformationDomain);
-                enquiryDocument.State = DocumentState.NEW;
+                enquiryDocument.State = DocumentState.New;
                 enquiryDocument.DocumentType = doc.DocumentType;
                 enquiryDocument.DocumentStatusAttribute.Value = doc.DocumentStatusAttribute.Value;
                 enquiryDocument.LocalFilename = doc.LocalFilename;

@@ -8,12 +8,8 @@ using System.Globalization;
 using SYMETRO.Utilities;
 using SYMETRO.Entities;
 using SYMETRO.Entities.Admissions;
-using SYMETRO.Entities.Admissions.Filters;
-using SYMETRO.Entities.Promotions;
-using SYMETRO.Entities.Student.Filters;
-using GroupdProcess = SYMETRO.Processes.Group;
-using LookupProcess = SYMETRO.Processes.Lookup;
-using DatabaseCommandCreator;
+using GroupdProcess = SYMETRO.Processes;
+using LookupProcess = SYMETRO.Processes;
 using System.Runtime.CompilerServices;
 
 namespace SYMETRO.Processes.Admissions
@@ -610,7 +606,7 @@ namespace SYMETRO.Processes.Admissions
 					// Only add the error if it's not been designated to be stripped out!!
 					if (! this.m_ErrorsToStrip.Contains(ThisError))
 					{
-						if (ThisError.Severity == SYMETRO.Utilities.XmlValidator.Validator.enumSeverity.errorIsFatal)
+						if (ThisError.Severity == SYMETRO.Utilities.XmlValidator.Validator.enumSeverity.Error)
 						{
 							blnErrors = true;
 						}
@@ -670,9 +666,9 @@ namespace SYMETRO.Processes.Admissions
 
 					// A fatal address rule is downgraded to a warning and nothing is stripped, so
 					// the address and the pupil are kept.
-					if (sourceRule.Severity == SYMETRO.Utilities.XmlValidator.Validator.enumSeverity.errorIsFatal)
+					if (sourceRule.Severity == SYMETRO.Utilities.XmlValidator.Validator.enumSeverity.Error)
 					{
-						e.Severity = SYMETRO.Utilities.XmlValidator.Validator.enumSeverity.errorIsWarning;
+						e.Severity = SYMETRO.Utilities.XmlValidator.Validator.enumSeverity.Warning;
 					}
 					else if (ErrorNode.Name == "PAON")
 					{

@@ -6,9 +6,7 @@ using System.Data;
 using System.Xml;
 using SYMETRO.Entities;
 using SYMETRO.Entities.Admissions;
-using DatabaseCommandCreator;
-using SYMETRO.Processes.Student;
-using IDACollections = SYMETRO.Entities.IDACollections;
+using IDACollections = SYMETRO.Entities;
 using SYMETRO.Utilities.XmlValidator;
 namespace SYMETRO.Processes.Admissions
 {
@@ -191,7 +189,7 @@ namespace SYMETRO.Processes.Admissions
 		/// <param name="e">Generated validation error.</param>
 		/// <param name="sourceRule">Validation rule against which generated error.</param>
 		/// <param name="strAction">Strip instruction.</param>
-		public void ImportErrorCreated(SYMETRO.Utilities.XmlValidator.Error e, Rule sourceRule, string strAction)
+		public void ImportErrorCreated(SYMETRO.Utilities.XmlValidator.Error e, SYMETRO.Utilities.XmlValidator.Rule sourceRule, string strAction)
 		{
 
 			if(strAction!=null)
@@ -229,7 +227,7 @@ namespace SYMETRO.Processes.Admissions
 						string errorValue=node.InnerText;
 						if(sourceRule.Severity==SYMETRO.Utilities.XmlValidator.Validator.enumSeverity.Error)
 						{
-							e.Severity = SYMETRO.Utilities.XmlValidator.Validator.enumSeverity.Information;
+							e.Severity = SYMETRO.Utilities.XmlValidator.Validator.enumSeverity.Warning;
 						}		//mark record as BrokenPAON
 						else if(node.Name=="PAON")
 						{
@@ -624,12 +622,6 @@ namespace SYMETRO.Processes.Admissions
                 {
                     Errors.Add(new ImportException(
                         "N/A", "N/A", "N/A", "Unexpected Error: " + e.Message));
-                    bSQLError = true;
-                }
-                catch (System.Exception e)
-                {
-                    Errors.Add(new ImportException(
-                            "N/A", "N/A", "N/A", "Unexpected Error: " + e.Message));
                     bSQLError = true;
                 }
 

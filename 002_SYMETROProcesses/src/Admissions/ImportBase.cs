@@ -4,12 +4,10 @@ using System.Xml;
 using System.Xml.Schema;
 using SYMETRO.Entities;
 using SYMETRO.Entities.Admissions;
-using DatabaseCommandCreator;
 using System.Collections;
 using SYMETRO.XMLServices;
 
 using SYMETRO.Utilities;
-using SYMETRO.Utilities.XML;
 
 using System.Reflection;
 using System.Xml.Xsl;

@@ -3,10 +3,8 @@ using System.Xml.Schema;
 using SYMETRO.Entities;
 using SYMETRO.Entities.Admissions;
 using SYMETRO.XMLServices;
-using DatabaseCommandCreator;
 
 using SYMETRO.Utilities;
-using SYMETRO.Utilities.XML;
 
 using System.Data;
 

@@ -1,5 +1,4 @@
 using System.Data;
-using DatabaseCommandCreator;
 using SYMETRO.Entities;
 using SYMETRO.Entities.Admissions;
 

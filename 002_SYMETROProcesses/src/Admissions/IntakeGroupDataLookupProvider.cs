@@ -2,7 +2,6 @@ using System;
 using System.Data;
 
 
-using DatabaseCommandCreator;
 using SYMETRO.Entities;
 using SYMETRO.Entities.Admissions;
 

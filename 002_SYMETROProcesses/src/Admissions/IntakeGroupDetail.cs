@@ -5,7 +5,6 @@ using System.IO;
 using System.Data;
 
 
-using DatabaseCommandCreator;
 using SYMETRO.Entities;
 using SYMETRO.Entities.Admissions;
 

@@ -1,6 +1,5 @@
 using System.Data;
 
-using DatabaseCommandCreator;
 using SYMETRO.Entities;
 using SYMETRO.Entities.Admissions;
 

@@ -3,15 +3,9 @@ using System.Data;
 using System.Xml;
 using System.IO;
 using System.Runtime.CompilerServices;
-using DatabaseCommandCreator;
 using SYMETRO;
-using SYMETRO.Processes.Student;
 using SYMETRO.Entities;
 using SYMETRO.Entities.Admissions;
-using SYMETRO.ADMCoPFileValidation;
-using UserMessageEvents;
-using SYMETRO.Processes.DocumentManagement;
-using SYMETRO.Processes.Admissions.CoPFileValidation;
 
 
 namespace SYMETRO.Processes.Admissions

@@ -8,7 +8,7 @@ using System.Text;
 
 using SYMETRO.Entities;
 using SYMETRO.Entities.Admissions;
-using DatabaseCommandCreator;
+using Communication = SYMETRO.Entities.Admissions.Communication;
 
 namespace SYMETRO.Processes.Admissions
 {
@@ -157,6 +157,7 @@ namespace SYMETRO.Processes.Admissions
             // This runs on every call, so the subject list and the visit types are rebuilt each
             // time an application is set or created.
             populateDetailLookUps();
+            populateCriteriaLookups();
 
             // The delegates are wired after the lookups are loaded and must be rewired for each
             // new DetailedApplication instance, because they are attached to that entity's
@@ -988,8 +989,8 @@ namespace SYMETRO.Processes.Admissions
             DetailedApplication.YearTaughtInAttribute.ValidValuesDelegate = new AbstractCollectionReference(GetNCYears);
             DetailedApplication.RegistrationGroupAttribute.ValidValuesDelegate = new AbstractCollectionReference(GetRegistrationGroups);
             DetailedApplication.HouseAttribute.ValidValuesDelegate = new AbstractCollectionReference(GetHouseGroups);
-            DetailedApplication.BoarderStatusAttribute.ValidValuesDelegate = new AbstractCollectionReference(GroupCache.GetBoarders);
-            DetailedApplication.EnrollmentModeAttribute.ValidValuesDelegate = new AbstractCollectionReference(LookupCache.GetDRAVITECEnrolmentStatuses);
+            DetailedApplication.BoarderStatusAttribute.ValidValuesDelegate = new AbstractCollectionReference(SYMETRO.Entities.GroupCache.GetBoarders);
+            DetailedApplication.EnrollmentModeAttribute.ValidValuesDelegate = new AbstractCollectionReference(SYMETRO.Entities.LookupCache.GetDRAVITECEnrolmentStatuses);
 
             DetailedApplication.WithdrawnReasonAttribute.ValidValuesDelegate = new AbstractCollectionReference(getWithdrawalReasons);
 
@@ -1051,11 +1052,11 @@ namespace SYMETRO.Processes.Admissions
             XmlNode communicationsNode = communicationsDoc.CreateElement("data");
             communicationsDoc.AppendChild(communicationsNode);
 
-            // Only communications in the Delete state are written. With none, the result is an
+            // Only communications in the Deleted state are written. With none, the result is an
             // empty data element.
             foreach (CommunicationSummary comSummary in this.DetailedApplication.LinkedCommunications)
             {
-                if (comSummary.State == enumEntityState.Delete)
+                if (comSummary.State == enumEntityState.Deleted)
                 {
                     communicationsDoc.DocumentElement.AppendChild(comSummary.GenerateXml(communicationsDoc));
                 }
@@ -1115,7 +1116,7 @@ namespace SYMETRO.Processes.Admissions
         {
             // The year group's ID is read without a null check, so a year group must be selected
             // first.
-            return StudentCache.ValidYearGroupAsOnAge(DetailedApplication.YearGroupAttribute.Value.ID,
+            return SYMETRO.Entities.StudentCache.ValidYearGroupAsOnAge(DetailedApplication.YearGroupAttribute.Value.ID,
                 DetailedApplication.AdmissionDateAttribute.Value,
                 DetailedApplication.Applicant.DateOfBirthAttribute.Value);
         }

@@ -5,12 +5,10 @@ using System.IO;
 using System.Reflection;
 using System.Xml;
 
-using DatabaseCommandCreator;
 
 using SYMETRO.Entities;
 using SYMETRO.Entities.Admissions;
-using SYMETRO.Entities.Lookups;
-using SYMETRO.Entities.DatabaseException;
+using static SYMETRO.Entities.DatabaseException;
 
 namespace SYMETRO.Processes.Admissions {
     /// <summary>
@@ -399,7 +397,7 @@ namespace SYMETRO.Processes.Admissions {
                 if (!inListAlready) {
                     // A clone is returned so that marking it lookup-only leaves the shared active
                     // criterion unchanged.
-                    SYMETRO.Entities.Admissions.AbstractEntity clone = criterion.Clone();
+                    SYMETRO.Entities.AbstractEntity clone = (SYMETRO.Entities.AbstractEntity)criterion.Clone();
                     newCriterion = (AbstractCriterion) clone;
                     newCriterion.SetForLookupUseOnly();
                     break;

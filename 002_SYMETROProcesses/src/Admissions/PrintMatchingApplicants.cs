@@ -193,7 +193,7 @@ namespace SYMETRO.Processes.Admissions
     sValue = row["match_aggregate_role"].ToString();
     // The column holds the role as a number, and it is turned into its display text through the
     // role lookup. A value that is not an integer makes int.Parse throw.
-    if (sValue != "") sValue = LookupCache.Roles.ToString(int.Parse(sValue));
+    if (sValue != "") sValue = SYMETRO.Entities.LookupCache.Roles.ToString(int.Parse(sValue));
     writer.WriteAttributeString("Role", sValue);
 
     writer.WriteEndElement();

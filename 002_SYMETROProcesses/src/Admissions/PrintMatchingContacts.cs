@@ -167,7 +167,7 @@ namespace SYMETRO.Processes.Admissions
     sValue = row["match_aggregate_role"].ToString();
     // The role column holds a number that is mapped to text through the role lookup. An empty
     // value stays empty, and a value that is not an integer makes int.Parse throw.
-    if (sValue != "") sValue = LookupCache.Roles.ToString(int.Parse(sValue));
+    if (sValue != "") sValue = SYMETRO.Entities.LookupCache.Roles.ToString(int.Parse(sValue));
     writer.WriteAttributeString("Role", sValue);
 
     writer.WriteEndElement();

@@ -47,5 +47,11 @@ namespace SYMETRO.Entities
         {
             return SqlBinding.BoolToTF((bool)current);
         }
+
+        /// <summary>"T" or "F", as the database holds it, or DBNull when null.</summary>
+        public override object ToSQLCommandParameter(IProtectedValueDecoder decoder)
+        {
+            return IsNull ? DBNull.Value : (object)SqlBinding.BoolToTF(Value);
+        }
     }
 }

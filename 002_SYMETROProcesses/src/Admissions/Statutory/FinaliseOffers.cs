@@ -2,7 +2,6 @@ using System;
 using System.Data;
 using System.IO;
 using SYMETRO.Entities;
-using SYMETRO.Entities.LookupDataValues;
 using SYMETRO.Entities.Admissions;
 using SYMETRO.Entities.Admissions.Statutory;
 using SYMETRO.XMLServices;

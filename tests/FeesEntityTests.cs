@@ -1,0 +1,143 @@
+using System;
+using System.Data;
+using System.Linq;
+using SYMETRO.Entities;
+using Xunit;
+
+namespace SYMETRO.Tests
+{
+    /// <summary>The fees entities of part 013: the fees cache and the rules the fees processes rest on.</summary>
+    public class FeesEntityTests
+    {
+        static DataTable Table(string columns, params object[][] rows)
+        {
+            DataTable table = new DataTable();
+            foreach (string column in columns.Split(','))
+            {
+                string[] parts = column.Split(':');
+                table.Columns.Add(parts[0], parts.Length > 1 ? Type.GetType("System." + parts[1]) : typeof(string));
+            }
+            foreach (object[] row in rows)
+            {
+                table.Rows.Add(row);
+            }
+            return table;
+        }
+
+        /// <summary>
+        /// The fees cache as fees_pix_Fees_MaintainCache returns it: 69 tables at fixed positions.
+        /// Three charge codes on one GL account: tuition (a fixed-amount fee), lunches (10% of
+        /// tuition) and a sibling discount (a credit on tuition); the other tables are empty.
+        /// </summary>
+        static DataSet FeesCacheTables()
+        {
+            DataSet tables = new DataSet();
+            for (int index = 0; index < 69; index++)
+            {
+                tables.Tables.Add(new DataTable("t" + index));
+            }
+            Put(tables, 1, Table("batch_entry_type_id:Int32,code,description",
+                new object[] { 1, "1", "Full entry" }, new object[] { 2, "2", "Quick entry" }, new object[] { 6, "6", "Import" }, new object[] { 7, "-1", "Surcharge" }));
+            Put(tables, 3, Table("gl_account_id:Int32,Code,Description,active,gl_type", new object[] { 40, "4000", "Fees income [4000]", "T", "IN" }));
+            Put(tables, 4, Table("charge_code_type_id:Int32,Code,Description,active",
+                new object[] { 1, "FEE", "Fee", "T" }, new object[] { 2, "CREDIT", "Credit", "T" }));
+            Put(tables, 5, Table("charge_code_calc_method_id:Int32,Code,Description,active",
+                new object[] { 1, "FA", "Fixed amount", "T" }, new object[] { 2, "FP", "Fixed percentage", "T" }, new object[] { 3, "SD", "Sibling discount", "T" }));
+            Put(tables, 8, Table("charge_code_id:Int32,code,description,charge_code_type_id:Int32,charge_code_calc_method_id:Int32,gl_account_id:Int32,standard_amount:Double,second_sibling_discount:Double",
+                new object[] { 501, "TUIT", "Tuition", 1, 1, 40, 1000.0, 0.0 },
+                new object[] { 502, "LUNCH", "Lunches", 1, 2, 40, 0.0, 0.0 },
+                new object[] { 503, "SIBD", "Sibling discount", 2, 3, 40, 0.0, 10.0 }));
+            Put(tables, 17, Table("fees_setting_id:Int32,vat_applied", new object[] { 1, "T" }, new object[] { 2, "F" }));
+            Put(tables, 54, Table("charge_code_group_link_id:Int32,parent_charge_code_id:Int32,child_charge_code_id:Int32,percentage:Double",
+                new object[] { 1, 502, 501, 10.0 }, new object[] { 2, 503, 501, 100.0 }));
+            return tables;
+        }
+
+        static void Put(DataSet tables, int index, DataTable table)
+        {
+            foreach (DataColumn column in table.Columns)
+            {
+                tables.Tables[index].Columns.Add(column.ColumnName, column.DataType);
+            }
+            foreach (DataRow row in table.Rows)
+            {
+                tables.Tables[index].Rows.Add(row.ItemArray);
+            }
+        }
+
+        static void SignInWithFeesCache()
+        {
+            Server.SignIn();
+            FeesCache.Populate(FeesCacheTables());
+        }
+
+        [Fact]
+        public void TheFeesCacheLinksChargeCodesToTheirChildCodesAndOffersNewBatchesOnlyFullEntryAndImport()
+        {
+            SignInWithFeesCache();
+
+            Assert.True(FeesCache.Initialised);
+            ChargeCode lunches = (ChargeCode)FeesCache.GetChargeCodes().ItemByCode("LUNCH");
+            ChargeCodeAssociation lunchesOfTuition = lunches.Associations.Cast<ChargeCodeAssociation>().Single();
+            Assert.Equal("TUIT", lunchesOfTuition.ChildChargeCode.Code);
+            Assert.Equal(10.0, lunchesOfTuition.Percentage);
+            Assert.Empty(((ChargeCode)FeesCache.GetChargeCodes().ItemByCode("TUIT")).Associations.Cast<ChargeCodeAssociation>());
+            Assert.Equal(new[] { "1", "2", "6", "-1" }, FeesCache.GetBatchEnterBys().Cast<FeesBatchEnterBy>().Select(e => e.Code));
+            Assert.Equal(new[] { "1", "6" }, FeesCache.GetBatchEnterBysNew().Cast<FeesBatchEnterBy>().Select(e => e.Code));
+            Assert.Equal(1, FeesCache.ParameterSetting.FeesSettingIdAttribute.Value);
+        }
+
+        static ChargeSummary Charge(int lineId, int chargeCodeId, double amount)
+        {
+            return new ChargeSummary(Table("charge_bill_line_id:Int32,charge_code_id:Int32,amount:Double", new object[] { lineId, chargeCodeId, amount }).Rows[0]);
+        }
+
+        [Fact]
+        public void APercentageChargeFollowsItsChildFeeAndTheSiblingDiscountTakesTheSecondSiblingsRate()
+        {
+            SignInWithFeesCache();
+            FinancialRelationshipSummary payer = new FinancialRelationshipSummary();
+            ChargeSummary tuition = Charge(1, 501, 1000.0), lunches = Charge(2, 502, 100.0), discount = Charge(3, 503, 0.0);
+            payer.ChargeSummarys.Add(tuition);
+            payer.ChargeSummarys.Add(lunches);
+            payer.ChargeSummarys.Add(discount);
+
+            tuition.Amount = 2000.0;
+            payer.Recalculate(501);
+            payer.RecalculateDiscount(0, 2);
+
+            Assert.Equal(200.0, lunches.Amount);
+            Assert.Equal(-200.0, discount.Amount);
+            Assert.Equal((int)FeesEntityStatusEnum.Updated, lunches.Status);
+            Assert.Equal((int)FeesEntityStatusEnum.Updated, discount.Status);
+        }
+
+        /// <summary>A student's fee details as they are read back, with one sibling in the sibling table.</summary>
+        static DataSet StudentFeeDetails(int tableCount, int siblingTable)
+        {
+            DataSet tables = new DataSet();
+            for (int index = 0; index < tableCount; index++)
+            {
+                tables.Tables.Add(new DataTable("t" + index));
+            }
+            Put(tables, siblingTable, Table("ID:Int32,sibling_id:Int32,person_id_1:Int32,person_id:Int32,surname,forename", new object[] { 81, 9, 80, 81, "Smith", "Sam" }));
+            return tables;
+        }
+
+        [Fact]
+        public void FeeDetailsReadTheirSiblingsFromTheTableTheirModePlacesThem()
+        {
+            SignInWithFeesCache();
+            FeesStudentSummary pupil = new FeesStudentSummary();
+            pupil.PersonIDAttribute.Value = 80;
+
+            FeesStudentDetail feesOnly = new FeesStudentDetail();
+            feesOnly.Populate(pupil, StudentFeeDetails(11, 10), FeesStudentDetail.StudentDetailProcessMode.FEES_ONLY);
+            FeesStudentDetail feesAndRegistration = new FeesStudentDetail();
+            feesAndRegistration.Populate(pupil, StudentFeeDetails(16, 15), FeesStudentDetail.StudentDetailProcessMode.FEES_AND_RA);
+
+            Assert.Equal("Sam", ((FeesSibling)feesOnly.Siblings.Value.Cast<object>().Single()).SiblingPerson.Forename);
+            Assert.Equal("Sam", ((FeesSibling)feesAndRegistration.Siblings.Value.Cast<object>().Single()).SiblingPerson.Forename);
+        }
+    }
+}

@@ -1,0 +1,345 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Linq;
+using DataDynamics.ActiveReports;
+using DataDynamics.ActiveReports.Document;
+using SYMETRO.Entities;
+using SYMETRO.Processes;
+using SYMETRO.StandIn;
+using SYMETRO.UserInterfaces.Reports;
+using Xunit;
+
+namespace SYMETRO.Tests
+{
+    /// <summary>
+    /// The fees reports of part 017, run on the report-engine stand-in: each report is fed the
+    /// data its process returns (from the database stand-in) or its constructor takes, and the
+    /// test reads what it printed.
+    /// </summary>
+    public class FeesReportTests
+    {
+        static DataTable Table(string columns, params object[][] rows)
+        {
+            DataTable table = new DataTable();
+            foreach (string column in columns.Split(','))
+            {
+                string[] parts = column.Split(':');
+                table.Columns.Add(parts[0], parts.Length > 1 ? Type.GetType("System." + parts[1]) : typeof(string));
+            }
+            foreach (object[] row in rows)
+            {
+                table.Rows.Add(row);
+            }
+            return table;
+        }
+
+        static DataSet Set(params DataTable[] tables)
+        {
+            DataSet set = new DataSet();
+            set.Tables.AddRange(tables);
+            return set;
+        }
+
+        /// <summary>
+        /// Signs in and loads the caches the fees processes read: the group, lookup and person
+        /// caches empty, the fees cache with plain-paper bills (the billing row names its
+        /// stationery by code), separate sub-totals and the VAT setting and bill lines a page given.
+        /// </summary>
+        static void SignIn(bool vat = false, int billLines = 10)
+        {
+            Server.SignIn("FeesDetailsView");
+            Answer groups = DatabaseServer.Answer("symetro.sta_pix_Groups_MaintainCache_730");
+            for (int table = 0; table < 27; table++) groups.Table("ID:Int32");
+            Answer lookups = DatabaseServer.Answer("symetro.sta_pix_Lookups_MaintainCache_705");
+            for (int table = 0; table < 38; table++) lookups.Table("id:Int32");
+            Answer persons = DatabaseServer.Answer("symetro.sta_pix_lookups_maintain_PersonCache");
+            for (int table = 0; table < 6; table++) persons.Table("id:Int32");
+            Answer fees = DatabaseServer.Answer("symetro.fees_pix_Fees_MaintainCache");
+            for (int table = 0; table < 69; table++)
+            {
+                switch (table)
+                {
+                    case 17: fees.Table("fees_setting_id:Int32,vat_applied", new object[] { 1, vat ? "T" : "F" }); break;
+                    case 18: fees.Table("bill_stationery_id:Int32,code,description,active", new object[] { 1, "PLAIN", "Plain paper", "T" }); break;
+                    case 19: fees.Table("additional_bill_id:Int32,code,description,active", new object[] { 1, "NOTHING", "Nothing", "T" }); break;
+                    case 20: fees.Table("bill_sub_total_id:Int32,code,description,active", new object[] { 1, "SEP", "Separate", "T" }); break;
+                    case 21: fees.Table("billing_setting_id:Int32,bill_stationery_id,additional_bill_id:Int32,bill_sub_total_id:Int32,print_charge_date,incremental_giro_no,text_fees_total,text_extras_total,text_credit_total,bill_lines_number:Int32",
+                        new object[] { 1, "PLAIN", 1, 1, "F", "F", "Fees total", "Extras total", "Credits total", billLines }); break;
+                    default: fees.Table("id:Int32"); break;
+                }
+            }
+            SYMETRO.Processes.GroupCache.Repopulate();
+            SYMETRO.Processes.LookupCache.Repopulate();
+            SYMETRO.Processes.PersonCache.Repopulate();
+            SYMETRO.Processes.FeesCache.Repopulate();
+        }
+
+        static List<PrintedSection> Printed(ActiveReport report, string section)
+        {
+            return report.Document.Sections.Where(printed => printed.Name == section).ToList();
+        }
+
+        static bool Shown(PrintedSection section, string control)
+        {
+            return section.Controls.Single(printed => printed.Name == control).Visible;
+        }
+
+        const string BillColumns = "payer_student_link_id,student_name,payer_name,payer_address,term,bill_number,bill_date:DateTime,pupil_ref,payer_ref,"
+            + "direct_debit_instructions,payment_type,bill_notes,charge_code_type,charge_description,amount:Double";
+
+        [Fact]
+        public void PrintsEachBillOnItsOwnPageWithItsLinesSubTotalsAndTotalDue()
+        {
+            SignIn();
+            DateTime billed = new DateTime(2024, 9, 1);
+            DataSet bills = Set(Table(BillColumns,
+                new object[] { "11", "Ann Smith", "Mr Smith", "1 High St", "Autumn", "B1", billed, "P1", "PAY1", "", "Cash", "Thank you", "FEE", "Tuition", 1000.0 },
+                new object[] { "11", "Ann Smith", "Mr Smith", "1 High St", "Autumn", "B1", billed, "P1", "PAY1", "", "Cash", "Thank you", "EXTRA", "Lunches", 50.0 },
+                new object[] { "12", "Bob Jones", "Mrs Jones", "2 Low Rd", "Autumn", "B2", billed, "P2", "PAY2", "", "Cash", "Thank you", "FEE", "Tuition", 800.0 }));
+
+            var report = new ActiveReportPrintBills(bills);
+            report.Run();
+
+            Assert.Equal(2, report.Document.Pages.Count);
+            Assert.Equal(new[] { "Ann Smith", "Bob Jones" }, report.Document.Pages.Select(page => page.Sections.First(s => s.Name == "PageHeader")["textBoxName"]));
+            Assert.Equal(new[] { "Tuition", "Lunches", "Tuition" }, Printed(report, "Detail").Select(line => line["textBoxPupilRef"]));
+            Assert.Equal(new[] { "Fees total", "Extras total", "Fees total" }, Printed(report, "GroupFooter2").Select(sub => sub["txtTotalWord"]));
+            Assert.Equal(new[] { "1050.00", "800.00" }, Printed(report, "GroupFooter1").Select(bill => bill["textBoxTotalDue"]));
+            Assert.Equal("50", Printed(report, "GroupFooter1")[0]["chargedate6"]);
+        }
+
+        [Fact]
+        public void ReprintsACopyBillOverAsManyPagesAsItsLinesNeed()
+        {
+            SignIn(billLines: 2);
+            DateTime billed = new DateTime(2024, 9, 1);
+            DataSet copies = Set(Table("unique_id,student_name,payer_name,copy_payer_name,payer_address,term,bill_number,bill_date:DateTime,pupil_ref,payer_ref,charge_code_type,charge_description,bill_notes,amount:Double",
+                new object[] { "7", "Ann Smith", "Mr Smith", "Mrs Smith", "3 Side St", "Autumn", "B1", billed, "P1", "PAY1", "FEE", "Tuition", "", 1000.0 },
+                new object[] { "7", "Ann Smith", "Mr Smith", "Mrs Smith", "3 Side St", "Autumn", "B1", billed, "P1", "PAY1", "FEE", "Music", "", 120.5 }));
+
+            var report = new ActiveReportCopyBills(copies);
+            report.Run();
+
+            Assert.Equal("Mrs Smith", Printed(report, "GroupHeader1").Single()["copypayer1"]);
+            Assert.Equal(new[] { "Detail", "Detail GroupFooter1" }, report.Document.Pages.Select(page => string.Join(" ", page.Sections.Select(s => s.Name).Where(n => n == "Detail" || n == "GroupFooter1"))));
+            Assert.Equal("1120.50", report.Document.Pages.Last().Sections.Single(s => s.Name == "GroupFooter1")["textBoxTotalDue"]);
+        }
+
+        [Fact]
+        public void PrintsAStatementPerPupilAndPayerEndingOnItsBalance()
+        {
+            SignIn();
+            DataSet statements = Set(Table("pupil_ref,pupil_name,house,term,form,boarder,payer_name,payer_ref,payer_address,transaction_type,transaction_type_abb,transaction_date:DateTime,transaction_reference,bill_notes,balance",
+                new object[] { "P1", "Ann Smith ", "Red", "Autumn", "7A", "No", "Mr Smith", "PAY1", "1 High St", "Bill", "BL", new DateTime(2024, 9, 1), "B1", "Note", "1000" },
+                new object[] { "P1", "Ann Smith ", "Red", "Autumn", "7A", "No", "Mr Smith", "PAY1", "1 High St", "Cash", "CA", new DateTime(2024, 9, 9), "R1", "Note", "400" },
+                new object[] { "P2", "Bob Jones", "Blue", "Autumn", "8B", "No", "Mrs Jones", "PAY2", "2 Low Rd", "Bill", "BL", new DateTime(2024, 9, 1), "B2", "Note", "800" }));
+
+            var report = new ActiveReportStatementDetails(statements, new FeesStatementDetails());
+            report.Run();
+
+            Assert.Equal(new[] { "P1/PAY1", "P2/PAY2" }, Printed(report, "GroupHeader2").Select(statement => statement["textBoxPupiRef"]));
+            Assert.Equal(new[] { "09-09-2024", "CA", "R1" }, new[] { "textBoxTransDate", "textBoxTTAbbreviation", "textBoxReference" }.Select(c => Printed(report, "Detail")[1][c]));
+            Assert.Equal(new[] { "400", "800" }, Printed(report, "GroupFooter2").Select(statement => statement["balance3"]));
+            Assert.Equal(2, report.Document.Pages.Count);
+        }
+
+        [Fact]
+        public void ReportsTheChargeBatchesThePreviewFoundWithoutVatColumnsWhenVatIsOff()
+        {
+            SignIn(vat: false);
+            DatabaseServer.Answer("symetro.Fees_pix_FeesChargeBatchReportDetail_Preview").Table(
+                "sequence_number,batch_no,pupil_ref,description,studentname,payer_ref,payername,charge_code,charge_description,amount,interim,statusdescription,charge_date:DateTime,gl_code,gl_desc,vat_amount,vat_rate",
+                new object[] { "1", "CB1", "P1", "Trips", "Ann Smith", "PAY1", "Mr Smith", "TRIP", "Museum trip", "15.00", "0", "Posted", new DateTime(2024, 9, 2), "4100", "Trips", "0", "0" },
+                new object[] { "2", "CB1", "P2", "Trips", "Bob Jones", "PAY2", "Mrs Jones", "TRIP", "Museum trip", "15.00", "1", "Posted", new DateTime(2024, 9, 2), "4100", "Trips", "0", "0" });
+            var process = new FeesChargeBatchReportDetail();
+
+            var report = new ActiveReportChargeBatchReport(process.Preview());
+            report.Run();
+
+            PrintedSection batch = Printed(report, "GroupHeader1").Single();
+            Assert.Equal(new[] { "CB1", "Posted" }, new[] { "TextBoxBatchNumber", "TextBoxStatus" }.Select(c => batch[c]));
+            Assert.Equal(new[] { "No", "Yes" }, Printed(report, "Detail").Select(line => line["TextBoxInterim"]));
+            Assert.False(Shown(Printed(report, "Detail")[0], "textBoxVATAmount"));
+        }
+
+        [Fact]
+        public void ListsTheCancelledBillsThePreviewFound()
+        {
+            SignIn();
+            DatabaseServer.Answer("symetro.fees_pix_CancelledBills_Preview").Table(
+                "billing_term,bill_number,pupil_ref,pupil_name,payer_ref,payer_name,bill_amount:Double,cancelled_date:DateTime,interim,cancel_reason",
+                new object[] { "Autumn", "B9", "P1", "Ann Smith", "PAY1", "Mr Smith", 1050.5, new DateTime(2024, 10, 3), "No", "Duplicate" });
+            var process = new FeesCancelBillsReportDetail();
+
+            var report = new ActiveReportCancelBills(process.Preview());
+            report.Run();
+
+            PrintedSection bill = Printed(report, "Detail").Single();
+            Assert.Equal(new[] { "B9", "1050.50", "03-10-2024", "Duplicate" }, new[] { "TextBoxBillNo", "TextBoxBillAmount", "TextBoxCancelDate", "TextBoxCancelReason" }.Select(c => bill[c]));
+        }
+
+        [Fact]
+        public void AuditsBilledChargesByCodeWithFeeAndExtraTotals()
+        {
+            SignIn();
+            DataSet charges = Set(Table("charge_code,charge_description,gl_code,gl_description,amount,charge_code_type,charge_bill_line_id,pupil_ref,pupil_name,payer_ref,payer_name,total_wording,charge_reference,vat_amount",
+                new object[] { "TUIT", "Tuition", "4000", "Fees income", "1000", "FEE", "1", "P1", "Ann Smith", "PAY1", "Mr Smith", "Fees total", "R1", "0" },
+                new object[] { "TUIT", "Tuition", "4000", "Fees income", "800", "FEE", "2", "P2", "Bob Jones", "PAY2", "Mrs Jones", "Fees total", "R2", "0" },
+                new object[] { "LUNCH", "Lunches", "4100", "Catering", "50", "EXTRA", "3", "P1", "Ann Smith", "PAY1", "Mr Smith", "Extras total", "R3", "0" }));
+
+            var report = new ActiveReportBillAuditChargeDetail(charges, new FeesBillAuditDetail());
+            report.Run();
+
+            Assert.Equal(new[] { "1800", "50" }, Printed(report, "GroupFooter1").Select(code => code["TextBox12"]));
+            PrintedSection totals = Printed(report, "ReportFooter").Single();
+            Assert.Equal(new[] { "1,800.00", "50.00", "1,850.00" }, new[] { "textfeesCreditTotal", "textextraTotal", "textgrandTotalamount" }.Select(c => totals[c]));
+            Assert.StartsWith("Main Bills", Printed(report, "PageHeader")[0]["textBoxFeesTerm"]);
+        }
+
+        [Fact]
+        public void CrossReferencesChargesByYearGroupFromTheTablesColumns()
+        {
+            SignIn();
+            DataTable crossReference = Table("Charge Code,Year 7,Year 8",
+                new object[] { "TUIT", "20", "25" }, new object[] { "LUNCH", "12", "9" });
+
+            var report = new ActiveReportCrossReference(new SYMETRO.Processes.FeesCrossReferenceDetail(), crossReference);
+            report.Run();
+
+            Assert.Equal(new[] { "Year 7", "Year 8" }, new[] { "Label1", "Label2" }.Select(c => Printed(report, "PageHeader")[0][c]));
+            Assert.Equal(new[] { "TUIT 20 25", "LUNCH 12 9" }, Printed(report, "Detail").Select(row => row["textBoxcharge_code"] + " " + row["year_group1"] + " " + row["year_group2"]));
+            Assert.Equal("34", Printed(report, "PageFooter").Last()["val21"]);
+        }
+
+        [Fact]
+        public void ListsEachPayersTransactionsWithTheRunningTotalThePreviewWorkedOut()
+        {
+            SignIn();
+            DatabaseServer.Answer("symetro.Fees_pix_FeesTransactionList_Preview").Table(
+                "pupil_id,pupil_ref,pupil_name,payer_id,payer_ref,payer_name,payment_type,transaction_type,batch_number,transaction_date:DateTime,transaction_reference,sequence_no,payerbalance,vat_amount,amount,OutstandingAmount,allocamount,bfBalance,bfBalanceAllocAmount,bfBalanceUnAllocAmount",
+                new object[] { "1", "P1", "Ann Smith", "5", "PAY1", "Mr Smith", "Cash", "Bill", "TB1", new DateTime(2024, 9, 1), "B1", "1", "85", "0", "25", "25", "0", "100", "0", "100" },
+                new object[] { "1", "P1", "Ann Smith", "5", "PAY1", "Mr Smith", "Cash", "Cash", "TB2", new DateTime(2024, 9, 9), "R1", "1", "85", "0", "-40", "0", "-40", "100", "0", "100" });
+            var process = new FeesTransactionListDetail();
+            process.Preview();
+
+            var report = new ActiveReportTransactionList(process);
+            report.Run();
+
+            Assert.Equal("PAY1", Printed(report, "GroupHeader2").Single()["pupilref1"]);
+            Assert.Equal("100", Printed(report, "GroupHeader3").Single()["TextBoxBFAmount"]);
+            Assert.Equal(new[] { "125", "85" }, Printed(report, "Detail").Select(line => line["TextBoxRunningTotal"]));
+        }
+
+        [Fact]
+        public void AgesEachPayersDebtWithTheOptionsThePreviewWasRunWith()
+        {
+            SignIn();
+            DatabaseServer.Answer("symetro.Fees_pix_FeesAgedDebtors_Preview").Table(
+                "payment_type,payer_id,payer_ref,payer_name,outstandingAmount,period1_amount,period2_amount,period3_amount,period4_amount,unallocated_amount,next_bill",
+                new object[] { "Cash", "5", "PAY1", "Mr Smith", "150", "100", "50", "0", "0", "0", "0" },
+                new object[] { "Cash", "6", "PAY2", "Mrs Jones", "80", "0", "0", "80", "0", "0", "0" });
+            var process = new FeesAgedDebtorsDetail();
+            process.ReportAsOfDateAttribute.Value = new DateTime(2024, 12, 31);
+            process.FromDate1Attribute.Value = new DateTime(2024, 12, 1);
+            process.FromDate2Attribute.Value = new DateTime(2024, 9, 1);
+            process.FromDate3Attribute.Value = new DateTime(2024, 4, 1);
+            process.PaymentTypesParamter = new FeesPaymentTypes();
+            process.PupilStatusAttribute.Value = new FeesPupilStatuss().ItemByCode("ANY");
+            process.Preview();
+
+            var report = new ActiveReportAgedDebtors(process);
+            report.Run();
+
+            Assert.Equal(new[] { "PAY1 150", "PAY2 80" }, Printed(report, "GroupFooter2").Select(payer => payer["payer_ref_f"] + " " + payer["OS_balance1"]));
+            Assert.Equal("230", Printed(report, "ReportFooter").Single()["OS_balance3"]);
+            Assert.Equal("01-12-2024-31-12-2024", Printed(report, "PageHeader")[0]["labelvar1"]);
+            Assert.Empty(Printed(report, "GroupFooter3"));
+        }
+
+        [Fact]
+        public void ListsTheGlInterfaceWithItsCreditAndDebitTotals()
+        {
+            SignIn();
+            DataSet journal = Set(Table("FiscalYear,FiscalPeriod,SourceId,GLCode,TransactionDate,Reference,Description,TransactionAmount:Double",
+                new object[] { "2024", "1", "FEES", "4000", "2024-09-01", "B1", "Tuition", 1000.0 },
+                new object[] { "2024", "1", "FEES", "1100", "2024-09-01", "B1", "Debtors", -1000.0 },
+                new object[] { "2024", "1", "FEES", "4100", "2024-09-01", "B1", "Lunches", 50.0 }));
+
+            var report = new ActiveReportGLInterface(journal, FeesEntityReportEnum.GLInterface);
+            report.Run();
+
+            Assert.Equal(new[] { "4000", "1100", "4100" }, Printed(report, "Detail").Select(line => line["TextBox5"]));
+            PrintedSection totals = Printed(report, "ReportFooter").Single();
+            Assert.Equal(new[] { "1050", "-1000", "50" }, new[] { "TextBox10", "TextBox9", "TextBox11" }.Select(c => totals[c]));
+        }
+
+        [Fact]
+        public void ListsTheInstalmentsOfTheScheduleWithTheHandlingChargeOncePerPayer()
+        {
+            SignIn();
+            DatabaseServer.Answer("symetro.Fees_pix_FeesInstalmentScheduleDetail_ListInstallments").Table(
+                "pupil_ref,pupil_name,bill_payer_ref,payer_name,payment_type,fees_DD_Amount,handling_charge,collection_date:DateTime,trans_ref,schedule_name,payer_payfor_link_id:Int32,processing_date,dd_bacs_file_id,school_name",
+                new object[] { "P1", "Ann Smith", "PAY1", "Mr Smith", "DD", "100", "2", new DateTime(2024, 10, 1), "T1", "Termly", 11, DBNull.Value, "", "Hill School" },
+                new object[] { "P1", "Ann Smith", "PAY1", "Mr Smith", "DD", "100", "2", new DateTime(2024, 11, 1), "T2", "Termly", 11, DBNull.Value, "", "Hill School" },
+                new object[] { "P2", "Bob Jones", "PAY2", "Mrs Jones", "DD", "80", "2", new DateTime(2024, 10, 1), "T3", "Termly", 12, DBNull.Value, "", "Hill School" });
+            var process = new FeesInstalmentScheduleDetail();
+
+            var report = new ActiveReportListOfInstalments(process.ListInstallments(process.InstalmentArrangements, (ListInstalmentsReportType)0), "Instalments");
+            report.Run();
+
+            Assert.Equal("2", Printed(report, "ReportFooter").Single()["TextBoxPayers"]);
+            Assert.Equal(new[] { "2.00", "", "2.00" }, Printed(report, "Detail").Select(line => line["TextBox10"]));
+            Assert.Equal(new[] { "200", "80" }, Printed(report, "GroupFooter1").Select(payer => payer["TextBox11"]));
+        }
+
+        [Fact]
+        public void ReportsRejectedImportRowsUnderTheHeadingAndColumnOfTheirKind()
+        {
+            SignIn();
+            DataSet rejected = Set(Table("bill_payer_ref,pupil_ref,payment_type,amount:Double", new object[] { "PAY9", "P9", "Standing order", 25.5 }));
+
+            var payers = new ActiveReportImport(rejected, "Payment Type", FeesEntityReportEnum.InvalidPayersPaymentType);
+            payers.Run();
+            var transactions = new ActiveReportImport(rejected, "Amount", FeesEntityReportEnum.InvalidPayersAmount);
+            transactions.Run();
+
+            Assert.Equal("Invalid Payers", Printed(payers, "PageHeader")[0]["textBoxHeader"]);
+            Assert.Equal("Standing order", Printed(payers, "Detail").Single()["TextBoxAmount"]);
+            Assert.Equal("Invalid Payer Transactions", Printed(transactions, "PageHeader")[0]["textBoxHeader"]);
+            Assert.Equal("25.50", Printed(transactions, "Detail").Single()["TextBoxAmount"]);
+        }
+
+        [Fact]
+        public void ListsTheChargeCodesTheBrowseFoundWithoutVatColumnsWhenVatIsOff()
+        {
+            SignIn(vat: false);
+            DatabaseServer.Answer("symetro.Fees_pix_FeesChargeCodeBrowse_Populate").Table("charge_code_id:Int32,code,description", new object[] { 501, "TUIT", "Tuition" });
+            DatabaseServer.Answer("symetro.fees_pix_ChargeCodes_report").Table("code,description,Type,Calculation,GL_Code,GL_Description,standard_amount",
+                new object[] { "TUIT", "Tuition", "Fee", "Fixed amount", "4000", "Fees income", "1000.00" },
+                new object[] { "LUNCH", "Lunches", "Extra", "Fixed amount", "4100", "Catering", "2.50" });
+            var browse = new FeesChargeCodeBrowse();
+            browse.Search(0, 0, FeesChargeCodeBrowserEnum.ChargeCodeReport);
+
+            var report = new ActiveReportChargeCodes(browse.DSChargeCode);
+            report.Run();
+
+            Assert.Equal(new[] { "TUIT 1000.00", "LUNCH 2.50" }, Printed(report, "Detail").Select(code => code["textBoxCode"] + " " + code["amount"]));
+            Assert.False(Shown(Printed(report, "Detail")[0], "TextBoxVatCode"));
+            Assert.Equal("TST", Printed(report, "PageHeader")[0]["textBoxOperator"]);
+        }
+
+        [Fact]
+        public void ListsTheProtectionSchemeFromWhateverColumnsItIsGiven()
+        {
+            SignIn();
+            DataSet scheme = Set(Table("pupil_ref,year,house,boarder,reggroup", new object[] { "P1", "Year 7", "Red", "No", "7A" }));
+
+            var report = new ActiveReportSchoolFeesProtectionScheme(scheme);
+            report.Run();
+
+            PrintedSection pupil = Printed(report, "Detail").Single();
+            Assert.Equal(new[] { "Year 7", "Red", "No", "7A" }, new[] { "textBoxYear", "house1", "boarder1", "reggroup1" }.Select(c => pupil[c]));
+        }
+    }
+}
