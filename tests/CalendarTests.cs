@@ -210,7 +210,7 @@ namespace SYMETRO.Tests
 
             Assert.Throws<ValidationException>(() => wizard.Save());
 
-            Assert.Equal("Autumn does not have appropriate holiday defined", ((ValidationException)wizard.SaveException).ValidationErrors[0].Message);
+            Assert.Equal("Autumn does not have appropriate holiday defined", wizard.SaveException.Message);
             Assert.Empty(DatabaseServer.CallsTo("symetro.cal_pix_save_new_academic_year"));
         }
 

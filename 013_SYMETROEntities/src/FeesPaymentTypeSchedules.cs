@@ -129,5 +129,13 @@ namespace SYMETRO.Entities
 			return new ArrayList();
 		}
 
+		#region IValidateable Members
+
+		bool IValidateable.Changed()
+		{
+			return Changed();
+		}
+		#endregion
+
 	}
 }

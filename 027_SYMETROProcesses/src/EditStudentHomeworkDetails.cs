@@ -277,7 +277,8 @@ namespace SYMETRO.Processes
                 // Own-only managers are given update permission on the shared homework domain, and
                 // the per-record check in GetHomeworkDetails then limits them to their own
                 // records.
-                InformationDomainPermission inf = Cache.InformationDomains[InformationDomainEnum.HomeworkBaseDomain];
+                InformationDomain inf = Cache.InformationDomains[InformationDomainEnum.HomeworkBaseDomain] 
+                    as InformationDomain;
                 
                 inf.UpdatePermitted = true; 
 			}

@@ -12,8 +12,6 @@ namespace SYMETRO.Entities
         Persisted,
         Changed,
         Created,
-        Delete,
-        DELETED,
         Deleted,
         DeleteRequired,
         InsertRequired,
@@ -21,7 +19,6 @@ namespace SYMETRO.Entities
         New,
         NEW_AND_DELETED,
         PersistedForDeleting,
-        Unchanged,
     }
 
     /// <summary>

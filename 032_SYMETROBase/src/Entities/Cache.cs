@@ -401,9 +401,9 @@ namespace SYMETRO.Entities
 
         /// <summary>The user's rights to one domain; a process may widen them for its own work.</summary>
         [System.Runtime.CompilerServices.IndexerName("Domain")]
-        public InformationDomainPermission this[InformationDomainEnum domain]
+        public InformationDomain this[InformationDomainEnum domain]
         {
-            get { return new InformationDomainPermission(this, domain); }
+            get { return new InformationDomain(this, domain); }
         }
 
         internal void SetUpdatePermitted(InformationDomainEnum domain, bool update)
@@ -413,25 +413,22 @@ namespace SYMETRO.Entities
     }
 
     /// <summary>The signed-in user's rights to one information domain.</summary>
-    public class InformationDomainPermission
+    public class InformationDomain
     {
+        /// <summary>The parts of the dinner-money set-up that a process checks separately.</summary>
+        public enum DinnerMoneySetupSubDomianEnum
+        {
+            Basic = InformationDomainEnum.DinnerMoneyBasicSetups,
+            Extended = InformationDomainEnum.DinnerMoneySetup
+        }
+
         private readonly InformationDomainPermissions permissions;
         private readonly InformationDomainEnum domain;
 
-        internal InformationDomainPermission(InformationDomainPermissions permissions, InformationDomainEnum domain)
+        internal InformationDomain(InformationDomainPermissions permissions, InformationDomainEnum domain)
         {
             this.permissions = permissions;
             this.domain = domain;
-        }
-
-        public InformationDomainEnum Domain
-        {
-            get { return domain; }
-        }
-
-        public bool ViewPermitted
-        {
-            get { return permissions.ViewPermitted(domain); }
         }
 
         /// <summary>Setting it gives (or takes away) the right to change the domain for the rest of the session.</summary>

@@ -23,12 +23,6 @@ namespace SYMETRO.Entities
             set { SetValue(value); }
         }
 
-        public AbstractCollectionReference ValidValuesDelegate
-        {
-            get { return validValuesDelegate; }
-            set { validValuesDelegate = value; }
-        }
-
         protected override object DefaultValue()
         {
             return new AbstractCollection();

@@ -31,6 +31,8 @@ namespace SYMETRO.Entities
     public interface IValidateable
     {
         bool Valid();
+
+        bool Changed();
     }
 
     /// <summary>Turns a protected (encrypted) value back into its text.</summary>

@@ -52,12 +52,6 @@ namespace SYMETRO.Entities
             set { minValue = value; }
         }
 
-        public int MaxValue
-        {
-            get { return maxValue; }
-            set { maxValue = value; }
-        }
-
         protected override object DefaultValue()
         {
             return 0;

@@ -43,13 +43,6 @@ namespace SYMETRO.Entities
             set { minLength = value; minLengthSet = true; }
         }
 
-        /// <summary>The most entries the list may hold; subclasses check it.</summary>
-        public int MaxLength
-        {
-            get { return maxLength; }
-            set { maxLength = value; maxLengthSet = true; }
-        }
-
         /// <summary>A copy with a list of its own holding the same entries.</summary>
         public override AbstractAttribute CloneAttribute()
         {
