@@ -16,8 +16,9 @@ namespace SYMETRO.Tests
     public class FeesBillingTests
     {
         /// <summary>
-        /// The caches a fees process fills, as FeesTests.LoadCaches answers them but with a home address
-        /// type, and with the fees cache tables given (position, columns, rows) in place of its own.
+        /// The caches a fees process fills when it starts, as their procedures return them: groups and
+        /// lookups empty, persons with a home address type; the fees cache (69 tables at fixed positions)
+        /// with the batch statuses and a print batch size, and the tables given (position, columns, rows).
         /// </summary>
         internal static void LoadCaches(params (int Position, string Columns, object[][] Rows)[] tables)
         {

@@ -9,7 +9,7 @@ namespace SYMETRO.Tests
     /// <summary>The fees entities of part 013: the fees cache and the rules the fees processes rest on.</summary>
     public class FeesEntityTests
     {
-        static DataTable Table(string columns, params object[][] rows)
+        internal static DataTable Table(string columns, params object[][] rows)
         {
             DataTable table = new DataTable();
             foreach (string column in columns.Split(','))

@@ -9,6 +9,7 @@ using SYMETRO.Processes;
 using SYMETRO.StandIn;
 using SYMETRO.UserInterfaces.Reports;
 using Xunit;
+using static SYMETRO.Tests.FeesEntityTests;
 
 namespace SYMETRO.Tests
 {
@@ -19,21 +20,6 @@ namespace SYMETRO.Tests
     /// </summary>
     public class FeesReportTests
     {
-        static DataTable Table(string columns, params object[][] rows)
-        {
-            DataTable table = new DataTable();
-            foreach (string column in columns.Split(','))
-            {
-                string[] parts = column.Split(':');
-                table.Columns.Add(parts[0], parts.Length > 1 ? Type.GetType("System." + parts[1]) : typeof(string));
-            }
-            foreach (object[] row in rows)
-            {
-                table.Rows.Add(row);
-            }
-            return table;
-        }
-
         static DataSet Set(params DataTable[] tables)
         {
             DataSet set = new DataSet();
@@ -42,37 +28,20 @@ namespace SYMETRO.Tests
         }
 
         /// <summary>
-        /// Signs in and loads the caches the fees processes read: the group, lookup and person
-        /// caches empty, the fees cache with plain-paper bills (the billing row names its
-        /// stationery by code), separate sub-totals and the VAT setting and bill lines a page given.
+        /// Signs in and loads the caches the fees processes read (FeesBillingTests.LoadCaches), the
+        /// fees cache with plain-paper bills (the billing row names its stationery by code),
+        /// separate sub-totals and the VAT setting and bill lines a page given.
         /// </summary>
         static void SignIn(bool vat = false, int billLines = 10)
         {
             Server.SignIn("FeesDetailsView");
-            Answer groups = DatabaseServer.Answer("symetro.sta_pix_Groups_MaintainCache_730");
-            for (int table = 0; table < 27; table++) groups.Table("ID:Int32");
-            Answer lookups = DatabaseServer.Answer("symetro.sta_pix_Lookups_MaintainCache_705");
-            for (int table = 0; table < 38; table++) lookups.Table("id:Int32");
-            Answer persons = DatabaseServer.Answer("symetro.sta_pix_lookups_maintain_PersonCache");
-            for (int table = 0; table < 6; table++) persons.Table("id:Int32");
-            Answer fees = DatabaseServer.Answer("symetro.fees_pix_Fees_MaintainCache");
-            for (int table = 0; table < 69; table++)
-            {
-                switch (table)
-                {
-                    case 17: fees.Table("fees_setting_id:Int32,vat_applied", new object[] { 1, vat ? "T" : "F" }); break;
-                    case 18: fees.Table("bill_stationery_id:Int32,code,description,active", new object[] { 1, "PLAIN", "Plain paper", "T" }); break;
-                    case 19: fees.Table("additional_bill_id:Int32,code,description,active", new object[] { 1, "NOTHING", "Nothing", "T" }); break;
-                    case 20: fees.Table("bill_sub_total_id:Int32,code,description,active", new object[] { 1, "SEP", "Separate", "T" }); break;
-                    case 21: fees.Table("billing_setting_id:Int32,bill_stationery_id,additional_bill_id:Int32,bill_sub_total_id:Int32,print_charge_date,incremental_giro_no,text_fees_total,text_extras_total,text_credit_total,bill_lines_number:Int32",
-                        new object[] { 1, "PLAIN", 1, 1, "F", "F", "Fees total", "Extras total", "Credits total", billLines }); break;
-                    default: fees.Table("id:Int32"); break;
-                }
-            }
-            SYMETRO.Processes.GroupCache.Repopulate();
-            SYMETRO.Processes.LookupCache.Repopulate();
-            SYMETRO.Processes.PersonCache.Repopulate();
-            SYMETRO.Processes.FeesCache.Repopulate();
+            FeesBillingTests.LoadCaches(
+                (17, "fees_setting_id:Int32,vat_applied", new[] { new object[] { 1, vat ? "T" : "F" } }),
+                (18, "bill_stationery_id:Int32,code,description,active", new[] { new object[] { 1, "PLAIN", "Plain paper", "T" } }),
+                (19, "additional_bill_id:Int32,code,description,active", new[] { new object[] { 1, "NOTHING", "Nothing", "T" } }),
+                (20, "bill_sub_total_id:Int32,code,description,active", new[] { new object[] { 1, "SEP", "Separate", "T" } }),
+                (21, "billing_setting_id:Int32,bill_stationery_id,additional_bill_id:Int32,bill_sub_total_id:Int32,print_charge_date,incremental_giro_no,text_fees_total,text_extras_total,text_credit_total,bill_lines_number:Int32",
+                    new[] { new object[] { 1, "PLAIN", 1, 1, "F", "F", "Fees total", "Extras total", "Credits total", billLines } }));
         }
 
         static List<PrintedSection> Printed(ActiveReport report, string section)

@@ -16,36 +16,16 @@ namespace SYMETRO.Tests
         const string SaveBatch = "symetro.fees_pix_FeesTransactionBatchDetail_Save";
 
         /// <summary>
-        /// The caches a fees process fills when it starts, as their procedures return them: groups,
-        /// lookups and persons empty; the fees cache (69 tables at fixed positions) with the batch
-        /// statuses, the transaction entry types, a cash transaction type and a print batch size.
+        /// The caches a fees process fills when it starts, as FeesBillingTests.LoadCaches answers them,
+        /// with the transaction entry types, a cash transaction type and the fees e-mail settings.
         /// </summary>
         internal static void LoadCaches()
         {
-            Answer groups = DatabaseServer.Answer("symetro.sta_pix_Groups_MaintainCache_730");
-            for (int table = 0; table < 27; table++) groups.Table("ID:Int32");
-            Answer lookups = DatabaseServer.Answer("symetro.sta_pix_Lookups_MaintainCache_705");
-            for (int table = 0; table < 38; table++) lookups.Table("id:Int32");
-            Answer persons = DatabaseServer.Answer("symetro.sta_pix_lookups_maintain_PersonCache");
-            for (int table = 0; table < 6; table++) persons.Table("id:Int32");
-            Answer fees = DatabaseServer.Answer("symetro.fees_pix_Fees_MaintainCache");
-            for (int table = 0; table < 69; table++)
-            {
-                switch (table)
-                {
-                    case 11: fees.Table("batch_status_id:Int32,code,description", new object[] { 1, "CREATED", "Created" }, new object[] { 2, "POSTED", "Posted" }); break;
-                    case 21: fees.Table("print_batch_size:Int32", new object[] { 10 }); break;
-                    case 23: fees.Table("batch_entry_type_id:Int32,code,description", new object[] { 1, "1", "Full entry" }, new object[] { 6, "6", "Import" }); break;
-                    case 29: fees.Table("transaction_type_id:Int32,code,description,transactionCode,transaction_base_type_id:Int32,active", new object[] { 31, "CASH", "Cash", "CASH", 2, "T" }); break;
-                    case 51: fees.Table("email_from,email_server,email_subject,email_receipts_subject,email_receipts_body_signature,email_port_number:Int32",
-                        new object[] { "fees@school.test", "127.0.0.1", "Your bill", "Your receipt", "Thank you", SmtpServer.Port }); break;
-                    default: fees.Table("id:Int32"); break;
-                }
-            }
-            SYMETRO.Processes.GroupCache.Repopulate();
-            SYMETRO.Processes.LookupCache.Repopulate();
-            SYMETRO.Processes.PersonCache.Repopulate();
-            SYMETRO.Processes.FeesCache.Repopulate();
+            FeesBillingTests.LoadCaches(
+                (23, "batch_entry_type_id:Int32,code,description", new[] { new object[] { 1, "1", "Full entry" }, new object[] { 6, "6", "Import" } }),
+                (29, "transaction_type_id:Int32,code,description,transactionCode,transaction_base_type_id:Int32,active", new[] { new object[] { 31, "CASH", "Cash", "CASH", 2, "T" } }),
+                (51, "email_from,email_server,email_subject,email_receipts_subject,email_receipts_body_signature,email_port_number:Int32",
+                    new[] { new object[] { "fees@school.test", "127.0.0.1", "Your bill", "Your receipt", "Thank you", SmtpServer.Port } }));
         }
 
         static string WriteFile(string name, params string[] lines)

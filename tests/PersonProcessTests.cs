@@ -188,7 +188,7 @@ namespace SYMETRO.Tests
         }
 
         [Fact]
-        public void WritesAPupilsPersonalDataAsAWordDocument()
+        public void WritesAPupilsPersonalDataAsADocxFile()
         {
             SignIn();
             DatabaseServer.Answer("symetro.pdo_pix_Student_Generate")

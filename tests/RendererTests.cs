@@ -8,7 +8,7 @@ namespace SYMETRO.Tests
 {
     public class RendererTests
     {
-        const string Template = @"<Report xmlns='http://schemas.microsoft.com/sqlserver/reporting/2005/01/reportdefinition'>
+        const string Template = @"<Report>
   <DataSets>
     <DataSet Name='Pupils'><Fields><Field Name='Forename'><DataField>forename</DataField></Field><Field Name='Surname'><DataField>surname</DataField></Field></Fields></DataSet>
     <DataSet Name='School'><Fields><Field Name='Name'><DataField>name</DataField></Field></Fields></DataSet>

@@ -46,6 +46,8 @@ namespace SYMETRO.Entities.DinnerMoney
 		public AdditionalTransaction()
 		{
 			financialTransactionID.Required = true;
+			// The transaction number is given by the server when the transaction is saved, so a new
+			// transaction has none yet.
 			transactionDate.Required = true;
 			transactionAmount.Required = true;
 			reason.Required = true;

@@ -1517,7 +1517,7 @@ namespace SYMETRO.Entities
 				// other code is removed by its code value.
 				if (batchEnterByy.CodeAttribute.Value != "1" && batchEnterByy.CodeAttribute.Value != "6")
 				{
-					batchEnterBysNew.Remove(batchEnterBysNew.ItemByCode(batchEnterByy.CodeAttribute.Value));
+					batchEnterBysNew.Remove(batchEnterByy.CodeAttribute.Value);
 				}
 			}
 			paymentTypeCategorys= new FeesPaymentTypeCategorys( selections.Tables[FEES_PAYMENT_TYPE_CATEGORY + tableOffset] );

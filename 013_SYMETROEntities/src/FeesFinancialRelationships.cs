@@ -13,11 +13,11 @@ namespace SYMETRO.Entities
 		//////////////////////////////////////////////////////
 		// CONSTRUCTOR 
 		//////////////////////////////////////////////////////
+        public FeesFinancialRelationships() { }
+
 		///<summary>
 		///</summary>
         ///<param name="domain"></param>
-        public FeesFinancialRelationships() { }
-
         public FeesFinancialRelationships(InformationDomainEnum domain) : base(domain) { }
         ///<summary>
         ///</summary>

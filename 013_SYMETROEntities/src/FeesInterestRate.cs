@@ -9,7 +9,7 @@ namespace SYMETRO.Entities
 {
     public class FeesInterestRate : IIDEntity
     {
-        private IntegerAttribute interestRateId = new IntegerAttribute();
+        private IntegerAttribute interestRateId = new IntegerAttribute(1, int.MaxValue);
         private DateAttribute interestRateStartDate = new DateAttribute();
         /// <summary>
         /// Range 0 to 100, rounded to 2 decimals by initialiseAttributes.

@@ -7,9 +7,9 @@ namespace SYMETRO.Processes
 {
     /// <summary>
     /// The word processor the fees Word XML documents (bills, statements, instalment forms) are
-    /// opened and printed with: Microsoft Word where it is installed, else OpenOffice or
-    /// LibreOffice. Setup finds it; ApplicationPath is its program folder (where connect.ini
-    /// goes).
+    /// opened and printed with: the one registered for Word documents (MicrosoftOffice) where
+    /// there is one, else an office suite found on the PATH (OpenOffice). Setup finds it;
+    /// ApplicationPath is its program folder (where connect.ini goes).
     /// </summary>
     public static class OfficeApplication
     {
@@ -34,14 +34,14 @@ namespace SYMETRO.Processes
                 applicationType = OfficeApplicationTypeEnum.MicrosoftOffice;
                 return true;
             }
-            string office = findOnPath(new string[] { "soffice", "soffice.exe", "libreoffice", "swriter" });
+            string office = findOnPath(new string[] { "soffice", "soffice.exe", "swriter" });
             if (office != null)
             {
                 applicationFile = office;
                 applicationType = OfficeApplicationTypeEnum.OpenOffice;
                 return true;
             }
-            Cache.StatusMessage("No word processor (Microsoft Word or OpenOffice) was found to open the document.", UserMessageEventEnum.Error);
+            Cache.StatusMessage("No word processor was found to open the document.", UserMessageEventEnum.Error);
             return false;
         }
 

@@ -26,10 +26,8 @@ namespace SYMETRO.Entities
         private IntegerAttribute categoryID   = new IntegerAttribute( InformationDomainEnum.INVALID );
         private StringAttribute  categoryCode = new StringAttribute ( 0, 10, InformationDomainEnum.INVALID );
 
-        public IntegerAttribute CategoryIDAttribute   { get { return categoryID; } }
-        public StringAttribute  CategoryCodeAttribute { get { return categoryCode; } }
-        public Int32  CategoryID   { get { return categoryID.Value; } set { categoryID.Value = value; } }
-        public String CategoryCode { get { return categoryCode.Value; } set { categoryCode.Value = value; } }
+        public Int32  CategoryID   { get { return categoryID.Value; } }
+        public String CategoryCode { get { return categoryCode.Value; } }
     }
     /// <summary>
     /// ApplicationStatuses ...is a collection of ordered ApplicationStatus instances.

@@ -8,7 +8,7 @@ using System.Text;
 namespace SYMETRO.Utilities
 {
     /// <summary>
-    /// Writes a simple Word (.docx) report: paragraphs of text, tables and a footer, saved as a
+    /// Writes a simple .docx report: paragraphs of text, tables and a footer, saved as a
     /// WordprocessingML package in the file named when it is made.
     /// </summary>
     public sealed class DocxReporter : IDisposable

@@ -1,6 +1,6 @@
 <?xml version="1.0" encoding="utf-8"?>
 <!--
-  Turns the staff personal-data output (the SIMSPDO data set: a Header and one element a row of
+  Turns the staff personal-data output (its data set: a Header and one element a row of
   each section, child sections nested in their parents) into the staff personal-data XML file.
   The file holds the data as it is: every section and value is copied over, indented.
 -->

@@ -22,7 +22,7 @@ namespace SYMETROInterface
         /// </summary>
         public static DataTable GetBalances(string reportDef, string server, string database, string user, string password)
         {
-            if (!LoginHelper.SIMSlogin(server, database, user, password))
+            if (!Cache.SignIn(server, database, user, password))
             {
                 return null;
             }
@@ -48,7 +48,7 @@ namespace SYMETROInterface
         /// </summary>
         public static DataTable GetTransations(DateTime from, DateTime to, string reportDef, string server, string database, string user, string password)
         {
-            if (!LoginHelper.SIMSlogin(server, database, user, password))
+            if (!Cache.SignIn(server, database, user, password))
             {
                 return null;
             }

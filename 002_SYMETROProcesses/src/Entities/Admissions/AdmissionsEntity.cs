@@ -63,6 +63,15 @@ namespace SYMETRO.Entities.Admissions
 		{
 			return row.Table.Columns.Contains(column) && !(row[column] is DBNull) ? Convert.ToString(row[column]) : string.Empty;
 		}
+
+		/// <summary>Writes an attribute's database value as an XML attribute of the name given; a null value is left out.</summary>
+		protected static void writeAttribute(XmlTextWriter xmlWriter, string name, AbstractAttribute attribute)
+		{
+			if (!attribute.IsNull)
+			{
+				xmlWriter.WriteAttributeString(name, attribute.ToDatabaseXMLParameter());
+			}
+		}
 	}
 
 	/// <summary>

@@ -797,17 +797,6 @@ namespace SYMETRO.Entities.Admissions
 			}
 		}
 
-		/// <summary>&lt;data&gt;&lt;row address_id start_date end_date address_type_id state/&gt;&lt;/data&gt; of the addresses.</summary>
-		public string GetResidencySaveXML()
-		{
-			DatabaseXMLParameter parameter = new DatabaseXMLParameter();
-			foreach (ApplicationResidency residency in InnerList)
-			{
-				parameter.AppendData(residency.Address.ID, residency.StartDateAttribute.ToDatabaseXMLParameter(), residency.EndDateAttribute.ToDatabaseXMLParameter(), residency.AddressType == null ? (object)null : residency.AddressType.ID, (int)residency.State);
-			}
-			return parameter.XMLContent("address_id", "start_date", "end_date", "address_type_id", "state");
-		}
-
 		/// <summary>The people living at the applicant's addresses; an application records none of its own.</summary>
 		public string GetCohabiteesSaveXML()
 		{

@@ -294,14 +294,6 @@ namespace SYMETRO.Entities.Admissions
 			xmlWriter.WriteEndElement();
 			xmlWriter.WriteEndElement();
 		}
-
-		private static void writeAttribute(XmlTextWriter xmlWriter, string name, AbstractAttribute attribute)
-		{
-			if (!attribute.IsNull)
-			{
-				xmlWriter.WriteAttributeString(name, attribute.ToDatabaseXMLParameter());
-			}
-		}
 	}
 
 	/// <summary>A person a communication is with, by or about.</summary>

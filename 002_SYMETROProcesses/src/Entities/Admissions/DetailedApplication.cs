@@ -643,14 +643,6 @@ namespace SYMETRO.Entities.Admissions
 			xmlWriter.WriteEndElement();
 		}
 
-		private static void writeAttribute(XmlTextWriter xmlWriter, string name, AbstractAttribute attribute)
-		{
-			if (!attribute.IsNull)
-			{
-				xmlWriter.WriteAttributeString(name, attribute.ToDatabaseXMLParameter());
-			}
-		}
-
 		public override string ToString()
 		{
 			return Description;

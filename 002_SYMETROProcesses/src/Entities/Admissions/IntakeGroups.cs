@@ -191,14 +191,6 @@ namespace SYMETRO.Entities.Admissions
 			xmlWriter.WriteEndElement();
 		}
 
-		private static void writeAttribute(XmlTextWriter xmlWriter, string name, AbstractAttribute attribute)
-		{
-			if (!attribute.IsNull)
-			{
-				xmlWriter.WriteAttributeString(name, attribute.ToDatabaseXMLParameter());
-			}
-		}
-
 		/// <summary>Intakes sort by admission year, then by name.</summary>
 		public int CompareTo(object obj)
 		{

@@ -279,14 +279,6 @@ namespace SYMETRO.Entities.Admissions
 		protected virtual void GenerateChildXml(XmlTextWriter xmlWriter)
 		{
 		}
-
-		protected static void writeAttribute(XmlTextWriter xmlWriter, string name, AbstractAttribute attribute)
-		{
-			if (!attribute.IsNull)
-			{
-				xmlWriter.WriteAttributeString(name, attribute.ToDatabaseXMLParameter());
-			}
-		}
 	}
 
 	/// <summary>A visit to the school by applicants and the people with them.</summary>

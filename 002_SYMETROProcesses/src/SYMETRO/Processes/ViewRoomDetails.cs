@@ -5,7 +5,7 @@ using SYMETRO.Entities;
 namespace SYMETRO.Processes
 {
 	/// <summary>Finds the rooms of the school.</summary>
-	public sealed class ViewRoomDetails : ProcessBase
+	public sealed class ViewRoomDetails : AbstractProcess
 	{
 		/// <summary>
 		/// The rooms whose code and description match (the user's wildcards allowed), at one
@@ -17,15 +17,10 @@ namespace SYMETRO.Processes
 		{
 			IDbCommand command = createDatabaseCommandFromAttribute();
 			command.CommandType = CommandType.StoredProcedure;
-			addCommandParameter(command, "@code", wildcards(code));
-			addCommandParameter(command, "@description", wildcards(description));
+			addCommandParameter(command, "@code", ReplaceWildcards(code));
+			addCommandParameter(command, "@description", ReplaceWildcards(description));
 			addCommandParameter(command, "@location_id", locationID);
 			return new RoomSummarys(Cache.CurrentDatabase.RetrieveDataTable(command));
-		}
-
-		private static string wildcards(string text)
-		{
-			return text == null ? null : text.Replace(Cache.WildcardAny, Cache.CurrentDatabase.WildcardAny).Replace(Cache.WildcardSingle, Cache.CurrentDatabase.WildcardSingle);
 		}
 	}
 }

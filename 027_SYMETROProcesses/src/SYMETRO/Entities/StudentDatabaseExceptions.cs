@@ -2,7 +2,7 @@ namespace SYMETRO.Entities
 {
     /// <summary>
     /// Raised when a save would give a record the code (e.g. a contact's NI number, a
-    /// concession's code) another record already has: SQL Server's unique key violation, 2627.
+    /// concession's code) another record already has: the database's unique key violation, 2627.
     /// The first error parameter, when given, is the message.
     /// </summary>
     public class DatabaseExceptionUniqueCodeViolated : DatabaseException
