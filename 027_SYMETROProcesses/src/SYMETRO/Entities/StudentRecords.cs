@@ -530,17 +530,62 @@ namespace SYMETRO.Entities
 	}
 
 	/// <summary>
+	/// A student's record with documents, which are loaded when the record is first opened.
+	/// </summary>
+	public abstract class StudentDocumentedRecord : StudentSubRecord
+	{
+		private Documents documents = new Documents();
+		private EntityLoadLevelEnum loadLevel = EntityLoadLevelEnum.FullyPopulated;
+
+		public Documents Documents
+		{
+			get { return documents; }
+		}
+
+		/// <summary>PartiallyPopulated once the documents have been loaded as well.</summary>
+		public EntityLoadLevelEnum LoadLevel
+		{
+			get { return loadLevel; }
+		}
+
+		/// <summary>Takes the record's documents from the first table.</summary>
+		public void PopulateFurther(DataSet data)
+		{
+			if (data.Tables.Count > 0)
+			{
+				documents.Populate(data.Tables[0]);
+			}
+			loadLevel = EntityLoadLevelEnum.PartiallyPopulated;
+		}
+
+		public override bool Changed()
+		{
+			return base.Changed() || documents.Changed();
+		}
+
+		public override void ClearChangeFlags()
+		{
+			base.ClearChangeFlags();
+			documents.ClearChangeFlags();
+		}
+
+		protected void assignRecord(StudentDocumentedRecord source)
+		{
+			assignAttributes(source);
+			documents.Assign(source.documents);
+		}
+	}
+
+	/// <summary>
 	/// A medical condition of a student, with its documents (loaded when first opened).
 	/// </summary>
-	public class StudentMedicalCondition : StudentSubRecord
+	public class StudentMedicalCondition : StudentDocumentedRecord
 	{
 		private IntegerAttribute perMedicalConditionID = new IntegerAttribute(InformationDomainEnum.StudentRecord);
 		private EntityAttribute condition = new EntityAttribute(InformationDomainEnum.StudentRecord, new AbstractCollectionReference(LookupCache.GetMedicalConditions), true);
 		private DateAttribute startDate = new DateAttribute(InformationDomainEnum.StudentRecord);
 		private DateAttribute endDate = new DateAttribute(InformationDomainEnum.StudentRecord);
 		private StringAttribute notes = new StringAttribute(0, 2000, InformationDomainEnum.StudentRecord);
-		private Documents documents = new Documents();
-		private EntityLoadLevelEnum loadLevel = EntityLoadLevelEnum.FullyPopulated;
 
 		public MedicalConditionStatus Status = MedicalConditionStatus.Clean;
 
@@ -585,7 +630,6 @@ namespace SYMETRO.Entities
 			SqlBinding.BindAttribute(row, "start_date", startDate);
 			SqlBinding.BindAttribute(row, "end_date", endDate);
 			SqlBinding.BindAttribute(row, "notes", notes);
-			loadLevel = EntityLoadLevelEnum.FullyPopulated;
 			ClearChangeFlags();
 		}
 
@@ -605,56 +649,21 @@ namespace SYMETRO.Entities
 			get { return personID.Value; }
 		}
 
-		public Documents Documents
-		{
-			get { return documents; }
-		}
-
-		/// <summary>PartiallyPopulated once the documents have been loaded as well.</summary>
-		public EntityLoadLevelEnum LoadLevel
-		{
-			get { return loadLevel; }
-		}
-
-		/// <summary>Takes the condition's documents from the first table.</summary>
-		public void PopulateFurther(DataSet data)
-		{
-			if (data.Tables.Count > 0)
-			{
-				documents.Populate(data.Tables[0]);
-			}
-			loadLevel = EntityLoadLevelEnum.PartiallyPopulated;
-		}
-
-		public override bool Changed()
-		{
-			return base.Changed() || documents.Changed();
-		}
-
-		public override void ClearChangeFlags()
-		{
-			base.ClearChangeFlags();
-			documents.ClearChangeFlags();
-		}
-
 		public void Assign(StudentMedicalCondition source)
 		{
-			assignAttributes(source);
-			documents.Assign(source.documents);
+			assignRecord(source);
 		}
 	}
 
 	/// <summary>
 	/// A medical event of a student (an accident, a visit to hospital...), with its documents.
 	/// </summary>
-	public class StudentMedicalEvent : StudentSubRecord
+	public class StudentMedicalEvent : StudentDocumentedRecord
 	{
 		private IntegerAttribute perMedicalEventID = new IntegerAttribute(InformationDomainEnum.StudentRecord);
 		private EntityAttribute medicalEvent = new EntityAttribute(InformationDomainEnum.StudentRecord, new AbstractCollectionReference(LookupCache.GetMedicalEvents), true);
 		private DateAttribute eventDate = new DateAttribute(InformationDomainEnum.StudentRecord);
 		private StringAttribute notes = new StringAttribute(0, 2000, InformationDomainEnum.StudentRecord);
-		private Documents documents = new Documents();
-		private EntityLoadLevelEnum loadLevel = EntityLoadLevelEnum.FullyPopulated;
 
 		public MedicalEventStatus Status = MedicalEventStatus.Clean;
 
@@ -715,40 +724,9 @@ namespace SYMETRO.Entities
 			get { return personID.Value; }
 		}
 
-		public Documents Documents
-		{
-			get { return documents; }
-		}
-
-		public EntityLoadLevelEnum LoadLevel
-		{
-			get { return loadLevel; }
-		}
-
-		public void PopulateFurther(DataSet data)
-		{
-			if (data.Tables.Count > 0)
-			{
-				documents.Populate(data.Tables[0]);
-			}
-			loadLevel = EntityLoadLevelEnum.PartiallyPopulated;
-		}
-
-		public override bool Changed()
-		{
-			return base.Changed() || documents.Changed();
-		}
-
-		public override void ClearChangeFlags()
-		{
-			base.ClearChangeFlags();
-			documents.ClearChangeFlags();
-		}
-
 		public void Assign(StudentMedicalEvent source)
 		{
-			assignAttributes(source);
-			documents.Assign(source.documents);
+			assignRecord(source);
 		}
 	}
 
