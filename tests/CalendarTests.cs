@@ -117,6 +117,10 @@ namespace SYMETRO.Tests
             Assert.Equal(3, System.Xml.Linq.XElement.Parse(create["@xml_event_instance_groups"]).Elements("row").Count(r => (string)r.Attribute("base_group_id") == "7"));
 
             EventInstance meeting = diary.CurrentEvents[diary.CurrentEvents.IndexOf(103)];
+            Assert.DoesNotContain("103", diary.CurrentEvents.ToXmlParameter(true));
+            meeting.AssignedGroupIDs.Remove(7);
+            meeting.AssignedGroupIDs.Add(8);
+            Assert.True(meeting.Changed());
             meeting.Notes = "Budget and staffing";
             DatabaseServer.Answer("symetro.cal_pix_Calendar_update_event_instance");
             DatabaseServer.Answer("symetro.cal_pix_Calendar_delete_event_instance");
@@ -124,7 +128,7 @@ namespace SYMETRO.Tests
             diary.DeleteEventInstance(meeting);
             Call update = DatabaseServer.CallsTo("symetro.cal_pix_Calendar_update_event_instance").Single();
             Assert.Equal("Budget and staffing", update["@narrative"]);
-            Assert.Equal("<data><row base_group_id='7'/></data>", update["@xml_event_instance_groups"]);
+            Assert.Equal("<data><row base_group_id='8'/></data>", update["@xml_event_instance_groups"]);
             Assert.Equal("103", DatabaseServer.CallsTo("symetro.cal_pix_Calendar_delete_event_instance").Single()["@event_instance_id"]);
         }
 

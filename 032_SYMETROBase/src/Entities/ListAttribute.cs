@@ -79,7 +79,7 @@ namespace SYMETRO.Entities
             }
             for (int index = 0; index < Value.Count; index++)
             {
-                if (!ReferenceEquals(clearedEntries[index], Value[index]))
+                if (!Equals(clearedEntries[index], Value[index]))
                 {
                     return true;
                 }
