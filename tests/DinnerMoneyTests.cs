@@ -412,9 +412,9 @@ namespace SYMETRO.Tests
         public void TakesACashPaymentAndConfirmsIt()
         {
             SignIn("EditStudentPayments", InformationDomainEnum.DinnerMoneyModifyPayments);
-            string payment = "financial_transaction_id:Int32,person_id:Int32,surname,forename,discriminator:Int32,transaction_date:DateTime,current_balance:Double";
+            string payment = "financial_transaction_id:Int32,person_id:Int32,surname,forename,discriminator,transaction_date:DateTime,current_balance:Double";
             string lines = "financial_transaction_id:Int32,person_id:Int32,line_amount:Double,display_order:Int32";
-            DatabaseServer.Answer("symetro.dyn_pix_EditStudentPayments_Load").Table(payment, Row(-1, 70, "Smith", "Ann", 1, DateTime.Today, -3.0)).Table(lines).Table("person_id:Int32");
+            DatabaseServer.Answer("symetro.dyn_pix_EditStudentPayments_Load").Table(payment, Row(-1, 70, "Smith", "Ann", "S", DateTime.Today, -3.0)).Table(lines).Table("person_id:Int32");
             DatabaseServer.Answer("symetro.dyn_pix_EditStudentPayments_Save").Table(payment).Table(lines).Table("person_id:Int32");
             var edit = new EditStudentPayments(DateTime.Today, DM.Cache.PaymentTypeCash);
 
@@ -426,7 +426,7 @@ namespace SYMETRO.Tests
             var paid = System.Xml.Linq.XElement.Parse(save["@payments_XML"]).Element("row");
             Assert.Equal(new[] { "5", "1" }, new[] { paid.Attribute("transaction_amount").Value, paid.Attribute("payment_type_id").Value });
             var line = System.Xml.Linq.XElement.Parse(save["@transaction_lines_XML"]).Element("row");
-            Assert.Equal(new[] { "70", "5" }, new[] { line.Attribute("person_id").Value, line.Attribute("line_amount").Value });
+            Assert.Equal(new[] { "70", "S", "5" }, new[] { line.Attribute("person_id").Value, line.Attribute("discriminator").Value, line.Attribute("line_amount").Value });
             Assert.Equal(new[] { "1", "C" }, new[] { save["@confirm_payments"], save["@payment_type"] });
         }
         [Fact]
@@ -459,6 +459,29 @@ namespace SYMETRO.Tests
             var sent = System.Xml.Linq.XElement.Parse(save["@additional_transactions_XML"]).Element("row");
             Assert.Equal(new[] { "-4", "1", "Leaving" }, new[] { "transaction_amount", "additional_transaction_type_id", "reason" }.Select(a => sent.Attribute(a).Value));
             Assert.Contains("line_amount=\"-4\"", save["@additional_transactions_lines_XML"]);
+        }
+        [Fact]
+        public void ReversesAStaffPaymentWithItsLinesStillStaff()
+        {
+            SignIn("EditEmployeeAdditionalTransactions", InformationDomainEnum.DinnerMoneyRefundWriteOffRecord);
+            foreach (string job in new[] { "Load", "Save" })
+                DatabaseServer.Answer("symetro.dyn_pix_EditEmployeeAdditionalTransactions_" + job)
+                    .Table("person_id:Int32,surname,forename,opening_balance:Double,current_balance:Double", Row(80, "Jones", "Bob", 0.0, 5.0))
+                    .Table("financial_transaction_id:Int32,transaction_date:DateTime,transaction_amount:Double,payment_type_id:Int32,confirmed", Row(901, DateTime.Today, 5.0, 1, "T"))
+                    .Table("financial_transaction_id:Int32,person_id:Int32,discriminator,line_amount:Double,display_order:Int32", Row(901, 80, "E", 5.0, 1))
+                    .Table("financial_transaction_id:Int32").Table("financial_transaction_id:Int32");
+            var edit = new EditEmployeeAdditionalTransactions();
+            var staff = new DM.StudentEmployeeSummary(DM.DiscriminatorEnum.Employee);
+            staff.PersonIDAttribute.Value = 80;
+
+            Assert.True(edit.Load(staff));
+            DM.Payment paid = edit.EmployeeFinancial.Payments.PaymentByID(901);
+            DM.AdditionalTransaction reversal = edit.CreateNewTransaction(DM.Cache.AdditionalTransactionTypePaymentReversal, paid);
+            reversal.Reason = "Paid twice";
+            edit.AddTransaction(reversal, paid, null, true, false, true);
+            Assert.True(edit.Save());
+
+            Assert.Contains("discriminator=\"E\"", DatabaseServer.CallsTo("symetro.dyn_pix_EditEmployeeAdditionalTransactions_Save").Single()["@additional_transactions_lines_XML"]);
         }
         [Fact]
         public void AdjustsOnlyTheOpeningBalancesChanged()

@@ -223,9 +223,9 @@ namespace SYMETRO.Entities.DinnerMoney
 
 		private void setInformationDomains(DiscriminatorEnum discriminator)
 		{
-			// The domains are assigned only once. After the forename has a domain, later calls,
-			// for example from Assign with another person type, change nothing.
-			if (forename.InformationDomain != InformationDomainEnum.None)
+			// The domains are assigned only once. After the summary is a student or an employee,
+			// later calls, for example from Assign with another person type, change nothing.
+			if (Discriminator != DiscriminatorEnum.Unknown)
 			{
 				return;
 			}
