@@ -148,6 +148,7 @@ namespace SYMETRO.Tests
             SignIn("EditStudentInformation");
             AnswerStudent("symetro.sta_pix_EditStudentInformation_GetStudentDetails_705");
             DatabaseServer.Answer("symetro.sta_pix_EditStudentInformation_Save_705").Error(201, "");
+            DatabaseServer.Answer("symetro.sta_pix_EditStudentInformation_Save_705").Error(DatabaseExceptionUniqueCodeViolated.ExceptionID, "The code is in use");
             var process = new EditStudentInformation();
             process.Load(new PersonID(501), DateTime.Today);
             process.Student.AdmissionNumber = "A-1";
@@ -156,10 +157,12 @@ namespace SYMETRO.Tests
             Assert.Equal("Trivial: The UPN Format is invalid", Server.Messages.Single());
             Assert.True(process.Student.Changed());
             Assert.Equal("ROLLBACK TRANSACTION", DatabaseServer.Calls.Last().Procedure);
+            Assert.Equal(StudentEditResult.Failure, process.Save());
+            Assert.Equal("Trivial: The code is in use", Server.Messages.Last());
 
             process.Student.DateOfLeaving = YearStart.AddDays(-1);
             Assert.Equal(StudentEditResult.Failure, process.Save());
-            Assert.Single(DatabaseServer.CallsTo("symetro.sta_pix_EditStudentInformation_Save_705"));
+            Assert.Equal(2, DatabaseServer.CallsTo("symetro.sta_pix_EditStudentInformation_Save_705").Length);
         }
 
         [Fact]
@@ -253,6 +256,7 @@ namespace SYMETRO.Tests
                 .Table("address_id:Int32").Table("cohabitee_id:Int32").Table("telephone_id:Int32").Table("email_id:Int32")
                 .Table("person_id:Int32,student_id:Int32,forename,surname,gender,relation_type_id:Int32,priority:Int32", Row(601, 501, "Ann", "Smith", "F", 1, 1));
             DatabaseServer.Answer("symetro.sta_pix_AbstractContactProcess_Save").Table("person_id:Int32,surname,forename", Row(601, "Smith", "Janet"));
+            DatabaseServer.Answer("symetro.sta_pix_validate_contact").Error(DatabaseExceptionUniqueCodeViolated.ExceptionID, "The NI number is in use");
             var process = new EditContact();
             process.Populate(new PersonID(601));
             var relation = new StudentContact(501) { RelationType = (RelationType)SYMETRO.Entities.LookupCache.RelationTypes.ItemByCode("PAR") };
@@ -264,6 +268,8 @@ namespace SYMETRO.Tests
             process.DeleteContactStudent((StudentRelationshipExt)process.Contact.Relationships.Value[0]);
 
             Assert.Equal(2, added.Priority);
+            Assert.False(process.validateContact());
+            Assert.Equal("Info: The NI number is in use", Server.Messages.Single());
             Assert.True(process.Save());
 
             Call save = DatabaseServer.CallsTo("symetro.sta_pix_AbstractContactProcess_Save").Single();
@@ -468,7 +474,7 @@ namespace SYMETRO.Tests
         [Fact]
         public void GivesAStudentAConcessionAndSavesThemAll()
         {
-            SignIn("EditStudentConcessions");
+            SignIn("EditStudentConcessions", "EditConcessionDetails");
             string[] concessionTables = { "person_id:Int32,surname", "concession_link_id:Int32,person_id:Int32,fee_concession_id:Int32,start_date:DateTime", "fees_transport_link_id:Int32", "fee_concession_id:Int32,code,description" };
             Answer load = DatabaseServer.Answer("symetro.sta_pix_EditStudentConcessions_GetStudentConcessions")
                 .Table(concessionTables[0], Row(501, "Smith")).Table(concessionTables[1], Row(21, 501, 4, YearStart))
@@ -489,6 +495,14 @@ namespace SYMETRO.Tests
             Assert.Equal("<data><row concession_link_id=\"21\" person_id=\"501\" fee_concession_id=\"4\" start_date=\"" + YearStart.ToString("yyyy-MM-dd") + "\" />"
                 + "<row concession_link_id=\"" + added.ConcessionLinkId + "\" person_id=\"501\" fee_concession_id=\"5\" start_date=\"" + DateTime.Today.ToString("yyyy-MM-dd") + "\" /></data>", xml);
             Assert.True(added.ConcessionLinkId < 0);
+
+            DatabaseServer.Answer("symetro.sta_pix_EditConcessions_LoadConcessionDetails").Table("fee_concession_id:Int32,code,description,concession_type_id:Int32", Row(5, "BUR", "Bursary", 1));
+            DatabaseServer.Answer("symetro.sta_pix_EditConcessions_SaveConcessionDetails").Error(DatabaseExceptionUniqueCodeViolated.ExceptionID, "The code SIB is in use");
+            var setUp = new MaintainConcessions();
+            setUp.LoadConcessionDetails(new ConcessionSummary { FeeConcessionId = 5 });
+            setUp.Concession.CodeAttribute.Value = "SIB";
+            Assert.False(setUp.Save());
+            Assert.Equal("Error: The code SIB is in use", Server.Messages.Single());
         }
 
         [Fact]

@@ -231,6 +231,13 @@ namespace SYMETRO.Processes
 		/// </summary>
 		protected bool readOnly = true;
 		/// <summary>
+		/// Registers the duplicate code exception once per process, so validateContact can catch it by type.
+		/// </summary>
+		static AbstractContactProcess()
+		{
+			DatabaseException.RegisteredDatabaseExceptions.Add(typeof(DatabaseExceptionUniqueCodeViolated));
+		}
+		/// <summary>
 		/// The basic steps involved in creating this process.
 		/// 
 		/// </summary>

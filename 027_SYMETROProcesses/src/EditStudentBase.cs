@@ -20,6 +20,7 @@ namespace SYMETRO.Processes
 			// exception; doSave catches most of them, so each one doSave catches should stay
 			// registered here.
 			DatabaseException.RegisteredDatabaseExceptions.Add(typeof (DatabaseExceptionMultipleDolUpdate));
+			DatabaseException.RegisteredDatabaseExceptions.Add(typeof (DatabaseExceptionUniqueCodeViolated));
 			DatabaseException.RegisteredDatabaseExceptions.Add(typeof (DatabaseExceptionInvalidUPNFormat));
 			DatabaseException.RegisteredDatabaseExceptions.Add(typeof (DatabaseExceptionChangeNameFailed));
 			DatabaseException.RegisteredDatabaseExceptions.Add(typeof (DatabaseExceptionDuplicateUPN));

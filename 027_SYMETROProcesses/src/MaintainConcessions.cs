@@ -20,6 +20,14 @@ using SYMETRO.Entities;
 
         #region Constructors
 
+        /// <summary>
+        /// Registers the duplicate code exception once per process, so Save can catch it by type.
+        /// </summary>
+        static MaintainConcessions()
+        {
+            DatabaseException.RegisteredDatabaseExceptions.Add(typeof(DatabaseExceptionUniqueCodeViolated));
+        }
+
         public MaintainConcessions()
         {
             // Permissions are checked before any cache is loaded, so a user without rights causes
