@@ -281,6 +281,9 @@ namespace SYMETRO.Tests
                 + "<row person_id=\"601\" student_id=\"502\" priority=\"2\" correspondence=\"F\" pupil_report=\"F\" legal_order=\"F\" copy_bills=\"F\" status=\"1\" /></data>", save["@relation_XML"]);
             Assert.Equal("Janet", process.Contact.Forename);
             Assert.False(process.Contact.Changed());
+            Assert.True(process.Save());
+            save = DatabaseServer.CallsTo("symetro.sta_pix_AbstractContactProcess_Save").Last();
+            Assert.Equal(new[] { "501", "1" }, new[] { save["@studentID"], save["@relationTypeID"] });
         }
 
         [Fact]

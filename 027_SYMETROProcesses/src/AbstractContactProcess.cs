@@ -583,8 +583,11 @@ namespace SYMETRO.Processes
 
 					// load only runs when the first result table has rows, so an empty result
 					// keeps the in-memory contact as it was and still counts as a successful save.
+					// Either way the contact keeps the relation it was saved with.
+					IContactRelation relation = contact.ContactRelation;
 					if(data.Tables[0].Rows.Count > 0)
 						load(data);
+					contact.ContactRelation = relation;
 
 					
 					// A matching process owned by this process is rebuilt here, while one handed
