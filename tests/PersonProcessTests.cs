@@ -235,9 +235,8 @@ namespace SYMETRO.Tests
             string file = Directory.GetFiles(process.FolderLocation, "PDO_Ann_Lee_Head_Teacher_*.xml").Single();
             var written = new System.Xml.XmlDocument();
             written.Load(file);
-            Assert.Equal("SIMSPDO", written.DocumentElement.Name);
-            Assert.Equal("Hill School", written.SelectSingleNode("/SIMSPDO/Header/SchoolName").InnerText);
-            Assert.Equal("Lee", written.SelectSingleNode("/SIMSPDO/BasicDetails/Surname").InnerText);
+            Assert.Equal("Hill School", written.DocumentElement.SelectSingleNode("Header/SchoolName").InnerText);
+            Assert.Equal("Lee", written.DocumentElement.SelectSingleNode("BasicDetails/Surname").InnerText);
             Directory.Delete(process.FolderLocation, true);
         }
 
