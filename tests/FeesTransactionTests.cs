@@ -85,6 +85,22 @@ namespace SYMETRO.Tests
             Assert.Equal("CASH", Rows(call["@paymentTypes_xml"]).Single().GetAttribute("code"));
         }
 
+        [Fact]
+        public void RefusesAMiscChargeSheetWhoseHeadingIsOnlySpaces()
+        {
+            Server.SignIn("FeesMiscChargeSheetDetail");
+            LoadCaches();
+            var sheet = new FeesMiscChargeSheetDetail();
+            sheet.TermAttribute.Value = new FeesBillingTerm();
+            sheet.SortOrderAttribute.Value = sheet.SortOrderAttribute.ValidValues().Item(0);
+            sheet.HeaderAttribute.Value = "   ";
+
+            Assert.False(sheet.Valid());
+            Assert.Equal("ERROR: Heading is Required", Server.Messages.Single());
+            sheet.HeaderAttribute.Value = " Trip ";
+            Assert.True(sheet.Valid());
+        }
+
         // ---- 23. Audit and exception reports (+CSV) ----
 
         [Fact]

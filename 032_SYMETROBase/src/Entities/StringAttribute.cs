@@ -67,6 +67,10 @@ namespace SYMETRO.Entities
         protected override string CheckValue(object current)
         {
             int length = ((string)current).Length;
+            if (length == 0 && Required)
+            {
+                return "{0} must be entered.";
+            }
             if (length < MinLength)
             {
                 return "{0} must be at least " + MinLength + " characters long.";
