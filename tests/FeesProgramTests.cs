@@ -60,6 +60,10 @@ namespace SYMETRO.Tests
             Assert.Equal(new[] { "LOGIN Fees", "symetro.sys_pix_SignIn_Load" }, calls.Take(2).Select(c => c.GetAttribute("procedure")));
             XmlElement save = calls.Single(c => c.GetAttribute("procedure") == SaveBatch);
             Assert.Contains("Unique Batch Name", Parameter(save, "@transactionBatch_xml"));
+            XmlDocument batch = new XmlDocument();
+            batch.LoadXml(Parameter(save, "@transactionBatch_xml"));
+            XmlElement totals = (XmlElement)batch.SelectSingleNode("data/row");
+            Assert.Equal("4 -895.75", totals.GetAttribute("total_entries") + " " + totals.GetAttribute("total_amount"));
             XmlDocument lines = new XmlDocument();
             lines.LoadXml(Parameter(save, "@transactionBatchLines_xml"));
             Assert.Equal(new[] { "411 250 31", "412 150 31", "421 420.5 31", "431 75.25 31" }, lines.SelectNodes("data/row").Cast<XmlElement>()

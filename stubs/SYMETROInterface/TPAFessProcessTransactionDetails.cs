@@ -41,6 +41,8 @@ namespace SYMETROInterface
             batch.CurrentEntryHeader.TransactionTypeAttribute.Value = cashTransactionType();
             batch.TransactionBatch.SetBatchLine(batch.GetNewBatchLine());
             batch.GenerateBatchLinesforImportedData(import.GetValidTransactionData());
+            // Reselecting the entry mode totals the batch's lines, as the screen does after adding them.
+            batch.CurrentEnterBy = batch.CurrentEnterBy;
             return batch.Save();
         }
 
