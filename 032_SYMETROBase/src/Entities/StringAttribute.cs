@@ -17,13 +17,17 @@ namespace SYMETRO.Entities
         {
         }
 
-        public StringAttribute(bool required) : this(required, noDomain)
+        public StringAttribute(bool nullable) : this(nullable, noDomain)
         {
         }
 
-        public StringAttribute(bool required, InformationDomainEnum informationDomain) : base(informationDomain)
+        /// <summary>
+        /// The flag does not make the text required: the parts pass true for text they fill in
+        /// themselves and may leave empty (an age, the flag of a meal paid exactly), and set
+        /// Required themselves where text must be entered.
+        /// </summary>
+        public StringAttribute(bool nullable, InformationDomainEnum informationDomain) : base(informationDomain)
         {
-            Required = required;
         }
 
         public StringAttribute(int minLength, int maxLength) : this(minLength, maxLength, noDomain)
