@@ -1923,11 +1923,10 @@ namespace SYMETRO.Processes.Admissions
             }
 
             XmlNode FeesBreakdownTag = payerdetails.SelectSingleNode("FeesBreakdown");
-            // Without FeesBreakdown, the messages collected so far are discarded and null is
-            // returned.
+            // Without FeesBreakdown, the messages collected so far are returned.
             if (FeesBreakdownTag == null)
             {
-                return null;
+                return localMessageString.ToString();
             }
 
             // decimal.Parse uses the current culture and throws on text that is not a number. The
@@ -1949,7 +1948,7 @@ namespace SYMETRO.Processes.Admissions
             XmlNode ExtrasBreakdownTag = payerdetails.SelectSingleNode("ExtrasBreakdown");
             if (ExtrasBreakdownTag == null)
             {
-                return null;
+                return localMessageString.ToString();
             }
 
             decimal extrasPercentageTemp = decimal.Parse(ExtrasBreakdownTag.InnerText.Trim());
@@ -3036,13 +3035,14 @@ namespace SYMETRO.Processes.Admissions
             // The PupilRef values are grouped across the whole file. This applicant is flagged
             // when its own non-empty value occurs two or more times. For example, if three
             // applications all carry "A12", each of the three reports the duplicate.
-            List<string> duplicateCount = allNodesPupilID.Cast<XmlNode>().GroupBy(node => node.InnerText).Where(node => node.Key == applicant.SelectSingleNode("PupilRef").InnerText && node.Count() >= 2 && !string.IsNullOrEmpty(node.Key)).Select(node => node.Key).ToList();
+            XmlNode applicantPupilRefTag = applicant.SelectSingleNode("PupilRef");
+            string applicantPupilRef = applicantPupilRefTag != null ? applicantPupilRefTag.InnerText : string.Empty;
+            List<string> duplicateCount = allNodesPupilID.Cast<XmlNode>().GroupBy(node => node.InnerText).Where(node => node.Key == applicantPupilRef && node.Count() >= 2 && !string.IsNullOrEmpty(node.Key)).Select(node => node.Key).ToList();
              
             if (duplicateCount.Count > 0)
             {
-                // This reads PupilRef again and has no null guard. The grouping above already
-                // reads it for every applicant, so an applicant without PupilRef fails there
-                // first.
+                // This reads PupilRef again and has no null guard. A duplicate is found only
+                // when this applicant has a non-empty PupilRef, so the tag is present here.
                 applicantString.AppendLine("    Duplicate value(s) for <PupilRef> " + applicant.SelectSingleNode("PupilRef").InnerText + " exist in file.");
             }
             
@@ -3478,9 +3478,12 @@ namespace SYMETRO.Processes.Admissions
             if (tagName != null)
             {
                 string tagString = tagName.InnerText.Trim();
-                // Convert.ToDateTime throws on text that is not a date, and that exception goes to
-                // the caller.
-                DateTime dt = Convert.ToDateTime(tagString);
+                // Text that is not a date is reported as invalid data; an empty tag passes.
+                DateTime dt;
+                if (tagString.Length > 0 && !DateTime.TryParse(tagString, out dt))
+                {
+                    validationMessage = "Invalid data for '" + nodeString + "': " + tagString;
+                }
             }
             return validationMessage;
         }
