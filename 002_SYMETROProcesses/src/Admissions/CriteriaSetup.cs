@@ -373,7 +373,7 @@ namespace SYMETRO.Processes.Admissions
 		{
 			Criteria criteria = new Criteria(dataSet.Tables[0]);
 			// The result is expected to hold at least one row; only the first criterion is kept.
-			m_Criterion = criteria[0];
+			Criterion = criteria[0];
 
 			// Reset the state and the changed flags:
 			m_Criterion.ClearChangeFlags();
