@@ -174,7 +174,7 @@ namespace SYMETRO.Processes.Admissions
 
             try
             {
-                strPUN = strFilename.Split('_');
+                strPUN = Path.GetFileName(strFilename).Split('_');
                 // The file name is split on underscores and its third part must equal the LEA
                 // number followed by the school number; a name with fewer than three parts throws
                 // here and is reported by the general catch as a badly formed file.
