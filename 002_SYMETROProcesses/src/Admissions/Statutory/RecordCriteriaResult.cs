@@ -352,7 +352,7 @@ namespace SYMETRO.Processes.Admissions.Statutory
                     {
                         // Assumes the value is a boxed Int32 lookup ID. If the ID is not found,
                         // the entity is whatever ItemByID gives for an unknown ID.
-                        IIDCodeDescriptionEntity entity = collection.ItemByID((Int32)value);
+                        IIDCodeDescriptionEntity entity = (value == null || value is DBNull) ? null : collection.ItemByID((Int32)value);
                         attr.Value = entity;
                     }
                 }
