@@ -531,9 +531,8 @@ namespace SYMETRO.Processes
                 using (DataTable dataTable = m_Dataset.Tables[TABLE_DATA_PROMOTED_APPLICANT])
                 {
                     DataRow[] dataRows = dataTable.Select(COLUMN_YEAR_GROUP_ID + "=" + yearGroup.ID);
-                    // The planned admission cell is only written when a data row exists. A year
-                    // group with no row skips its cell, which shifts later cells to the left of
-                    // their headers.
+                    // One planned admission cell is written per year group. A year group with no
+                    // row gets an empty cell, so later cells stay under their headers.
                     if (dataRows.Length > 0)
                     {
                         writer.WriteStartElement(XML_CELL_DATA);
@@ -548,6 +547,12 @@ namespace SYMETRO.Processes
                         totalPlannedAdmission += (int)dataRows[0][COLUMN_PLANNED_ADMISSION];
                         totalPromotedPupils += (int)dataRows[0][COLUMN_PROMOTED_PUPILS];
                         totalAcceptedApplicants += (int)dataRows[0][COLUMN_ACCEPTED_APPLICANTS];
+                    }
+                    else
+                    {
+                        writer.WriteStartElement(XML_CELL_DATA);
+                        writer.WriteString("");
+                        writer.WriteEndElement();
                     }
                 }
                 index++;
@@ -853,10 +858,10 @@ namespace SYMETRO.Processes
             if (string.IsNullOrEmpty(filterName))
             {
                 // With no filter set, the text becomes "Data filters:None".
-                m_Report_Filters = m_Report_Filters + "None";
+                m_Report_Filters = "Data filters:" + "None";
                 return;
             }
-            m_Report_Filters = m_Report_Filters + filterName;
+            m_Report_Filters = "Data filters:" + filterName;
         }
 
         #endregion
