@@ -108,7 +108,7 @@ namespace SYMETRO.Plugins
                 Type[] types;
                 try
                 {
-                    SampleAssembly = Assembly.LoadFrom(Path.Combine(pathtoplugins,assemblies[i]));
+                    SampleAssembly = Assembly.LoadFrom(assemblies[i]);
                     // GetTypes throws ReflectionTypeLoadException when any type cannot load; that
                     // whole file is then skipped.
                     types = SampleAssembly.GetTypes();
