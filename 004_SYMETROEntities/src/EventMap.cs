@@ -135,6 +135,8 @@ namespace SYMETRO.Entities
 		{
 			DateTime startTime = adjustTime( currEvent.StartDate );
 			DateTime endTime = adjustTime( currEvent.EndDate );
+			if( endTime < currEvent.EndDate )
+				endTime += Interval;
 
 			// initially try to move event up as far as it will go
 			int pos = 0;
