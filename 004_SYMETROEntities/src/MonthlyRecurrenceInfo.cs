@@ -87,7 +87,7 @@ namespace SYMETRO.Entities
 
             // Choose a fixed date if specified else, a specific day of a specific week
             if( DayToOccur != 0 )
-                currDate = currDate.AddDays( DayToOccur - 1 );
+                currDate = currDate.AddDays( Math.Min( DayToOccur, DateTime.DaysInMonth( currDate.Year, currDate.Month ) ) - 1 );
             else
             {
                 // Steps from the 1st of the month to the first matching weekday, which is at most
@@ -132,7 +132,7 @@ namespace SYMETRO.Entities
         public bool IsValidDate( DateTime date )
         {
             // Grab informations about my start date
-            DateTime nextEvent = GetNextEventDate( date.AddMonths( -1 ) );
+            DateTime nextEvent = GetNextEventDate( date.AddMonths( -EveryMonth ) );
 
             // Loop through till my beginning of my end date
             while( nextEvent < date )
