@@ -253,7 +253,7 @@ namespace SYMETRO.Entities
 
             if( AllDayEvent )
                 sb.Append( " all day." );
-            else
+            else if( StartTime != TimeSpan.MinValue && EndTime != TimeSpan.MaxValue )
             {
                 // A TimeSpan is added to day zero only so it can be shown with the culture's short
                 // time format.
