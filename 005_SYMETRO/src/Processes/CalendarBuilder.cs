@@ -828,9 +828,25 @@ namespace SYMETRO.Processes
                     continue; // skip event type if neither type of rule applies
 
                 // Existing events of the active year are merged with the new ones so that clashes
-                // with stored events are also caught.
-                EventInstances eventInstances = CurrentEvents.GetEventsByTypeCode(eventType.Code);
-                eventInstances.Add(events.GetEventsByTypeCode(eventType.Code));
+                // with stored events are also caught; stored copies of the validated instances are left out.
+                EventInstances newInstances = events.GetEventsByTypeCode(eventType.Code);
+                EventInstances eventInstances = new EventInstances();
+                foreach (EventInstance storedInstance in CurrentEvents.GetEventsByTypeCode(eventType.Code))
+                {
+                    bool isValidatedInstance = false;
+                    foreach (EventInstance newInstance in newInstances)
+                    {
+                        if (storedInstance.ID.Equals(newInstance.ID))
+                        {
+                            isValidatedInstance = true;
+                            break;
+                        }
+                    }
+
+                    if (!isValidatedInstance)
+                        eventInstances.Add(storedInstance);
+                }
+                eventInstances.Add(newInstances);
                 eventInstances.Sort();
 
                 // Only neighbours in the sorted list are compared; when a type has both rules,
