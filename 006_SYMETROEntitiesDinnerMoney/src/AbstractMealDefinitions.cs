@@ -56,13 +56,17 @@ namespace SYMETRO.Entities.DinnerMoney
 
 			string mealChargesRecordID = string.Empty;
 			string mealDefinitionsRecordID = string.Empty;;
-			// Column names come from the first charge of the first definition; they stay empty
-			// when that definition has no charges, even if later ones do.
-			if (Count > 0 && this[0].InternalMealCharges.Value.Count > 0)
+			// Column names come from the first charge of the first definition that has charges; they
+			// stay empty when no definition has charges.
+			foreach (T entity in this)
 			{
-				AbstractMealCharge iterator = (AbstractMealCharge) this[0].InternalMealCharges.Value[0];
-				mealChargesRecordID = iterator.DateRangeIDColumnName;
-				mealDefinitionsRecordID = iterator.MealDefinitionIDColumnName;
+				if (entity.InternalMealCharges.Value.Count > 0)
+				{
+					AbstractMealCharge iterator = (AbstractMealCharge) entity.InternalMealCharges.Value[0];
+					mealChargesRecordID = iterator.DateRangeIDColumnName;
+					mealDefinitionsRecordID = iterator.MealDefinitionIDColumnName;
+					break;
+				}
 			}
 
 			return xmlParameter.XMLContent(AbstractMealCharge.GetMealChargeSaveXMLColumnNames
