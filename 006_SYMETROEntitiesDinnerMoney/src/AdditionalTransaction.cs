@@ -26,7 +26,7 @@ namespace SYMETRO.Entities.DinnerMoney
 		protected readonly EntityAttribute additionalTransactionType = new EntityAttribute(InformationDomainEnum.DinnerMoney, new AbstractCollectionReference(Cache.GetAdditionalTransactionTypes));
 		protected readonly DoubleAttribute transactionAmount = new DoubleAttribute(-999999.99, 999999.99, 2, InformationDomainEnum.DinnerMoney);
 		protected readonly StringAttribute reason = new StringAttribute(1, 100, InformationDomainEnum.DinnerMoney);
-		protected readonly BoolAttribute reversed = new BoolAttribute(InformationDomainEnum.DinnerMoney, true);
+		protected readonly BoolAttribute reversed = new BoolAttribute(InformationDomainEnum.DinnerMoney, false);
 		protected readonly IntegerAttribute bankingReturnID = new IntegerAttribute(InformationDomainEnum.DinnerMoney);
 		protected TransactionLines transactionLines = new TransactionLines();
 		protected StatusEnum status = StatusEnum.Unchanged;

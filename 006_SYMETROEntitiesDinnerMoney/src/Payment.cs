@@ -35,11 +35,11 @@ namespace SYMETRO.Entities.DinnerMoney
 		protected readonly BoolAttribute confirmed = new BoolAttribute(InformationDomainEnum.DinnerMoney, false);
 		protected readonly IntegerAttribute bankingReturnID = new IntegerAttribute(InformationDomainEnum.DinnerMoney);
 		/// <summary>
-		/// Reversed and returned are built with a different flag from confirmed; their values come
+		/// Reversed and returned are built with the same flag as confirmed; their values come
 		/// from the row in Populate or from Assign.
 		/// </summary>
-		protected readonly BoolAttribute reversed = new BoolAttribute(InformationDomainEnum.DinnerMoney, true);
-		protected readonly BoolAttribute returned = new BoolAttribute(InformationDomainEnum.DinnerMoney, true);
+		protected readonly BoolAttribute reversed = new BoolAttribute(InformationDomainEnum.DinnerMoney, false);
+		protected readonly BoolAttribute returned = new BoolAttribute(InformationDomainEnum.DinnerMoney, false);
 		protected readonly StringAttribute	reference = new StringAttribute(0, 30, InformationDomainEnum.DinnerMoney);
 		protected readonly StringAttribute	payerName = new StringAttribute(0, 100, InformationDomainEnum.DinnerMoney);
 		protected readonly StringAttribute	notes = new StringAttribute(0, 1000, InformationDomainEnum.DinnerMoney);
