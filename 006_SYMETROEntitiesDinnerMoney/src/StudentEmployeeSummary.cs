@@ -311,6 +311,9 @@ namespace SYMETRO.Entities.DinnerMoney
 
             staffCode.Value = that.staffCode.Value;
             this.staffCode.IsNull = that.staffCode.IsNull;
+
+            applicationID.Value = that.applicationID.Value;
+            this.applicationID.IsNull = that.applicationID.IsNull;
         }
     }
 }
