@@ -61,11 +61,11 @@ namespace SYMETRO.Entities.DinnerMoney
 			new string[]
 			{
 				StudentText, ApplicantText, ApplicationText, 
-				EmployeeText,
+				InitialsText, EmployeeText,
 				AdhocText, OtherSalesText, 
 				TierText, YearGroupText, ClassText, RegistrationGroupText, 
 				RegGroupText, HouseText, GenderText, 
-				AdNoText, InitialsText
+				AdNoText
 			};
 		#endregion
 
@@ -162,7 +162,7 @@ namespace SYMETRO.Entities.DinnerMoney
 					// Regular expression can deal with plural and uppper / lower case versions
 					regexes[original] =
 						new Regex(
-							string.Format(@"((?<plural>{0})|(?<pluralLower>{1})|(?<pluralUpper>{2})|(?<singular>{3})|(?<singularLower>{4})|(?<singularUpper>{5}))",
+							string.Format(@"\b((?<plural>{0})|(?<pluralLower>{1})|(?<pluralUpper>{2})|(?<singular>{3})|(?<singularLower>{4})|(?<singularUpper>{5}))\b",
 								pluralised,
 								pluralised.ToLower(),
 								pluralised.ToUpper(),
