@@ -110,7 +110,14 @@ namespace SYMETRO.Entities.DinnerMoney
 			lineAmount.IsNull = that.lineAmount.IsNull;
 			// The zero-amount rule travels with the copy, so a copied line keeps rejecting 0.00 if
 			// its source did.
-			lineAmount.ValidationDelegate = that.lineAmount.ValidationDelegate;
+			if (that.lineAmount.ValidationDelegate != null && that.lineAmount.ValidationDelegate.Target == that)
+			{
+				lineAmount.ValidationDelegate = lineAmount_ValidationDelegate;
+			}
+			else
+			{
+				lineAmount.ValidationDelegate = that.lineAmount.ValidationDelegate;
+			}
 			displayOrder.Value = that.displayOrder.Value;
 			displayOrder.IsNull = that.displayOrder.IsNull;
 			// Status is copied as stored, without going through the Status getter, so a source
