@@ -90,7 +90,7 @@ namespace SYMETRO.Processes.DinnerMoney
 						// after this point.
 						newEmployeeFinancial = Entities.Cache.CurrentDatabase.RetrieveDataSet(command);						
 						transaction.Commit();
-                        financial = new EmployeeFinancial();
+                        financial = new PersonFinancial();
 						rtSave = true;
                     }
 				}
