@@ -1056,7 +1056,7 @@ namespace SYMETRO.Entities
 		{
             // PUBLIC is open to everyone and PRIVATE only to its creator. CONFIDENTIAL depends on
             // DocManagementCache, and any other code is treated as available.
-            if (documentStatus != null)
+            if (DocumentStatus != null)
 			{
 				if(DocumentStatus.Code=="PUBLIC")
                 {
