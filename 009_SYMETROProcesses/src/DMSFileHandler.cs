@@ -149,9 +149,9 @@ namespace SYMETRO.Processes
 				{
 					try
 					{
-						// A row with exactly two columns throws IndexOutOfRangeException reading
-						// column 2, which is not caught; the fileset is already assigned by then.
+						// The install date is read only when a third column is present.
 						this.FilesetNumber = (int)dt.Rows[0].ItemArray[1];
+						if (dt.Rows[0].ItemArray.Length > 2)
                         this.install_date = (DateTime)dt.Rows[0].ItemArray[2];
 					}
 					catch (System.ArgumentException)
