@@ -187,6 +187,9 @@ namespace SYMETRO.Processes
 			DocumentServerProxy serverToReturn = null;
 			FileExistsDelegate feDelegate;
 
+			lock (serverCollection)
+			{
+
             // Begin to invoke FileExists on every document server with a delegate (on a new thread)
 			foreach (DocumentServerProxy proxy in serverCollection)
 			{
@@ -261,7 +264,7 @@ namespace SYMETRO.Processes
                         // start checking to see if all threads have completed and return null from calling method (in doubt)
 						if(!found)
 						{
-							// The loop ends only when no proxy still holds a pending result, so
+							// The loop ends only when no in-use, available proxy still holds a pending result, so
 							// null is returned after every server has answered no or failed.
 							found=true; // Optimism!!!
 							foreach (DocumentServerProxy proxy in serverCollection)
@@ -269,7 +272,7 @@ namespace SYMETRO.Processes
 								// if there remains a thread with an allocated async result (not NULL)
                                 // set this method to return
                                 // null and repeat the checking loop from the beginning.
-								if( proxy.AR != null)
+								if( proxy.InUse && proxy.Available && proxy.AR != null)
 								{
 									found=false;
 									break;
@@ -281,6 +284,7 @@ namespace SYMETRO.Processes
 					return serverToReturn;
 				}// bracket end of check loop
 			}// bracket end of "t" variable scope block
+			}
 		}
 
 		/// <summary>
