@@ -207,9 +207,10 @@ namespace SYMETRO.Processes
 			// Test if there are any document servers available
 			if(false == ss.Ping())
 			{
-				// Unlike the other scans this does not return, so with no server answering every
-				// link is reported as orphaned.
+				// Like the other scans this returns, so no link is reported as orphaned while
+				// no server answers.
 				DMSUnavailableDelegate();
+				return;
 			}
 
 			// There's no need to scan for any docuemnts if there are no
