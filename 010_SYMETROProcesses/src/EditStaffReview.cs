@@ -318,9 +318,10 @@ namespace SYMETRO.Processes {
         // gets the details of the review
         private string getReviewSaveXML() {
             DatabaseXMLParameter xml = new DatabaseXMLParameter();
-            // Details are sent only for a new, deleted or otherwise non-current review, or when it
-            // has changed. A null return means the procedure gets no details to save.
-            if (staffReview.State != EmployeeState.Current || staffReview.Changed())
+            // Details are sent only if the user holds the record edit right, and only for a new,
+            // deleted or otherwise non-current review, or when it has changed. A null return means
+            // the procedure gets no details to save.
+            if (CanUpdateRecord && (staffReview.State != EmployeeState.Current || staffReview.Changed()))
             {
                 object[] objs = {
                     staffReview.AppraisalPeriodAttribute.Value.ID,
