@@ -60,9 +60,9 @@ namespace SYMETRO.Entities
 		public override bool  Changed()
 		{
 			bool result = base.Changed();
-			// This overwrites the base result, so only changes to this object's own attributes are
-			// reported.
-			result = AbstractAttribute.Changed(this);
+			// This combines the base result with changes to this object's own attributes, so either
+			// is reported.
+			result = AbstractAttribute.Changed(this) | result;
 			return result;
 		}
 		#endregion
