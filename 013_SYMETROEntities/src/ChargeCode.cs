@@ -402,8 +402,7 @@ namespace SYMETRO.Entities
 			// A GL account is required unless the calculation method code is ME; the check runs
 			// only after the attribute checks pass.
 			if (    ok
-				&& ! this.GlAccountAttribute.IsNull		
-				&& this.GlAccount.ID == 0
+				&& (this.GlAccountAttribute.IsNull || this.GlAccount.ID == 0)
 				&& this.CalculationMethod.CodeAttribute.Value != MECODE )
 			{
 				Errors.Add(new ValidationError(Cache.UserInterfaceLabel(this.GlAccount.GlCodeAttribute.Description) + " is required" ,"", this));
@@ -582,9 +581,14 @@ namespace SYMETRO.Entities
 			this.associations = new ChargeCodeAssociations();
 			this.associations.Assign(associationsCopy);
 
-			// The sibling discount object is shared with the source, so edits on either charge
-			// code show on both.
-			this.siblingDiscount = lSource.siblingDiscount;
+			// The sibling discount values are copied into a separate object, so edits on either
+			// charge code do not show on the other.
+			this.siblingDiscount = new SiblingDiscount();
+			this.siblingDiscount.FirstSiblingDiscountAttribute.Assign(lSource.siblingDiscount.FirstSiblingDiscountAttribute);
+			this.siblingDiscount.SecondSiblingDiscountAttribute.Assign(lSource.siblingDiscount.SecondSiblingDiscountAttribute);
+			this.siblingDiscount.ThirdSiblingDiscountAttribute.Assign(lSource.siblingDiscount.ThirdSiblingDiscountAttribute);
+			this.siblingDiscount.FourthSiblingDiscountAttribute.Assign(lSource.siblingDiscount.FourthSiblingDiscountAttribute);
+			this.siblingDiscount.FifthSiblingDiscountAttribute.Assign(lSource.siblingDiscount.FifthSiblingDiscountAttribute);
 
 		}
 		public override void Clear()
