@@ -447,8 +447,11 @@ namespace SYMETRO.Entities
             SqlBinding.BindAttribute(dataRow, "charge_description", this.ChargeDescriptionAttribute);
 
             // assignVatCode reads ChargeCode.VatCode and GlAccount without a null check, so it
-            // relies on charge_code_id having produced a charge code.
-            assignVatCode();
+            // is only called when charge_code_id has produced a charge code.
+            if (!this.ChargeCodeAttribute.IsNull)
+            {
+                assignVatCode();
+            }
             // Flags are cleared before the adjustments below, so the derived description and
             // signed amounts count as changes.
             this.ClearChangeFlags();
@@ -573,7 +576,7 @@ namespace SYMETRO.Entities
         /// </summary>       
         public void SetAmount()
         {
-            SetPercentage(ChargeCode.StandardAmount);
+            SetAmount(ChargeCode.StandardAmount);
         }
 
         /// <summary>
