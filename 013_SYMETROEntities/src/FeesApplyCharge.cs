@@ -93,7 +93,7 @@ namespace SYMETRO.Entities
 		///<summary> Populates <see cref="DataSet"/> </summary>
 		public void Populate( DataSet data )
 		{                                     
-			// Only the batch row is required; the charge lines load only when at least three
+			// Only the batch row is required; the charge lines load only when all six
 			// tables are present, so a batch-only result still clears the entries and leaves an
 			// empty charge list.
 			if ( data.Tables.Count > 0 && data.Tables[0].Rows.Count > 0)
@@ -101,7 +101,7 @@ namespace SYMETRO.Entities
 				Populate(data.Tables[BATCHDATA].Rows[0]);
 				studentChargeSummarys = new StudentChargeSummarys ();
 
-				if ( data.Tables.Count > RELATIONDATA )
+				if ( data.Tables.Count > SIBLINGS )
 				{
 					// Table order is fixed by the index constants: batch, charges, relations,
 					// linked charges, students, siblings.
