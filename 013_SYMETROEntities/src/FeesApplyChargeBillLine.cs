@@ -825,7 +825,7 @@ namespace SYMETRO.Entities
         /// </summary>
         public bool Valid(ValidationErrors validationErrors)
         {
-            ChargeDescription.Trim();
+            if (ChargeDescription != null) ChargeDescription.Trim();
 
             bool result = AbstractAttribute.Valid(this, validationErrors);
 
