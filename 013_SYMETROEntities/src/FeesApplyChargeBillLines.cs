@@ -420,9 +420,8 @@ namespace SYMETRO.Entities
             root.SetAttribute("user", Cache.CurrentUser.ShortName);
             foreach (FeesApplyChargeBillLine applyChargeBillLine in Value)
             {
-                // The lines are always written with true for the transfer flag; the forTransfer
-                // argument is not passed on.
-                root.AppendChild(applyChargeBillLine.ToXml(document,true,postingInfo, transactionRef));
+                // The forTransfer argument is passed on to each line.
+                root.AppendChild(applyChargeBillLine.ToXml(document,forTransfer,postingInfo, transactionRef));
             }
             // The root is appended to the document passed in, so a document that already has a
             // root element will make AppendChild throw.
