@@ -144,23 +144,23 @@ namespace SYMETRO.Entities
 		{
 			get
 			{
-				// This getter calls itself, so reading Description recurses until the stack
-				// overflows.
-				return Description;
+				// No description is held for a bill assignment.
+				return string.Empty;
 			}
 		}
+
+		int id;
 
 		public int ID
 		{
 			get
 			{
-				// Getter and setter both call the property itself, so any use of ID recurses until
-				// the stack overflows.
-				return ID;
+				// Getter and setter both use the backing field.
+				return id;
 			}
 			set
 			{
-				ID = value;
+				id = value;
 			}
 		}
 

@@ -271,19 +271,22 @@ namespace SYMETRO.Entities
 		{
 			get
 			{
-				return this.Description;
+				// No description is held for a bill print.
+				return string.Empty;
 			}
 		}
+
+		int id;
 
 		public int ID
 		{
 			get
 			{
-					return this.ID;
+					return this.id;
 			}
 			set
 			{
-				this.ID = value;
+				this.id = value;
 			}
 		}
 
