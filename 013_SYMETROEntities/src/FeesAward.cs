@@ -37,9 +37,9 @@ namespace SYMETRO.Entities
         /// <param name="dataRow"></param>
         public FeesAward(DataRow dataRow)
         {
-            // This constructor skips initialiseAttributes, so awards loaded from rows do not have
-            // the required and read-only settings.
+            // Awards loaded from rows also get the required and read-only settings.
             Populate(dataRow);
+            initialiseAttributes();
         }
 
 
