@@ -968,7 +968,7 @@ namespace SYMETRO.Entities
             SqlBinding.BindAttribute( dr, "os_balance", osAmount );
 
             //aggregate role
-            if ( dr.Table.Columns["aggregate_role"] != null && dr["aggregate_role"] != null )
+            if ( dr.Table.Columns["aggregate_role"] != null && !dr.IsNull("aggregate_role") )
             {
                 // The stored role number is turned into display text through the roles lookup.
                 this.RoleText = LookupCache.Roles.ToString((int)dr["aggregate_role"]);
