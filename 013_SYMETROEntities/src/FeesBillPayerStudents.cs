@@ -59,6 +59,8 @@ namespace SYMETRO.Entities
 				payerStudent.FinancialRelationTransactions.Populate(ds.Tables[1], newID);
 				payerStudent.FinancialRelationBillLines.Populate(ds.Tables[2], newID);
 			}
+
+			this.ClearChangeFlag();
 		}
 
 		public void Populate(System.Data.DataSet ds, FeesBillPayerStudentEnum billPayerStudentEnum, FeesPayerBankAccounts payerBankAccounts)
