@@ -18,9 +18,9 @@ namespace SYMETRO.Entities
 		private StringAttribute description = new StringAttribute(0, 30, InformationDomainEnum.DatabaseAndUser);
 		private IntegerAttribute totalEntries = new IntegerAttribute(0, 999999, InformationDomainEnum.DatabaseAndUser);
 		/// <summary>
-		/// The total amount is kept within 0 to 100.0 by its attribute range.
+		/// The total amount must not be negative.
 		/// </summary>
-		private DoubleAttribute totalAmount = new DoubleAttribute(0,100.0, InformationDomainEnum.DatabaseAndUser);
+		private DoubleAttribute totalAmount = new DoubleAttribute(0,double.MaxValue, InformationDomainEnum.DatabaseAndUser);
 		private DateAttribute createdDate = new DateAttribute(Cache.DBMinDate, Cache.DBMaxDate, InformationDomainEnum.DatabaseAndUser);
 		private DateAttribute ammendedDate = new DateAttribute(Cache.DBMinDate, Cache.DBMaxDate, InformationDomainEnum.DatabaseAndUser);
 		private DateAttribute printDate = new DateAttribute(Cache.DBMinDate, Cache.DBMaxDate, InformationDomainEnum.DatabaseAndUser);
