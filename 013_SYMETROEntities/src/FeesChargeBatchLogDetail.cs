@@ -20,9 +20,9 @@ namespace SYMETRO.Entities
 		private IntegerAttribute batchNumber = new IntegerAttribute(InformationDomainEnum.DatabaseAndUser);
 		private StringAttribute payerRef = new StringAttribute(0,10,InformationDomainEnum.DatabaseAndUser);
 		/// <summary>
-		/// The amount attribute is given a range of 0 to 100.0.
+		/// The amount attribute is given a lower bound of 0 and no practical upper bound.
 		/// </summary>
-		private DoubleAttribute amount = new DoubleAttribute(0,100.0,InformationDomainEnum.DatabaseAndUser);
+		private DoubleAttribute amount = new DoubleAttribute(0,double.MaxValue,InformationDomainEnum.DatabaseAndUser);
 		private DateAttribute chargedDate =new DateAttribute(Cache.DBMinDate, Cache.DBMaxDate,InformationDomainEnum.DatabaseAndUser);
 		private StringAttribute student = new StringAttribute(0,60, InformationDomainEnum.DatabaseAndUser);
 		private StringAttribute payer = new StringAttribute(0, 60, InformationDomainEnum.DatabaseAndUser);
