@@ -29,9 +29,9 @@ namespace SYMETRO.Entities
 		{
 			bool hasChanged = false;
 
-			// Elements are cast to the collection type, not to FeesChargeCalculationMethod.
-			foreach ( FeesChargeCalculationMethods category in this )
-				hasChanged = ( hasChanged || category.Changed() );
+			// Elements are cast to FeesChargeCalculationMethod.
+			foreach ( FeesChargeCalculationMethod category in this )
+				hasChanged = ( hasChanged || AbstractAttribute.Changed(category) );
 
 			return( hasChanged );
 		}
@@ -44,8 +44,8 @@ namespace SYMETRO.Entities
 		{
 			bool valid = true;
 
-			foreach ( FeesChargeCalculationMethods category in this )
-				valid = ( valid && category.Valid() );
+			foreach ( FeesChargeCalculationMethod category in this )
+				valid = ( valid && AbstractAttribute.Valid(category) );
 
 			return( valid );
 		}
@@ -53,15 +53,15 @@ namespace SYMETRO.Entities
 
 		public void ClearChangeFlags()
 		{
-			foreach ( FeesChargeCalculationMethods category in this )
-				category.ClearChangeFlags();
+			foreach ( FeesChargeCalculationMethod category in this )
+				AbstractAttribute.ClearChangeFlags(category);
 		}
 
 
 		public void UndoChanges()
 		{
-			foreach ( FeesChargeCalculationMethods category in this )
-				category.UndoChanges();
+			foreach ( FeesChargeCalculationMethod category in this )
+				AbstractAttribute.UndoChanges(category);
 		}
 	}
 }
