@@ -284,7 +284,7 @@ namespace SYMETRO.Entities
 								line.ChargeCode.StandardAmount = line.Amount;
 							}
 							break;
-						// Fixed percentage errors add messages but never set valid to false.
+						// Fixed percentage errors add messages and set valid to false.
 						case C_FIXED_PERCENTAGE:
 							bool errorsFound = false;
 
@@ -312,6 +312,7 @@ namespace SYMETRO.Entities
 
 							if ( errorsFound )
 							{
+								valid = false;
 								errorList.Add( "" );
 							}
 
