@@ -91,7 +91,7 @@ namespace SYMETRO.Entities
 			SqlBinding.BindAttribute(dataRow, "notes",								notes);
 			SqlBinding.BindAttribute(dataRow, "name",								name);
 			SqlBinding.BindAttribute(dataRow, "create_date",						createDate);
-			SqlBinding.BindAttribute(dataRow, "default_name",						name);
+			SqlBinding.BindAttribute(dataRow, "default_name",						defaultName);
 			SqlBinding.BindAttribute(dataRow, "is_system_template",					isSystemTemplate);
 			SqlBinding.BindAttribute(dataRow, "fees_report_type_id",				CustomReportTypeAttribute);
 			SqlBinding.BindAttribute(dataRow, "fees_report_stationary_type_id",		CustomReportStationaryTypeAttribute);
@@ -112,7 +112,7 @@ namespace SYMETRO.Entities
 			SqlBinding.BindAttribute(dataRow, "notes",								notes);
 			SqlBinding.BindAttribute(dataRow, "name",								name);
 			SqlBinding.BindAttribute(dataRow, "create_date",						createDate);
-			SqlBinding.BindAttribute(dataRow, "default_name",						name);
+			SqlBinding.BindAttribute(dataRow, "default_name",						defaultName);
 			SqlBinding.BindAttribute(dataRow, "is_system_template",					isSystemTemplate);
 			SqlBinding.BindAttribute(dataRow, "fees_report_type_id",				CustomReportTypeAttribute);
 			SqlBinding.BindAttribute(dataRow, "fees_report_stationary_type_id",		CustomReportStationaryTypeAttribute);
