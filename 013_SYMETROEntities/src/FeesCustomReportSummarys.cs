@@ -41,9 +41,9 @@ namespace SYMETRO.Entities
 		{
 			foreach (DataRow dr in dt.Rows)
 			{
-				// Every row is built as a V2 template, keyed by rdl_template_id, whatever
-				// templateV2 holds. Constructing each one also sets the shared V2 flag.
-				this.Add(new FeesCustomReport(dr, true));
+				// Each row is built as a V2 template keyed by rdl_template_id, or as a V1 one keyed
+				// by fees_custom_report_id, according to templateV2.
+				this.Add(templateV2 ? new FeesCustomReport(dr, true) : new FeesCustomReport(dr));
 			}
 		}
 	
