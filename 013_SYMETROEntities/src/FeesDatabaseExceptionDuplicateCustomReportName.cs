@@ -34,7 +34,7 @@ namespace SYMETRO.Entities
 		/// <summary>
 		/// This method returns the message provided in DB exception.
 		/// </summary>
-		public string Message
+		public override string Message
 		{
 			get
 			{
