@@ -473,10 +473,10 @@ namespace SYMETRO.Entities
         /// <param name="dataRow"></param>
         /// 
 
-        public FeesDirectDebitBACSSummary(DataRow dataRow, DataTable tablePayerLink)
+        public FeesDirectDebitBACSSummary(DataRow dataRow, DataTable tablePayerLink):this()
         {
-            // This constructor does not chain to the default one, so no validators are attached
-            // and no defaults are set.
+            // This constructor chains to the default one, so the validators and defaults are in
+            // place before the row values overwrite them.
             Populate(dataRow, tablePayerLink);
         }
 
