@@ -58,11 +58,10 @@ namespace SYMETRO.Entities
         {
             foreach (FeesDirectDebitBACSSummary ddBacs in this.Value)
             {
-                // Ten values are appended for ten columns, but the order differs from
-                // GetXmlColumnName: audit frequency lands under "Reference", the collection date
-                // under "UserNumber", and so on.
-                xmlParam.AppendData(new object[]{ddBacs.AuditFrequency,ddBacs.CollectionDate,ddBacs.BatchDescription,
-                    ddBacs.Amount, null, null, null, null, null, null});
+                // Ten values are appended for ten columns, in the same order as
+                // GetXmlColumnName.
+                xmlParam.AppendData(new object[]{null, null, ddBacs.AuditFrequency,ddBacs.CollectionDate,ddBacs.BatchDescription,
+                    null, null, null, null, ddBacs.Amount});
             }
         }
 
