@@ -346,10 +346,10 @@ namespace SYMETRO.Entities
         /// <returns>AbstractAttribute</returns>
         public AbstractAttribute[] Attributes()
         {
-            // Only paymentDate is exposed here, so the shared Valid, Changed, ClearChangeFlags and
-            // UndoChanges helpers act on that attribute alone. Edits to amount or the other fields
-            // do not make Changed() return true.
-            return new AbstractAttribute[] { this.paymentDate };
+            // Only paymentDate, amount and processedDate are exposed here, so the shared Valid,
+            // Changed, ClearChangeFlags and UndoChanges helpers act on those attributes alone.
+            // Edits to the other fields do not make Changed() return true.
+            return new AbstractAttribute[] { this.paymentDate, this.amount, this.processedDate };
         }
 
         /// <summary>
