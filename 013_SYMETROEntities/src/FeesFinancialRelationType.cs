@@ -59,12 +59,13 @@ namespace SYMETRO.Entities
         }
 
         /// <summary>
-        /// Rows loaded here skip initialiseAttributes, so the category is not marked required and
-        /// code and ID stay editable.
+        /// Rows loaded here run initialiseAttributes after binding, so the category is required and
+        /// code and ID are locked for existing records.
         /// </summary>
         public FeesFinancialRelationType(DataRow dataRow)
         {
             Populate(dataRow);
+            initialiseAttributes();
         }
 
         #endregion
