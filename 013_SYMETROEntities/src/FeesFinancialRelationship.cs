@@ -1748,12 +1748,12 @@ namespace SYMETRO.Entities
 			}
 
 			double firstValue = 0;
-			for (int i = 0; i < this.Instalments.Value.Count; i++)
+			for (int i = 1; i < this.Instalments.Value.Count; i++)
 			{
 				if (((FeesInstalment)Instalments.Value[i]).Status != FeesEntityStatusEnum.Deleted)
 				{
-					// This takes the amount of the first non-deleted instalment as the reference
-					// for a normal instalment.
+					// This takes the amount of the first non-deleted instalment after instalment 0
+					// as the reference for a normal instalment.
 					firstValue = ((FeesInstalment)Instalments.Value[i]).Amount;
 					break;
 				}
@@ -1950,7 +1950,7 @@ namespace SYMETRO.Entities
 			xmlDoc.DocumentElement.AppendChild(payerIDNode);
 
 			payerIDNode.SetAttribute("payer_payfor_link_id",this.PayerPayForLinkId.ToString());
-			payerIDNode.SetAttribute("handling_charge", this.HandlingChargeAmount.ToString());
+			payerIDNode.SetAttribute("handling_charge", this.HandlingChargeAmount.ToString(System.Globalization.CultureInfo.InvariantCulture));
 			// Status is written as the enum's integer value.
 			payerIDNode.SetAttribute("status", Convert.ToInt32(Status).ToString());
 		}
