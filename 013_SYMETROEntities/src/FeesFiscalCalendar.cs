@@ -56,9 +56,17 @@ namespace SYMETRO.Entities
             valid &= Periods.checkUniqueDates(Errors);
 
 
+            if (valid == true && Periods.Value.Count == 0)
+            {
+                ValidationError error = new ValidationError();
+                error.Message = "Please enter at least one period";
+                Errors.Add(error);
+                valid = false;
+            }
+
             // Date checks run only after the attribute, period and uniqueness checks pass, so the
-            // Periods list can be indexed safely. An empty list would still throw at Value[0] and
-            // at Count - 1.
+            // Periods list can be indexed safely. An empty list is reported as an error above and
+            // skips these checks.
             if (valid == true)
             {
                 // DateTime(1, 1, 1) is DateTime.MinValue, which is treated here as "no date
