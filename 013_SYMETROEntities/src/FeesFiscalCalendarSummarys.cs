@@ -53,10 +53,14 @@ namespace SYMETRO.Entities
         {
                 FeesFiscalCalendar nextFiscalCal = null;
 
-                // The foreach cast throws InvalidCastException for any item that is only a
-                // summary. This applies to items added by Populate.
-                foreach (FeesFiscalCalendar fiscalcal in Value)
+                // Items that are only summaries are skipped. This applies to items added by Populate.
+                foreach (object item in Value)
                 {
+                    FeesFiscalCalendar fiscalcal = item as FeesFiscalCalendar;
+                    if (fiscalcal == null)
+                    {
+                        continue;
+                    }
                     // Contiguity rule: the next year starts the day after this one ends. Example:
                     // an end of 30 June means a start of 1 July.
                     if (fiscalcal.StartDate == cal.EndDate.AddDays(1))
@@ -80,9 +84,10 @@ namespace SYMETRO.Entities
             {
                 // Returns the first calendar whose end date falls the day before this calendar's
                 // start date, or null if there is none.
-                if (((FeesFiscalCalendar)(Value[count])).EndDate.AddDays(1) == cal.StartDate)
+                FeesFiscalCalendar fiscalcal = Value[count] as FeesFiscalCalendar;
+                if (fiscalcal != null && fiscalcal.EndDate.AddDays(1) == cal.StartDate)
                 {
-                    return (FeesFiscalCalendar)Value[count];
+                    return fiscalcal;
                 }
             }
             return null;
