@@ -752,9 +752,9 @@ namespace SYMETRO.Entities
             xmlRoot.SetAttribute("payer_payfor_link_id", this.PayerPayForLinkId.ToString());
             // The time part is always written as midnight.
             xmlRoot.SetAttribute("collection_date", this.CollectionDateAttribute.ToString("yyyy-MM-ddT00:00:00"));
-            // The amount is written with ToString() and no format provider, so its decimal
-            // separator follows the current culture.
-            xmlRoot.SetAttribute("amount", this.Amount.ToString());
+            // The amount is written with the invariant culture, so its decimal
+            // separator is always a point.
+            xmlRoot.SetAttribute("amount", this.Amount.ToString(System.Globalization.CultureInfo.InvariantCulture));
             xmlRoot.SetAttribute("bill_element_id", this.BillContentAttribute.Value == null ? null : this.BillContentAttribute.Value.ID.ToString());
             xmlRoot.SetAttribute("bill_balance_type_id", this.InstalmentsForAttribute.Value == null ? null : this.InstalmentsForAttribute.Value.ID.ToString());
             // An instalment schedule id of 0 is written as null, the same as in GenerateXML.
