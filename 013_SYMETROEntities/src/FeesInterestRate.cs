@@ -73,11 +73,11 @@ namespace SYMETRO.Entities
         }
 
         /// <summary>
-        /// Required flags and decimal places are set only by the parameterless constructor, not for
-        /// loaded rows.
+        /// Required flags and decimal places are set for loaded rows as well.
         /// </summary>
         public FeesInterestRate(DataRow dataRow)
         {
+            this.initialiseAttributes();
             this.Populate(dataRow);
         }
 
