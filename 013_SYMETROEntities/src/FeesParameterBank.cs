@@ -208,9 +208,9 @@ namespace SYMETRO.Entities
             SqlBinding.BindAttribute(dataRow, "roll_number", RollNumberAttribute);
             SqlBinding.BindAttribute(dataRow, "narrative", NarrativeAttribute);
             // The stored sort code is split at positions 0, 2 and 4; for example "123456" becomes
-            // "12", "34" and "56". Any non-blank value shorter than 6 characters makes Substring
-            // throw.
-            String dataRowSortCode = dataRow["sort_code"].ToString();
+            // "12", "34" and "56". A shorter non-blank value is padded with spaces to 6 characters
+            // first.
+            String dataRowSortCode = dataRow["sort_code"].ToString().PadRight(6);
             if (dataRowSortCode.Trim().Length > 0)
             {
                 sortCode1.Value = dataRowSortCode.Substring(0, 2);
@@ -337,9 +337,8 @@ namespace SYMETRO.Entities
                     sortCode1.ValidationFailureDescription = "Sort Code must be numeric";
                     valid = false;
                 }
-                // Checks the length of the attribute's ToString and not of Value, so the result
-                // depends on what StringAttribute.ToString returns.
-                if (sortCode1.ToString().Length != 2)
+                // Checks the length of the trimmed Value, so surrounding spaces do not count.
+                if (SortCode1.Trim().Length != 2)
                 {
                     sortCode1.ValidationFailureDescription = "Sort Code must be atleast 2 character(s) long.";
                     valid = false;
@@ -362,7 +361,7 @@ namespace SYMETRO.Entities
                     sortCode2.ValidationFailureDescription = "Sort Code must be numeric";
                     valid = false;
                 }
-                if (sortCode2.ToString().Length != 2)
+                if (SortCode2.Trim().Length != 2)
                 {
                     sortCode2.ValidationFailureDescription = "Sort Code must be atleast 2 character(s) long.";
                     valid = false;
@@ -385,7 +384,7 @@ namespace SYMETRO.Entities
                     sortCode3.ValidationFailureDescription = "Sort Code must be numeric";
                     valid = false;
                 }
-                if (sortCode3.ToString().Length != 2)
+                if (SortCode3.Trim().Length != 2)
                 {
                     sortCode3.ValidationFailureDescription = "Sort Code must be atleast 2 character(s) long.";
                     valid = false;
