@@ -458,7 +458,7 @@ namespace SYMETRO.Entities
 		/// </summary>
 		public bool Valid(ValidationErrors Errors)
 		{
-			bool valid = false;
+			bool valid = true;
 			if(!bacsReference.IsNull )
 			{
 				bacsReference.Value = bacsReference.Value.Trim ();
@@ -470,9 +470,9 @@ namespace SYMETRO.Entities
 				Errors.Add(new ValidationError(Cache.UserInterfaceLabel(bacsDirectory.Description) + " is not valid", "", ""));
 				valid = false;
 			}
-			// This overwrites the false set by the directory check. A missing directory is still
-			// added to Errors, but the return value comes only from the attribute checks.
-			valid = AbstractAttribute.Valid (this, Errors);
+			// The attribute checks always run, and the false set by the directory check is kept
+			// in the return value.
+			valid = AbstractAttribute.Valid (this, Errors) && valid;
 			return valid;
 		}
 
