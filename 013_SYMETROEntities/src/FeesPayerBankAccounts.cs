@@ -28,12 +28,11 @@ namespace SYMETRO.Entities
 		}
 
 		/// <summary>
-		/// The stored items are FeesPayerBankAccount, so this cast to the collection type returns
-		/// null.
+		/// Returns the FeesPayerBankAccount stored at the given index.
 		/// </summary>
-		public FeesPayerBankAccounts Item(int index)
+		public FeesPayerBankAccount Item(int index)
 		{
-			return Value[index] as FeesPayerBankAccounts;
+			return Value[index] as FeesPayerBankAccount;
 		}
 
 
