@@ -1367,20 +1367,22 @@ namespace SYMETRO.Entities
 
         #region IIDCodeDescriptionEntity Members
 
+        private int id;
+
         public string Description
         {
-            get { return this.Description; }
+            get { return notes.Value; }
         }
 
         public int ID
         {
             get
             {
-                return this.ID;
+                return id;
             }
             set
             {
-                this.ID = value;
+                id = value;
             }
         }
 
@@ -1539,20 +1541,22 @@ namespace SYMETRO.Entities
 
         #region IIDCodeDescriptionEntity Members
 
+        private int id;
+
         public string Description
         {
-            get { return this.Description; }
+            get { return notes.Value; }
         }
 
         public int ID
         {
             get
             {
-                return this.ID;
+                return id;
             }
             set
             {
-                this.ID = value;
+                id = value;
             }
         }
 
