@@ -390,10 +390,10 @@ namespace SYMETRO.Entities
         private StringAttribute description = new StringAttribute(0, 30, InformationDomainEnum.Staff);
         private IntegerAttribute totalEntries = new IntegerAttribute(0, 999999, InformationDomainEnum.Staff);
         /// <summary>
-        /// Total amount is bounded 0 to 100 by the attribute, the same bounds the detail line's
-        /// amount uses.
+        /// Total amount has a lower bound of 0 and no practical upper bound, as the detail line's
+        /// amount.
         /// </summary>
-        private DoubleAttribute totalAmount = new DoubleAttribute(0, 100, InformationDomainEnum.Staff);
+        private DoubleAttribute totalAmount = new DoubleAttribute(0, double.MaxValue, InformationDomainEnum.Staff);
         /// <summary>
         /// All four date attributes share the database date range from the cache, so values outside
         /// it are caught by attribute validation.

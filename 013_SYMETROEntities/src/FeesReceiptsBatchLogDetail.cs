@@ -271,9 +271,9 @@ namespace SYMETRO.Entities
         private StringAttribute description = new StringAttribute(0, 99, InformationDomainEnum.Staff);
         private StringAttribute payerRef = new StringAttribute(0, 60, InformationDomainEnum.Staff);
         /// <summary>
-        /// Amount is bounded 0 to 100 by the attribute.
+        /// Amount has a lower bound of 0 and no practical upper bound.
         /// </summary>
-        private DoubleAttribute amount = new DoubleAttribute(0, 100, InformationDomainEnum.Staff);
+        private DoubleAttribute amount = new DoubleAttribute(0, double.MaxValue, InformationDomainEnum.Staff);
         /// <summary>
         /// Transaction date is a date-only attribute, unlike the date-time attributes on the batch
         /// log.
