@@ -124,8 +124,7 @@ namespace SYMETRO.Entities
         }
 
 		/// <summary>
-		/// Copies values field by field. personId and payee are shared as attribute objects rather
-		/// than copied by value, so later edits to either entity show in both for those two fields.
+		/// Copies values field by field.
 		/// </summary>
 		public virtual void Assign(FeesRegistrationDeposit regDeposit)
 		{
@@ -149,8 +148,8 @@ namespace SYMETRO.Entities
 			receiptId.Value = regDeposit.receiptId.Value;
 			receiptNumber.Value = regDeposit.receiptNumber.Value;
 			amount.Value = regDeposit.amount.Value;
-            personId = regDeposit.personId;
-            payee = regDeposit.payee;
+            personId.Assign(regDeposit.personId);
+            payee.Assign(regDeposit.payee);
 		}
 
 		/// <summary>
