@@ -202,10 +202,13 @@ namespace SYMETRO.Entities
         /// <param name="copyThis"></param>
         public void Assign(FeesSibling copyThis)
         {
-            // Copies the attribute values first; the sibling person and status are then set
-            // through their properties, which also refreshes the name.
+            // Copies the attribute values first; the sibling person (when there is one) and status
+            // are then set through their properties, which also refreshes the name.
             Attributes.CloneValues(copyThis.Attributes);
-            SiblingPerson = copyThis.SiblingPerson;
+            if (copyThis.SiblingPerson != null)
+                SiblingPerson = copyThis.SiblingPerson;
+            else
+                siblingPerson = null;
             Status = copyThis.Status;
         }
 

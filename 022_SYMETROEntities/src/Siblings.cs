@@ -266,10 +266,13 @@ namespace SYMETRO.Entities
 		/// <param name="copyThis">The Sibling to copy from.</param>
 		public void Assign (Sibling copyThis)
 		{
-			// The attribute values are cloned first; the person reference and status follow, and
-			// the person itself is shared rather than copied.
+			// The attribute values are cloned first; the person reference (when there is one) and
+			// status follow, and the person itself is shared rather than copied.
 			this.Attributes.CloneValues(copyThis.Attributes);
-			SiblingPerson = copyThis.SiblingPerson;
+			if (copyThis.SiblingPerson != null)
+				SiblingPerson = copyThis.SiblingPerson;
+			else
+				siblingPerson = null;
 			Status = copyThis.Status;
 		}
 
