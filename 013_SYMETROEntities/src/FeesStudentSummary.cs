@@ -740,9 +740,8 @@ namespace SYMETRO.Entities
 			{
 				if( pupilRef.Required == true )
 				{
-					// A missing ref is only an error when it was present before and has now been
-					// cleared. A ref that was always empty passes this test.
-					if( pupilRef.PreviousIsNull == false && pupilRef.IsNull == true )
+					// A missing or empty ref is an error whenever the ref is required.
+					if( pupilRef.IsNull == true || string.IsNullOrEmpty( pupilRef.Value ) )
 					{
 						tempIsValid = false;
 
