@@ -281,7 +281,7 @@ namespace SYMETRO.Entities
 				this.TransactionEntryTypeAttribute,
 				this.PayerTransactionBatchIdAttribute,
 				this.TransactionTypeAttribute,
-				this.glAccount.Value.ID,
+				this.GLAccountAttribute,
 				this.TransactionDateAttribute,
 				this.ReferenceAttribute,
 				(int)this.Status
