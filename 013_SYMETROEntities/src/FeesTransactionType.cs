@@ -240,7 +240,7 @@ namespace SYMETRO.Entities
 				validity = false;
 			}
 			
-			validity = base.Valid();
+			validity = base.Valid() && validity;
 			
 			return validity;
         }
