@@ -45,9 +45,9 @@ namespace SYMETRO.Entities
 		{
 			bool retVal = false;
 			// Every item is checked without stopping early.
-			foreach(FeesTransactionTypeNormallys dimension in this)
+			foreach(FeesTransactionTypeNormally dimension in this)
 			{
-				retVal = retVal || dimension.Changed();
+				retVal = retVal || AbstractAttribute.Changed(dimension);
 			}
 
 			return retVal;
@@ -61,9 +61,9 @@ namespace SYMETRO.Entities
 		{
 			bool retVal = true;
 			// The result is true only if every item is valid.
-			foreach(FeesTransactionTypeNormallys dimension in this)
+			foreach(FeesTransactionTypeNormally dimension in this)
 			{
-				retVal = retVal && (dimension).Valid();
+				retVal = retVal && AbstractAttribute.Valid(dimension);
 			}
 
 			return retVal;
@@ -74,9 +74,9 @@ namespace SYMETRO.Entities
 		/// </summary>
 		public void ClearChangeFlags()
 		{
-			foreach(FeesTransactionTypeNormallys dimension in this)
+			foreach(FeesTransactionTypeNormally dimension in this)
 			{
-				(dimension).ClearChangeFlags();
+				AbstractAttribute.ClearChangeFlags(dimension);
 			}
 		}
 
@@ -85,9 +85,9 @@ namespace SYMETRO.Entities
 		/// </summary>
 		public void UndoChanges()
 		{
-			foreach(FeesTransactionTypeNormallys dimension in this)
+			foreach(FeesTransactionTypeNormally dimension in this)
 			{
-				((FeesTransactionTypeNormallys)dimension).UndoChanges();
+				AbstractAttribute.UndoChanges(dimension);
 			}
 		}
 	}
