@@ -27,9 +27,9 @@ namespace SYMETRO.Entities
 		{
 			bool retVal = false;
 			// Every item is checked without stopping early.
-			foreach(FeesTransactionTypeReferences dimension in this)
+			foreach(FeesTransactionTypeReference dimension in this)
 			{
-				retVal = retVal || dimension.Changed();
+				retVal = retVal || AbstractAttribute.Changed(dimension);
 			}
 
 			return retVal;
@@ -43,9 +43,9 @@ namespace SYMETRO.Entities
 		{
 			bool retVal = true;
 			// The result is true only if every item is valid.
-			foreach(FeesTransactionTypeReferences dimension in this)
+			foreach(FeesTransactionTypeReference dimension in this)
 			{
-				retVal = retVal && (dimension).Valid();
+				retVal = retVal && AbstractAttribute.Valid(dimension);
 			}
 
 			return retVal;
@@ -56,9 +56,9 @@ namespace SYMETRO.Entities
 		/// </summary>
 		public void ClearChangeFlags()
 		{
-			foreach(FeesTransactionTypeReferences dimension in this)
+			foreach(FeesTransactionTypeReference dimension in this)
 			{
-				(dimension).ClearChangeFlags();
+				AbstractAttribute.ClearChangeFlags(dimension);
 			}
 		}
 
@@ -67,9 +67,9 @@ namespace SYMETRO.Entities
 		/// </summary>
 		public void UndoChanges()
 		{
-			foreach(FeesTransactionTypeReferences dimension in this)
+			foreach(FeesTransactionTypeReference dimension in this)
 			{
-				((FeesTransactionTypeReferences)dimension).UndoChanges();
+				AbstractAttribute.UndoChanges(dimension);
 			}
 		}
 	}
