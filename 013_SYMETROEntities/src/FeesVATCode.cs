@@ -158,6 +158,7 @@ namespace SYMETRO.Entities
 
         public FeesVATCode(DataRow dataRow)
         {
+            initialiseAttributes();
             this.Populate(dataRow);
         }
 
@@ -223,9 +224,15 @@ namespace SYMETRO.Entities
             this.VATCodeAttribute.Value = p.Code;
             this.VATDescriptionAttribute.Value = p.Description;
             this.VATRateAttribute.Value = p.VATRate;
-            // Copies into the existing ledger object rather than replacing it, so when no account
-            // is set the fake-null ledger instance itself is overwritten.
-            this.GlAccount.Assign(p.GlAccount);
+            // Takes the source's ledger reference, or clears the ledger when the source has none.
+            if (p.GlAccountAttribute.IsNull)
+            {
+                glAccount.IsNull = true;
+            }
+            else
+            {
+                glAccount.Value = p.GlAccountAttribute.Value;
+            }
         }
 
         /// <summary>
