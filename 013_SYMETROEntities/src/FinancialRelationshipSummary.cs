@@ -215,27 +215,27 @@ public class FinancialRelationshipSummary : ExtendedAbstractEntity, IIDEntity
 
         if (!sum.billpayerId.IsNull)
         {
-            // This assigns the attribute object itself, not its value, so both summaries share one
-            // attribute and an edit to one shows in the other; the same applies to the name, payer
-            // name and relation id below.
-            this.billpayerId = sum.billpayerId;
+            // This copies the value only, so each summary keeps its own attribute and an edit to one
+            // does not show in the other; the same applies to the name, payer name and relation id
+            // below.
+            this.billpayerId.Value = sum.billpayerId.Value;
         }
 
         if (!sum.chargeablePersonId.IsNull)
         {
-            this.chargeablePersonId = sum.chargeablePersonId;
+            this.chargeablePersonId.Value = sum.chargeablePersonId.Value;
         }
 
-        this.chargeablePersonName = sum.chargeablePersonName;
+        this.chargeablePersonName.Value = sum.chargeablePersonName.Value;
         // Charges go into a fresh collection so adding or removing charges here does not change
         // the source's list.
         this.chargeSummarys = new ChargeSummarys();
         this.chargeSummarys.Assign(sum.chargeSummarys);
-        this.financialRelationId = sum.financialRelationId;
+        this.financialRelationId.Value = sum.financialRelationId.Value;
         // ID writes payerPayforLinkID, and the next line writes the same attribute again through
         // PayerPayForLinkIDAttribute.
         this.ID = sum.ID;
-        this.payerName = sum.payerName;
+        this.payerName.Value = sum.payerName.Value;
         this.PayerPayForLinkIDAttribute.Value = sum.PayerPayForLinkIDAttribute.Value;
         this.PayerRefAttribute.Value = sum.PayerRefAttribute.Value;
         this.PercentageExtraAttribute.Value = sum.PercentageExtraAttribute.Value;
