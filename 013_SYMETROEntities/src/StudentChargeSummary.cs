@@ -73,9 +73,9 @@ namespace SYMETRO.Entities
                 }
                 if (Status != (int)FeesEntityStatusEnum.Deleted)
                 {
-                    // An exact double comparison, so shares like 333.33 + 333.33 + 333.34 must sum
-                    // to exactly the fixed amount.
-                    if (this.Amount != fixedAmount)
+                    // Compared to two decimals, so shares like 333.33 + 333.33 + 333.34 sum
+                    // to the fixed amount.
+                    if (Math.Round(this.Amount, 2) != Math.Round(fixedAmount, 2))
                     {                        
                         AmountAttribute.ValidationFailureDescription = "Individual contributions must add up to the Charge amount"; 
                         return false;
@@ -141,7 +141,7 @@ namespace SYMETRO.Entities
                     #region Bugfix 2884
                     // For FEE and EXTRA charges a negative share and its VAT are set to zero
                     // before totalling.
-                    if (this.ChargeCode.Type.Code == "FEE" || this.ChargeCode.Type.Code == "EXTRA")
+                    if (this.ChargeCode != null && (this.ChargeCode.Type.Code == "FEE" || this.ChargeCode.Type.Code == "EXTRA"))
                     {
                         if (charge.Amount < 0)
                         {
@@ -189,7 +189,7 @@ namespace SYMETRO.Entities
         }
 
         /// <summary>
-        /// True only if the share percentages add to exactly 100, deleted shares included.
+        /// True only if the share percentages add to 100 at two decimals, deleted shares included.
         /// </summary>
         public bool AddPercentage()
         {
@@ -198,7 +198,7 @@ namespace SYMETRO.Entities
             {
                 total = total + charge.Percentage;
             }
-            if (total == 100)
+            if (Math.Round(total, 2) == 100)
             {
                 return true;
             }
@@ -284,7 +284,7 @@ namespace SYMETRO.Entities
         double _tmpChargeAmount = 0.0;
         double _tmpChargeVatAmount = 0.0;
         bool _isNonFundPayerSelected = false;
-        double _tmpNonFundFirstPayerVatAmt = 0.0;
+        double _tmpNonFundFirstPayerVatAmt = double.MinValue;
 
             // Calculating total amount
             foreach (ChargeSummary item in this.Charges)
@@ -297,7 +297,7 @@ namespace SYMETRO.Entities
             // or else to the 300 share.
             if (_tmpChargeAmount < chargeCodeAmt)
             {
-                double _tmpAmtTemp = 0.0;
+                double _tmpAmtTemp = double.MinValue;
                 foreach (ChargeSummary item in this.Charges)
                 {
                     if (item.Payer.FinancialRelationId == 1) // 1=Funding
@@ -360,7 +360,7 @@ namespace SYMETRO.Entities
             // both run for the same amount.
             if (_tmpChargeAmount > chargeCodeAmt)
             {
-                double _tmpAmtTemp = 0.0;
+                double _tmpAmtTemp = double.MinValue;
                 foreach (ChargeSummary item in this.Charges)
                 {
                     if (item.Payer.FinancialRelationId == 1) // 1=Funding
