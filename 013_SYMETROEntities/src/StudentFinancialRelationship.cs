@@ -25,6 +25,8 @@ namespace SYMETRO.Entities
 		public StudentFinancialRelationship(DataRow row) 
 			: base(row) 
 		{ 
+			// fire its Social relationship
+			feesBillPayerStudent.AssignSocialRelationship(this);
 		}
 
 		/// <summary>
