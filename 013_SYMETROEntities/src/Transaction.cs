@@ -363,9 +363,9 @@ namespace SYMETRO.Entities
 		/// </summary>
 		private DoubleAttribute transAmount = new DoubleAttribute(-9999999.99, 9999999.99, 2);
 		/// <summary>
-		/// VAT amount and VAT rate both have a lower limit of zero.
+		/// The VAT amount may be negative, like the transaction amount. The VAT rate has a lower limit of zero.
 		/// </summary>
-		private DoubleAttribute vatAmount = new DoubleAttribute(0, 9999999.99, 2);
+		private DoubleAttribute vatAmount = new DoubleAttribute(-9999999.99, 9999999.99, 2);
 		private DoubleAttribute vatRate = new DoubleAttribute(0, 9999999.99, 2);
 
 		private IntegerAttribute payerId = new IntegerAttribute();
