@@ -147,15 +147,15 @@ namespace SYMETRO.Entities
                 stream.Read(b, 0, length);
 
                 xml = System.Text.Encoding.Unicode.GetString(b);
-                // If "?>" is missing, IndexOf returns -1 and Substring throws; the catch then
-                // returns the empty document.
+                // If "?>" is missing, IndexOf returns -1 and Substring throws; the exception is
+                // passed on to the caller.
                 Int32 index = xml.Substring(0, xml.IndexOf("?>")).Length;
                 xml = xml.Remove(0, index + 2);
                 document.LoadXml(xml);
                 return document; 
             } 
             catch { 
-                return document; 
+                throw; 
             } 
             finally { 
                 if (stream != null) 
