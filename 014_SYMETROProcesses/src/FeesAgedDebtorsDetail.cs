@@ -789,10 +789,10 @@ namespace SYMETRO.Processes
 					{
 						string sTemp = (string)dataValue;
 						if (sTemp.Length == 0) sTemp = sNullString;
-						else if (sTemp.IndexOf("\r\n") > 0)
+						else if (sTemp.IndexOf("\r\n") >= 0)
 						{
 							sTemp = sTemp.Replace("\r\n", "\n");
-							sTemp = "\"" + sTemp.Replace("\"", "''") + "\"";
+							sTemp = sTemp.Replace("\"", "''");
 
 						}
 						data = sDelimiter + sTemp + sDelimiter;
@@ -846,9 +846,9 @@ namespace SYMETRO.Processes
 			// paymentTypesParamter must be set before Preview; GeneratePaymentTypesXML reads its
 			// Value directly.
 			Database.addCommandParameter(dbCmd, "@paymentTypes_xml", GetSaveXMLPaymentTypesContent());
-			// Throws when no pupil status is chosen, because Value is null. The status is not
+			// A null code is passed when no pupil status is chosen. The status is not
 			// marked required in the constructor.
-			Database.addCommandParameter(dbCmd, "@pupil_status", (string)PupilStatusAttribute.Value.Code);
+			Database.addCommandParameter(dbCmd, "@pupil_status", PupilStatusAttribute.Value == null ? null : (string)PupilStatusAttribute.Value.Code);
 			Database.addCommandParameter(dbCmd, "@includeSplArr", (SpecialArrangementsAttribute.Value ? 1 : 0));
 			Database database = Cache.CurrentDatabase;
 			data = database.RetrieveDataSet(dbCmd);

@@ -443,13 +443,12 @@ namespace SYMETRO.Processes
 						string text=cell.ToString();
 						if (text.Length==0)
 							text=space;
-						else if (text.IndexOf("\r\n")>0)
+						else if (text.IndexOf("\r\n")>=0)
 						{
 							text=text.Replace("\r\n", "\n");
 							// Embedded double quotes become two single quotes, and the text is
-							// then wrapped in quotes again by the outer quoting. For example,
-							// a"b\r\nc is written as ""a''b\nc"".
-							text="\""+text.Replace("\"", "''")+"\"";
+							// then wrapped in quotes once by the outer quoting.
+							text=text.Replace("\"", "''");
 						}
 						write=quote+text+quote;
 					}
