@@ -243,19 +243,24 @@ namespace SYMETRO.Processes
                 }
             }
 
-            // Skips deleted lines and lines with no charge code. Amounts are added with their
-            // stored sign, with no CREDIT or CEXTRA sign rule applied here.
+            // Skips deleted lines and lines with no charge code. CREDIT and CEXTRA amounts are
+            // subtracted, using the same sign rule as UpdateChargeBillLine and DeleteChargeBillLine.
             foreach (FeesApplyChargeBillLine chargeBill in this.chargeBillLines.Value)
             {
                 if (chargeBill.ChargeCode != null && chargeBill.Status != (int)FeesApplyChargeBillStatus.Deleted)
                 {
-                    creditAmountCount = creditAmountCount + chargeBill.Amount;
+                    double sign = 1;
+                    if (chargeBill.ChargeCode.TypeAttribute.Value.Code.Trim() == "CREDIT" || chargeBill.ChargeCode.TypeAttribute.Value.Code.Trim() == "CEXTRA")
+                    {
+                        sign = -1;
+                    }
+                    creditAmountCount = creditAmountCount + sign * chargeBill.Amount;
 
                     // VatAmount is read even when VatAmountAttribute is null. That case is not
                     // checked here, unlike in UpdateChargeBillLine.
                     if (isVatCharged)
                     {
-                        creditAmountCount = creditAmountCount + chargeBill.VatAmount;
+                        creditAmountCount = creditAmountCount + sign * chargeBill.VatAmount;
                     }
                 }
             }
