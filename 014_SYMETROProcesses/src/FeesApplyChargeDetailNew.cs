@@ -412,6 +412,7 @@ namespace SYMETRO.Processes
                                 currentEntryHeader.AllowDuplicates = false;
                         }
                         SelectedChargeCode.Assign(currentEntryHeader);
+                        setDelegates();
                 }
 
                 private bool getChargeCodeType(FeesApplyChargeBillLine line)
@@ -1943,6 +1944,7 @@ namespace SYMETRO.Processes
                         // Each import line goes through the normal charging path, with a fresh
                         // header copied from the line's charge code and amount. This overwrites
                         // the current entry header line by line.
+                        FeesChargeableStudents gatheredStudents = selectedchargeableStudents;
                         foreach (FeesChargeImportLine line in chargeBatchentryLines.Value)
                         {
                                 FeesApplyChargeEntryHeader chargeToApplyParam = new FeesApplyChargeEntryHeader(this.ApplyCharge.BatchId,
@@ -1996,6 +1998,7 @@ namespace SYMETRO.Processes
                                 FeesChargeableStudents singletons = new FeesChargeableStudents();
                                 singletons.Value.Add(line.ChargeableStudent);
                                 bool ok = ApplyCharges(singletons, line.GetSinglePayerRelationship(), percChanged);
+                                selectedchargeableStudents = gatheredStudents;
 
                                 if (!ok)
                                 {
