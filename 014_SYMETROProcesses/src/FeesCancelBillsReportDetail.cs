@@ -173,9 +173,9 @@ namespace SYMETRO.Processes
                         s = ent.ToString();
                         if (s.Length == 0)
                             s = space;
-                        // Strings are quoted but inner quotes are not doubled, so a value holding
-                        // a quote or line break changes the field layout.
-                        cellTxt = quote + s + quote;
+                        // Strings are quoted and inner quotes are doubled, so a value holding
+                        // a quote, comma or line break keeps the field layout.
+                        cellTxt = quote + s.Replace(quote, quote + quote) + quote;
                     }
                     else if (ent is DateTime)
                     {
