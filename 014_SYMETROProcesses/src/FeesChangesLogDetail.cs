@@ -188,8 +188,8 @@ namespace SYMETRO.Processes
                             ls_temp = space;
                         }
                         
-                        // Quotes and line breaks inside the text are written unchanged.
-                        ls_result = apo + ls_temp + apo;
+                        // Quotes inside the text are doubled; line breaks stay within the quoted field.
+                        ls_result = apo + ls_temp.Replace(apo, apo + apo) + apo;
                     }
                     else if (lo_obj is System.DateTime)
                     {
