@@ -193,7 +193,10 @@ namespace SYMETRO.Processes
                             students.AssignRelationships(financialSummarys);
                             financialSummarys.AssignCharges(tempCSs);
                             recalculate();       
-                            saveRecalculated();  
+                            if (!saveRecalculated())
+                            {
+                                return status;
+                            }
                         }                        
                         // Index 4 is the refreshed charge row that follows the four student
                         // tables.
@@ -228,8 +231,8 @@ namespace SYMETRO.Processes
         [DatabaseCommandAttribute("symetro.Fees_pix_FeesUpdateBillDetail_SaveRecalculated")]
         private bool saveRecalculated()
         {
-            // This value is never set to true, so the method always returns false; its errors
-            // appear only as status messages.
+            // This value is set to true only once the lines are committed; errors appear as status
+            // messages and leave it false.
             bool status = false;
 
             IDbCommand command = createDatabaseCommandFromAttribute();
@@ -243,6 +246,7 @@ namespace SYMETRO.Processes
                 {
                     Cache.CurrentDatabase.ExecuteNoResult(command);
                     transaction.Commit();
+                    status = true;
                 }
             }
             catch (DatabaseException ex)
