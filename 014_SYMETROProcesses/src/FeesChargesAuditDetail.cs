@@ -308,13 +308,12 @@ namespace SYMETRO.Processes
 						{
 							ls_temp = space;
 						}
-						else if (ls_temp.IndexOf("\r\n") > 0)
+						else if (ls_temp.IndexOf("\r\n") >= 0)
 						{
 							// The line break is reduced to a plain newline, and double quotes
-							// become two single quotes. The text is quoted here and again below,
-							// so it ends up in two pairs of quotes.
+							// become two single quotes. The text is quoted once, below.
 							ls_temp = ls_temp.Replace("\r\n", "\n");
-							ls_temp = "\"" + ls_temp.Replace("\"", "''") + "\"";
+							ls_temp = ls_temp.Replace("\"", "''");
 						}
 
                         ls_result = apo + ls_temp + apo;
@@ -445,7 +444,7 @@ namespace SYMETRO.Processes
                             ls_temp = space;
                         }
                         
-                        ls_result = apo + ls_temp + apo;
+                        ls_result = apo + ls_temp.Replace(apo, apo + apo) + apo;
                     }
                     else if (lo_obj is System.DateTime)
                     {
