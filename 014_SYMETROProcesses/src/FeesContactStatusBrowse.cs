@@ -37,10 +37,10 @@ namespace SYMETRO.Processes
 			Database conn							= Cache.CurrentDatabase;
 			DataSet results							= conn.RetrieveDataSet(cmd);
 
-			// With no rows the previous list is kept, but its flags are still cleared.
+			// With no rows the list is left empty, but its flags are still cleared.
+			financialRelationTypes					= new FeesFinancialRelationTypes();
 			if ( results.Tables[0].Rows.Count > 0 )
 			{
-				financialRelationTypes					= new FeesFinancialRelationTypes();
                 financialRelationTypes.Populate(results.Tables[0].Rows);
             }
 			financialRelationTypes.ClearChangeFlag();
@@ -54,8 +54,7 @@ namespace SYMETRO.Processes
             // is returned and nothing runs.
             if (!SYMETRO.Entities.FeesCache.Initialised)
             {
-                // The delete command comes from the attribute on FeesCache, not from this method's
-                // attribute.
+                // The delete command comes from this method's attribute.
                 IDbCommand cmd = DatabaseCommandCreator.createDatabaseCommandFromAttribute(typeof(FeesCache));
                 cmd.CommandType = CommandType.StoredProcedure;
                 DatabaseCommandCreator.addCommandParameter(cmd, "@contact_status_id", contactStatusId);
