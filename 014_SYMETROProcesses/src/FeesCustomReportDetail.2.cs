@@ -55,9 +55,12 @@ namespace SYMETRO.Processes
             rt.FillTags(reportType,ht);
             //<< Code to Remove Attached Template
             int startindex = reportTemplate.IndexOf("<w:attachedTemplate ");
-            int endindex = reportTemplate.IndexOf("/>", startindex) + "/>".Length;
-            string sub = reportTemplate.Substring(startindex, endindex - startindex);
-            reportTemplate = reportTemplate.Replace(sub, "<w:attachedTemplate w:val=\"\" />");
+            if (startindex > -1)
+            {
+                int endindex = reportTemplate.IndexOf("/>", startindex) + "/>".Length;
+                string sub = reportTemplate.Substring(startindex, endindex - startindex);
+                reportTemplate = reportTemplate.Replace(sub, "<w:attachedTemplate w:val=\"\" />");
+            }
             // Every occurrence of the literal text SAMPLE in the template is replaced with the
             // watermark.
             reportTemplate = reportTemplate.Replace("SAMPLE", watermark);
