@@ -796,12 +796,13 @@ namespace SYMETRO.Processes
 						decimal balanceFwdForPayer = new decimal(0);
 						decimal finalBillAmount = new decimal(0);
 						// In single-bill mode, the final amount adds every brought-forward row for
-						// the payer. Otherwise it uses only the first row for the link id. For
+						// the payer. Otherwise it adds every row for the link id. For
 						// example, a balance of 100 plus a total of 450 gives 550.
 						if (payerStudentLinkDataViewForBalanceFwd != null && payerStudentLinkDataViewForBalanceFwd.Count > 0)
 						{
 							if (isSingleBillPerPayer)
 							{
+								payerStudentLinkDataViewForBalanceFwd.Sort = COLUMN_NAME_FOR_PAYER_ID;
 								DataRowView[] collectionAdvancedBalanceSingleBill = payerStudentLinkDataViewForBalanceFwd.FindRows(billForLoop[COLUMN_NAME_FOR_PAYER_ID]);
 									
 								if (collectionAdvancedBalanceSingleBill.Length > 0)
@@ -814,11 +815,15 @@ namespace SYMETRO.Processes
 							}
 							else
 							{
+								payerStudentLinkDataViewForBalanceFwd.Sort = COLUMN_NAME_FOR_PAYER_STUDENT_LINK_ID;
 								DataRowView[] collectionAdvancedBalanceNotSingleBill = payerStudentLinkDataViewForBalanceFwd.FindRows(billForLoop[COLUMN_NAME_FOR_PAYER_STUDENT_LINK_ID]);
 									
 								if (collectionAdvancedBalanceNotSingleBill.Length > 0)
 								{
-									balanceFwdForPayer = Convert.ToDecimal(collectionAdvancedBalanceNotSingleBill[0]["bf_balance"].ToString());
+									for (int rowVariable = 0; rowVariable < collectionAdvancedBalanceNotSingleBill.Length; rowVariable++)
+									{
+										balanceFwdForPayer += Convert.ToDecimal(collectionAdvancedBalanceNotSingleBill[rowVariable]["bf_balance"].ToString());
+									}
 								}
 							}
 						}
@@ -837,7 +842,7 @@ namespace SYMETRO.Processes
 							DataRowView[] collectionPayerStudents = payerStudentLinkDataView.FindRows(billForLoop[COLUMN_NAME_FOR_PAYER_STUDENT_LINK_ID]);
 							if (collectionPayerStudents.Length > 0)
 							{
-										resultingReport.Replace(EnumeratorBills.Key.ToString(), collectionPayerStudents[0][EnumeratorBills.Value.ToString()].ToString());
+										resultingReport.Replace(EnumeratorBills.Key.ToString(), FeesUtilities.ConvertXmlCharacters(collectionPayerStudents[0][EnumeratorBills.Value.ToString()].ToString()));
 							}
 							else
 							{
