@@ -85,7 +85,7 @@ namespace SYMETRO.Processes
             // This is always true here, because an empty address list has already returned false.
             if (emails.Length > 0)
             {
-                XMLString.Append(" EmailTo='" + emails + "'");
+                XMLString.Append(" EmailTo='" + SecurityElement.Escape(emails) + "'");
             }
 
             string emailFrom = SYMETRO.Entities.FeesCache.ParameterEmailSetting.FeesEmailFromAttribute.Value;

@@ -176,7 +176,7 @@ namespace SYMETRO.Processes
             XMLString.Remove(0, XMLString.Length);
             XMLString.Append("<EmailRecipients>");
             XMLString.Append("<EmailDetails EmailServer='" + settings.FeesEmailServerAttribute.Value + "'");
-            XMLString.Append(" EmailTo='" + emailTo + "'");
+            XMLString.Append(" EmailTo='" + SecurityElement.Escape(emailTo) + "'");
             XMLString.Append(" EmailBody = '" + SecurityElement.Escape(signature)
                              + "' EmailFrom = '" + emailFrom
                              + "' EmailBcc = '" + settings.FeesEmailBccAttribute.Value
