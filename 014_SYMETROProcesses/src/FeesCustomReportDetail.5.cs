@@ -222,7 +222,7 @@ namespace SYMETRO.Processes
                     {
                         dr_bill[8] = (string)mtchcollnewpupil_ref[0].Value.Substring(START_PUPILREF_TAG.Length, (mtchcollnewpupil_ref[0].Value.Length - END_PUPILREF_TAG.Length) - START_PUPILREF_TAG.Length);
                     }
-                    Regex regNewpayer_name = new System.Text.RegularExpressions.Regex("<payer_name>[0-9 a-zA-Z®©\\\\+~`’”“'_\\(\\^\\|\\)\\[\\]\\{\\}=\\\"\\/<:>@#\\*\\$%&amp;\\.;!?– ,-]+?</payer_name>");
+                    Regex regNewpayer_name = new System.Text.RegularExpressions.Regex("<payer_name>[\\s\\S]+?</payer_name>");
                     MatchCollection mtchcollnewpayer_name = regNewpayer_name.Matches(sActualString);
 
                     if (mtchcollnewpayer_name[0].Value.IndexOf(END_PAYERNAME_TAG) > 0)
@@ -232,13 +232,13 @@ namespace SYMETRO.Processes
                     }
 
 
-                    Regex regNewpayer_address = new System.Text.RegularExpressions.Regex("<payer_address>[0-9 a-zA-Z®©\\\\+~`’”“'_\\(\\^\\|\\)\\[\\]\\{\\}=\\\"\\/<:>@#\\*\\$%&amp;\\.;!?– ,-]+?</payer_address>");
+                    Regex regNewpayer_address = new System.Text.RegularExpressions.Regex("<payer_address>[\\s\\S]+?</payer_address>");
                     MatchCollection mtchcollnewpayer_address = regNewpayer_address.Matches(sActualString);
 
                     if (mtchcollnewpayer_address[0].Value.IndexOf(END_PAYERADD_TAG) > 0)
                     {
-                        // Column 10 is payer_address. A multi-line address would fail the pattern,
-                        // because the class has no line break.
+                        // Column 10 is payer_address. The pattern accepts any character, so a
+                        // multi-line address matches.
                         dr_bill[10] = (string)mtchcollnewpayer_address[0].Value.Substring(START_PAYERADD_TAG.Length, (mtchcollnewpayer_address[0].Value.Length - END_PAYERADD_TAG.Length) - START_PAYERADD_TAG.Length);
                     }
 
@@ -335,7 +335,7 @@ namespace SYMETRO.Processes
                         dr_bill[23] = (string)mtchcollnewpayment_type[0].Value.Substring(START_PAYMENT_TAG.Length, (mtchcollnewpayment_type[0].Value.Length - END_PAYMENT_TAG.Length) - START_PAYMENT_TAG.Length);
                     }
 
-                    Regex regNewgiro_number = new System.Text.RegularExpressions.Regex("<giro_number>[0-9 a-zA-Z®©\\\\+~`’”“'_\\(\\^\\|\\)\\[\\]\\{\\}=\\\"\\/<:>@#\\*\\$%&amp;\\.;!?– ,-]+?</giro_number>");
+                    Regex regNewgiro_number = new System.Text.RegularExpressions.Regex("<giro_number>[0-9 a-zA-Z®©\\\\+~`’”“'_\\(\\^\\|\\)\\[\\]\\{\\}=\\\"\\/<:>@#\\*\\$%&amp;\\.;!?– ,-]*?</giro_number>");
                     MatchCollection mtchcollnewgiro_num = regNewgiro_number.Matches(sActualString);
 
                     if (mtchcollnewgiro_num[0].Value.IndexOf(END_GIRO_TAG) > 0)
