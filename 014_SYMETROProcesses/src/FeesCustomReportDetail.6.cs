@@ -105,7 +105,7 @@ namespace SYMETRO.Processes
                     dataRow[1] = matchresult[0].Value.Substring(START_PAYER_STUDENT_LINK_TAG.Length, matchresult[0].Value.Length - (END_PAYER_STUDENT_LINK_TAG.Length + START_PAYER_STUDENT_LINK_TAG.Length));
                 }
 
-                Regex PupilName = new Regex("<pupil_name>[0-9 a-zA-Z®©\\\\+~`’”“'_\\(\\^\\|\\)\\[\\]\\{\\}=\\\"\\/<:>@#\\*\\$%&amp;\\.;!?– ,-]+?</pupil_name>");
+                Regex PupilName = new Regex("<pupil_name>[\\s\\S]+?</pupil_name>");
                 matchresult = PupilName.Matches(tableContent);
                 // Optional fields: when the tag is absent or empty the column is left null rather
                 // than throwing.
@@ -114,34 +114,34 @@ namespace SYMETRO.Processes
                     dataRow[2] = matchresult[0].Value.Substring(START_PUPILNAME_TAG.Length, matchresult[0].Value.Length - (END_PUPILNAME_TAG.Length + START_PUPILNAME_TAG.Length));
                 }
 
-                Regex House = new Regex("<house>[0-9 a-zA-Z®©\\\\+~`’”“'_\\(\\^\\|\\)\\[\\]\\{\\}=\\\"\\/<:>@#\\*\\$%&amp;\\.;!?– ,-]+?</house>");
+                Regex House = new Regex("<house>[\\s\\S]+?</house>");
                 matchresult = House.Matches(tableContent);
                 if ((matchresult.Count > 0) && (matchresult[0].Value.IndexOf(END_HOUSE_TAG) > 0))
                 {
                     dataRow[3] = matchresult[0].Value.Substring(START_HOUSE_TAG.Length, matchresult[0].Value.Length - (END_HOUSE_TAG.Length + START_HOUSE_TAG.Length));
                 }
 
-                Regex Form = new Regex("<form>[0-9 a-zA-Z®©\\\\+~`’”“'_\\(\\^\\|\\)\\[\\]\\{\\}=\\\"\\/<:>@#\\*\\$%&amp;\\.;!?– ,-]+?</form>");
+                Regex Form = new Regex("<form>[\\s\\S]+?</form>");
                 matchresult = Form.Matches(tableContent);
                 if ((matchresult.Count > 0) && (matchresult[0].Value.IndexOf(END_FORM_TAG) > 0))
                 {
                     dataRow[4] = matchresult[0].Value.Substring(START_FORM_TAG.Length, matchresult[0].Value.Length - (END_FORM_TAG.Length + START_FORM_TAG.Length));
                 }
-                Regex Boarder = new Regex("<boarder>[0-9 a-zA-Z®©\\\\+~`’”“'_\\(\\^\\|\\)\\[\\]\\{\\}=\\\"\\/<:>@#\\*\\$%&amp;\\.;!?– ,-]+?</boarder>");
+                Regex Boarder = new Regex("<boarder>[\\s\\S]+?</boarder>");
                 matchresult = Boarder.Matches(tableContent);
                 if ((matchresult.Count > 0) && (matchresult[0].Value.IndexOf(END_BOARDER_TAG) > 0))
                 {
                     dataRow[5] = matchresult[0].Value.Substring(START_BOARDER_TAG.Length, matchresult[0].Value.Length - (END_BOARDER_TAG.Length + START_BOARDER_TAG.Length));
                 }
 
-                Regex PayerName = new Regex("<payer_name>[0-9 a-zA-Z®©\\\\+~`’”“'_\\(\\^\\|\\)\\[\\]\\{\\}=\\\"\\/<:>@#\\*\\$%&amp;\\.;!?– ,-]+?</payer_name>");
+                Regex PayerName = new Regex("<payer_name>[\\s\\S]+?</payer_name>");
                 matchresult = PayerName.Matches(tableContent);
                 if ((matchresult.Count > 0) && (matchresult[0].Value.IndexOf(END_PAYERNAME_TAG) > 0))
                 {
                     dataRow[6] = matchresult[0].Value.Substring(START_PAYERNAME_TAG.Length, matchresult[0].Value.Length - (END_PAYERNAME_TAG.Length + START_PAYERNAME_TAG.Length));
                 }
 
-                Regex PayerAdd = new Regex("<payer_address>[0-9 a-zA-Z®©\\\\+~`’”“'_\\(\\^\\|\\)\\[\\]\\{\\}=\\\"\\/<:>@#\\*\\$%&amp;\\.;!?– ,-]+?</payer_address>");
+                Regex PayerAdd = new Regex("<payer_address>[\\s\\S]+?</payer_address>");
                 matchresult = PayerAdd.Matches(tableContent);
                 if ((matchresult.Count > 0) && (matchresult[0].Value.IndexOf(END_PAYERADD_TAG) > 0))
                 {
