@@ -363,7 +363,7 @@ namespace SYMETRO.Processes
 			DatabaseCommandCreator.addCommandParameter (dbCommand, "@batchDescription", this.BatchDescriptionAttribute);
 			DatabaseCommandCreator.addCommandParameter (dbCommand, "@processingDate", this.ProcessingDateAttribute);
 			DatabaseCommandCreator.addCommandParameter (dbCommand, "@paymentSchedule_XML", this.paymentSchedules.GetSaveXMLSchedules());
-			// This holds only rows rejected by an earlier GenerateBACsFile call on this instance.
+			// This holds only rows rejected by the latest GenerateBACsFile call on this instance.
 			// Before that it is empty.
 			DatabaseCommandCreator.addCommandParameter (dbCommand, "@exceptionSchedule_XML", this.exceptionSchedules.GetSaveXMLSchedules());
 			DatabaseCommandCreator.addCommandParameter (dbCommand, "@userId", Cache.CurrentUser.UserID);
@@ -409,6 +409,8 @@ namespace SYMETRO.Processes
 			{
 				return success;
 			}
+
+			this.exceptionSchedules = new FeesDirectDebitPaymentSchedules();
 			
 			IDbCommand dbCommand = createDatabaseCommandFromAttribute();
 			dbCommand.CommandType = CommandType.StoredProcedure;
@@ -669,7 +671,7 @@ namespace SYMETRO.Processes
 										// The amount is stored in pounds and written in pence. For
 										// example, 12.50 becomes 1250, written as "00000001250" in
 										// the 11-character field.
-										record_amount = record_amount*100;  // converting to pennies
+										record_amount = Math.Round(record_amount*100);  // converting to pennies
 										// The count and total include only the rows that are
 										// written. They feed the contra and the UTL1 trailer.
 										number_records++;
@@ -798,7 +800,7 @@ namespace SYMETRO.Processes
 									{
 										double record_amount = 0.0;
 										record_amount = Double.Parse(drow["amount"].ToString());
-										record_amount = record_amount*100;  // converting to pennies
+										record_amount = Math.Round(record_amount*100);  // converting to pennies
 										number_records++;
 										total_amount += record_amount;
 								
