@@ -393,9 +393,9 @@ namespace SYMETRO.Processes
                         {
                             strToWrite = Space;
                         }
-                        // Embedded quotes and commas are not escaped, so a value containing them
-                        // shifts the columns.
-                        contentToWrite = Quote + strToWrite + Quote;
+                        // Embedded quotes are doubled, so a value containing quotes or commas
+                        // stays in one field.
+                        contentToWrite = Quote + strToWrite.Replace(Quote, Quote + Quote) + Quote;
                     }
                     else if (obj is System.DateTime)
                     {
