@@ -44,10 +44,9 @@ namespace SYMETRO.Processes
 
                 foreach (string fileItem in AttachmentFilesToSend)
                 {
-                    // Replace swaps every occurrence of the old extension, not just the last.
-                    // "C:\fees.oml\a.oml" would become "C:\fees.rtf\a.rtf". A file with no
-                    // extension passes an empty string to Replace, which throws.
-                    AttachmentFilesToSend.SetValue(fileItem.Replace(Path.GetExtension(fileItem), ".rtf"), i);
+                    // Only the extension of the file name itself is changed; folder names are kept.
+                    // Empty entries stay empty.
+                    AttachmentFilesToSend.SetValue(Path.ChangeExtension(fileItem, ".rtf"), i);
                     i++;
                 }
                 // Rejoined with the same separator, so the whole original string can be swapped
