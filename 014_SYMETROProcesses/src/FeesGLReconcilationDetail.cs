@@ -484,15 +484,14 @@ namespace SYMETRO.Processes {
 						if(temp.Length == 0) {
 							temp = sSpace;
 						}else {
-							// Values holding CRLF get LF line breaks, double quotes replaced by
-							// two single quotes, and an extra pair of quotes. The outer quoting
-							// then wraps them again.
-							if(temp.IndexOf("\r\n") > 0) {
+							// Values holding CRLF get LF line breaks and double quotes replaced by
+							// two single quotes. The outer quoting then wraps them once.
+							if(temp.IndexOf("\r\n") >= 0) {
 								temp = temp.Replace("\r\n","\n");
-								temp = "\"" + temp.Replace("\"","''") + "\"";
+								temp = temp.Replace("\"","''");
 							}
 						}
-						sOutput = sQuote + temp + sQuote;
+						sOutput = sQuote + temp.Replace(sQuote, sQuote + sQuote) + sQuote;
 					} else if(ob is System.DateTime) {
 						System.DateTime dtIn = (DateTime)ob;
 						// Dates are written as day, full month name and four-digit year in the
