@@ -260,12 +260,14 @@ namespace SYMETRO.Processes
 						{
 							if(newChargeCode.Value != null)
 							{
-								// The new-code branch dereferences oldChargeCode without a null
-								// check, so it relies on Valid() having demanded an old code for
-								// this action.
+								// The old code is recalculated only when one is chosen, since
+								// actions 4 and 5 may run without it.
+								if(oldChargeCode.Value != null)
+								{
 								student.Recalculate( oldChargeCode.Value.ID );
 									//Adding logic to recalculate discount
 								student.RecalculateDiscount( oldChargeCode.Value.ID );
+								}
 								student.Recalculate( newChargeCode.Value.ID ); 
 									//Adding logic to recalculate discount
 								student.RecalculateDiscount( newChargeCode.Value.ID );
@@ -429,10 +431,10 @@ namespace SYMETRO.Processes
 					}
 				}
 			}	
-			// This check reads CalculationMethodAttribute.Value without testing IsNull first.
+			// This check only reads CalculationMethodAttribute.Value when it is set.
 			if(action.Value.ID == 2)
 			{
-				if(isValid == true && ((FeesChargeCodeSummary)oldChargeCode.Value).CalculationMethodAttribute.Value.Code == "ME")
+				if(isValid == true && !((FeesChargeCodeSummary)oldChargeCode.Value).CalculationMethodAttribute.IsNull && ((FeesChargeCodeSummary)oldChargeCode.Value).CalculationMethodAttribute.Value.Code == "ME")
 				{
 					errors.Add(new ValidationError("A Multiple Entry Charge Code can not be deleted .","",null));
 					return false;
