@@ -216,7 +216,7 @@ namespace SYMETRO.Processes
             // is loaded and false is returned.
             XmlNodeList nodeList = importDoc.SelectNodes("default:GeneralLedger", nms);
 
-            if (nodeList != null && nodeList.Count > 0)
+            if (nodeList != null && nodeList.Count > 0 && nodeList[0].Attributes["schemaversion"] != null)
             {
                 // Version "1.0" is the full layout with cost centre, ledger, fund and VAT codes.
                 // Version "0.9" carries only Code and Description. Any other version returns false
@@ -538,13 +538,11 @@ namespace SYMETRO.Processes
             // list passes.
             foreach (FeesGeneralLedger fGL in importglAccounts.Value)
             {
-                bool foundValidVatCode = false;
+                bool foundValidVatCode = fGL.DefaultVatCodeIndex == -1;
 
                 foreach (FeesGeneralLedger vatAcc in vatglAccounts.Value)
                 {
-                    // An index of -1 counts as valid only once this inner loop has run at least
-                    // once. If the document has no VAT codes, every ledger fails here, even those
-                    // with no default VAT code.
+                    // An index of -1 counts as valid whether or not the document has VAT codes.
                     if (fGL.DefaultVatCodeIndex == -1)
                     {
                         foundValidVatCode = true;
