@@ -317,14 +317,14 @@ namespace SYMETRO.Processes
                 {
                     // A connection failure is returned alone instead of the count message, since
                     // no bill could go out.
-                    if (processBills.EmailExceptionErrors.Item(0).ErrorDescription.IndexOf("Unable to connect to the remote server") > 0)
+                    if (processBills.EmailExceptionErrors.Item(0).ErrorDescription.IndexOf("Unable to connect to the remote server") > -1)
                     {
                         return processBills.EmailExceptionErrors.Item(0).ErrorDescription;
                     }
                 }
                 else if (v1TemplateProcess.EmailExceptionErrors.Value.Count > 0)
                 {
-                    if (v1TemplateProcess.EmailExceptionErrors.Item(0).ErrorDescription.IndexOf("Unable to connect to the remote server") > 0)
+                    if (v1TemplateProcess.EmailExceptionErrors.Item(0).ErrorDescription.IndexOf("Unable to connect to the remote server") > -1)
                     {
                         return v1TemplateProcess.EmailExceptionErrors.Item(0).ErrorDescription;
                     }

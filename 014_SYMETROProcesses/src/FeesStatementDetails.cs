@@ -715,7 +715,7 @@ namespace SYMETRO.Processes
 
             if (email_to.Length > 0)
             {
-                XMLString.Append(" EmailTo='" + email_to + "'");
+                XMLString.Append(" EmailTo='" + SecurityElement.Escape(email_to) + "'");
             }
 
             string emailFrom = SYMETRO.Entities.FeesCache.ParameterEmailSetting.FeesEmailFromAttribute.Value;
@@ -866,9 +866,17 @@ namespace SYMETRO.Processes
             GetStatementsToEmail();
             StringBuilder bdr = new StringBuilder();
             bool result = EmailStatements();
-            // The success count is the statements minus the errors recorded. For example, 10
-            // statements with 3 errors read "7/10".
-            bdr.Append((Statements.Count - EmailExceptionErrors.Value.Count) + "/" + Statements.Count + " Statement(s) have been emailed successfully.");
+            // The success count is the statements still flagged for communication update. For
+            // example, 10 statements with 3 failures read "7/10".
+            int emailedCount = 0;
+            foreach (FeesStatement emailedStatement in Statements)
+            {
+                if (emailedStatement.UpdateCommunication)
+                {
+                    emailedCount++;
+                }
+            }
+            bdr.Append(emailedCount + "/" + Statements.Count + " Statement(s) have been emailed successfully.");
             CreateAuditLogEntriesForEmail();
             ProcessStatements.SaveAuditDetailsAndEmailAttach(true, "Fees_20", AuditLogEntries);
             //delete the file
@@ -896,7 +904,7 @@ namespace SYMETRO.Processes
            
             if (!result && EmailExceptionErrors.Value.Count > 0 )
             {
-                if (this.EmailExceptionErrors.Item(0).ErrorDescription.IndexOf("Unable to connect to the remote server") > 0)
+                if (this.EmailExceptionErrors.Item(0).ErrorDescription.IndexOf("Unable to connect to the remote server") > -1)
                 {
                     return this.EmailExceptionErrors.Item(0).ErrorDescription;
                 }
