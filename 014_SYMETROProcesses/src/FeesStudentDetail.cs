@@ -399,7 +399,7 @@ namespace SYMETRO.Processes
                         valid = true;
                         // Change flags are cleared only after Commit succeeds, so a failed save
                         // keeps the edits marked as pending.
-                        feesStudentDetail.ClearChangeFlags();
+                        this.ClearChangeFlags();
                         Cache.StatusMessage("", UserMessageEventEnum.Information);
                     }
                 }
