@@ -87,6 +87,26 @@ namespace SYMETRO.Tests
         }
 
         [Fact]
+        public void ImportedCashForAnotherPayerOfTheSamePupilGetsItsOwnPaymentNumber()
+        {
+            Server.SignIn("FeesImportProcess", "FeesTransactionBatchDetail");
+            LoadCaches();
+            DatabaseServer.Answer(ValidTransactions)
+                .Table("payer_id:Int32,payer_ref,student_id:Int32,pupil_ref,amount:Double,external_id", new object[] { 41, "P001", 51, "S001", 120.5, "" }, new object[] { 42, "P002", 51, "S001", 80.0, "" });
+            var import = new FeesImportProcess();
+            import.ImportTextFileName = WriteFile("shared.txt", "PayerReference\tPupilReference\tAmount", "P001\tS001\t120.50", "P002\tS001\t80");
+            Assert.True(import.ReadTextFile(true));
+
+            var batch = new FeesTransactionBatchDetail();
+            batch.AddNew();
+            batch.TransactionBatch.SetBatchLine(batch.GetNewBatchLine());
+            batch.TransactionBatch.BatchLine.TransactionTypeAttribute.Value = SYMETRO.Entities.FeesCache.GetTransactionTypeSummarys().ItemByCode("CASH");
+            batch.GenerateBatchLinesforImportedData(import.GetValidTransactionData());
+
+            Assert.Equal(new[] { 1, 2 }, batch.TransactionBatch.BatchLines.Value.Cast<FeesTransactionBatchLine>().Select(l => l.PaymentId));
+        }
+
+        [Fact]
         public void AFileNotInTheImportFormatIsRefusedWithAMessage()
         {
             Server.SignIn("FeesImportProcess");

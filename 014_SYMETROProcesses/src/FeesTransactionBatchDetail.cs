@@ -782,6 +782,7 @@ namespace SYMETRO.Processes
         {
             bool valid = true;
             int broughtForwardCount = 0;
+            int lineCount = 0;
             bool hasBroughtForward = false;
             validationErrors.Clear();
 
@@ -790,6 +791,9 @@ namespace SYMETRO.Processes
 
             foreach (FeesTransactionBatchLine line in TransactionBatch.BatchLines.Value)
             {
+                if (line.Status == FeesEntityStatusEnum.Deleted)
+                    continue;
+                lineCount++;
                 // Each line's type is cast directly, so a line whose type is not a
                 // FeesTransactionTypeSummary throws here.
                 if (((FeesTransactionTypeSummary)line.TransactionTypeAttribute.Value).TransactionTypeCode == "BFBALANCE")
@@ -802,7 +806,7 @@ namespace SYMETRO.Processes
             // B/F balance lines must make up the whole batch. When they are mixed with other
             // lines, the batch is invalid and every B/F line is removed from it, leaving the
             // others.
-            if (hasBroughtForward && broughtForwardCount != TransactionBatch.BatchLines.Value.Count)
+            if (hasBroughtForward && broughtForwardCount != lineCount)
             {
                 valid = false;
                 string message = "'B/F Balance transactions must be entered in a batch on their own.";
@@ -814,12 +818,14 @@ namespace SYMETRO.Processes
                 while (index < TransactionBatch.BatchLines.Value.Count)
                 {
                     FeesTransactionBatchLine line = (FeesTransactionBatchLine)TransactionBatch.BatchLines.Value[index];
-                    if (((FeesTransactionTypeSummary)line.TransactionTypeAttribute.Value).TransactionTypeCode == "BFBALANCE")
+                    if (((FeesTransactionTypeSummary)line.TransactionTypeAttribute.Value).TransactionTypeCode == "BFBALANCE" && line.Status == FeesEntityStatusEnum.New)
                     {
                         TransactionBatch.BatchLines.Value.Remove(line);
                     }
                     else
                     {
+                        if (((FeesTransactionTypeSummary)line.TransactionTypeAttribute.Value).TransactionTypeCode == "BFBALANCE")
+                            line.Status = FeesEntityStatusEnum.Deleted;
                         index++;
                     }
                 }
@@ -878,13 +884,12 @@ namespace SYMETRO.Processes
                             newLine.PaymentId = GetNextPaymentNo();
                         }
 
-                        if (newLine.Payer.PersonID != lastLine.Payer.PersonID && newLine.Pupil.PersonID != lastLine.Pupil.PersonID)
+                        // A different payer always gets a new payment number.
+                        if (newLine.Payer.PersonID != lastLine.Payer.PersonID)
                         {
                             newLine.PaymentId = GetNextPaymentNo();
                         }
 
-                        // A different payer with the same pupil matches no branch, so the line
-                        // keeps the payment number it was created with.
                         if (newLine.Payer.PersonID == lastLine.Payer.PersonID && newLine.Pupil.PersonID != lastLine.Pupil.PersonID)
                         {
                             int lastPaymentId = lastLine.PaymentId;
@@ -1905,7 +1910,7 @@ namespace SYMETRO.Processes
             XMLString.Append("<EmailDetails EmailServer='" + SYMETRO.Entities.FeesCache.ParameterEmailSetting.FeesEmailServerAttribute.Value + "'");
             if (strEmailTo.Length > 0)
             {
-                XMLString.Append(" EmailTo='" + strEmailTo + "'");
+                XMLString.Append(" EmailTo='" + SecurityElement.Escape(strEmailTo) + "'");
             }
             string strEmailFrom = SYMETRO.Entities.FeesCache.ParameterEmailSetting.FeesEmailFromAttribute.Value;
             string strEmailFromSignature = SecurityElement.Escape(SYMETRO.Entities.FeesCache.ParameterEmailSetting.FeesReceiptEmailBodySignatureAttribute.Value);
@@ -2068,6 +2073,7 @@ namespace SYMETRO.Processes
                     if (documentServers.Ping())
                     {
                         byte[] zipContents = processTemplates.createZipForReceipts(document, documentForZip, receipt.TransactionLines.Item(0).ReceiptNo);
+                        postStatus = false;
                         if (zipContents != null)
                         {
                             postStatus = documentServers.Upload("FeesReceipt" + receipt.TransactionLines.Item(0).ReceiptNo.ToString() + ".zip", zipContents, out DMSFilename);
