@@ -364,6 +364,7 @@ namespace SYMETRO.Processes
 		public void GetTransactionAllocations(int payerStudentLinkId, string transBaseType)
 		{
 			bool found = false;
+			bool linksChanged = tempTransactionLinks.Changed();
 			//Find debits for this student
 			SYMETRO.Entities.FeesTransactions thisStudentDebits = new FeesTransactions(InformationDomainEnum.BACK_OFFICE_ADMINISTRATION);
 
@@ -412,14 +413,21 @@ namespace SYMETRO.Processes
 					// Second table is the transaction links for thes collection of debits
 					if (ds.Tables.Count == 2)
 					{
-						tempTransactionLinks.Populate(ds.Tables[1]);
+						// Added one by one, because Populate would clear the flags of earlier edits too.
+						foreach (SYMETRO.Entities.FeesDebitCreditTransactionLink loadedLink in new SYMETRO.Entities.FeesDebitCreditTransactionLinks(ds.Tables[1]))
+						{
+							tempTransactionLinks.Add(loadedLink);
+						}
 					}
 				}
 
 			}
 
-			// Clears flags after loading so that only later user edits count in Changed.
-			tempTransactionLinks.ClearChangeFlags();
+			// Clears flags after loading, unless earlier edits are pending, so that only user edits count in Changed.
+			if (!linksChanged)
+			{
+				tempTransactionLinks.ClearChangeFlags();
+			}
 
 			//Now populate this pupil's DEBITS with their amounts
 
