@@ -160,9 +160,9 @@ namespace SYMETRO.Processes
                         currentPayerId = dataRow[PAYER_ID].ToString();
                         currentPupilId = dataRow[PUPIL_ID].ToString();
                     }
-                    // The total restarts only when both the payer and the pupil ids differ from
-                    // the previous row; a change in just one of them carries the total on.
-                    if (currentPayerId != dataRow[PAYER_ID].ToString() && currentPupilId != dataRow[PUPIL_ID].ToString())
+                    // The total restarts whenever the payer or the pupil id differs from the
+                    // previous row.
+                    if (currentPayerId != dataRow[PAYER_ID].ToString() || currentPupilId != dataRow[PUPIL_ID].ToString())
                     {
                         totalAmount = 0.0;
                         isBFAddedInTotal = false;
