@@ -263,6 +263,7 @@ namespace SYMETRO.Processes
             // The header is built for the current batch ID, then its values are pushed into
             // SelectedChargeCode.
             currentEntryHeader = new SurchargeEntry(ApplyCharge.BatchId);
+            setDelegates();
             SelectedChargeCode.Assign(currentEntryHeader);
         }
 
