@@ -143,15 +143,18 @@ namespace SYMETRO.Processes
 				CustomTagsForReports cstRP = new CustomTagsForReports();
 				cstRP.FillTags( reportType, uniqueTags );
 
-				// The template must contain a w:attachedTemplate element; its reference is
-				// replaced with an empty value so the generated files do not point at the template
-				// that produced them.
+				// A w:attachedTemplate element, when present, has its reference replaced with an
+				// empty value so the generated files do not point at the template that produced
+				// them.
 				int locStartAttachedTag = templateContent.IndexOf( "<w:attachedTemplate " );
+				if ( locStartAttachedTag > -1 )
+				{
 				int locEndAttachedTag = templateContent.IndexOf( "/>", locStartAttachedTag ) + "/>".Length;
 				string attachedTemplateTag = templateContent.Substring(
 					locStartAttachedTag, locEndAttachedTag - locStartAttachedTag );
 				templateContent = templateContent.Replace(
 					attachedTemplateTag, "<w:attachedTemplate w:val=\"\" />");
+				}
 
 				fileToBeLauched = xml_file_for_report_preview;
 
@@ -172,7 +175,7 @@ namespace SYMETRO.Processes
 
 				System.Text.StringBuilder xml_sr = new System.Text.StringBuilder(templateContent);
 				System.Text.StringBuilder xml_sw = new System.Text.StringBuilder();
-				GenerateInstalmentReport( xml_sr, xml_sw, instalmentData, uniqueTags, reportType, preview );
+				xml_sw.Append( GenerateInstalmentReport( xml_sr, xml_sw, instalmentData, uniqueTags, reportType, preview ) );
 
 				System.IO.StreamWriter wr = new System.IO.StreamWriter( fileToBeLauched );
 
@@ -507,15 +510,17 @@ namespace SYMETRO.Processes
 				j = instalment.PayerPayForLinkId;
 				// A payer link id of 0 never starts a new document or page. It joins the output of
 				// the previous payer.
-				if( j != prevpayerlinkid && j != 0 )
+				if( j != prevpayerlinkid && j != 0 && prevpayerlinkid != -1 )
 				{
+					// The payer's last instalment gets the real footer tags back.
+					sb.Replace( displayFooter, footertagswithMarks, sb.ToString().LastIndexOf( displayFooter ), displayFooter.Length );
 					if ( preview == false )
 					{
 						// When printing, each payer's document is closed with the footer, written
 						// to its own file, and then restarted with the header.
 						sb.Append( footerSection );
 						this.RemoveIdentificationColumns ( sb );
-						writeDocToFile( sb, j.ToString() );
+						writeDocToFile( sb, prevpayerlinkid.ToString() );
 						sb.Remove( 0, sb.Length );
 						sb.Append( headerPart );
 					}
@@ -529,7 +534,7 @@ namespace SYMETRO.Processes
 				sb.Append( xBodyNode.InnerXml.Replace(footertagswithMarks,displayFooter ) );
 
 				// The last instalment gets the real footer tags back. The replace is limited to
-				// the final occurrence, so the earlier copies keep "Continued".
+				// the final occurrence, so the payer's earlier copies keep "Continued".
 				if( i == ((ListAttribute)instalmentData).Value.Count )
 				{
 					int stFooter = sb.ToString().LastIndexOf( displayFooter );
