@@ -283,6 +283,8 @@ namespace SYMETRO.UserInterfaces.Reports
 			}
 			catch
 			{
+				if(rowCount < dataSetBillAudit.Tables[0].Rows.Count)
+					throw;
 				eArgs.EOF = true;
 			}
 

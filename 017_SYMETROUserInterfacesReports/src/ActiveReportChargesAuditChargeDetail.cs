@@ -152,8 +152,8 @@ namespace SYMETRO.UserInterfaces.Reports
 
 		/// <summary>
 		/// Called once per row. It copies row rowCount into the fields, adds that row to the
-		/// running totals and moves to the next row. Any exception ends the report, including
-		/// running past the last row, a missing column or an amount that double.Parse cannot read.
+		/// running totals and moves to the next row. Running past the last row ends the report; any
+		/// other exception, such as a missing column or an amount that double.Parse cannot read, is raised.
 		/// A row that fails after the amount is added may already be counted in the totals.
 		/// </summary>
 		private void ActiveReportChargesAuditChargeDetailChargeDeatail_FetchData(object sender, DataDynamics.ActiveReports.ActiveReport.FetchEventArgs eArgs)
@@ -216,8 +216,10 @@ namespace SYMETRO.UserInterfaces.Reports
 			}
 			catch
 			{
-				// Reaching the end of the rows, or any failure in the row, stops the report here
-				// instead of raising an error.
+				// Reaching the end of the rows stops the report here; any other failure in the row
+				// is raised as an error.
+				if(rowCount < dataSetBillAudit.Tables[0].Rows.Count)
+					throw;
 				eArgs.EOF =true;
 			}
 		}
