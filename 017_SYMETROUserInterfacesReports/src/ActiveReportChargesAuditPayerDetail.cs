@@ -100,16 +100,16 @@ namespace SYMETRO.UserInterfaces.Reports
         }
 
         /// <summary>
-        /// Supplies one data row per call. Running out of rows and any bad row end the report in
-        /// the same way: the catch sets EOF, so a row whose amount will not parse, or whose
-        /// bill_date is not a DateTime, silently truncates the report at that point.
+        /// Supplies one data row per call. Running out of rows ends the report: the catch sets
+        /// EOF. A row whose amount will not parse, or whose bill_date is not a DateTime, throws
+        /// out of the report instead of ending it early.
         /// </summary>
         private void ActiveReportChargesAuditPayerDetail_FetchData(object sender, ActiveReport.FetchEventArgs eArgs)
         {
             try
             {
-                // These field names must match columns of the table. A missing column throws and
-                // ends the report through the catch.
+                // These field names must match columns of the table. A missing column throws out
+                // of the report.
                 Fields["charge_code"].Value = dataSetBillAudit.Tables[0].Rows[rowCount]["charge_code"].ToString();
                 Fields["charge_description"].Value = dataSetBillAudit.Tables[0].Rows[rowCount]["charge_description"].ToString();                  
                 Fields["gl_code"].Value = dataSetBillAudit.Tables[0].Rows[rowCount]["gl_code"].ToString();                  
@@ -182,6 +182,10 @@ namespace SYMETRO.UserInterfaces.Reports
             }        
             catch
             {
+                if (rowCount < dataSetBillAudit.Tables[0].Rows.Count)
+                {
+                    throw;
+                }
                 eArgs.EOF = true;
             }           
         }
