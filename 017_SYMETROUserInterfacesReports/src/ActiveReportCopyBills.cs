@@ -238,7 +238,11 @@ namespace SYMETRO.UserInterfaces.Reports
       catch
       {
           // Reading past the last row throws, and this catch turns that into the end of data. Any
-          // other exception raised while filling a row also ends the report at that row.
+          // other exception raised while filling a row is passed on to the caller.
+          if (rowCount < dataSetCopyBills.Tables[0].Rows.Count)
+          {
+              throw;
+          }
           eArgs.EOF = true;
       }
     }
