@@ -132,7 +132,7 @@ namespace SYMETRO.UserInterfaces.Reports
                 Fields["payername"].Value = PayerLinks.Tables[0].Rows[rowCount]["payername"];
                 // The pupil name is copied only when the pupil column is shown, so the guard
                 // against a missing "pupilname" column prevents the whole fetch from failing.
-                if (FeesCache.ParameterDirectDebit.UserReference != null && FeesCache.ParameterDirectDebit.UserReference.CodeAttribute.Value != "PAYER"
+                if ((FeesCache.ParameterDirectDebit.UserReference == null || FeesCache.ParameterDirectDebit.UserReference.CodeAttribute.Value != "PAYER")
                     && PayerLinks.Tables[0].Columns["pupilname"] != null)
                 {
                     Fields["pupilname"].Value = PayerLinks.Tables[0].Rows[rowCount]["pupilname"];
