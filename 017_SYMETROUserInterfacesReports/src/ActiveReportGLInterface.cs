@@ -148,9 +148,9 @@ namespace SYMETRO.UserInterfaces.Reports
         }
 
 		/// <summary>
-		/// Runs once per detail row and reads the row at rowCount. Any exception, including reading
-		/// past the last row or a missing column, ends the report, so a bad row stops output
-		/// instead of being skipped.
+		/// Runs once per detail row and reads the row at rowCount. Reading past the last row ends
+		/// the report; any other exception, such as a missing column or a value that fails to
+		/// convert, is raised instead of being taken as the end of the data.
 		/// </summary>
 		private void ActiveReportGLInterface_FetchData(object sender, ActiveReport.FetchEventArgs eArgs)
 		{
@@ -198,6 +198,10 @@ namespace SYMETRO.UserInterfaces.Reports
 			}
 			catch 
 			{
+				if (dataSetGLInterface.Tables.Count > 0 && rowCount < dataSetGLInterface.Tables[tableNo].Rows.Count)
+				{
+					throw;
+				}
 				eArgs.EOF = true;
 			}
 		}
