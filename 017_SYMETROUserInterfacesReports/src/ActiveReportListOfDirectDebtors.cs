@@ -104,11 +104,11 @@ namespace SYMETRO.UserInterfaces.Reports
 				Fields["sort_code"].Value = dataSetListOfDirectDebtors.Tables[0].Rows[rowCount]["sort_code"];
 				Fields["lf_dd_amount"].Value = dataSetListOfDirectDebtors.Tables[0].Rows[rowCount]["lf_dd_amount"];
 				Fields["le_dd_amount"].Value = dataSetListOfDirectDebtors.Tables[0].Rows[rowCount]["le_dd_amount"];
-				// The unboxing cast throws for DBNull, so a payer with no first or last collection
-				// date ends the report at that row. Dates are stored as fixed day-month-year
+				// A payer with no first or last collection date gets an empty date. Dates are
+				// stored as fixed day-month-year
 				// strings, so the layout cannot reformat them.
-				Fields["lf_date"].Value = ((DateTime)dataSetListOfDirectDebtors.Tables[0].Rows[rowCount]["lf_date"]).ToString("dd-MM-yyyy");
-				Fields["le_date"].Value = ((DateTime)dataSetListOfDirectDebtors.Tables[0].Rows[rowCount]["le_date"]).ToString("dd-MM-yyyy");
+				Fields["lf_date"].Value = Convert.IsDBNull(dataSetListOfDirectDebtors.Tables[0].Rows[rowCount]["lf_date"]) ? "" : ((DateTime)dataSetListOfDirectDebtors.Tables[0].Rows[rowCount]["lf_date"]).ToString("dd-MM-yyyy");
+				Fields["le_date"].Value = Convert.IsDBNull(dataSetListOfDirectDebtors.Tables[0].Rows[rowCount]["le_date"]) ? "" : ((DateTime)dataSetListOfDirectDebtors.Tables[0].Rows[rowCount]["le_date"]).ToString("dd-MM-yyyy");
 
 				// With n rows, n fetches succeed and fetch n+1 throws, which sets EOF.
 				rowCount = rowCount + 1;		
