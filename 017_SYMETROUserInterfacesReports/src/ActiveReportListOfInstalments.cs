@@ -188,7 +188,7 @@ namespace SYMETRO.UserInterfaces.Reports
                       
 
                 // The cast requires collection_date to be a non-null DateTime. Any other value
-                // throws, and the catch ends the report at that row.
+                // throws, and the catch passes that exception on to the caller.
                 this.Fields["collection_date"].Value = ((DateTime)this.dataSetListOfStandingOrders.Tables[0].Rows[rowCount]["collection_date"]).ToString("dd-MM-yyyy");
                 this.Fields["trans_ref"].Value = this.dataSetListOfStandingOrders.Tables[0].Rows[rowCount]["trans_ref"];
                 this.Fields["schedule_name"].Value = this.dataSetListOfStandingOrders.Tables[0].Rows[rowCount]["schedule_name"];
@@ -217,6 +217,10 @@ namespace SYMETRO.UserInterfaces.Reports
 
             catch
             {
+                if (rowCount < this.dataSetListOfStandingOrders.Tables[0].Rows.Count)
+                {
+                    throw;
+                }
                 eArgs.EOF = true;
             }
 		
