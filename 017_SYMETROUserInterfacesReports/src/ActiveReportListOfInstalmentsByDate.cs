@@ -167,7 +167,7 @@ namespace SYMETRO.UserInterfaces.Reports
 				// becomes "12.50". Any sum on this field has to work from text, not a number.
 				Fields["fees_DD_Amount"].Value = Convert.ToDouble(instalmentsDataRows[rowCount]["fees_DD_Amount"]).ToString("##############0.00");
 				// The cast throws if the collection date is DBNull or not a DateTime. The catch
-				// then ends the report early, and the remaining rows are silently left out.
+				// then passes the error on, as it does for any row that is not past the end.
 				Fields["collection_date"].Value = ((DateTime)instalmentsDataRows[rowCount]["collection_date"]).ToString("dd-MM-yyyy");
 				Fields["trans_ref"].Value =  instalmentsDataRows[rowCount]["trans_ref"];
 				Fields["schedule_name"].Value = instalmentsDataRows[rowCount]["schedule_name"];
@@ -182,6 +182,8 @@ namespace SYMETRO.UserInterfaces.Reports
 			}
 			catch
 			{
+				if (rowCount < instalmentsDataRows.Length)
+					throw;
 				eArgs.EOF = true;
 			}
 		}
