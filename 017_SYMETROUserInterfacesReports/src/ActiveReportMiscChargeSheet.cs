@@ -119,8 +119,8 @@ namespace SYMETRO.UserInterfaces.Reports
         }
 
         /// <summary>
-        /// Any failure, including a missing column or a non-date billdate or chargedate cell that
-        /// fails the cast, ends the report at that row.
+        /// Any failure, including a missing column or a non-null, non-date billdate or chargedate
+        /// cell that fails the cast, ends the report at that row.
         /// </summary>
         private void ActiveReportMiscChargeSheet_FetchData(object sender, ActiveReport.FetchEventArgs eArgs)
         {
@@ -137,9 +137,9 @@ namespace SYMETRO.UserInterfaces.Reports
                 Fields["address"].Value = dataSetMiscChargeSheet.Tables[0].Rows[rowCount]["address"].ToString();
                 // Dates are formatted as day-month-year text here, so the layout receives strings,
                 // not DateTime values.
-                Fields["billdate"].Value = ((DateTime)dataSetMiscChargeSheet.Tables[0].Rows[rowCount]["billdate"]).ToString("dd-MM-yyyy");
+                Fields["billdate"].Value = dataSetMiscChargeSheet.Tables[0].Rows[rowCount].IsNull("billdate") ? String.Empty : ((DateTime)dataSetMiscChargeSheet.Tables[0].Rows[rowCount]["billdate"]).ToString("dd-MM-yyyy");
                 Fields["term"].Value = dataSetMiscChargeSheet.Tables[0].Rows[rowCount]["term"].ToString();
-                Fields["chargedate"].Value = ((DateTime)dataSetMiscChargeSheet.Tables[0].Rows[rowCount]["chargedate"]).ToString("dd-MM-yyyy");
+                Fields["chargedate"].Value = dataSetMiscChargeSheet.Tables[0].Rows[rowCount].IsNull("chargedate") ? String.Empty : ((DateTime)dataSetMiscChargeSheet.Tables[0].Rows[rowCount]["chargedate"]).ToString("dd-MM-yyyy");
                 Fields["chargedesc"].Value = dataSetMiscChargeSheet.Tables[0].Rows[rowCount]["chargedesc"].ToString();
 
                 /* if the school have vat*/
