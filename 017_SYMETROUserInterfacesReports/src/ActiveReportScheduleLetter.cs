@@ -164,17 +164,16 @@ namespace SYMETRO.UserInterfaces.Reports
                     dataSetListOfScInstalments.Tables[0].Rows[1]["payer_payfor_link_id"].ToString()
                     && !firstChange)
                 {
-                    // Covers a change between rows 0 and 1, which the look-ahead comparison below
-                    // never tests. firstChange stops it from firing again. Detail_BeforePrint
-                    // resets NewPage before each detail prints.
-                    Detail.NewPage = NewPage.After;
+                    // Covers a change between rows 0 and 1. firstChange stops it from firing again.
+                    // Detail_BeforePrint resets NewPage before each detail prints.
+                    payerStudentChanged = true;
                     firstChange = true;
                 }
 
 
-                // The flag is true when the link ids of rows rowCount+1 and rowCount+2 differ.
-                // Near the end, where both fall back, it stays false.
-                if (payer_student2 != nextStudentPayer)
+                // The flag is true when the link ids of rows rowCount and rowCount+1 differ.
+                // On the last row, where payer_student2 falls back, it stays false.
+                if (payer_student2 != dataSetListOfScInstalments.Tables[0].Rows[rowCount]["payer_payfor_link_id"].ToString())
                 {
                     payerStudentChanged = true;
                 }
@@ -185,14 +184,12 @@ namespace SYMETRO.UserInterfaces.Reports
                 Fields["address_block"].Value = dataSetListOfScInstalments.Tables[0].Rows[rowCount]["address_block"];
                 Fields["trans_ref"].Value = dataSetListOfScInstalments.Tables[0].Rows[rowCount]["trans_ref"];
                 // Printed with two decimals and at least one integer digit, so 1250.5 becomes
-                // "1250.50" and 0.5 becomes "0.50". A DBNull amount throws, which ends the report
-                // through the catch.
-                Fields["amount"].Value =
+                // "1250.50" and 0.5 becomes "0.50". A DBNull amount prints blank.
+                Fields["amount"].Value = dataSetListOfScInstalments.Tables[0].Rows[rowCount]["amount"] == DBNull.Value ? "" :
                     Convert.ToDouble(dataSetListOfScInstalments.Tables[0].Rows[rowCount]["amount"]).ToString(
                         "##############0.00");
-                // The cast needs a non-null DateTime in collection_date, otherwise the catch ends
-                // the report.
-                Fields["collection_date"].Value =
+                // A DBNull collection_date prints blank.
+                Fields["collection_date"].Value = dataSetListOfScInstalments.Tables[0].Rows[rowCount]["collection_date"] == DBNull.Value ? "" :
                     ((System.DateTime) dataSetListOfScInstalments.Tables[0].Rows[rowCount]["collection_date"]).ToString(
                         "dd-MM-yyyy");
                 Fields["trans_ref"].Value = dataSetListOfScInstalments.Tables[0].Rows[rowCount]["trans_ref"];
