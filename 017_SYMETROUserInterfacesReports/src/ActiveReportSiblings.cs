@@ -109,19 +109,24 @@ namespace SYMETRO.UserInterfaces.Reports
        
         private void ActiveReportSiblings_FetchData(object sender, DataDynamics.ActiveReports.ActiveReport.FetchEventArgs eArgs)
 		{
-			// The report ends when reading a row throws. Once rowCount passes the last row,
-			// Rows[rowCount] throws, the catch sets EOF, and fetching stops. Any other exception
-			// in this block also ends the report at that row.
+			// The report ends once rowCount passes the last row: EOF is set and fetching stops.
+			// Any exception in this block also ends the report at that row.
 			try
 			{
+				if (rowCount >= dset.Rows.Count)
+				{
+					eArgs.EOF = true;
+					return;
+				}
 				this.Fields["Pupil_ref"].Value = dset.Rows[rowCount]["Pupil_ref"].ToString();
 				this.Fields["Year"].Value = dset.Rows[rowCount]["Year"].ToString();
 				this.Fields["RegGroup"].Value = dset.Rows[rowCount]["RegGroup"].ToString();
 				this.Fields["House"].Value = dset.Rows[rowCount]["House"].ToString();
                 this.Fields["name"].Value = dset.Rows[rowCount]["name"].ToString();
-                // DOB must hold a DateTime for this cast to succeed. It prints day-month-year with
-                // dashes, so 3 March 2009 shows as 03-03-2009.
-                this.Fields["DOB"].Value = ((DateTime)dset.Rows[rowCount]["DOB"]).ToString("dd-MM-yyyy");
+                // A DOB holding a DateTime prints day-month-year with dashes, so 3 March 2009 shows
+                // as 03-03-2009. Any other value prints as its text, and an empty one as blank.
+                object dob = dset.Rows[rowCount]["DOB"];
+                this.Fields["DOB"].Value = dob is DateTime ? ((DateTime)dob).ToString("dd-MM-yyyy") : dob.ToString();
 				// Advance only after every field of the row is set. A row that fails partway is
 				// then never counted as printed.
 				rowCount++;
