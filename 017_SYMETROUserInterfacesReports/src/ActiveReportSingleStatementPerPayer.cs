@@ -83,10 +83,9 @@ namespace SYMETRO.UserInterfaces.Reports
         }
 
 		/// <summary>
-		/// Feeds the current row into the fields and moves on. Any exception ends the data stream
-		/// rather than failing the report. This covers running past the last row, but also a
-		/// missing column or a non-date transaction_date. Such a row and every row after it are
-		/// dropped without notice.
+		/// Feeds the current row into the fields and moves on. Running past the last row ends the
+		/// data stream. Any other exception, such as a missing column or a non-date
+		/// transaction_date, is rethrown and fails the report.
 		/// </summary>
 		private void ActiveReportSingleStatementPerPayer_FetchData(object sender, DataDynamics.ActiveReports.ActiveReport.FetchEventArgs eArgs)
 		{
@@ -106,7 +105,7 @@ namespace SYMETRO.UserInterfaces.Reports
                 Fields["transaction_type"].Value = dataSetSingleStatementPerPayer.Tables[0].Rows[rowCount]["transaction_type"];
                 Fields["transaction_type_abb"].Value = dataSetSingleStatementPerPayer.Tables[0].Rows[rowCount]["transaction_type_abb"];
                 // The cast needs a DateTime in the cell. A DBNull here throws, and the catch then
-                // treats it as end of data. The output is day-month-year, e.g. 05-09-2011.
+                // rethrows it. The output is day-month-year, e.g. 05-09-2011.
                 Fields["transaction_date"].Value = ((DateTime)dataSetSingleStatementPerPayer.Tables[0].Rows[rowCount]["transaction_date"]).ToString("dd-MM-yyyy");
                 Fields["transaction_reference"].Value = dataSetSingleStatementPerPayer.Tables[0].Rows[rowCount]["transaction_reference"];
                 // An empty cell, including DBNull, which ToString turns into an empty string,
@@ -126,8 +125,10 @@ namespace SYMETRO.UserInterfaces.Reports
             }
             catch
             {
-                // Ending on any exception also means an empty table gives a report with no detail
-                // rows and no error.
+                // Only running past the last row ends the data; an empty table gives a report with
+                // no detail rows and no error.
+                if (rowCount < dataSetSingleStatementPerPayer.Tables[0].Rows.Count)
+                    throw;
                 eArgs.EOF = true;
             }
 	    }
