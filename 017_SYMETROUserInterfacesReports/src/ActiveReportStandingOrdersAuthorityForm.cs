@@ -127,9 +127,8 @@ namespace SYMETRO.UserInterfaces.Reports
         }
 
         /// <summary>
-        /// Reads the current row into the fields and works out the page-break flag. Any exception,
-        /// including reading past the end, sets EOF. So a bad value stops the report at that row
-        /// without notice.
+        /// Reads the current row into the fields and works out the page-break flag. Reading past
+        /// the end sets EOF. An exception on an existing row is passed on to the caller.
         /// </summary>
         private void ActiveReportStandingOrdersAuthorityForm_FetchData(object sender, DataDynamics.ActiveReports.ActiveReport.FetchEventArgs eArgs)
 		{
@@ -159,16 +158,14 @@ namespace SYMETRO.UserInterfaces.Reports
                 {
                     nextStudentPayer = dataSetListOfStandingOrders.Tables[0].Rows[rowCount + 2]["payer_payfor_link_id"].ToString();
                 }
-                // For a row in the middle, the comparison is between the next row and the row
-                // after that, not the current row. Example: ids A, B, C give true at index 0
-                // because B differs from C.
-                if (payer_student2 != nextStudentPayer)
+                // The flag is true when the link ids of the current row and the next row differ,
+                // so the page breaks after the last row of each payer and pupil link.
+                if (payer_student2 != dataSetListOfStandingOrders.Tables[0].Rows[rowCount]["payer_payfor_link_id"].ToString())
                 {
                     payerStudentChanged = true;
                 }
 
-                // Needs a DateTime in the cell. A DBNull throws, and the catch treats that as end
-                // of data.
+                // Needs a DateTime in the cell. A DBNull throws, and the catch passes that on.
                 Fields["payment_date"].Value = ((DateTime)dataSetListOfStandingOrders.Tables[0].Rows[rowCount]["payment_date"]).ToString("dd-MM-yyyy");
                 Fields["amount"].Value = Convert.ToDouble(dataSetListOfStandingOrders.Tables[0].Rows[rowCount]["amount"]).ToString("##############0.00");
                 Fields["accno"].Value = dataSetListOfStandingOrders.Tables[0].Rows[rowCount]["accno"];
@@ -190,6 +187,10 @@ namespace SYMETRO.UserInterfaces.Reports
             }
             catch
             {
+                if (rowCount < dataSetListOfStandingOrders.Tables[0].Rows.Count)
+                {
+                    throw;
+                }
                 eArgs.EOF = true;
             }
         }
