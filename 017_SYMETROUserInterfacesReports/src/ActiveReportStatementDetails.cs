@@ -102,7 +102,7 @@ namespace SYMETRO.UserInterfaces.Reports
 				base.Fields["transaction_type"].Value			=	this.dataSetStatementDetail.Tables[0].Rows[rowCount]["transaction_type"].ToString();
 				base.Fields["transaction_type_abb"].Value		=	this.dataSetStatementDetail.Tables[0].Rows[rowCount]["transaction_type_abb"].ToString();
 				// The cast requires a non-null DateTime. A DBNull date throws here, and the catch
-				// below then ends the report at this row.
+				// below passes the error on.
 				base.Fields["transaction_date"].Value			=	((System.DateTime)this.dataSetStatementDetail.Tables[0].Rows[rowCount]["transaction_date"]).ToString("dd-MM-yyyy");
 				base.Fields["transaction_reference"].Value		=	this.dataSetStatementDetail.Tables[0].Rows[rowCount]["transaction_reference"].ToString();
 				base.Fields["bill_notes"].Value					=	this.dataSetStatementDetail.Tables[0].Rows[rowCount]["bill_notes"].ToString();
@@ -117,7 +117,9 @@ namespace SYMETRO.UserInterfaces.Reports
 			{
 				// Running past the last row throws from Rows[rowCount], and this ends the report
 				// normally. Any other failure on a row, such as a missing column or a null date,
-				// also ends the report silently, and the remaining rows are dropped.
+				// is passed on to the caller.
+				if (rowCount < this.dataSetStatementDetail.Tables[0].Rows.Count)
+					throw;
 				eArgs.EOF = true;
 			}
 		}
