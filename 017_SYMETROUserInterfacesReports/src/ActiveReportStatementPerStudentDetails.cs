@@ -83,6 +83,11 @@ namespace SYMETRO.UserInterfaces.Reports
 
 		private void ActiveReportStatementPerStudentDetails_FetchData(object sender, DataDynamics.ActiveReports.ActiveReport.FetchEventArgs eArgs)
 		{
+			if (rowCount >= this.dataSetStatementDetail.Tables[0].Rows.Count)
+			{
+				eArgs.EOF = true;
+				return;
+			}
 
 			try
 			{	
@@ -98,7 +103,7 @@ namespace SYMETRO.UserInterfaces.Reports
 				base.Fields["transaction_type"].Value			=	this.dataSetStatementDetail.Tables[0].Rows[rowCount]["transaction_type"].ToString();
 				base.Fields["transaction_type_abb"].Value		=	this.dataSetStatementDetail.Tables[0].Rows[rowCount]["transaction_type_abb"].ToString();
 				// The value must be a non-null DateTime. Otherwise the cast throws and the catch
-				// ends the report at this row.
+				// passes the error on.
 				base.Fields["transaction_date"].Value			=	((System.DateTime)this.dataSetStatementDetail.Tables[0].Rows[rowCount]["transaction_date"]).ToString("dd-MM-yyyy");
 				base.Fields["transaction_reference"].Value		=	this.dataSetStatementDetail.Tables[0].Rows[rowCount]["transaction_reference"].ToString();
 				base.Fields["bill_notes"].Value					=	this.dataSetStatementDetail.Tables[0].Rows[rowCount]["bill_notes"].ToString();
@@ -110,9 +115,9 @@ namespace SYMETRO.UserInterfaces.Reports
 			}
 			catch
 			{
-				// Both the normal end of rows and any error on a row land here. In either case the
-				// report stops without a message, and later rows are not printed.
+				// The end of rows is handled above; an error on a row is passed on to the caller.
 				eArgs.EOF = true;
+				throw;
 			}
 		}
 
