@@ -182,7 +182,7 @@ namespace SYMETRO.UserInterfaces.Reports
 
         /// <summary>
         /// This supplies one row of Tables[0] per call, with rowCount as the cursor. Setting EOF to
-        /// false emits the row, and the first failure sets EOF to true.
+        /// false emits the row, and running past the last row sets EOF to true.
         /// </summary>
         private void ActiveReportTransactionAudit_FetchData(object sender, DataDynamics.ActiveReports.ActiveReport.FetchEventArgs eArgs)
         {
@@ -228,10 +228,14 @@ namespace SYMETRO.UserInterfaces.Reports
                     this.Fields["allocation_batch_number"].Value = dataSetTransactionAudit.Tables[0].Rows[rowCount]["allocation_batch_number"].ToString();
                     this.Fields["allocation_sequence_number"].Value = dataSetTransactionAudit.Tables[0].Rows[rowCount]["allocation_sequence_number"].ToString();
                     // The allocation date may be null, so the DateTime cast is guarded. When it is
-                    // null the field keeps whatever value the previous row left in it.
+                    // null the field is cleared.
                     if (dataSetTransactionAudit.Tables[0].Rows[rowCount]["allocation_transaction_date"] != System.DBNull.Value)
                     {
                         this.Fields["allocation_transaction_date"].Value = ((DateTime)dataSetTransactionAudit.Tables[0].Rows[rowCount]["allocation_transaction_date"]).ToString("dd-MM-yyyy");
+                    }
+                    else
+                    {
+                        this.Fields["allocation_transaction_date"].Value = "";
                     }
                     this.Fields["allocation_transaction_reference"].Value = dataSetTransactionAudit.Tables[0].Rows[rowCount]["allocation_transaction_reference"].ToString();
                     this.Fields["allocation_transaction_type"].Value = dataSetTransactionAudit.Tables[0].Rows[rowCount]["allocation_transaction_type"].ToString();
@@ -254,9 +258,13 @@ namespace SYMETRO.UserInterfaces.Reports
             }
             catch
             {
-                // Any exception raised while reading a row (running past the last row, a missing
-                // column, a null transaction_date cast to DateTime, an unparsable amount) ends the
-                // data stream here, so later rows are silently dropped rather than reported.
+                // Running past the last row ends the data stream here. Any other exception raised
+                // while reading a row (a missing column, a null transaction_date cast to DateTime,
+                // an unparsable amount) is raised again rather than dropping later rows.
+                if (rowCount < dataSetTransactionAudit.Tables[0].Rows.Count)
+                {
+                    throw;
+                }
                 eArgs.EOF = true;
             }
         }
