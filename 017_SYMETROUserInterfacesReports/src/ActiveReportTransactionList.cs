@@ -152,9 +152,13 @@ namespace SYMETRO.UserInterfaces.Reports
 		{
 			try
 			{
-				// FetchData has no explicit end-of-rows check. Once rowCount reaches the row
-				// count, this indexer throws and the catch sets EOF, so that exception is how the
-				// report learns the data is exhausted.
+				// Once rowCount reaches the row count, EOF is set here, which is how the report
+				// learns the data is exhausted.
+				if (rowCount >= dataSetTransactionList.Tables[0].Rows.Count)
+				{
+					eArgs.EOF       = true;
+					return;
+				}
 				Fields["pupil_id"].Value             = dataSetTransactionList.Tables[0].Rows[rowCount]["pupil_id"].ToString();
 				Fields["pupil_ref"].Value            = dataSetTransactionList.Tables[0].Rows[rowCount]["pupil_ref"].ToString();
 				Fields["pupil_name"].Value           = dataSetTransactionList.Tables[0].Rows[rowCount]["pupil_name"].ToString();
@@ -165,7 +169,7 @@ namespace SYMETRO.UserInterfaces.Reports
 				Fields["transaction_type"].Value     = dataSetTransactionList.Tables[0].Rows[rowCount]["transaction_type"].ToString();
 				Fields["batch_number"].Value         = dataSetTransactionList.Tables[0].Rows[rowCount]["batch_number"].ToString();
 				// The cast requires transaction_date to hold a DateTime. A DBNull here throws and,
-				// through the catch below, ends the data stream at this row.
+				// through the catch below, is passed on to the caller.
 				Fields["transaction_date"].Value     = ((DateTime)dataSetTransactionList.Tables[0].Rows[rowCount]["transaction_date"]).ToString("dd-MM-yyyy");
 				Fields["transaction_reference"].Value= dataSetTransactionList.Tables[0].Rows[rowCount]["transaction_reference"].ToString();
 				// seqno comes from the data's sequence_no column. The seqNo counter is advanced
@@ -290,10 +294,11 @@ namespace SYMETRO.UserInterfaces.Reports
 			}
 			catch
 			{
-				// Any exception in the block, not only running past the last row, ends the report
-				// at that point. A missing column, a null transaction_date or a non-DateTime value
-				// therefore truncates the output silently instead of failing.
+				// Any exception in the block ends the report at that point and is passed on. A
+				// missing column, a null transaction_date or a non-DateTime value therefore fails
+				// the report instead of truncating the output silently.
 				eArgs.EOF       = true;
+				throw;
 			}
 		}
 		#endregion
