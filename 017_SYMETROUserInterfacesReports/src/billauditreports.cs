@@ -395,7 +395,7 @@ namespace SYMETRO.UserInterfaces.Reports
                 Fields["batch_number"].Value = dataSetBillAudit.Tables[0].Rows[rowCount]["batch_number"].ToString();                
                 Fields["sequence_number"].Value = dataSetBillAudit.Tables[0].Rows[rowCount]["sequence_number"].ToString();
                 // bill_date must be a non-null DateTime. A DBNull or other type throws here, and
-                // the catch below then ends the report at this row.
+                // the catch below passes the error on.
                 Fields["bill_date"].Value = ((DateTime)dataSetBillAudit.Tables[0].Rows[rowCount]["bill_date"]).ToString("dd-MM-yyyy");
                 Fields["total_wording"].Value = dataSetBillAudit.Tables[0].Rows[rowCount]["total_wording"].ToString();
                 Fields["charge_reference"].Value = dataSetBillAudit.Tables[0].Rows[rowCount]["charge_reference"].ToString();
@@ -451,10 +451,12 @@ namespace SYMETRO.UserInterfaces.Reports
             }
             catch
             {
-                // Every exception ends the data here, including a parse or cast failure part way
-                // through a row. The totals then include every row before the failing one. For the
-                // failing row itself, the amount total has already taken its value if the failure
-                // happens while parsing vat_amount.
+                // Only running past the last row ends the data here. A failure on an existing row,
+                // such as a parse or cast failure, is passed on rather than truncating the report.
+                if (rowCount < dataSetBillAudit.Tables[0].Rows.Count)
+                {
+                    throw;
+                }
                 eArgs.EOF = true;
             }
 
