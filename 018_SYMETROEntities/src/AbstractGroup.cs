@@ -59,6 +59,7 @@ namespace SYMETRO.Entities
 		/// </summary>
 		public AbstractGroup(BaseGroupType type, Int32 id, string code, string description)
 		{
+			this.baseGroupType = type;
 			this.ID = id;
 			this.Code = code;
 			this.Description = description;
