@@ -121,7 +121,7 @@ namespace SYMETRO.Entities
 		{
 			if(!String.IsNullOrEmpty(code))
 			{
-				int index = List.IndexOf(code);
+				int index = this.IndexOf(code);
 				if(index >= 0)
 				{
 					return (DataLookup)List[index];
