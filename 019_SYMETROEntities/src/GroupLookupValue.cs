@@ -248,6 +248,7 @@ namespace SYMETRO.Entities
 			baseGroupID.Value = lookupValue.baseGroupID.Value;
 			
 			baseGroupTypeID.Value = lookupValue.baseGroupTypeID.Value;
+			baseGroupTypeID.IsNull = lookupValue.baseGroupTypeID.IsNull;
 			
 			code.Value = lookupValue.code.Value;
 			code.IsNull = lookupValue.code.IsNull;
