@@ -64,7 +64,7 @@ namespace SYMETRO.Entities
 
         public void Remove(JobTitle title)
         {
-            Remove(title);
+            base.Remove(title);
         }
     }
     #endregion
