@@ -190,7 +190,7 @@ namespace SYMETRO.Entities
             
 			// ensure padded user codes and user codes = 10 chars.
 			newUserCode = newUserCode.Substring(0, 
-				this.getMin(9, newUserCode.Length -1 ));
+				this.getMin(9, newUserCode.Length));
 						
 			while (this.ItemByCode(newUserCode) 
 				!= null)
@@ -203,7 +203,7 @@ namespace SYMETRO.Entities
 
 				// ensure padded user codes and user codes = 10 chars.
 				newUserCode = newUserCode.Substring(0, 
-					this.getMin(9, newUserCode.Length -1 
+					this.getMin(9, newUserCode.Length 
 					));
 
 				// If cutting the code gives the same text as the last try, adding more numbers
