@@ -142,7 +142,7 @@ namespace SYMETRO.Entities
 
 			// ensure padded user codes and user codes = 10 chars.
 			newUserCode = newUserCode.Substring(0,
-				this.getMin(9, newUserCode.Length -1 ));
+				this.getMin(9, newUserCode.Length));
 
 			while (this.ItemByCode(newUserCode)
 				!= null)
@@ -155,7 +155,7 @@ namespace SYMETRO.Entities
 
 				// ensure padded user codes and user codes = 10 chars.
 				newUserCode = newUserCode.Substring(0,
-					this.getMin(9, newUserCode.Length -1
+					this.getMin(9, newUserCode.Length
 					));
 
 				// An unchanged code after cutting means no free code can be made, so the method
