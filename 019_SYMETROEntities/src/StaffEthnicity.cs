@@ -29,7 +29,7 @@ namespace SYMETRO.Entities
 
 		public void Remove(StaffEthnicity staffEthnicity)
 		{
-			this.Remove(staffEthnicity);
+			base.Remove(staffEthnicity);
 		}
     }
 
