@@ -30,7 +30,7 @@ namespace SYMETRO.Entities
 
 		public void Remove(TeacherCategory teacherCategory)
 		{
-			this.Remove(teacherCategory);
+			base.Remove(teacherCategory);
 		}
     }
 
