@@ -33,7 +33,7 @@ namespace SYMETRO.Entities
 		/// <summary>Removes TeachesWelsh from collection.</summary>
 		public void Remove(TeachesWelsh teachesWelsh)
 		{
-			this.Remove(teachesWelsh);
+			base.Remove(teachesWelsh);
 		}
 	}
 
