@@ -394,9 +394,16 @@ namespace SYMETRO.Entities
 			base.Assign(lookupValue);
 			// reset the specialist items
 			category = new EntityAttribute(InformationDomainEnum.DomainTrueLookup, new AbstractCollectionReference(TrueLookupCategory.GetNulls));
-			// Only category and system are replaced with fresh attributes. category2 to category9
-			// keep their state, and the new category validates against GetNulls rather than a
-			// type's set.
+			category2 = new EntityAttribute(InformationDomainEnum.DomainTrueLookup, new AbstractCollectionReference(TrueLookupCategory.GetNulls));
+			category3 = new EntityAttribute(InformationDomainEnum.DomainTrueLookup, new AbstractCollectionReference(TrueLookupCategory.GetNulls));
+			category4 = new EntityAttribute(InformationDomainEnum.DomainTrueLookup, new AbstractCollectionReference(TrueLookupCategory.GetNulls));
+			category5 = new EntityAttribute(InformationDomainEnum.DomainTrueLookup, new AbstractCollectionReference(TrueLookupCategory.GetNulls));
+			category6 = new EntityAttribute(InformationDomainEnum.DomainTrueLookup, new AbstractCollectionReference(TrueLookupCategory.GetNulls));
+			category7 = new EntityAttribute(InformationDomainEnum.DomainTrueLookup, new AbstractCollectionReference(TrueLookupCategory.GetNulls));
+			category8 = new EntityAttribute(InformationDomainEnum.DomainTrueLookup, new AbstractCollectionReference(TrueLookupCategory.GetNulls));
+			category9 = new EntityAttribute(InformationDomainEnum.DomainTrueLookup, new AbstractCollectionReference(TrueLookupCategory.GetNulls));
+			// All nine categories and system are replaced with fresh attributes, and the new
+			// categories validate against GetNulls rather than a type's set.
 			system = new BoolAttribute(InformationDomainEnum.DomainTrueLookup, true);
 			// Clearing stops the replaced attributes from marking the value as changed.
 			ClearChangeFlags();
