@@ -19,7 +19,7 @@ namespace SYMETRO.Entities
 
 		#endregion
 		#region Fields
-		public string Message
+		public override string Message
 		{
 			get
 			{
