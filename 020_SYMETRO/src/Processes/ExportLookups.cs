@@ -658,7 +658,7 @@ namespace SYMETRO.Processes
                 xtW.Close();
                 sW.Close();
                 // FileMode.Create replaces an existing file of the same name.
-                System.IO.FileStream fsr = new System.IO.FileStream(fileName, System.IO.FileMode.Create, System.IO.FileAccess.Write);
+                System.IO.FileStream fsr = new System.IO.FileStream(System.IO.Path.Combine(saveFolder, fileName), System.IO.FileMode.Create, System.IO.FileAccess.Write);
                 System.IO.StreamWriter sw = new System.IO.StreamWriter(fsr);
                 // StringWriter.ToString still returns the buffered text after the writer has been
                 // closed.
