@@ -139,8 +139,8 @@ namespace SYMETRO.Processes
                 while (xmlValidatingReader.Read())
                 { }
 
-                // This return skips the Close calls below, so the readers stay open on the
-                // validation failure path.
+                // This return skips the Close calls below; the finally block closes the readers
+                // on the validation failure path.
                 if (validationErrors.Count > 0)
                     return false;
 
@@ -155,9 +155,9 @@ namespace SYMETRO.Processes
 
                 XmlDocument xmlDocument = new XmlDocument();
                 xmlDocument.Load(xmlReader);
-                // Relies on the first child being the root; an XML declaration or comment before
-                // the root would change which node is used.
-                XmlNode xmlNode = xmlDocument.FirstChild;
+                // Uses the document element, so an XML declaration or comment before the root
+                // does not change which node is used.
+                XmlNode xmlNode = xmlDocument.DocumentElement;
                 XmlNode lookupNodes = xmlNode.SelectSingleNode(TAG_LOOKUPS);
 
                 trueLookupTypes = new TrueLookupTypes();
@@ -200,6 +200,13 @@ namespace SYMETRO.Processes
             {
                 validationErrors.Add(new ValidationError(e.Message, ""));
                 return false;
+            }
+            finally
+            {
+                if (xmlValidatingReader != null)
+                    xmlValidatingReader.Close();
+                if (xmlReader != null)
+                    xmlReader.Close();
             }
 
             return true;
