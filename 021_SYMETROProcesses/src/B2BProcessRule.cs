@@ -104,10 +104,11 @@ namespace SYMETRO.Processes
 					transaction.Commit();
 					if (Ds.Tables[0].Rows.Count > 0)
 					{
+						b2bEntitys.Clear();
 						foreach (System.Data.DataRow row in Ds.Tables[0].Rows)
 						{
-							// Rows returned by the update are added to the existing collection
-							// without clearing it first.
+							// Rows returned by the update replace the existing collection,
+							// which is cleared first.
 							b2bEntitys.Add(new SYMETRO.Entities.B2BEntity(row, Ds.Tables[1]));
 						}
 
