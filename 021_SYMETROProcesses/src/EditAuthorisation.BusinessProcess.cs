@@ -73,7 +73,7 @@ namespace SYMETRO.Processes
 			{
                 // Nothing is sent to the database when the employee has no exported changes; the
                 // message is added to the entity's own validation errors and false is returned.
-                if (!B2BOutEmployee.ExportChanged())
+                if (SYMETRO.Entities.P7B2BEmployeeCache.EnableB2B && !B2BOutEmployee.ExportChanged())
                 {
                     b2bOutEmployee.ValidationErrors.Add(new SYMETRO.Entities.ValidationError(NO_CHANGE_ERROR_MESSAGE, "", null));
                     return false;
@@ -180,6 +180,7 @@ namespace SYMETRO.Processes
                         // copy.
                         this.b2bOutEmployee = new SYMETRO.Entities.B2BEmployee(false);
                         this.b2bOutEmployee.Populate(dataSet.Tables);
+                        this.b2bOutEmployee.ClearChangeFlag();
                     }
 				}
 				catch (DatabaseAuthoriseUpdateException exception)
@@ -379,7 +380,11 @@ namespace SYMETRO.Processes
             SYMETRO.Entities.DatabaseXMLParameter xmlParameter = new SYMETRO.Entities.DatabaseXMLParameter();
             foreach (SYMETRO.Entities.B2BAddress b2bAddress in this.B2BOutEmployee.Addresss)
             {
-                this.buildExportB2BAddressDataSaveXML(b2bAddress, xmlParameter);
+                if (b2bAddress.UserActionEnum != SYMETRO.Entities.UserActionEnum.Unchanged ||
+                   b2bAddress.CommentAttribute.Changed())
+                {
+                    this.buildExportB2BAddressDataSaveXML(b2bAddress, xmlParameter);
+                }
             }
             return xmlParameter.XMLContent("bb_per_export_address_id", "bb_per_queue_message_type_id", "comment");
         }
