@@ -128,8 +128,9 @@ namespace SYMETRO.Entities
 			// the source's values.
 			newAddress.id.Value = Address.GetNextAddressId();
 			newAddress.validated.Value = AddressValidatedCollection.GetValues().ItemByCode("F");
-			// This clears the change flags on this source address, not on the copy.
-			ClearChangeFlag();
+			newAddress.state = AddressState.New;
+			// This clears the change flags on the copy, not on this source address.
+			newAddress.ClearChangeFlag();
 			return newAddress;
 		}
 
