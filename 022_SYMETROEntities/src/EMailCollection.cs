@@ -225,7 +225,7 @@ namespace SYMETRO.Entities
 							{
 								// Two main addresses clash only when they share the same location.
 								if ((email.Main != null) && email.Main.Code == "T"
-									&& checkEMail.Main.Code == email.Main.Code
+									&& checkEMail.Main != null && checkEMail.Main.Code == email.Main.Code
 									&& checkEMail.Location.Code == email.Location.Code)
 								{
 									errors.Add(new ValidationError(
@@ -238,7 +238,7 @@ namespace SYMETRO.Entities
 								// Only one non-deleted address may be primary, regardless of
 								// location.
 								if (email.Primary != null && (email.Primary.Code == EMAIL_IS_PRIMARY
-									&& checkEMail.Primary.Code == email.Primary.Code))
+									&& checkEMail.Primary != null && checkEMail.Primary.Code == email.Primary.Code))
 								{
 									errors.Add(new ValidationError(
 										String.Format("An email is already set as primary"),
