@@ -322,9 +322,9 @@ namespace SYMETRO.Entities
                         {
                             myDetail.EndDateAttribute.Value = detail.StartDate.AddMinutes(-1);
                         }
-                        // A record starting after the new one and ending at or after its end is
-                        // pushed back. For a new end of 17:00, its start becomes 17:01.
-                        if ((myDetail.StartDate > detail.StartDate) && (PersonalDatedRecord.GetEndDate(myDetail.EndDateAttribute) >= PersonalDatedRecord.GetEndDate(detail.EndDateAttribute)))
+                        // A record starting after the new one, by its end, and ending at or after
+                        // its end is pushed back. For a new end of 17:00, its start becomes 17:01.
+                        if ((myDetail.StartDate > detail.StartDate) && (myDetail.StartDate <= PersonalDatedRecord.GetEndDate(detail.EndDateAttribute)) && (PersonalDatedRecord.GetEndDate(myDetail.EndDateAttribute) >= PersonalDatedRecord.GetEndDate(detail.EndDateAttribute)))
                         {
                             myDetail.StartDateAttribute.Value = PersonalDatedRecord.GetEndDate(detail.EndDateAttribute).AddMinutes(1);
                         }
