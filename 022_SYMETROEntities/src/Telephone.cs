@@ -1052,7 +1052,7 @@ namespace SYMETRO.Entities
 						Telephone child = Value[childIndex] as Telephone;
 						// If a later telephone is also main with the same main code and device, 
 						// the child is set to be MAIN and the parent to be SECONDARY 
-						if (child != null && child.Main.Code == TELEPHONE_IS_MAIN 
+						if (child != null && child.State != TelephoneState.Deleted && child.Main.Code == TELEPHONE_IS_MAIN 
 							&& parent.Main.Code == child.Main.Code
 							&& parent.Device.ID == child.Device.ID)
 						{
