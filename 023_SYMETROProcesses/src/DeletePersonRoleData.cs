@@ -231,7 +231,7 @@ namespace SYMETRO.Processes
 		{
 			int count = 0;
 			foreach(PersonDeleteDomainPerson s in Students)
-				if(s.EverDinnerMoney == "Yes")
+				if(s.Selected && s.EverDinnerMoney == "Yes")
 					count++;
 			return count;
 		}
@@ -239,7 +239,7 @@ namespace SYMETRO.Processes
 		{
 			int count = 0;
 			foreach(PersonDeleteDomainPerson s in Students)
-				if(s.EverInCare == "Yes")
+				if(s.Selected && s.EverInCare == "Yes")
 					count++;
 			return count;
 		}
@@ -247,7 +247,7 @@ namespace SYMETRO.Processes
 		{
 			int count = 0;
 			foreach(PersonDeleteDomainPerson s in Students)
-				if(s.EverSEN == "Yes")
+				if(s.Selected && s.EverSEN == "Yes")
 					count++;
 			return count;
 		}
@@ -255,7 +255,7 @@ namespace SYMETRO.Processes
 		{
 			int count = 0;
 			foreach(PersonDeleteDomainPerson s in Students)
-				if(s.OutstandingFees == "Yes")
+				if(s.Selected && s.OutstandingFees == "Yes")
 					count++;
 			return count;
 		}
