@@ -149,8 +149,8 @@ namespace SYMETRO.Processes
 
 		/// <summary>
 		/// Teacher combinations come before single roles, and ex-employee before employee. If no
-		/// flag matches, the type picked on an earlier call is returned, and Employee if none was
-		/// picked before.
+		/// flag matches, the type picked on an earlier call since the load is returned, and Employee
+		/// if none was picked since.
 		/// </summary>
 		public int GetRoleToDelete()
 		{
@@ -424,22 +424,31 @@ namespace SYMETRO.Processes
 				int tableIndex = 0;
 				person				= new Person ( data.Tables[tableIndex].Rows[0] );
 				
-				// A null column leaves the value from the earlier load, because these fields are
-				// only overwritten when a value is present.
+				// A null column clears the value from the earlier load.
 				if (data.Tables[tableIndex].Rows[0]["ni_number"] != DBNull.Value)
 					SqlBinding.BindAttribute(data.Tables[tableIndex].Rows[0], "ni_number", niNumber);
+				else
+					niNumber = new StringAttribute(0, 9, InformationDomainEnum.National_Insurance_Number);
 
 				if (data.Tables[tableIndex].Rows[0]["teacher_number"] != DBNull.Value)
 					SqlBinding.BindAttribute(data.Tables[tableIndex].Rows[0], "teacher_number", teacherNumber);
+				else
+					teacherNumber = new StringAttribute(0, 9, InformationDomainEnum.National_Insurance_Number);
 
-				// A null Role keeps the earlier aggregateRole, and GetRoleToDelete reads that
-				// value.
+				// A null Role sets aggregateRole to 0, and GetRoleToDelete reads that
+				// value. The role type goes back to Employee, so GetRoleToDelete never returns
+				// a type picked for an earlier person.
+				currentEmployeeRoleType = StaffDeleteRoleType.Employee;
 				if (data.Tables[tableIndex].Rows[0]["Role"] != DBNull.Value)
 					aggregateRole = Convert.ToInt32 ( data.Tables[tableIndex].Rows[0]["Role"].ToString() );
+				else
+					aggregateRole = 0;
 
 				SqlBinding.BindAttribute( data.Tables[tableIndex].Rows[0], "Photo", SelectedPhotoAttribute);
 				if (data.Tables[tableIndex].Rows[0]["PersonRoles"] != DBNull.Value)
 					PersonRoles = data.Tables[tableIndex].Rows[0]["PersonRoles"].ToString();
+				else
+					PersonRoles = null;
 
 				// Get Other Roles
 				setOtherRoles();
