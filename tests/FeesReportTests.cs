@@ -310,5 +310,70 @@ namespace SYMETRO.Tests
             PrintedSection pupil = Printed(report, "Detail").Single();
             Assert.Equal(new[] { "Year 7", "Red", "No", "7A" }, new[] { "textBoxYear", "house1", "boarder1", "reggroup1" }.Select(c => pupil[c]));
         }
+
+        [Fact]
+        public void PrintsEachPayersScheduleLetterOnItsOwnPage()
+        {
+            SignIn();
+            DataSet instalments = Set(Table("payer_payfor_link_id,schedule_name,pupil_name,payer_name,billing_name,address_block,trans_ref,amount:Double,collection_date:DateTime,salutation",
+                new object[] { "11", "Termly", "Ann Smith", "Mr Smith", "Mr Smith", "1 High St", "T1", 100.0, new DateTime(2024, 10, 1), "Dear Mr Smith" },
+                new object[] { "12", "Termly", "Bob Jones", "Mrs Jones", "Mrs Jones", "2 Low Rd", "T2", 80.0, new DateTime(2024, 10, 1), "Dear Mrs Jones" },
+                new object[] { "12", "Termly", "Bob Jones", "Mrs Jones", "Mrs Jones", "2 Low Rd", "T3", 80.0, new DateTime(2024, 11, 1), "Dear Mrs Jones" },
+                new object[] { "13", "Termly", "Cat Brown", "Ms Brown", "Ms Brown", "3 Side St", "T4", 60.0, new DateTime(2024, 10, 1), "Dear Ms Brown" }));
+
+            var report = new ActiveReportScheduleLetter(instalments);
+            report.Run();
+
+            Assert.Equal(new[] { "Ann Smith: 01-10-2024", "Bob Jones: 01-10-2024 01-11-2024", "Cat Brown: 01-10-2024" },
+                report.Document.Pages.Select(page => page.Sections.Single(s => s.Name == "PageHeader")["TextBoxPupil"] + ": " + string.Join(" ", page.Sections.Where(s => s.Name == "Detail").Select(s => s["TextBox1"]))));
+        }
+
+        [Fact]
+        public void PrintsEachPayersStandingOrderAuthorityOnItsOwnPage()
+        {
+            SignIn();
+            DataSet orders = Set(Table("payer_payfor_link_id,payment_date:DateTime,amount:Double,accno,schoolname,schooladd,schooladd1,schooladd2,payer_ref,pupil_ref,schoolBankAdd,schoolBankName,schoolAccName,soRef",
+                new object[] { "11", new DateTime(2024, 10, 1), 100.0, "1234", "Hill School", "Hill Rd", "", "", "PAY1", "P1", "1 Bank St", "Town Bank", "Hill School", "SO1" },
+                new object[] { "12", new DateTime(2024, 10, 1), 80.0, "5678", "Hill School", "Hill Rd", "", "", "PAY2", "P2", "1 Bank St", "Town Bank", "Hill School", "SO2" },
+                new object[] { "12", new DateTime(2024, 11, 1), 80.0, "5678", "Hill School", "Hill Rd", "", "", "PAY2", "P2", "1 Bank St", "Town Bank", "Hill School", "SO2" },
+                new object[] { "13", new DateTime(2024, 10, 1), 60.0, "9012", "Hill School", "Hill Rd", "", "", "PAY3", "P3", "1 Bank St", "Town Bank", "Hill School", "SO3" }));
+
+            var report = new ActiveReportStandingOrdersAuthorityForm(orders);
+            report.Run();
+
+            Assert.Equal(new[] { "PAY1: 01-10-2024", "PAY2: 01-10-2024 01-11-2024", "PAY3: 01-10-2024" },
+                report.Document.Pages.Select(page => page.Sections.Single(s => s.Name == "PageHeader")["TextBox9"] + ": " + string.Join(" ", page.Sections.Where(s => s.Name == "Detail").Select(s => s["TextBox5"]))));
+        }
+
+        [Fact]
+        public void ListsADirectDebtorThatHasNoCollectionYetAlongWithTheOthers()
+        {
+            SignIn();
+            DataSet debtors = Set(Table("pupil_ref,pupil_name,bill_payer_ref,payer_name,payment_type,accno,accname,sort_code,lf_dd_amount,le_dd_amount,lf_date:DateTime,le_date:DateTime",
+                new object[] { "P1", "Ann Smith", "PAY1", "Mr Smith", "DD", "1234", "A Smith", "10-20-30", "", "", DBNull.Value, DBNull.Value },
+                new object[] { "P2", "Bob Jones", "PAY2", "Mrs Jones", "DD", "5678", "B Jones", "40-50-60", "80", "80", new DateTime(2024, 9, 1), new DateTime(2024, 10, 1) }));
+
+            var report = new ActiveReportListOfDirectDebtors(debtors);
+            report.Run();
+
+            Assert.Equal(new[] { "PAY1  ", "PAY2 01-09-2024 01-10-2024" }, Printed(report, "Detail").Select(payer => payer["TextBox1"] + " " + payer["TextBox11"] + " " + payer["TextBox13"]));
+        }
+
+        [Fact]
+        public void ShowsNoAllocationDateForAnAllocationThatHasNone()
+        {
+            SignIn();
+            DataSet audit = Set(
+                Table("gl_desc,pupil_ref,pupil_name,payer_ref,payer_name,payment_type,receipt_no,sequence_number,transaction_type,transaction_description,transaction_date:DateTime,gl_code,transaction_reference,AmountChanged,amount,"
+                    + "batch_number,batch_description,batch_amount,batch_status,amount_outstanding,vat_amount,uniqueNumber,allocation_batch_number,allocation_sequence_number,allocation_transaction_date:DateTime,allocation_transaction_reference,allocation_transaction_type,allocation_amount",
+                    new object[] { "Debtors", "P1", "Ann Smith", "PAY1", "Mr Smith", "Cash", "R1", "1", "Cash", "Payment", new DateTime(2024, 9, 9), "1100", "C1", "", "100", "TB1", "Receipts", "150", "Posted", "40", "0", "1", "B1", "1", new DateTime(2024, 9, 5), "BILL1", "Bill", "60" },
+                    new object[] { "Debtors", "P2", "Bob Jones", "PAY2", "Mrs Jones", "Cash", "R2", "2", "Cash", "Payment", new DateTime(2024, 9, 9), "1100", "C2", "", "50", "TB1", "Receipts", "150", "Posted", "0", "0", "2", "", "", DBNull.Value, "BF", "Balance", "50" }),
+                Table("min_batch,max_batch", new object[] { "TB1", "TB1" }));
+
+            var report = new ActiveReportTransactionAudit(audit, true);
+            report.Run();
+
+            Assert.Equal(new[] { "BILL1 05-09-2024", "BF " }, Printed(report, "Detail").Select(allocation => allocation["TextBoxReference"] + " " + allocation["TextBoxDate"]));
+        }
     }
 }
