@@ -694,5 +694,78 @@ namespace SYMETRO.Tests
             Assert.Equal("701", DatabaseServer.CallsTo("symetro.dyn_pix_ViewCateringReturnReport_Load").Single()["@catering_return_id"]);
             Assert.Contains("<td>310</td>", Html(report));
         }
+        [Fact]
+        public void ANewRefundIsSavedNotReversed()
+        {
+            SignIn("EditStudentAdditionalTransactions", InformationDomainEnum.DinnerMoneyRefundWriteOffRecord);
+            foreach (string job in new[] { "Load", "Save" })
+                DatabaseServer.Answer("symetro.dyn_pix_EditStudentAdditionalTransactions_" + job)
+                    .Table("person_id:Int32,surname,forename,discriminator:Int32,opening_balance:Double,current_balance:Double", Row(70, "Smith", "Ann", 1, 0.0, 4.0))
+                    .Table("financial_transaction_id:Int32").Table("financial_transaction_id:Int32")
+                    .Table("financial_transaction_id:Int32").Table("financial_transaction_id:Int32");
+            var edit = new EditStudentAdditionalTransactions();
+            var student = new DM.StudentEmployeeSummary(DM.DiscriminatorEnum.Student);
+            student.PersonIDAttribute.Value = 70;
+
+            Assert.True(edit.Load(student));
+            DM.AdditionalTransaction refund = edit.CreateNewTransaction(DM.Cache.AdditionalTransactionTypeCashRefund, DateTime.Today);
+            refund.TransactionAmount = 4.0;
+            ((DM.TransactionLine)refund.TransactionLines[0]).LineAmount = 4.0;
+            refund.Reason = "Leaving";
+            edit.AddTransaction(refund, null, null, false, false, true);
+            Assert.Equal("Unbanked", refund.TransactionStatus);
+            Assert.True(edit.Save());
+
+            var sent = System.Xml.Linq.XElement.Parse(DatabaseServer.CallsTo("symetro.dyn_pix_EditStudentAdditionalTransactions_Save").Single()["@additional_transactions_XML"]).Element("row");
+            Assert.Equal("0", sent.Attribute("reversed").Value);
+        }
+        [Fact]
+        public void ImportsANewDefinitionWithoutChargesAndTheChargesOfAnother()
+        {
+            SignIn(new[] { "ExportMealDefinitionsWizard", "ImportMealDefinitionsWizard" });
+            UseProgramFolder();
+            string file = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "MealDefinitions_" + Guid.NewGuid().ToString("N") + ".xml");
+            string from = YearStart.AddMonths(1).ToString("yyyy-MM-dd");
+            DatabaseServer.Answer("symetro.dyn_pix_ExportMealDefinitionsWizard_Load").Table("xml", Row(
+                "<DinnerMoneyMealDefinitionsRoot xmlns='" + DM.XMLSchema.NAMESPACE_DNY_MD + "'><StudentMealTypes><StudentMealType code='SM' description='School meal' /></StudentMealTypes>"
+                + "<EmployeeMealTypes /><AdhocMealTypes /><OtherSalesTypes /><StudentMealDefinitions><StudentMealDefinition description='Breakfast' mealType='SM'><Charges /></StudentMealDefinition>"
+                + "<StudentMealDefinition description='Lunch' mealType='SM'><Charges><Charge startDate='" + from + "' charge='2.6' /></Charges></StudentMealDefinition></StudentMealDefinitions>"
+                + "<EmployeeMealDefinitions /><AdhocMealDefinitions /><OtherSalesDefinitions /></DinnerMoneyMealDefinitionsRoot>"));
+            DatabaseServer.Answer("symetro.dyn_pix_ExportMealDefinitionsWizard_Export");
+            DatabaseServer.Answer("symetro.dyn_pix_ImportMealDefinitionsWizard_Load")
+                .Table("student_meal_type_id:Int32,code,description,active", Row(1, "SM", "School meal", "T"))
+                .Table("employee_meal_type_id:Int32,code,description,active")
+                .Table("adhoc_meal_type_id:Int32,code,description,active")
+                .Table("other_sales_type_id:Int32,code,description,active")
+                .Table("student_meal_definition_id:Int32,description,student_meal_type_id:Int32", Row(201, "Lunch", 1))
+                .Table("student_meal_charge_id:Int32,student_meal_definition_id:Int32,start_date:DateTime,charge:Double,last_used_date:DateTime", Row(301, 201, YearStart, 2.5, YearStart.AddDays(10)))
+                .Table("employee_meal_definition_id:Int32").Table("employee_meal_definition_id:Int32")
+                .Table("adhoc_meal_definition_id:Int32").Table("adhoc_meal_definition_id:Int32")
+                .Table("other_sales_definition_id:Int32").Table("other_sales_definition_id:Int32");
+            DatabaseServer.Answer("symetro.dyn_pix_ImportMealDefinitionsWizard_Save");
+            var export = new ExportMealDefinitionsWizard();
+            var import = new ImportMealDefinitionsWizard();
+
+            KeepingSettings(() =>
+            {
+                export.Load(true, false, false, false, DM.MealChargesIncludedEnum.CurrentAndFuture);
+                Assert.True(export.Export(file));
+                Assert.True(import.LoadImportFile(file));
+                Assert.True(import.CheckImportFileFormat());
+                import.ProcessImportFile();
+                import.Load();
+                import.CheckExistingStudentMealTypes();
+                import.CheckExistingEmployeeMealTypes();
+                import.CheckExistingAdhocMealTypes();
+                import.CheckExistingOtherSalesTypes();
+                import.CheckExistingMealDefinitions();
+                Assert.True(import.Save(file));
+            });
+            System.IO.File.Delete(file);
+
+            var charges = System.Xml.Linq.XElement.Parse(DatabaseServer.CallsTo("symetro.dyn_pix_ImportMealDefinitionsWizard_Save").Single()["@student_meal_charges_XML"]).Elements("row").ToList();
+            Assert.Equal(YearStart.AddMonths(1).AddDays(-1).ToString("yyyy-MM-dd"), charges.Single(c => (string)c.Attribute("student_meal_charge_id") == "301").Attribute("end_date").Value);
+            Assert.Equal("201", charges.Single(c => (string)c.Attribute("student_meal_charge_id") != "301").Attribute("student_meal_definition_id").Value);
+        }
     }
 }

@@ -315,5 +315,23 @@ namespace SYMETRO.Tests
                 File.Delete(Path.Combine(Path.GetTempPath(), "locator.txt"));
             }
         }
+
+        [Fact]
+        public void FetchesAStoredSystemFileWhoseLookupGivesNoInstallDate()
+        {
+            SignIn();
+            DatabaseServer.Answer("symetro.db_pix_get_dms_internal_filename").When("@filename", "locator.txt")
+                .Table("internal_name,fileset:Int32", new object[] { "00000001_locator.txt", 5 });
+            using (DocumentServerStandIn.Start(port, store))
+            {
+                new DocumentServers().UploadExplicit("00000001_locator.txt", Encoding.UTF8.GetBytes("LearningPlan=3/1.DOC\n"));
+
+                var handler = new DMSFileHandler("locator.txt", 4);
+
+                Assert.Equal("3/1.DOC", handler.IndirectionTable["LearningPlan"]);
+                Assert.Equal(5, handler.FilesetNumber);
+                File.Delete(Path.Combine(Path.GetTempPath(), "locator.txt"));
+            }
+        }
     }
 }
