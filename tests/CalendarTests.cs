@@ -231,5 +231,32 @@ namespace SYMETRO.Tests
             Assert.IsType<DatabaseExceptionLockTimeout>(wizard.SaveException);
             Assert.Equal("ROLLBACK TRANSACTION", DatabaseServer.Calls.Last().Procedure);
         }
+
+        [Fact]
+        public void AMonthlyEntryOnThe31stFallsOnTheLastDayOfShorterMonths()
+        {
+            CalendarBuilder diary = OpenDiary("EditCalendar");
+            var entry = new EventInstance(diary.EventsCollection[diary.EventsCollection.IndexOf(13)]);
+            var monthEnd = new RecurrenceInfo { Pattern = RecurrencePattern.Monthly, StartDate = new DateTime(2023, 10, 31), OccurrencesCount = 3,
+                StartTime = new TimeSpan(16, 0, 0), EndTime = new TimeSpan(17, 0, 0) };
+            monthEnd.MonthlyRecurrenceInfo.EveryMonth = 1;
+            monthEnd.MonthlyRecurrenceInfo.DayToOccur = 31;
+            DatabaseServer.Answer("symetro.cal_pix_Calendar_create_event_instances");
+
+            diary.CreateEventInstance(entry, monthEnd);
+
+            Call create = DatabaseServer.CallsTo("symetro.cal_pix_Calendar_create_event_instances").Single();
+            Assert.Equal(new[] { "2023-10-31T16:00:00", "2023-11-30T16:00:00", "2023-12-31T16:00:00" },
+                System.Xml.Linq.XElement.Parse(create["@xml_event_instances"]).Descendants("event_start").Select(e => e.Value));
+        }
+
+        [Fact]
+        public void ARecurrenceWithoutTimesIsDescribedWithoutThem()
+        {
+            var everyTuesday = new RecurrenceInfo { Pattern = RecurrencePattern.Daily, StartDate = new DateTime(2023, 12, 12), OccurrencesCount = 3 };
+            everyTuesday.DailyRecurrenceInfo.DaysOfOccurence.Add(DayOfWeek.Tuesday);
+
+            Assert.EndsWith(" for 3 times", everyTuesday.ToString());
+        }
     }
 }

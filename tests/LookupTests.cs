@@ -248,5 +248,20 @@ namespace SYMETRO.Tests
             Assert.NotEqual(0, import.ValidationErrors.Count);
             Assert.False(new ImportLookups(file + ".missing").LoadDataFromXMLFile());
         }
+
+        [Fact]
+        public void AFileOpeningWithAnXmlDeclarationIsImported()
+        {
+            Server.SignIn("ImportLookups");
+            string file = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "lookups-" + System.Guid.NewGuid().ToString("N") + ".xml");
+            System.IO.File.WriteAllText(file, "<?xml version=\"1.0\" encoding=\"utf-8\"?><Data><Version>1.0</Version><Lookups><Lookup><LookupCode>TITLE</LookupCode><Mode>STD</Mode>"
+                + "<Type>True</Type><Values><Value><Code>MR</Code><Description>Mr</Description><Category /><Active>T</Active><DisplayOrder>1</DisplayOrder></Value></Values></Lookup></Lookups></Data>");
+            var import = new ImportLookups(file);
+
+            Assert.True(import.LoadDataFromXMLFile());
+            DatabaseServer.Answer("symetro.sta_pix_ImportLookups_Save");
+            Assert.True(import.SaveLookups());
+            Assert.Contains("\"Mr\"", DatabaseServer.CallsTo("symetro.sta_pix_ImportLookups_Save").Single()["@lookupValues_xml"]);
+        }
     }
 }
