@@ -163,5 +163,32 @@ namespace SYMETRO.Tests
             Assert.Equal(new[] { "42" }, Rows(save["@payers_xml"]).Select(r => r.GetAttribute("person_id")));
             Assert.Equal(400, batch.StandingOrderBatch.BatchId);
         }
+
+        [Fact]
+        public void LoadsTheSchoolBankAccountIntoTheFeesCacheWhenItsStoredSortCodeIsShort()
+        {
+            Server.SignIn("FeesDirectDebitBACSDetail");
+
+            LoadCaches((61, "school_bank_account_id:Int32,bank_name,sort_code,account_No,account_name", new[] { Row(1, "Hill Bank", "40000", "87654321", "Hill School") }));
+
+            Assert.Equal(new[] { "40", "00", "0 " }, new[] { SYMETRO.Entities.FeesCache.ParameterBank.SortCode1, SYMETRO.Entities.FeesCache.ParameterBank.SortCode2, SYMETRO.Entities.FeesCache.ParameterBank.SortCode3 });
+            Assert.Equal("87654321", SYMETRO.Entities.FeesCache.ParameterBank.AccountNo);
+        }
+
+        [Fact]
+        public void DirectDebitSettingsWithABacsFolderThatDoesNotExistAreNotValid()
+        {
+            Server.SignIn("FeesParameterDetail");
+            LoadCaches();
+            var settings = new FeesParameterDirectDebit();
+            settings.BacsDirectory = Path.GetDirectoryName(TempFile("unused"));
+            Assert.True(settings.Valid(new ValidationErrors()));
+
+            settings.BacsDirectory = Path.Combine(settings.BacsDirectory, "missing");
+            var errors = new ValidationErrors();
+
+            Assert.False(settings.Valid(errors));
+            Assert.Equal(1, errors.Count);
+        }
     }
 }

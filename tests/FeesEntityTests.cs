@@ -139,5 +139,19 @@ namespace SYMETRO.Tests
             Assert.Equal("Sam", ((FeesSibling)feesOnly.Siblings.Value.Cast<object>().Single()).SiblingPerson.Forename);
             Assert.Equal("Sam", ((FeesSibling)feesAndRegistration.Siblings.Value.Cast<object>().Single()).SiblingPerson.Forename);
         }
+
+        [Fact]
+        public void TheBalancingPennyOfACreditSharedByTwoPayersGoesOntoALargerShare()
+        {
+            SignInWithFeesCache();
+            StudentChargeSummary discount = new StudentChargeSummary(Charge(1, 503, 300.0));
+            ChargeSummary secondShare = Charge(2, 503, 200.01);
+            discount.Charges.Add(secondShare);
+
+            discount.CalculateBalance(-500.0, 0.0);
+
+            Assert.Equal(-200.0, secondShare.Amount, 2);
+            Assert.Equal(-500.0, discount.Amount, 2);
+        }
     }
 }
