@@ -179,5 +179,38 @@ namespace SYMETRO.Tests
             Assert.Equal("05 Mar 2024 14:07", ((PDOAudit)audit.Value[0]).Created);
             Assert.Equal(new object[] { 7, true, "/tmp" }, new object[] { settings.UserID, settings.StaffPermission, settings.OutputFileLocation });
         }
+
+        [Fact]
+        public void ADeletedMainTelephoneLeavesTheLiveOneMain()
+        {
+            SignInWithPersonCache();
+            Communication contact = new Communication(InformationDomainEnum.Client,
+                Table("email_id:Int32,person_id:Int32,location:Int32,main:Int32,primary:Int32,email_address,notes,use_for_fees_documents"),
+                Table("telephone_id:Int32,person_id:Int32,device:Int32,location:Int32,number,main:Int32,primary:Int32,notes",
+                    new object[] { 61, 500, 31, 21, "01234 567890", 1, 1, "" }, new object[] { 62, 500, 31, 22, "01234 111222", 1, 2, "" }));
+            contact.ClearChangeFlags();
+            contact.Phones.Delete(contact.Phones.Item(1));
+
+            Assert.Equal(0, contact.Phones.Validate().Count);
+
+            XElement row = XElement.Parse(contact.Phones.GetTelephonesSaveXML()).Elements("row").Single();
+            Assert.Equal(new[] { "telephone_id=62", "status=D" }, row.Attributes().Select(a => a.Name + "=" + a.Value));
+            Assert.Equal("T", contact.Phones.Item(0).Main.Code);
+        }
+
+        [Fact]
+        public void ACopiedAddressIsSavedAsNewAndTheSourceKeepsItsEdits()
+        {
+            SignInWithPersonCache();
+            Address source = new Address(Table("address_id:Int32,house_number,street_description,town,postcode",
+                new object[] { 70, "3", "High Street", "Hill", "AB1 2CD" }).Rows[0]);
+            source.Street = "Mill Lane";
+
+            Address copy = source.CreateNewAddress();
+
+            XElement row = XElement.Parse(copy.GetSaveXMLContent()).Elements("row").Single();
+            Assert.Equal(new[] { "I", "Mill Lane" }, new[] { (string)row.Attribute("status"), (string)row.Attribute("Street") });
+            Assert.True(source.Changed());
+        }
     }
 }

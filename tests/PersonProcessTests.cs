@@ -263,5 +263,23 @@ namespace SYMETRO.Tests
             Assert.Equal("I agree", process.GetAgreementText());
             Assert.Empty(DatabaseServer.CallsTo("symetro.pdo_pix_AuditLog_Save"));
         }
+
+        [Fact]
+        public void DeletesTheRoleOfTheNewlyLoadedPersonNotOfTheOneBefore()
+        {
+            SignIn();
+            DatabaseServer.Answer("symetro.per_pix_employee_prepare_person_delete_role").When("@person_id", "41").Table(StaffRow, Row(41, "Jones", "Tom", 8 + 65536, "AB123456C", "1234567", "Employee, Teacher", DBNull.Value));
+            DatabaseServer.Answer("symetro.per_pix_employee_prepare_person_delete_role").When("@person_id", "42").Table(StaffRow, Row(42, "Brown", "Sue", DBNull.Value, DBNull.Value, DBNull.Value, DBNull.Value, DBNull.Value));
+            DatabaseServer.Answer("symetro.per_pix_employee_delete_role").Table("roles:Int32", Row(1));
+            var process = new DeleteStaffRole("Employee");
+            Assert.True(process.Load(41));
+            Assert.True(process.Delete());
+
+            Assert.True(process.Load(42));
+            Assert.True(process.Delete());
+
+            Assert.Equal(new[] { "65544", "8" }, DatabaseServer.CallsTo("symetro.per_pix_employee_delete_role").Select(c => c["@delete_role"]));
+            Assert.Equal(new[] { "", "" }, new[] { process.NINumber, process.TeacherNumber });
+        }
     }
 }
