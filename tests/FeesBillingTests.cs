@@ -576,5 +576,38 @@ namespace SYMETRO.Tests
                     .Select(t => t.InnerText).Where(t => t.Trim().Length > 0))).Where(t => t.Length > 0));
             Assert.Single(document.SelectNodes("//w:pageBreakBefore", words).Cast<XmlNode>());
         }
+
+        [Fact]
+        public void LeavesOutOfAChargeImportALineWhosePercentageIsNotThatOfItsFixedPercentageCode()
+        {
+            Server.SignIn("FeesApplyChargeDetailNew");
+            LoadCaches(
+                (1, "batch_entry_type_id:Int32,code,description", new[] { Row(1, "1", "Full entry"), Row(6, "6", "Import") }),
+                (3, "gl_account_id:Int32,Code,Description,active", new[] { Row(9, "4000", "Fees income [4000]", "T") }),
+                (4, "charge_code_type_id:Int32,Code,Description,active", new[] { Row(1, "FEE", "Fee", "T"), Row(2, "EXTRA", "Extra", "T") }),
+                (5, "charge_code_calc_method_id:Int32,Code,Description,active", new[] { Row(1, "FA", "Fixed amount", "T"), Row(3, "FP", "Fixed percentage", "T") }),
+                (7, "vat_code_id:Int32,code,description,rate:Double,active", new[] { Row(1, "Z", "Zero", 0.0, "T") }),
+                (8, "charge_code_id:Int32,code,description,charge_code_type_id:Int32,charge_code_calc_method_id:Int32,standard_amount:Double,vat_code_id:Int32,gl_account_id:Int32,interim,no_of_periods:Int32,active",
+                    new[] { Row(5, "TUIT", "Tuition", 1, 1, 500.0, 1, 9, "F", 1, "T"), Row(7, "LUNCH", "Lunches", 2, 3, 0.0, 1, 9, "F", 1, "T") }),
+                (54, "charge_code_group_link_id:Int32,parent_charge_code_id:Int32,child_charge_code_id:Int32,percentage:Double", new[] { Row(1, 7, 5, 10.0) }));
+            DatabaseServer.Answer("symetro.fees_pix_FeesApplyChargeDetail_GetStudents_FromXML")
+                .Table("person_id:Int32,surname,forename,Pupil_ref,Latest_AdNo", Row(51, "Smith", "Cat", "S001", "0001"))
+                .Table("payer_payfor_link_id:Int32,bill_payer_id:Int32,payer_name,payer_reference,billable_person_id:Int32,pupil_ref,split_percentage_fees:Double,split_percentage_extra:Double,active",
+                    Row(61, 41, "Ann Smith", "P001", 51, "S001", 100.0, 100.0, "T"))
+                .Table("charge_id:Int32")
+                .Table("student_id:Int32");
+            var file = new DataTable();
+            foreach (string column in "PupilReference,PayerReference,ChargeCode,Amount,Description".Split(',')) file.Columns.Add(column);
+            file.Rows.Add("S001", "P001", "LUNCH", "15.00", "Lunches");
+
+            var batch = new FeesApplyChargeDetailNew();
+            batch.AddNew();
+            batch.CurrentEnterByAttribute.Value = SYMETRO.Entities.FeesCache.BatchEnterBysNew.ItemByCode("6");
+            FeesChargeImportLines lines, allLines;
+            var errors = batch.GenerateChargeBatchentryLines(file, out lines, out allLines).Cast<string>().ToArray();
+
+            Assert.Contains("This charge code is 'Fixed Percentage', but the amount in the import line is not the same as this charge percentage", errors);
+            Assert.Empty(lines.Value);
+        }
     }
 }

@@ -153,5 +153,40 @@ namespace SYMETRO.Tests
             Assert.Equal(-200.0, secondShare.Amount, 2);
             Assert.Equal(-500.0, discount.Amount, 2);
         }
+
+        [Fact]
+        public void AScheduleChangeKeepsTheExtraAmountOnTheFirstInstalment()
+        {
+            SignInWithFeesCache();
+            FeesFinancialRelationship relationship = new FeesFinancialRelationship();
+            FeesScheduleCollectionDates dates = new FeesScheduleCollectionDates();
+            foreach (double amount in new[] { 400.0, 300.0, 300.0, 300.0 })
+            {
+                FeesInstalment instalment = new FeesInstalment();
+                instalment.Amount = amount;
+                relationship.Instalments.Value.Add(instalment);
+                FeesScheduleCollectionDate date = new FeesScheduleCollectionDate();
+                date.StartDate = new DateTime(2025, 9 + dates.Value.Count, 1);
+                dates.Value.Add(date);
+            }
+            relationship.TotalAmountAttribute.Value = 1300.0;
+
+            relationship.RecalculateInstalmentValue(dates, false);
+
+            Assert.Equal(new[] { 400.0, 300.0, 300.0, 300.0 }, relationship.Instalments.Value.Cast<FeesInstalment>().Select(i => i.Amount));
+            Assert.Equal(1300.0, relationship.TotalAmountAttribute.Value);
+        }
+
+        [Fact]
+        public void BillPayersOfAPupilLoadWhenTheirRoleIsNotRecorded()
+        {
+            SignInWithFeesCache();
+            FeesBillPayerStudents payers = new FeesBillPayerStudents();
+
+            payers.Populate(Table("payer_payfor_link_id:Int32,billable_person_id:Int32,pupil_ref,bill_payer_id:Int32,payer_ref,billing_name,aggregate_role:Int32",
+                new object[] { 61, 51, "S001", 41, "P001", "Ann Smith", DBNull.Value }), FeesBillPayerStudentEnum.BillPayer);
+
+            Assert.Equal("P001", ((FeesBillPayerStudent)payers.Value.Cast<object>().Single()).PayerRefAttribute.Value);
+        }
     }
 }
