@@ -609,5 +609,63 @@ namespace SYMETRO.Tests
             Assert.Contains("This charge code is 'Fixed Percentage', but the amount in the import line is not the same as this charge percentage", errors);
             Assert.Empty(lines.Value);
         }
+
+        [Fact]
+        public void KeepsEveryImportedPupilForTheSaveOfTheirChangedCharges()
+        {
+            const string Save = "symetro.fees_pix_FeesApplyChargeDetail_SaveNew";
+            Server.SignIn("FeesApplyChargeDetailNew");
+            LoadCaches(ChargeCodeTables());
+            DatabaseServer.Answer("symetro.fees_pix_FeesApplyChargeDetail_GetStudents_FromXML")
+                .Table("person_id:Int32,surname,forename,Pupil_ref,Latest_AdNo", Row(51, "Smith", "Cat", "S001", "0001"), Row(52, "Jones", "Dan", "S002", "0002"))
+                .Table("payer_payfor_link_id:Int32,bill_payer_id:Int32,payer_name,payer_reference,billable_person_id:Int32,pupil_ref,split_percentage_fees:Double,split_percentage_extra:Double,active",
+                    Row(61, 41, "Ann Smith", "P001", 51, "S001", 100.0, 100.0, "T"), Row(62, 42, "Bob Jones", "P002", 52, "S002", 100.0, 100.0, "T"))
+                .Table("charge_id:Int32")
+                .Table("student_id:Int32");
+            DatabaseServer.Answer(Save).Table("batch_id:Int32,batch_no:Int32,description", Row(302, 14, "Trips"));
+            var file = new DataTable();
+            foreach (string column in "PupilReference,PayerReference,ChargeCode,Amount,Description".Split(',')) file.Columns.Add(column);
+            file.Rows.Add("S001", "P001", "TRIP", "30.00", "Museum trip");
+            file.Rows.Add("S002", "P002", "TRIP", "20.00", "Zoo trip");
+
+            var batch = new FeesApplyChargeDetailNew();
+            batch.AddNew();
+            batch.CurrentEnterByAttribute.Value = SYMETRO.Entities.FeesCache.BatchEnterBysNew.ItemByCode("6");
+            batch.ApplyCharge.DescriptionAttribute.Value = "Trips";
+            FeesChargeImportLines lines, allLines;
+            Assert.Empty(batch.GenerateChargeBatchentryLines(file, out lines, out allLines));
+            Assert.Empty(batch.ImportCSVToChargeBatchEntry());
+
+            // Save sends the changed charge lines of these pupils, so both must still be gathered.
+            Assert.Equal(new[] { "S001", "S002" }, batch.selectedchargeableStudents.Value.Cast<FeesChargeableStudent>().Select(p => p.PupilRef));
+            Assert.True(batch.Save(null, "trips.csv"));
+            Assert.Equal(new[] { "P001 S001 30", "P002 S002 20" }, Rows(DatabaseServer.CallsTo(Save).Single()["@chargeBatchEntrys_xml"]).Select(r =>
+                r.GetAttribute("payer_ref") + " " + r.GetAttribute("pupil_ref") + " " + r.GetAttribute("amount")));
+        }
+
+        [Fact]
+        public void TotalsAnAmendedBillWithItsCreditLinesTakenOff()
+        {
+            const string Save = "symetro.Fees_pix_FeesAmendBillDetail_SaveNew";
+            const string Lines = "charge_bill_line_id:Int32,student_id:Int32,charge_code_id:Int32,charge_description,amount:Double,vat_amount:Double";
+            Server.SignIn("FeesAmendBillDetail");
+            LoadCaches((3, "gl_account_id:Int32,Code,Description,active", new[] { Row(9, "4000", "Fees income [4000]", "T") }),
+                (4, "charge_code_type_id:Int32,Code,Description,active", new[] { Row(1, "FEE", "Fee", "T"), Row(3, "CREDIT", "Credit", "T") }),
+                (5, "charge_code_calc_method_id:Int32,Code,Description,active", new[] { Row(1, "FA", "Fixed amount", "T"), Row(2, "VA", "Variable amount", "T") }),
+                (7, "vat_code_id:Int32,code,description,rate:Double,active", new[] { Row(1, "Z", "Zero", 0.0, "T") }),
+                (8, "charge_code_id:Int32,code,description,charge_code_type_id:Int32,charge_code_calc_method_id:Int32,standard_amount:Double,vat_code_id:Int32,gl_account_id:Int32,interim,no_of_periods:Int32,active",
+                    new[] { Row(5, "TUIT", "Tuition", 1, 1, 500.0, 1, 9, "F", 1, "T"), Row(7, "BURS", "Bursary", 3, 2, 0.0, 1, 9, "F", 1, "T") }));
+            // Saved lines hold their amounts without sign, a credit of 100 as 100.
+            object[][] billLines = { Row(801, 51, 5, "Tuition", 500.0, 0.0), Row(802, 51, 7, "Bursary", 100.0, 0.0) };
+            DatabaseServer.Answer("symetro.Fees_pix_FeesAmendBillDetail_Populate").Table(Lines, billLines)
+                .Table("total_amount:Double,total_entries:Int32", Row(400.0, 2)).Table("sibling_position:Int32");
+            DatabaseServer.Answer(Save).Table(Lines, billLines).Table("total_amount:Double,total_entries:Int32", Row(400.0, 2));
+
+            var bill = new FeesAmendBillDetail();
+            bill.Load(51, null);
+            Assert.True(bill.Save(null));
+
+            Assert.Equal(400.0, bill.BillValue);
+        }
     }
 }

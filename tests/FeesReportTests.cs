@@ -375,5 +375,20 @@ namespace SYMETRO.Tests
 
             Assert.Equal(new[] { "BILL1 05-09-2024", "BF " }, Printed(report, "Detail").Select(allocation => allocation["TextBoxReference"] + " " + allocation["TextBoxDate"]));
         }
+
+        [Fact]
+        public void RestartsTheRunningTotalForAPayersSecondPupilFromThatPupilsBroughtForwardBalance()
+        {
+            SignIn();
+            DatabaseServer.Answer("symetro.Fees_pix_FeesTransactionList_Preview").Table(
+                "pupil_id,pupil_ref,pupil_name,payer_id,payer_ref,payer_name,payment_type,transaction_type,batch_number,transaction_date:DateTime,transaction_reference,sequence_no,payerbalance,vat_amount,amount,OutstandingAmount,allocamount,bfBalance,bfBalanceAllocAmount,bfBalanceUnAllocAmount",
+                new object[] { "1", "P1", "Ann Smith", "5", "PAY1", "Mr Smith", "Cash", "Bill", "TB1", new DateTime(2024, 9, 1), "B1", "1", "145", "0", "25", "25", "0", "100", "0", "100" },
+                new object[] { "2", "P2", "Ben Smith", "5", "PAY1", "Mr Smith", "Cash", "Bill", "TB1", new DateTime(2024, 9, 1), "B2", "2", "145", "0", "10", "10", "0", "50", "0", "50" });
+            var process = new FeesTransactionListDetail();
+
+            DataSet data = process.Preview();
+
+            Assert.Equal(new[] { "125", "60" }, data.Tables[0].Rows.Cast<DataRow>().Select(row => row["running_total"].ToString()));
+        }
     }
 }
