@@ -871,17 +871,7 @@ namespace SYMETRO.Tests
         [Fact]
         public void ImportsAnApplicationFileCheckedAgainstItsSchemaWithTheDefaultStatus()
         {
-            Server.SignIn("ADMImportApplications", "ADMSetupDefaults");
-            LoadCaches();
-            AnswerAdmissionDefaults();
-            DatabaseServer.Answer("symetro.sta_pix_get_contact_lookups").Table("id:Int32");
-            DatabaseServer.Answer("symetro.adm_pix_GroupsForIntake_Populate")
-                .Table("id:Int32,code,description,active,year:Int32").Table("id:Int32,code,description,active").Table("admission_policy_id:Int32,name,active")
-                .Table(IntakeRow).Table("admission_group_id:Int32,intake_group_id:Int32,name")
-                .Table("payment_type", new object[] { "" }).Table("payment_type", new object[] { "" });
-            DatabaseServer.Answer("symetro.adm_pix_VisitTypes_Populate").Table("id:Int32,code,description,active");
-            DatabaseServer.Answer("symetro.adm_pix_ConcessionTypes_Populate").Table("id:Int32,code,description,active");
-            DatabaseServer.Answer("symetro.adm_pix_ApplicationSubjects_Populate").Table("id:Int32");
+            SignInForApplicationImport();
             DatabaseServer.Answer("symetro.adm_pix_application_Import_MatchingPersons")
                 .Table("import_application_id:Int32", new object[] { 3 })
                 .Table("import_application_id:Int32,surname,forename", new object[] { 3, "Smith", "Bob" })
@@ -911,6 +901,20 @@ namespace SYMETRO.Tests
         [Fact]
         public void ValidatesAnApplicationFileWhereOnlySomeApplicantsHaveAPupilRef()
         {
+            SignInForApplicationImport();
+            string file = WriteImportFile("pupilref-applications.xml",
+                "<ApplicationImport><Header><DocumentName>Application Import File</DocumentName><AIFVersion>1.0</AIFVersion>" +
+                "<DateTime>2025-03-01T10:00:00</DateTime><DestSchool><SchoolID>1234567</SchoolID></DestSchool></Header><ApplicationCollection>" +
+                "<Application><ApplicationID>5</ApplicationID><Surname>Brown</Surname><Forename>Eve</Forename><DOB>2021-02-05</DOB><Gender>F</Gender></Application>" +
+                "<Application><ApplicationID>6</ApplicationID><Surname>Green</Surname><Forename>Tom</Forename><DOB>2021-03-05</DOB><Gender>M</Gender><PupilRef>A12</PupilRef></Application>" +
+                "</ApplicationCollection></ApplicationImport>");
+
+            Assert.Equal("", new ADMImportDetail().ValidateImportFile(file, ImportTypeEnum.Application));
+        }
+
+        /// <summary>Signs in for the application import and answers the lookups its validation loads.</summary>
+        static void SignInForApplicationImport()
+        {
             Server.SignIn("ADMImportApplications", "ADMSetupDefaults");
             LoadCaches();
             AnswerAdmissionDefaults();
@@ -922,14 +926,6 @@ namespace SYMETRO.Tests
             DatabaseServer.Answer("symetro.adm_pix_VisitTypes_Populate").Table("id:Int32,code,description,active");
             DatabaseServer.Answer("symetro.adm_pix_ConcessionTypes_Populate").Table("id:Int32,code,description,active");
             DatabaseServer.Answer("symetro.adm_pix_ApplicationSubjects_Populate").Table("id:Int32");
-            string file = WriteImportFile("pupilref-applications.xml",
-                "<ApplicationImport><Header><DocumentName>Application Import File</DocumentName><AIFVersion>1.0</AIFVersion>" +
-                "<DateTime>2025-03-01T10:00:00</DateTime><DestSchool><SchoolID>1234567</SchoolID></DestSchool></Header><ApplicationCollection>" +
-                "<Application><ApplicationID>5</ApplicationID><Surname>Brown</Surname><Forename>Eve</Forename><DOB>2021-02-05</DOB><Gender>F</Gender></Application>" +
-                "<Application><ApplicationID>6</ApplicationID><Surname>Green</Surname><Forename>Tom</Forename><DOB>2021-03-05</DOB><Gender>M</Gender><PupilRef>A12</PupilRef></Application>" +
-                "</ApplicationCollection></ApplicationImport>");
-
-            Assert.Equal("", new ADMImportDetail().ValidateImportFile(file, ImportTypeEnum.Application));
         }
     }
 }

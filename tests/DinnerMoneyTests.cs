@@ -305,25 +305,7 @@ namespace SYMETRO.Tests
                 .Table("adhoc_meal_definition_id:Int32").Table("adhoc_meal_definition_id:Int32")
                 .Table("other_sales_definition_id:Int32").Table("other_sales_definition_id:Int32");
             DatabaseServer.Answer("symetro.dyn_pix_ImportMealDefinitionsWizard_Save");
-            var export = new ExportMealDefinitionsWizard();
-            var import = new ImportMealDefinitionsWizard();
-
-            KeepingSettings(() =>
-            {
-                export.Load(true, false, false, false, DM.MealChargesIncludedEnum.CurrentAndFuture);
-                Assert.True(export.Export(file));
-                Assert.True(import.LoadImportFile(file));
-                Assert.True(import.CheckImportFileFormat());
-                import.ProcessImportFile();
-                import.Load();
-                import.CheckExistingStudentMealTypes();
-                import.CheckExistingEmployeeMealTypes();
-                import.CheckExistingAdhocMealTypes();
-                import.CheckExistingOtherSalesTypes();
-                import.CheckExistingMealDefinitions();
-                Assert.True(import.Save(file));
-            });
-            System.IO.File.Delete(file);
+            var import = ExportAndImportMealDefinitions(file);
 
             Assert.Equal(201, import.UpdateStudentMealDefinitions.Single().MealDefinitionID);
             var charges = System.Xml.Linq.XElement.Parse(DatabaseServer.CallsTo("symetro.dyn_pix_ImportMealDefinitionsWizard_Save").Single()["@student_meal_charges_XML"]).Elements("row").ToList();
@@ -743,6 +725,16 @@ namespace SYMETRO.Tests
                 .Table("adhoc_meal_definition_id:Int32").Table("adhoc_meal_definition_id:Int32")
                 .Table("other_sales_definition_id:Int32").Table("other_sales_definition_id:Int32");
             DatabaseServer.Answer("symetro.dyn_pix_ImportMealDefinitionsWizard_Save");
+            var import = ExportAndImportMealDefinitions(file);
+
+            var charges = System.Xml.Linq.XElement.Parse(DatabaseServer.CallsTo("symetro.dyn_pix_ImportMealDefinitionsWizard_Save").Single()["@student_meal_charges_XML"]).Elements("row").ToList();
+            Assert.Equal(YearStart.AddMonths(1).AddDays(-1).ToString("yyyy-MM-dd"), charges.Single(c => (string)c.Attribute("student_meal_charge_id") == "301").Attribute("end_date").Value);
+            Assert.Equal("201", charges.Single(c => (string)c.Attribute("student_meal_charge_id") != "301").Attribute("student_meal_definition_id").Value);
+        }
+
+        /// <summary>Exports the current meal definitions to the file, then imports and saves that file.</summary>
+        static ImportMealDefinitionsWizard ExportAndImportMealDefinitions(string file)
+        {
             var export = new ExportMealDefinitionsWizard();
             var import = new ImportMealDefinitionsWizard();
 
@@ -762,10 +754,7 @@ namespace SYMETRO.Tests
                 Assert.True(import.Save(file));
             });
             System.IO.File.Delete(file);
-
-            var charges = System.Xml.Linq.XElement.Parse(DatabaseServer.CallsTo("symetro.dyn_pix_ImportMealDefinitionsWizard_Save").Single()["@student_meal_charges_XML"]).Elements("row").ToList();
-            Assert.Equal(YearStart.AddMonths(1).AddDays(-1).ToString("yyyy-MM-dd"), charges.Single(c => (string)c.Attribute("student_meal_charge_id") == "301").Attribute("end_date").Value);
-            Assert.Equal("201", charges.Single(c => (string)c.Attribute("student_meal_charge_id") != "301").Attribute("student_meal_definition_id").Value);
+            return import;
         }
     }
 }
