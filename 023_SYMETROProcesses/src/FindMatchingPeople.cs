@@ -194,9 +194,9 @@ namespace SYMETRO.Processes
         [DatabaseCommandCreator.DatabaseCommandAttribute("symetro.ra_pix_Applicant_BrowseDuplicates")]
         public void Search(string forename, string surname, System.DateTime dateofbirth, string gender)
         {
-            // Only the person list is replaced here. AddressSummarys is not cleared, so its rows
-            // add to those of earlier searches and can fall out of step with Persons.
+            // Both the person list and AddressSummarys are replaced here, so they stay in step.
             persons = new Persons();
+            addresssummarys = new AddressSummarys();
 
             IDbCommand dbCommand = createDatabaseCommandFromAttribute();
             dbCommand.CommandType = CommandType.StoredProcedure;
