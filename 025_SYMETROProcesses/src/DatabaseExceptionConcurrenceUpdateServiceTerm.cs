@@ -42,6 +42,14 @@ namespace SYMETRO.Processes
                 return SYMETRO.Entities.Cache.UserInterfaceLabel(message);
 			}
 		}
+
+		public override string Message
+		{
+			get
+			{
+				return ErrorMessage;
+			}
+		}
 		#endregion
 
 		#region Known public procedures
