@@ -167,7 +167,7 @@ namespace SYMETRO.Processes {
 						superannuation.Populate(s.Tables);
 						superannuation.SuperannuationValues.ReadOnly = base.ReadOnly;
 						superannuation.ClearChangeFlag();
-					
+						SYMETRO.Entities.ServiceTermCache.DataChanged = true;
 						r = true;
 					}
 				}
