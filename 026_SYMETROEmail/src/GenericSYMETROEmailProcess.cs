@@ -29,6 +29,8 @@ namespace SYMETROEmail
 
             foreach (XmlNode oneNode in xmlDocument.DocumentElement.ChildNodes)
             {
+                if (oneNode.Attributes == null)
+                    continue;
                 foreach (XmlAttribute at in oneNode.Attributes)
                 {
                     tagNames.Add(at.Name);
