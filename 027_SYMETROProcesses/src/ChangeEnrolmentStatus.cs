@@ -67,12 +67,15 @@ namespace SYMETRO.Processes
                 }
                 Student.Populate(res.Tables[0].Rows[0]);
             }
-            // Clearing flags after populating makes the loaded values the baseline for Changed and
-            // Undo.
-            Student.ClearChangeFlags();
-            // Only the enrolment status and dual-registration fields stay editable; the identity
-            // and note fields shown alongside are locked.
-            setReadOnlyAttributes();
+            if (Student != null)
+            {
+                // Clearing flags after populating makes the loaded values the baseline for Changed and
+                // Undo.
+                Student.ClearChangeFlags();
+                // Only the enrolment status and dual-registration fields stay editable; the identity
+                // and note fields shown alongside are locked.
+                setReadOnlyAttributes();
+            }
         }
 
         private AbstractCollection getPruEnrolmentStatusList()
