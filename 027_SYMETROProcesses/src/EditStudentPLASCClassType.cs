@@ -115,14 +115,14 @@ namespace SYMETRO.Processes
         }
 
         /// <summary>
-        /// Copies each visible pupil's current class type into its previous-term field; pupils
+        /// Copies each visible pupil's previous-term class type into its current class type; pupils
         /// outside the current filter are left untouched.
         /// </summary>
         public void LoadClassTypefromPrevterm()
         {
             foreach (StudentPLASCClass stud in visibleStudClassTypes) 
             {
-                stud.PrevTermClassType = stud.ClassType;
+                stud.ClassType = stud.PrevTermClassType;
             }
         }
 
@@ -206,9 +206,10 @@ namespace SYMETRO.Processes
                     {
                         result = true;
                     }
-                    // The visible list is not refreshed here, so it still holds the rows from
-                    // before the save until the filter is applied again.
+                    // The visible list is reset to the same collection object as the saved rows,
+                    // so it shows every pupil until the filter is applied again.
                     studClassTypes = new StudentPLASCClasses(saveResults.Tables[TABLE_CLASS_TYPE]);
+                    visibleStudClassTypes = studClassTypes;
                     bindPreviousTermDataPresentFlag(saveResults.Tables[TABLE_PREVIOUS_TERM_DATA_PRESENT_FLAG].Rows[0]);
                 }
                 catch (Exception Ex)
