@@ -97,6 +97,7 @@ using SYMETRO.Entities;
                 {
                     String message = Cache.UserInterfaceLabel("Could not upload documents, save failed");
                     Cache.StatusMessage(message, UserMessageEventEnum.Error);
+                    return false;
                 }
 
                 using (DatabaseTransaction Trans = new DatabaseTransaction())
