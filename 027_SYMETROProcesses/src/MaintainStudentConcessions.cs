@@ -160,12 +160,13 @@ namespace SYMETRO.Processes
 		[DatabaseCommand("symetro.sta_pix_EditStudentConcessions_SaveStudentConcessions")]
 		public void SaveConcessionDetails()
 		{
-			// Upload failure is reported, but the save still runs.
+			// Upload failure is reported and the save does not run.
 			if (studentConcession.Valid())
 			{
 				if (!uploadDocuments())
 				{
 					Cache.StatusMessage(Cache.UserInterfaceLabel("Could not upload documents, save failed"), UserMessageEventEnum.Category_Error);
+					return;
 				}
 
 				using(DatabaseTransaction dbTran = new DatabaseTransaction())
@@ -192,6 +193,12 @@ namespace SYMETRO.Processes
 		{
 			if (studentConcession.Valid())
 			{
+				if (!uploadDocuments())
+				{
+					Cache.StatusMessage(Cache.UserInterfaceLabel("Could not upload documents, save failed"), UserMessageEventEnum.Category_Error);
+					return;
+				}
+
 				using(DatabaseTransaction dbTran = new DatabaseTransaction())
 				{
                     IDbCommand saveCommand = createDatabaseCommandFromAttribute();
