@@ -155,9 +155,10 @@ namespace SYMETRO.Processes
 		{
 			BaseGroup foundGroup = null;
 			foundGroup = this.StudentCulturalContext.BaseGroupsCollection.GroupById(membership.BaseGroupID);
-			// Whatever GroupById returns is assigned, so a lookup that finds nothing replaces the
-			// reference with that result.
-			membership.MemBaseGroup = foundGroup; // Set the Object Reference and thus triggering the internal publish event
+			// The reference is only replaced when GroupById finds a group; otherwise the existing
+			// reference is kept.
+			if (foundGroup != null)
+				membership.MemBaseGroup = foundGroup; // Set the Object Reference and thus triggering the internal publish event
 			return membership;
 		}
 
