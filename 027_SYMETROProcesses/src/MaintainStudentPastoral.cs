@@ -249,6 +249,7 @@ namespace SYMETRO.Processes
 			// The backward scan only runs when the forward scan found a mismatch, and it pairs the
 			// last entries of both collections.
 			i = originalMembershipCollection.Count - 1;
+			j = changedMembershipCollection.Count - 1;
 			
 			/* This section of the method is to identify the point at which the collections start mismatching
 			   starting at the end of the two collections so will pick up date changes outside the start mismatch
@@ -265,10 +266,11 @@ namespace SYMETRO.Processes
 							//dates have changed so insert -1 line to maintain no change
 							StudentMembership stubMember = new StudentMembership();
 							stubMember.BaseGroupID = -1;
-							// The stub starts the day after the original end date. Its end date is
-							// left at the constructor's value.
-							stubMember.StartDate = originalMembershipCollection[i].EndDate.AddDays(1);
-							changedMembershipCollection.Insert(j, stubMember);
+							// The stub starts one minute after the changed end date and ends at the
+							// original end date.
+							stubMember.StartDate = changedMembershipCollection[j].EndDate.AddMinutes(1);
+							stubMember.EndDate = originalMembershipCollection[i].EndDate;
+							changedMembershipCollection.Insert(j + 1, stubMember);
 						}
 						else changedPosEnd = changedMembershipCollection[j].EndDate;
 					}
