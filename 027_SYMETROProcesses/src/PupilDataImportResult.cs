@@ -284,10 +284,10 @@ namespace SYMETRO.Processes
                     }
 
                     // The last cell comes after the final comma and has no match of its own; it is
-                    // added only while a column is still free, and its quotes are not trimmed.
+                    // added only while a column is still free, and its end quotes are trimmed too.
                     if (last < line.Length && Matches.Count < columns.Length)
                     {
-                        r[Matches.Count] = line.Substring(last, line.Length - last);
+                        r[Matches.Count] = line.Substring(last, line.Length - last).Trim("\"".ToCharArray());
                     }
 
                     result.Rows.Add(r);
