@@ -73,8 +73,8 @@ namespace SYMETRO.Entities
 		public void BuildBAVAddressXML( DatabaseXMLParameter xmlParameter )
 		{
 			// Each row holds the address ID, then person, agency and school IDs, with DBNull for
-			// any unset ID, then a trailing null. This order must match GetSaveXMLColumnNames.
-			xmlParameter.AppendData( new object[] { ID, PersonIDAttribute.IsNull ? (object) DBNull.Value : PersonID, AgencyIDAttribute.IsNull ? (object) DBNull.Value : AgencyID, SchoolIDAttribute.IsNull ? (object) DBNull.Value : SchoolID, null } );
+			// any unset ID. This order must match GetSaveXMLColumnNames.
+			xmlParameter.AppendData( new object[] { ID, PersonIDAttribute.IsNull ? (object) DBNull.Value : PersonID, AgencyIDAttribute.IsNull ? (object) DBNull.Value : AgencyID, SchoolIDAttribute.IsNull ? (object) DBNull.Value : SchoolID } );
 		}
 		/// <summary>
 		/// These names pair by position with the values BuildBAVAddressXML appends, so both lists
