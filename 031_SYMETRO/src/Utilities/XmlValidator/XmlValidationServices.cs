@@ -555,8 +555,8 @@ namespace SYMETRO.Utilities.XmlValidator
 		}
 		public void Remove(string strXPath)
 		{
-			// Calls Add, not Remove, so this grows the list and removes nothing.
-			m_XPaths.Add(strXPath);
+			// Removes the given path from the list.
+			m_XPaths.Remove(strXPath);
 		}
 
 		public string this[int index]
