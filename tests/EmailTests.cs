@@ -29,7 +29,7 @@ namespace SYMETRO.Tests
             string attachment = Path.GetTempFileName();
             File.WriteAllText(attachment, "termly statement");
             new GenericSYMETROEmailProcess().ReadXMLStringAndSendMail(
-                "<mails><mail EmailTo='bursar@school.test' emailfrom='fees@school.test' emailsubject='Fees due' emailbody='Please pay' emailserver='127.0.0.1'/>" +
+                "<mails><!-- fees --><mail EmailTo='bursar@school.test' emailfrom='fees@school.test' emailsubject='Fees due' emailbody='Please pay' emailserver='127.0.0.1'/>" +
                 "<mail emailto='head@school.test' emailcc='office@school.test' emailsubject='Statement' emailattachmentpath='" + attachment + "'/></mails>");
 
             string first = MailTo("bursar@school.test");

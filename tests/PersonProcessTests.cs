@@ -91,6 +91,12 @@ namespace SYMETRO.Tests
             Assert.False(search.Parameters.ContainsKey("@gender"));
             Assert.Equal("STUDENT", search["@matchedPeopleScope"]);
             Assert.Contains("5", search["@people_to_ignor"]);
+
+            // a later search by name and date of birth replaces the addresses as well as the people
+            DatabaseServer.Answer("symetro.ra_pix_Applicant_BrowseDuplicates").Table("ID:Int32,Surname,Forename,town", Row(22, "Smith", "Anne", "York"));
+            process.Search("Anne", "Smith", DateTime.MinValue, "");
+            Assert.Equal(22, process.Persons.Cast<Person>().Single().PersonID);
+            Assert.Single(process.AddressSummarys);
         }
 
         [Fact]

@@ -202,6 +202,15 @@ namespace SYMETRO.Tests
             Assert.Equal(8, edit.Superannuation.ID);
             Assert.False(edit.Superannuation.Changed());
             Assert.True(SYMETRO.Entities.ServiceTermCache.DataChanged);
+
+            // editing the saved scheme marks the lists changed too
+            SYMETRO.Entities.ServiceTermCache.DataChanged = false;
+            edit.Superannuation.Description = "Workplace pension scheme";
+            DatabaseServer.Answer("symetro.per_pix_EditSuperannuation_Update")
+                .Table("superannuation_id:Int32,superannuation_code,superannuation_description,imported", new object[] { 8, "NEST", "Workplace pension scheme", "F" })
+                .Table("superannuation_value_id:Int32,superannuation_id:Int32,application_date:DateTime,value:Double");
+            Assert.True(edit.Save());
+            Assert.True(SYMETRO.Entities.ServiceTermCache.DataChanged);
         }
 
         [Fact]

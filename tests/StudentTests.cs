@@ -506,6 +506,44 @@ namespace SYMETRO.Tests
             setUp.Concession.CodeAttribute.Value = "SIB";
             Assert.False(setUp.Save());
             Assert.Equal("Error: The code SIB is in use", Server.Messages.Single());
+
+            // no document server is set up, so a new document can't be uploaded and nothing is saved
+            string file = System.IO.Path.GetTempFileName();
+            setUp.Concession.Documents.Add(new Document(new DocumentLinkedEntity(5, "CONCESSION"), InformationDomainEnum.Fees) { LocalFilename = file });
+            Assert.False(setUp.Save());
+            Assert.Single(DatabaseServer.CallsTo("symetro.sta_pix_EditConcessions_SaveConcessionDetails"));
+            LinkedConcession withLetter = process.GetNewLinkedConcession();
+            withLetter.ConcessionAttribute.Value = StudentConcession.GetAvailableConcessions().ItemByCode("SIB");
+            withLetter.Documents.Add(new Document(new DocumentLinkedEntity(501, "PERSON"), InformationDomainEnum.Fees) { LocalFilename = file });
+            process.AddLinkedConcession(withLetter);
+            process.SaveConcessionDetails();
+            process.SaveConcessionAndTransportDetails();
+            System.IO.File.Delete(file);
+            Assert.Single(DatabaseServer.CallsTo("symetro.sta_pix_EditStudentConcessions_SaveStudentConcessions"));
+            Assert.Empty(DatabaseServer.CallsTo("symetro.sta_pix_student_concessions_and_transport_save"));
+        }
+
+        [Fact]
+        public void FillsClassTypesFromLastTermAndKeepsEditingTheSavedPupils()
+        {
+            SignIn();
+            string classes = "person_id:Int32,surname,forename,reg_group,year_group,class_type,prev_term_class_type";
+            DatabaseServer.Answer("symetro.census_pix_PopulateCensusLookups").Table("census_term_id:Int32");
+            DatabaseServer.Answer("symetro.plasc_pix_EditStudentPLASCClassType_GetDetails")
+                .Table(classes, Row(501, "Smith", "Ann", "N1", "N", DBNull.Value, "N")).Table("is_previous_term_data_present", Row("T"));
+            DatabaseServer.Answer("symetro.plasc_pix_EditStudentPLASCClassType_SaveDetails")
+                .Table(classes, Row(501, "Smith", "Ann", "N1", "N", "N", "N")).Table("is_previous_term_data_present", Row("T"));
+            var process = new EditStudentPLASCClassType();
+            process.LoadStudents("AUT", "24");
+
+            process.LoadClassTypefromPrevterm();
+            Assert.True(process.SaveDetails("AUT", "24"));
+            ((StudentPLASCClass)process.VisibleStudClassesTypes[0]).ClassType = "O";
+            Assert.True(process.SaveDetails("AUT", "24"));
+
+            Call[] saves = DatabaseServer.CallsTo("symetro.plasc_pix_EditStudentPLASCClassType_SaveDetails");
+            Assert.Equal("<data><row person_id=\"501\" class_type=\"N\" prev_term_class_type=\"N\" /></data>", saves[0]["@studentClasses_XML"]);
+            Assert.Equal("<data><row person_id=\"501\" class_type=\"O\" prev_term_class_type=\"N\" /></data>", saves[1]["@studentClasses_XML"]);
         }
 
         [Fact]
@@ -636,7 +674,7 @@ namespace SYMETRO.Tests
             DatabaseServer.Answer("symetro.sta_pix_PupilDataImport_SavePhoneEmailDetails")
                 .Table("surname,message,count:Int32", Row("Smith", "Imported", 1)).Table("imported:Int32", Row(1)).Table("not_imported:Int32", Row(1));
             string file = System.IO.Path.GetTempFileName();
-            System.IO.File.WriteAllLines(file, new[] { "Surname,Home,Forename", "Smith,\"0123, 456\",Ann", "Brown,0789,Bob", "" });
+            System.IO.File.WriteAllLines(file, new[] { "Surname,Home,Forename", "Smith,\"0123, 456\",\"Ann\"", "Brown,0789,Bob", "" });
             var process = new PupilDataImportResult { ImportFile = file, Importfiletype = PupilDataImportType.TELEMAIL };
 
             Assert.Equal(0, process.PopulateResultsFromImportFile());
