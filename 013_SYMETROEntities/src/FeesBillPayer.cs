@@ -741,7 +741,7 @@ namespace SYMETRO.Entities
         // force an update on the billPayer table
         if (payerReferenceNumberChanged && this.billPayer.PayerRefAttribute.PreviousIsNull && !this.billPayer.PayerRefAttribute.IsNull)
           this.billPayer.Status = (int)FeesEntityStatusEnum.New;
-        // For FF393, we need to always run the procedure for a BillPayer Save
+        // We need to always run the procedure for a BillPayer Save
         if (billPayerChanged && billPayer.Status != (int)FeesEntityStatusEnum.New && billPayer.Status != (int)FeesEntityStatusEnum.Deleted)
         {
           billPayer.Status = (int)FeesEntityStatusEnum.Updated;

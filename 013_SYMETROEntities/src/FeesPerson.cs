@@ -231,7 +231,7 @@ namespace SYMETRO.Entities
 			}
 			xmlParameter.AppendData(data);
 		}
-        // BR15363 - Package to deal with live changes to data
+        // Used to deal with live changes to data
         public void BuildPersonComparisonXML(DatabaseXMLParameter xmlParameter)
         {
             // Unlike the save XML, this includes unchanged people and leaves out only Deleted

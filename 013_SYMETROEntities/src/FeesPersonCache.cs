@@ -84,7 +84,7 @@ namespace SYMETRO.Entities
 		}
 		#endregion
 		
-		// BR16067: To limit the list of Address Types available to the 'student', for Fees module only.
+		// To limit the list of Address Types available to the 'student', for Fees module only.
 		private static AbstractCollection GetStudentAddressTypes()
 		{
 			// Keeps codes H, O and T, compared case-sensitively. Populate must have run first, or
@@ -101,7 +101,7 @@ namespace SYMETRO.Entities
 			return students;
 		}
 
-		// BR16067: To limit the list of Address Types available to the 'agent', for Fees module only.
+		// To limit the list of Address Types available to the 'agent', for Fees module only.
 		private static AbstractCollection GetAgentAddressTypes()
 		{
 			// Agents are offered only code H.
@@ -117,7 +117,7 @@ namespace SYMETRO.Entities
 			return agents;
 		}
 
-		// BR16067: To limit the list of Address Types available to the 'staff', for Fees module only.
+		// To limit the list of Address Types available to the 'staff', for Fees module only.
 		private static AbstractCollection GetStaffAddressTypes()
 		{
 			// Staff are offered only code H.
@@ -134,7 +134,7 @@ namespace SYMETRO.Entities
 		}
 
 		
-		// BR16067: To limit the list of Address Types available to the 'contact', for Fees module only.
+		// To limit the list of Address Types available to the 'contact', for Fees module only.
 		private static AbstractCollection GetContactAddressTypes()
 		{
 			// Contacts are offered codes H and W.

@@ -157,7 +157,7 @@ namespace SYMETRO.Entities
 			}
 			return xmlParam.XMLContent(FeesPerson.GetSaveXMLColumnNames());
 		}
-        // BR15363 - Package to deal with live changes to data
+        // Used to deal with live changes to data
         public string GetMembersComparisonXML()
         {
             // Every person not marked Deleted produces a row, whether or not it changed.

@@ -116,7 +116,7 @@ namespace SYMETRO.Entities
                 }
             }
 
-            // WEB-441 Add Linked Communications
+            // Add Linked Communications
             m_LinkedCommunications = new SYMETRO.Entities.Admissions.CommunicationSummaries();
             if (dataset.Tables[TABLE_COMMUNICATION_SUMMARY] != null && dataset.Tables[TABLE_COMMUNICATION_SUMMARY].Rows.Count > 0)
             {
@@ -180,7 +180,7 @@ namespace SYMETRO.Entities
             get { return instalmentDates; }
         }
         /// <summary>
-        /// List of communications from the WEB-441 if hte screen is linked to one
+        /// List of communications if the screen is linked to one
         /// </summary>
         public CommunicationSummaries LinkedCommunications
         {
@@ -231,7 +231,7 @@ namespace SYMETRO.Entities
         #region RA
         private FeesBillPayerStudents feesBillPayerStudents = new FeesBillPayerStudents();
         /// <summary>
-        /// WEB-441 Linked Communications - these are summaries of communications which this financial information is linked to
+        /// Linked Communications - these are summaries of communications which this financial information is linked to
         /// </summary>
         private CommunicationSummaries m_LinkedCommunications = new CommunicationSummaries();
         private FeesPayerBankAccounts payerBankAccounts = new FeesPayerBankAccounts();
@@ -282,7 +282,7 @@ namespace SYMETRO.Entities
         public FeesStudentDetail(FeesStudentSummary feesStudentSummary)
         {
             billPayerStudentEnum = FeesBillPayerStudentEnum.Student;
-            this.feesStudentSummary = new FeesStudentSummary(feesStudentSummary);//FISH45226
+            this.feesStudentSummary = new FeesStudentSummary(feesStudentSummary);
         }
 
         public void DeleteSibling(FeesSibling sibling)
@@ -340,7 +340,7 @@ namespace SYMETRO.Entities
                     this.feesStudentSummary.SurnameAttribute.Value = student.SurnameAttribute.Value;
                     this.feesStudentSummary.ForenameAttribute.Value = student.ForenameAttribute.Value;
                     this.feesStudentSummary.MiddleNameAttribute.Value = student.MiddleNameAttribute.Value;
-                    this.feesStudentSummary.ChosenNameAttribute.Value = student.ChosenNameAttribute.Value;//FISH45226
+                    this.feesStudentSummary.ChosenNameAttribute.Value = student.ChosenNameAttribute.Value;
                     this.feesStudentSummary.LegalSurnameAttribute.Value = student.LegalSurnameAttribute.Value;
                     this.feesStudentSummary.TitleAttribute.Value = student.TitleAttribute.Value;
                     this.feesStudentSummary.GenderAttribute.Value = student.GenderAttribute.Value;
@@ -358,7 +358,7 @@ namespace SYMETRO.Entities
                     this.feesStudentSummary.SurnameAttribute.Value = detailedApplication.Applicant.SurnameAttribute.Value;
                     this.feesStudentSummary.ForenameAttribute.Value = detailedApplication.Applicant.ForenameAttribute.Value;
                     this.feesStudentSummary.MiddleNameAttribute.Value = detailedApplication.Applicant.MiddleNameAttribute.Value;
-                    this.feesStudentSummary.ChosenNameAttribute.Value = detailedApplication.Applicant.ChosenNameAttribute.Value;//FISH45226
+                    this.feesStudentSummary.ChosenNameAttribute.Value = detailedApplication.Applicant.ChosenNameAttribute.Value;
                     this.feesStudentSummary.LegalSurnameAttribute.Value = detailedApplication.Applicant.LegalSurnameAttribute.Value;
                     this.feesStudentSummary.TitleAttribute.Value = detailedApplication.Applicant.TitleAttribute.Value;
                     this.feesStudentSummary.GenderAttribute.Value = detailedApplication.Applicant.GenderAttribute.Value;
@@ -374,7 +374,7 @@ namespace SYMETRO.Entities
                     this.feesStudentSummary.SurnameAttribute.Value = applicant.SurnameAttribute.Value;
                     this.feesStudentSummary.ForenameAttribute.Value = applicant.ForenameAttribute.Value;
                     this.feesStudentSummary.MiddleNameAttribute.Value = applicant.MiddleNameAttribute.Value;
-                    this.feesStudentSummary.ChosenNameAttribute.Value = applicant.ChosenNameAttribute.Value;//FISH45226
+                    this.feesStudentSummary.ChosenNameAttribute.Value = applicant.ChosenNameAttribute.Value;
                     this.feesStudentSummary.LegalSurnameAttribute.Value = applicant.LegalSurnameAttribute.Value;
                     this.feesStudentSummary.TitleAttribute.Value = applicant.TitleAttribute.Value;
                     this.feesStudentSummary.GenderAttribute.Value = applicant.GenderAttribute.Value;

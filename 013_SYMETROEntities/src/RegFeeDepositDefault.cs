@@ -4,8 +4,6 @@ namespace SYMETRO.Entities
 {    
     public class RegFeeDepositDefault : ExtendedAbstractEntity
     {
-        //Defect 4332 
-        //Start_1
         private DoubleAttribute defaultDeposit = new DoubleAttribute(0.00, 999999999.99, 2, InformationDomainEnum.Write);
         private DoubleAttribute defaultRegFee = new DoubleAttribute(0.00, 999999999.99, 2, InformationDomainEnum.Write);
 
@@ -53,6 +51,5 @@ namespace SYMETRO.Entities
             SqlBinding.BindAttribute(dataRow, "default_registration_fee", DefaultRegFeeAttribute);
             SqlBinding.BindAttribute(dataRow, "default_deposit", DefaultDepositAttribute);
         }
-        //End_1
     }
 }

@@ -138,7 +138,7 @@ namespace SYMETRO.Entities
             {
                 if (charge.Status != (int)FeesEntityStatusEnum.Deleted)
                 {
-                    #region Bugfix 2884
+                    #region Zero negative FEE and EXTRA shares
                     // For FEE and EXTRA charges a negative share and its VAT are set to zero
                     // before totalling.
                     if (this.ChargeCode != null && (this.ChargeCode.Type.Code == "FEE" || this.ChargeCode.Type.Code == "EXTRA"))
