@@ -173,7 +173,7 @@ namespace SYMETRO.Entities
 		public int ID
 		{
 			get { return chargeCodeGroupLinkId.Value; }
-			set { chargeCodeGroupLinkId.Value = (int)value; }
+			set { chargeCodeGroupLinkId.Value = value; }
 		}
 
 		/// <summary>

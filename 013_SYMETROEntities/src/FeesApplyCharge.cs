@@ -117,7 +117,7 @@ namespace SYMETRO.Entities
 		private bool getChargeCodeType(FeesApplyChargeBillLine line)
 		{
 			bool doCheck = true; 
-			if ((object)line.ChargeCode != null)
+			if (line.ChargeCode != null)
 			{
 				if (!line.ChargeCode.TypeAttribute.IsNull)
 				{

@@ -180,7 +180,7 @@ namespace SYMETRO.Entities
 		public FeesPaymentType DefaultPaymentType 
 		{
 			get{return defaultPaymentType.Value as FeesPaymentType;}
-			set {defaultPaymentType.Value = (IIDCodeDescriptionEntity) value;}
+			set {defaultPaymentType.Value = value;}
 		}
 		public double OSBalance 
 		{

@@ -386,8 +386,8 @@ namespace SYMETRO.Entities
     {
       // ID is the charge bill line ID and not the charge code ID, so two lines for the same charge
       // code have different IDs.
-      get {return (int)ChargeBillLineId;}
-      set {ChargeBillLineId = (int)value;}
+      get {return ChargeBillLineId;}
+      set {ChargeBillLineId = value;}
     }
   }
 }

@@ -18,7 +18,7 @@ namespace SYMETRO.Entities
 			Clear();
 
 			foreach ( DataRow row in dataTable.Rows )
-				( (IIDCodeDescriptionEntityCollection)this ).Add( (IIDCodeDescriptionEntity)new FeesChargeCalculationMethod( row ) );
+				( (IIDCodeDescriptionEntityCollection)this ).Add( new FeesChargeCalculationMethod( row ) );
 		}
 
 

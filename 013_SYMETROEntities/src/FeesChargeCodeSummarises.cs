@@ -17,7 +17,7 @@ namespace SYMETRO.Entities
 			Clear();
 
 			foreach ( DataRow row in dataTable.Rows )
-				( (IIDCodeDescriptionEntityCollection)this ).Add( (IIDCodeDescriptionEntity)new FeesChargeCodeSummarise( row ) );
+				( (IIDCodeDescriptionEntityCollection)this ).Add( new FeesChargeCodeSummarise( row ) );
 		}
 	}
 }

@@ -576,7 +576,7 @@ namespace SYMETRO.Entities
 			{
 				if(handlingChargeSetting.CodeAttribute.Value != "PER")
 				{
-					handlingChargeTypes.Add ((IIDCodeDescriptionEntity)handlingChargeSetting);
+					handlingChargeTypes.Add (handlingChargeSetting);
 				}
 			}
 

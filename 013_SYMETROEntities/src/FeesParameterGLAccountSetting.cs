@@ -293,7 +293,7 @@ namespace SYMETRO.Entities
         /// <returns>Whether all set attributes are valid</returns>
         public bool Valid()
         {
-            return AbstractAttribute.Valid((object)this);
+            return AbstractAttribute.Valid(this);
         }
 
         /// <summary>
@@ -310,7 +310,7 @@ namespace SYMETRO.Entities
             Errors.Clear();
 
             // Check basic attribute validation
-            valid = AbstractAttribute.Valid((object)this, Errors);
+            valid = AbstractAttribute.Valid(this, Errors);
 
             bool FeeControlAccountRequired = true;
             // With no general ledgers cached there is nothing to choose from, so the control

@@ -39,7 +39,7 @@ namespace SYMETRO.Entities
         public void Add(FeesParametersCashAllocationSetting item)
         {
             // Items are stored under the base entity interface, so Item casts them back.
-            base.Add((IIDCodeDescriptionEntity)item);
+            base.Add(item);
         }
         /// <summary>
         /// Contains a list of FeesParametersCashAllocationSettings

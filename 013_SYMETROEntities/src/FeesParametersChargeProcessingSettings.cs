@@ -38,7 +38,7 @@ namespace SYMETRO.Entities
         public void Add(FeesParametersChargeProcessingSetting item)
         {
             // Items are stored under the base entity interface, so Item casts them back.
-            base.Add((IIDCodeDescriptionEntity)item);
+            base.Add(item);
         }
         /// <summary>
         /// Returns item at given index

@@ -16,11 +16,11 @@ namespace SYMETRO.Entities
         {
             get
             {
-                return ((IntegerAttribute)batchNo).Value;
+                return batchNo.Value;
             }
             set
             {
-                ((IntegerAttribute)batchNo).Value = value;
+                batchNo.Value = value;
             }
         }
 
@@ -31,11 +31,11 @@ namespace SYMETRO.Entities
         {
             get
             {
-                return ((IntegerAttribute)batchId).Value;
+                return batchId.Value;
             }
             set
             {
-                ((IntegerAttribute)batchId).Value = value;
+                batchId.Value = value;
             }
         }
 
@@ -46,11 +46,11 @@ namespace SYMETRO.Entities
         {
             get
             {
-                return ((StringAttribute)description).Value;
+                return description.Value;
             }
             set
             {
-                ((StringAttribute)description).Value = value;
+                description.Value = value;
             }
         }
 
@@ -61,11 +61,11 @@ namespace SYMETRO.Entities
         {
             get
             {
-                return ((IntegerAttribute)totalEntries).Value;
+                return totalEntries.Value;
             }
             set
             {
-                ((IntegerAttribute)totalEntries).Value = value;
+                totalEntries.Value = value;
             }
         }
 
@@ -76,11 +76,11 @@ namespace SYMETRO.Entities
         {
             get
             {
-                return ((DoubleAttribute)totalAmount).Value;
+                return totalAmount.Value;
             }
             set
             {
-                ((DoubleAttribute)totalAmount).Value = value;
+                totalAmount.Value = value;
             }
         }
 
@@ -91,11 +91,11 @@ namespace SYMETRO.Entities
         {
             get
             {
-                return ((DateTimeAttribute)createdDate).Value;
+                return createdDate.Value;
             }
             set
             {
-                ((DateTimeAttribute)createdDate).Value = value;
+                createdDate.Value = value;
             }
         }
 
@@ -106,11 +106,11 @@ namespace SYMETRO.Entities
         {
             get
             {
-                return ((DateTimeAttribute)ammendedDate).Value;
+                return ammendedDate.Value;
             }
             set
             {
-                ((DateTimeAttribute)ammendedDate).Value = value;
+                ammendedDate.Value = value;
             }
         }
 
@@ -121,11 +121,11 @@ namespace SYMETRO.Entities
         {
             get
             {
-                return ((DateTimeAttribute)printDate).Value;
+                return printDate.Value;
             }
             set
             {
-                ((DateTimeAttribute)printDate).Value = value;
+                printDate.Value = value;
             }
         }
 
@@ -136,11 +136,11 @@ namespace SYMETRO.Entities
         {
             get
             {
-                return ((DateTimeAttribute)lastUpdate).Value;
+                return lastUpdate.Value;
             }
             set
             {
-                ((DateTimeAttribute)lastUpdate).Value = value;
+                lastUpdate.Value = value;
             }
         }
 
@@ -151,11 +151,11 @@ namespace SYMETRO.Entities
         {
             get
             {
-                return ((StringAttribute)ammendedBy).Value;
+                return ammendedBy.Value;
             }
             set
             {
-                ((StringAttribute)ammendedBy).Value = value;
+                ammendedBy.Value = value;
             }
         }
 
@@ -166,11 +166,11 @@ namespace SYMETRO.Entities
         {
             get
             {
-                return ((StringAttribute)printedBy).Value;
+                return printedBy.Value;
             }
             set
             {
-                ((StringAttribute)printedBy).Value = value;
+                printedBy.Value = value;
             }
         }
 
@@ -181,11 +181,11 @@ namespace SYMETRO.Entities
         {
             get
             {
-                return ((StringAttribute)updatedBy).Value;
+                return updatedBy.Value;
             }
             set
             {
-                ((StringAttribute)updatedBy).Value = value;
+                updatedBy.Value = value;
             }
         }
 
@@ -196,11 +196,11 @@ namespace SYMETRO.Entities
         {
             get
             {
-                return ((StringAttribute)status).Value;
+                return status.Value;
             }
             set
             {
-                ((StringAttribute)status).Value = value;
+                status.Value = value;
             }
         }
 
@@ -211,11 +211,11 @@ namespace SYMETRO.Entities
         {
             get
             {
-                return ((StringAttribute)createdBy).Value;
+                return createdBy.Value;
             }
             set
             {
-                ((StringAttribute)createdBy).Value = value;
+                createdBy.Value = value;
             }
         }
 

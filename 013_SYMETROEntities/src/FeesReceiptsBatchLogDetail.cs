@@ -16,11 +16,11 @@ namespace SYMETRO.Entities
         {
             get
             {
-                return ((IntegerAttribute)code).Value;
+                return code.Value;
             }
             set
             {
-                ((IntegerAttribute)code).Value = value;
+                code.Value = value;
             }
         }
 
@@ -31,11 +31,11 @@ namespace SYMETRO.Entities
         {
             get
             {
-                return ((StringAttribute)description).Value;
+                return description.Value;
             }
             set
             {
-                ((StringAttribute)description).Value = value;
+                description.Value = value;
             }
         }
 
@@ -46,11 +46,11 @@ namespace SYMETRO.Entities
         {
             get
             {
-                return ((StringAttribute)payerRef).Value;
+                return payerRef.Value;
             }
             set
             {
-                ((StringAttribute)payerRef).Value = value;
+                payerRef.Value = value;
             }
         }
 
@@ -61,11 +61,11 @@ namespace SYMETRO.Entities
         {
             get
             {
-                return ((DoubleAttribute)amount).Value;
+                return amount.Value;
             }
             set
             {
-                ((DoubleAttribute)amount).Value = value;
+                amount.Value = value;
             }
         }
 
@@ -76,11 +76,11 @@ namespace SYMETRO.Entities
         {
             get
             {
-                return ((DateAttribute)transactionDate).Value;
+                return transactionDate.Value;
             }
             set
             {
-                ((DateAttribute)transactionDate).Value = value;
+                transactionDate.Value = value;
             }
         }
 
@@ -91,11 +91,11 @@ namespace SYMETRO.Entities
         {
             get
             {
-                return ((StringAttribute)student).Value;
+                return student.Value;
             }
             set
             {
-                ((StringAttribute)student).Value = value;
+                student.Value = value;
             }
         }
 
@@ -106,11 +106,11 @@ namespace SYMETRO.Entities
         {
             get
             {
-                return ((StringAttribute)payer).Value;
+                return payer.Value;
             }
             set
             {
-                ((StringAttribute)payer).Value = value;
+                payer.Value = value;
             }
         }
 
@@ -121,11 +121,11 @@ namespace SYMETRO.Entities
         {
             get
             {
-                return ((StringAttribute)transactionReference).Value;
+                return transactionReference.Value;
             }
             set
             {
-                ((StringAttribute)transactionReference).Value = value;
+                transactionReference.Value = value;
             }
         }
 
@@ -136,11 +136,11 @@ namespace SYMETRO.Entities
         {
             get
             {
-                return ((StringAttribute)pupilRef).Value;
+                return pupilRef.Value;
             }
             set
             {
-                ((StringAttribute)pupilRef).Value = value;
+                pupilRef.Value = value;
             }
         }
 
@@ -152,7 +152,7 @@ namespace SYMETRO.Entities
             get
             {
                 // Sequence number has no setter; it is only filled from the row in Populate.
-                return ((IntegerAttribute)sequeneceNumber).Value;
+                return sequeneceNumber.Value;
             }
         }
 

@@ -697,7 +697,7 @@ namespace SYMETRO.Entities
 
             }
             // Every transaction type except BFBALANCE needs a GL account with a non-zero id.
-            if (((object)transactionType.Value != null && (((FeesTransactionTypeSummary)transactionType.Value).TransactionTypeCode != "BFBALANCE")) && (glAccount.Value == null || glAccount.Value.ID == 0))
+            if ((transactionType.Value != null && (((FeesTransactionTypeSummary)transactionType.Value).TransactionTypeCode != "BFBALANCE")) && (glAccount.Value == null || glAccount.Value.ID == 0))
             {
                 // The GL account message is only added when nothing else failed, so at most one
                 // extra message is shown at a time.
