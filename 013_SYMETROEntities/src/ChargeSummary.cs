@@ -37,7 +37,7 @@ namespace SYMETRO.Entities
             this.AmountAttribute.AttributeValueChanged += new AttributeValueChangedHandler(this.amount_AttributeValueChanged);
             // Status 3 marks a charge that BuildSaveXML skips. A charge is only written once
             // something moves it off 3, for example SetAmount or SetPercentage setting it to 1.
-            this.Status = 3;
+            this.Status = (int)FeesEntityStatusEnum.Unchanged;
             this.ChargeDescriptionAttribute.Required = true;
             this.ChargeDescriptionAttribute.Description = "Charge Description";
         }
@@ -52,7 +52,7 @@ namespace SYMETRO.Entities
             // Populate may change Amount, CreditAmount and DebitAmount after clearing change
             // flags. Status is reset afterwards so a freshly loaded row is still not saved.
             this.Populate(dataRow);
-            this.Status = 3;
+            this.Status = (int)FeesEntityStatusEnum.Unchanged;
         }
 
         /// <summary>
@@ -93,7 +93,7 @@ namespace SYMETRO.Entities
             // New, unsaved lines get negative IDs (-1, -2, ...) from a shared static counter, so
             // they never collide with database keys, which are positive.
             this.ID = NextNewChargeBillLineID;
-            this.Status = 3;
+            this.Status = (int)FeesEntityStatusEnum.Unchanged;
         }
 
         public ChargeSummary(int batchId, int entryHeaderId)
@@ -101,7 +101,7 @@ namespace SYMETRO.Entities
         {
             this.chargeBillBatchId.Value = batchId;
             this.chargeBillEntryHeaderId.Value = entryHeaderId;
-            this.Status = 3;
+            this.Status = (int)FeesEntityStatusEnum.Unchanged;
         }
 
         /// <summary>
@@ -137,7 +137,7 @@ namespace SYMETRO.Entities
             // Surcharges are never marked as allowing duplicates, whatever the entry says.
             this.allowDuplicates.Value = false;
             this.ID = NextNewChargeBillLineID;
-            this.Status = 3;
+            this.Status = (int)FeesEntityStatusEnum.Unchanged;
         }
 
         /// <summary>
@@ -598,9 +598,9 @@ namespace SYMETRO.Entities
             }
             Amount = totalAmount * (localPercentage / 100);
             // Status 0 is kept. Any other status becomes 1, so BuildSaveXML writes the line.
-            if (this.Status != 0)
+            if (this.Status != (int)FeesEntityStatusEnum.New)
             {
-                this.Status = 1;
+                this.Status = (int)FeesEntityStatusEnum.Updated;
             }
         }
 
@@ -628,9 +628,9 @@ namespace SYMETRO.Entities
                             Percentage = (this.Amount / totalAmount) * 100;
                         }
                     }
-                if (this.Status != 0)
+                if (this.Status != (int)FeesEntityStatusEnum.New)
                 {
-                    this.Status = 1;
+                    this.Status = (int)FeesEntityStatusEnum.Updated;
                 }
             }
         }
@@ -709,7 +709,7 @@ namespace SYMETRO.Entities
         {
             // Status 3 lines are never written. The 27 values must stay in the same order as
             // GetSaveXMLColumnNames.
-            if (this.Status != 3)
+            if (this.Status != (int)FeesEntityStatusEnum.Unchanged)
             {
                 object[] paramList = new object[27];
 

@@ -96,7 +96,7 @@ namespace SYMETRO.Entities
 			// Only the batch row is required; the charge lines load only when all six
 			// tables are present, so a batch-only result still clears the entries and leaves an
 			// empty charge list.
-			if ( data.Tables.Count > 0 && data.Tables[0].Rows.Count > 0)
+			if ( data.Tables.Count > 0 && data.Tables[BATCHDATA].Rows.Count > 0)
 			{
 				Populate(data.Tables[BATCHDATA].Rows[0]);
 				studentChargeSummarys = new StudentChargeSummarys ();

@@ -455,7 +455,7 @@ namespace SYMETRO.Entities
             ChargeDateAttribute.Required = true;
             // Status 3 marks a line that has not been touched. Changed() and BuildSaveXML both
             // treat it as having nothing to save.
-            Status = 3;
+            Status = (int)FeesEntityStatusEnum.Unchanged;
 
             // When charging requires authorisation, new lines start unauthorised. Otherwise they
             // are authorised straight away.
@@ -495,7 +495,7 @@ namespace SYMETRO.Entities
             Amount = entryHeader.StandardAmount;
             VatCode = entryHeader.VatCode.VATCode;
             glAccount = entryHeader.GlAccount;
-            Status = 0;
+            Status = (int)FeesEntityStatusEnum.New;
             interim.Value = entryHeader.InterimCharge;
             // VatRate is only copied when the charge code has a VAT code with a rate. Otherwise it
             // stays at the 0 set in initialiseAttributes.
@@ -519,7 +519,7 @@ namespace SYMETRO.Entities
             ChargeDate = entryHeader.ChargeDate;
             Amount = entryHeader.StandardAmount;
             glAccount = entryHeader.GlAccount;
-            Status = 0;
+            Status = (int)FeesEntityStatusEnum.New;
             interim.Value = entryHeader.InterimCharge;
             if ((ChargeCode.VatCode != null) && (!ChargeCode.VatCode.VATRateAttribute.IsNull))
             {
@@ -890,7 +890,7 @@ namespace SYMETRO.Entities
         {
             bool result = AbstractAttribute.Changed(this);
 
-            if ((Status != 3)) result = true;
+            if ((Status != (int)FeesEntityStatusEnum.Unchanged)) result = true;
 
             return result;
         }
@@ -905,7 +905,7 @@ namespace SYMETRO.Entities
             // Lines still at Status 3, the value initialiseAttributes gives to every new line, are
             // left out of the save batch entirely. Changed() also treats any other status as a
             // pending change.
-            if ((Status != 3))
+            if ((Status != (int)FeesEntityStatusEnum.Unchanged))
             {
                 object[] parameters = new object[35];
                 // The order of this array must match GetSaveXMLColumnNames exactly, because each
@@ -913,7 +913,7 @@ namespace SYMETRO.Entities
                 // is never set, such as 29 when there is no award type, goes out as null.
                 parameters[0] = ChargeBillLineId;
 
-                if ((Status != 3))
+                if ((Status != (int)FeesEntityStatusEnum.Unchanged))
                 {
                     parameters[1] = chargeBillId;
                     parameters[2] = ChargeCode.ID;

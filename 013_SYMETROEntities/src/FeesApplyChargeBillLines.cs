@@ -318,7 +318,7 @@ namespace SYMETRO.Entities
                 foreach (FeesApplyChargeBillLine chargeBillLine in Value)
                 {
                     // Any line whose Status is not 3 makes the collection count as changed.
-                    if (chargeBillLine.Status != 3)
+                    if (chargeBillLine.Status != (int)FeesEntityStatusEnum.Unchanged)
                     {
                         changed = true;
                         break;
@@ -393,7 +393,7 @@ namespace SYMETRO.Entities
                     // even when changed.
                     if (!((chargeBillLine.ChargeCode.CalculationMethodAttribute.Value.Code == "FA" ||
                            chargeBillLine.ChargeCode.CalculationMethodAttribute.Value.Code == "VA") && 
-                           chargeBillLine.AmountAttribute.Value == 0.0 && chargeBillLine.Status == 0))
+                           chargeBillLine.AmountAttribute.Value == 0.0 && chargeBillLine.Status == (int)FeesEntityStatusEnum.New))
                     {
                         chargeBillLine.BuildSaveXML(xmlParam);
                     }

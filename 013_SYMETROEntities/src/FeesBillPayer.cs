@@ -320,32 +320,32 @@ namespace SYMETRO.Entities
     /// </summary>
     public void Populate(System.Data.DataTableCollection dtc)
     {
-      if (dtc[0].Rows.Count > 0)
+      if (dtc[TABLE_BILL_PAYER].Rows.Count > 0)
       {
-        this.billPayer = new FeesBillPayerSummary(dtc[0].Rows[0]);
-        this.payerBankAccounts = new FeesPayerBankAccounts(dtc[1]);
+        this.billPayer = new FeesBillPayerSummary(dtc[TABLE_BILL_PAYER].Rows[0]);
+        this.payerBankAccounts = new FeesPayerBankAccounts(dtc[TABLE_PAYER_BANKS]);
 
         System.Data.DataSet ds = new System.Data.DataSet();
-        ds.Tables.Add(dtc[2].Copy());
-        ds.Tables.Add(dtc[5].Copy());
-        ds.Tables.Add(dtc[3].Copy());
+        ds.Tables.Add(dtc[TABLE_PAYER_STUDENT].Copy());
+        ds.Tables.Add(dtc[TABLE_PAYER_STUDENT_TRANSACTIONS].Copy());
+        ds.Tables.Add(dtc[TABLE_PAYER_STUDENT_BILLS].Copy());
 
         FeesChargeableStudents chargeableStudents = new FeesChargeableStudents();
         chargeableStudents.Populate(ds.Tables[2]);
         this.billPayerStudents.PopulateForFeesStudentDetailUI(ds, FeesBillPayerStudentEnum.BillPayer, this.payerBankAccounts, chargeableStudents);
         
         this.applyChargeBillLines = new FeesApplyChargeBillLines(InformationDomainEnum.Default);
-        this.applyChargeBillLines.PopulateForFeesStudentDetailUI(dtc[3], chargeableStudents);
+        this.applyChargeBillLines.PopulateForFeesStudentDetailUI(dtc[TABLE_PAYER_STUDENT_BILLS], chargeableStudents);
 
         // Cancelled charges come from index 15 through a static field rather than a constant, so
         // changing that field alters the table read for every instance.
         this.cancelledChargeBillLines = new FeesApplyChargeBillLines(InformationDomainEnum.Default, dtc[TABLE_CANCELLED_BILLS]);
-        this.transactions = new FeesTransactions(InformationDomainEnum.Default, dtc[5]);
+        this.transactions = new FeesTransactions(InformationDomainEnum.Default, dtc[TABLE_PAYER_STUDENT_TRANSACTIONS]);
         this.transactionLinks = new FeesDebitCreditTransactionLinks(dtc[6]);
-        this.billNotesSummarys = new FeesBillNotesSummarys(dtc[4]);
+        this.billNotesSummarys = new FeesBillNotesSummarys(dtc[TABLE_PAYER_STUDENT_BILLS_NOTES]);
         // Tables 7 and 8 hold the email and telephone rows; TABLE_PAYER_STUDENT_DISPUTE_BILL
         // shares index 7 with the email table, so it cannot be used for a separate table here.
-        this.communication = new Communication(InformationDomainEnum.FeesCommunication, dtc[7], dtc[8]);
+        this.communication = new Communication(InformationDomainEnum.FeesCommunication, dtc[TABLE_STUD_CONTACT_EMAIL], dtc[TABLE_STUD_CONTACT_TELEPHONE]);
         // Table 9 is read positionally and TABLE_STUD_CONTACT_ADDRESS is 10; these two indexes
         // must stay aligned with the address and residence tables of the query.
         this.billPayerAddressCollection.Load(dtc[9], dtc[TABLE_STUD_CONTACT_ADDRESS], PersonType.BillPayer);

@@ -647,7 +647,7 @@ namespace SYMETRO.Entities
 			changed = changed || payerRef.Changed();
 			changed = changed || SingleBillAttribute.Changed();
 			// If recorded as being current, status not affected anything
-			return changed || (status.Value != 3);
+			return changed || (status.Value != (int)FeesEntityStatusEnum.Unchanged);
 		}
 
 		public string GenerateDefaultBillingName()
