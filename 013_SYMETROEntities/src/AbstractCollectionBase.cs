@@ -150,9 +150,9 @@ namespace SYMETRO.Entities
 			// Clears the target first, then adds a clone of each member, so the target holds no
 			// references to this collection's members.
 			cloneTo.Clear();
-			foreach(ExtendedAbstractEntity obj in this.List)
+			foreach(ExtendedAbstractEntity entity in this.List)
 			{
-				ExtendedAbstractEntity a = obj.Clone();
+				ExtendedAbstractEntity a = entity.Clone();
 				cloneTo.List.Add(a);
 			}
 		}

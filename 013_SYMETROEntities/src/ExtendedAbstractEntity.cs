@@ -152,75 +152,74 @@ namespace SYMETRO.Entities
 			{
 				PropertyInfo property = properties[index];
 			
-				// Note the naming: srcAttribute and srcAttr are read from the target entity, and
-				// currAttribute and currAttr from this one; values always flow from this entity
-				// into assignTo.
+				// The target attributes are read from assignTo and the source attributes from this
+				// entity; values always flow from this entity into assignTo.
 				if(property.PropertyType.IsSubclassOf(typeof(AbstractAttribute)) || property.PropertyType == typeof(AbstractAttribute))
 				{				
-					object srcAttribute = property.GetValue(assignTo, null);
-					object currAttribute = property.GetValue(this, null);
+					object targetAttribute = property.GetValue(assignTo, null);
+					object sourceAttribute = property.GetValue(this, null);
 					
 					// The is-checks are tried in order, so if one attribute type derives from
 					// another, the more derived type must be tested first or it will take the
 					// wrong branch.
-					if(currAttribute is IntegerAttribute)
+					if(sourceAttribute is IntegerAttribute)
 					{
-						IntegerAttribute srcAttr = (IntegerAttribute)currAttribute;
-						IntegerAttribute currAttr = (IntegerAttribute)srcAttribute;			
+						IntegerAttribute sourceAttr = (IntegerAttribute)sourceAttribute;
+						IntegerAttribute targetAttr = (IntegerAttribute)targetAttribute;			
 
-						currAttr.Assign(srcAttr);
+						targetAttr.Assign(sourceAttr);
 					}
-					else if(currAttribute is BoolAttribute)
+					else if(sourceAttribute is BoolAttribute)
 					{
-						BoolAttribute srcAttr = (BoolAttribute)currAttribute;
-						BoolAttribute currAttr = (BoolAttribute)srcAttribute;
+						BoolAttribute sourceAttr = (BoolAttribute)sourceAttribute;
+						BoolAttribute targetAttr = (BoolAttribute)targetAttribute;
 					
-						currAttr.Assign(srcAttr);
+						targetAttr.Assign(sourceAttr);
 					}
-					else if(currAttribute is DateAttribute)
+					else if(sourceAttribute is DateAttribute)
 					{
-						DateAttribute srcAttr = (DateAttribute)currAttribute;
-						DateAttribute currAttr = (DateAttribute)srcAttribute;
+						DateAttribute sourceAttr = (DateAttribute)sourceAttribute;
+						DateAttribute targetAttr = (DateAttribute)targetAttribute;
 					
-						currAttr.Assign(srcAttr);
+						targetAttr.Assign(sourceAttr);
 						// A null source date is set to null again on the target explicitly, after
 						// Assign has run.
-						if(srcAttr.IsNull)
-							currAttr.FromString(null);
+						if(sourceAttr.IsNull)
+							targetAttr.FromString(null);
 					}
-					else if(currAttribute is DateTimeAttribute)
+					else if(sourceAttribute is DateTimeAttribute)
 					{
-						DateTimeAttribute srcAttr = (DateTimeAttribute)currAttribute;
-						DateTimeAttribute currAttr = (DateTimeAttribute)srcAttribute;
+						DateTimeAttribute sourceAttr = (DateTimeAttribute)sourceAttribute;
+						DateTimeAttribute targetAttr = (DateTimeAttribute)targetAttribute;
 
-						currAttr.Assign(srcAttr);
-						if(srcAttr.IsNull)
-							currAttr.FromString(null);
+						targetAttr.Assign(sourceAttr);
+						if(sourceAttr.IsNull)
+							targetAttr.FromString(null);
 					}
-					else if(currAttribute is DoubleAttribute)
+					else if(sourceAttribute is DoubleAttribute)
 					{
-						DoubleAttribute srcAttr = (DoubleAttribute)currAttribute;
-						DoubleAttribute currAttr = (DoubleAttribute)srcAttribute;
+						DoubleAttribute sourceAttr = (DoubleAttribute)sourceAttribute;
+						DoubleAttribute targetAttr = (DoubleAttribute)targetAttribute;
 
-						currAttr.Assign(srcAttr);
+						targetAttr.Assign(sourceAttr);
 					}
-					else if(currAttribute is EntityAttribute)
+					else if(sourceAttribute is EntityAttribute)
 					{
-						EntityAttribute srcAttr = (EntityAttribute)currAttribute;
-						EntityAttribute currAttr = (EntityAttribute)srcAttribute;
+						EntityAttribute sourceAttr = (EntityAttribute)sourceAttribute;
+						EntityAttribute targetAttr = (EntityAttribute)targetAttribute;
 
-						currAttr.Assign(srcAttr);
+						targetAttr.Assign(sourceAttr);
 
 						// The valid-values delegate is shared, not copied, so the clone lists the
 						// same choices the source does.
-						currAttr.ValidValuesDelegate = srcAttr.ValidValuesDelegate;
+						targetAttr.ValidValuesDelegate = sourceAttr.ValidValuesDelegate;
 					}
-					else if(currAttribute is StringAttribute)
+					else if(sourceAttribute is StringAttribute)
 					{
-						StringAttribute srcAttr = (StringAttribute)currAttribute;
-						StringAttribute currAttr = (StringAttribute)srcAttribute;
+						StringAttribute sourceAttr = (StringAttribute)sourceAttribute;
+						StringAttribute targetAttr = (StringAttribute)targetAttribute;
 
-						currAttr.Assign(srcAttr);
+						targetAttr.Assign(sourceAttr);
 					}
 					
 				}

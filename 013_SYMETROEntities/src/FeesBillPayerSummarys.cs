@@ -67,21 +67,21 @@ namespace SYMETRO.Entities
 		/// </summary>
 		public void GenerateXML(DatabaseXMLParameter xmlParam) 
 		{ 
-			FeesBillPayerSummary itemChld;
-			foreach (object item1 in Value) 
+			FeesBillPayerSummary billPayerSummary;
+			foreach (object item in Value) 
 			{
-				itemChld = (FeesBillPayerSummary)item1;
-				itemChld.GenerateXML(xmlParam);
+				billPayerSummary = (FeesBillPayerSummary)item;
+				billPayerSummary.GenerateXML(xmlParam);
 			}
 		}
 
 		public void GeneratePayerIdOnlyXML(DatabaseXMLParameter xmlParam) 
 		{ 
-			FeesBillPayerSummary itemChld;
-			foreach (object item1 in Value) 
+			FeesBillPayerSummary billPayerSummary;
+			foreach (object item in Value) 
 			{
-				itemChld = (FeesBillPayerSummary)item1;
-				itemChld.GeneratePayerIdOnlyXML(xmlParam);
+				billPayerSummary = (FeesBillPayerSummary)item;
+				billPayerSummary.GeneratePayerIdOnlyXML(xmlParam);
 			}
 		}
 

@@ -201,35 +201,35 @@ namespace SYMETRO.Entities
 			AbstractCollection col = new AbstractCollection();
 
 			//Add a specials
-			UserDefinedGroup temp = new UserDefinedGroup();
+			UserDefinedGroup newGroup = new UserDefinedGroup();
 			// Negative ids cannot collide with stored group ids and mark "<Any>" and "<None>" for
 			// the search.
-			temp.ID = -1;
-			temp.Code = anyLabel;
-			temp.Description = anyLabel;
+			newGroup.ID = -1;
+			newGroup.Code = anyLabel;
+			newGroup.Description = anyLabel;
 
-			if(!col.Exists(temp))
-				col.Add(temp);
+			if(!col.Exists(newGroup))
+				col.Add(newGroup);
 
-			temp = new UserDefinedGroup();
-			temp.ID = -2;
-			temp.Code = noneLabel;
-			temp.Description = noneLabel;
+			newGroup = new UserDefinedGroup();
+			newGroup.ID = -2;
+			newGroup.Code = noneLabel;
+			newGroup.Description = noneLabel;
 
-			if(!col.Exists(temp))
-				col.Add(temp);
+			if(!col.Exists(newGroup))
+				col.Add(newGroup);
 
 			foreach(UserDefinedGroup userDefinedGroup in FeesCache.UserDefinedGroups)
 			{
 				if(!col.Exists(userDefinedGroup))
 				{
-					temp = new UserDefinedGroup();
-					temp.ID = userDefinedGroup.ID;
-					temp.Code = userDefinedGroup.Code;
-					temp.Description = userDefinedGroup.Description;
+					newGroup = new UserDefinedGroup();
+					newGroup.ID = userDefinedGroup.ID;
+					newGroup.Code = userDefinedGroup.Code;
+					newGroup.Description = userDefinedGroup.Description;
 
-					if(!col.Exists(temp))
-						col.Add(temp);
+					if(!col.Exists(newGroup))
+						col.Add(newGroup);
 				}
 			}
 
@@ -264,11 +264,11 @@ namespace SYMETRO.Entities
 
 			// Unlike user defined groups, cached year groups are added as the same objects, not
 			// copies; registration groups, houses and tiers below do the same.
-			foreach(YearGroup temp in GroupCache.YearGroups)
+			foreach(YearGroup cachedYearGroup in GroupCache.YearGroups)
 			{
 
-				if(!col.Exists(temp))
-					col.Add(temp);
+				if(!col.Exists(cachedYearGroup))
+					col.Add(cachedYearGroup);
 			}
 
 			return(col);
@@ -300,10 +300,10 @@ namespace SYMETRO.Entities
 			if(!col.Exists(regGroup))
 				col.Add(regGroup);
 
-			foreach(RegistrationGroup temp in GroupCache.RegistrationGroups)
+			foreach(RegistrationGroup cachedRegGroup in GroupCache.RegistrationGroups)
 			{
-				if(!col.Exists(temp))
-					col.Add(temp);
+				if(!col.Exists(cachedRegGroup))
+					col.Add(cachedRegGroup);
 			}
 
 			return(col);
@@ -335,11 +335,11 @@ namespace SYMETRO.Entities
 			if(!col.Exists(house))
 				col.Add(house);
 
-			foreach(House temp in GroupCache.Houses)
+			foreach(House cachedHouse in GroupCache.Houses)
 			{
 
-				if(!col.Exists(temp))
-					col.Add(temp);
+				if(!col.Exists(cachedHouse))
+					col.Add(cachedHouse);
 			}
 
 			return(col);
@@ -371,11 +371,11 @@ namespace SYMETRO.Entities
 			if(!col.Exists(tier))
 				col.Add(tier);
 
-			foreach(Tier temp in GroupCache.Tiers)
+			foreach(Tier cachedTier in GroupCache.Tiers)
 			{
 
-				if(!col.Exists(temp))
-					col.Add(temp);
+				if(!col.Exists(cachedTier))
+					col.Add(cachedTier);
 			}
 
 
@@ -393,13 +393,13 @@ namespace SYMETRO.Entities
 		{
 			AbstractCollection col = new AbstractCollection();
 
-			foreach(FeesStudentType temp in FeesCache.StudentTypes)
+			foreach(FeesStudentType studentType in FeesCache.StudentTypes)
 			{
 				// Leaves out the leavers-with-balance type, found by its code text, so renaming
 				// that code in data would bring it back.
-				if(temp.Code != "Leavers with O/S Balance")
-					if(!col.Exists(temp))
-						col.Add(temp);
+				if(studentType.Code != "Leavers with O/S Balance")
+					if(!col.Exists(studentType))
+						col.Add(studentType);
 			}
 
 			// Applicant types

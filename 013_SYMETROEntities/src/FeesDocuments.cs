@@ -81,8 +81,8 @@ namespace SYMETRO.Entities
 
         public void CalculateSizes()
         {
-            foreach (FeesDocument a in this)
-                a.CalculateSize();
+            foreach (FeesDocument document in this)
+                document.CalculateSize();
         }
 
         public int Add(FeesDocument FeesDocument)
@@ -110,21 +110,21 @@ namespace SYMETRO.Entities
 
         public void GetSaveXMLContent(DatabaseXMLParameter param)
         {
-            foreach (FeesDocument a in this)
+            foreach (FeesDocument document in this)
             {
                 // Documents with an empty local filename or attachment name are never written.
-                if ((a.LocalFilename != "") && (a.AttachmentName != ""))
+                if ((document.LocalFilename != "") && (document.AttachmentName != ""))
                 {
-                    if (a.State == DocumentState.Deleted) 
+                    if (document.State == DocumentState.Deleted) 
                     {
                         // Deleted documents are written only when BFromDelete is set; otherwise
                         // the deletion is not saved.
-                        if (a.BFromDelete)
-                            a.WriteXMLSaveParameter(param);
+                        if (document.BFromDelete)
+                            document.WriteXMLSaveParameter(param);
                     }
                     else
                     {
-                        a.WriteXMLSaveParameter(param);
+                        document.WriteXMLSaveParameter(param);
                     }
                 }
             }
@@ -140,9 +140,9 @@ namespace SYMETRO.Entities
         public bool Changed()
         {
             bool ret = false;
-            foreach(FeesDocument a in this)
+            foreach(FeesDocument document in this)
             {
-                if(a.Changed()) 
+                if(document.Changed()) 
                 {
                     ret=true;
                     break;
@@ -155,45 +155,45 @@ namespace SYMETRO.Entities
         public virtual void UndoChanges()
         {
             FeesDocuments deleteDocuments = new FeesDocuments();
-            foreach(FeesDocument a in this)
+            foreach(FeesDocument document in this)
             {
                 // New documents are collected and removed after the loop, because removing them
                 // while enumerating this list would break the foreach.
-                if (a.State == DocumentState.New )
-                    deleteDocuments.Add(a);
-                if (a.State == DocumentState.Deleted )
-                    a.State = DocumentState.Unchanged;
-                a.UndoChanges();
+                if (document.State == DocumentState.New )
+                    deleteDocuments.Add(document);
+                if (document.State == DocumentState.Deleted )
+                    document.State = DocumentState.Unchanged;
+                document.UndoChanges();
             }
-            foreach(FeesDocument a in deleteDocuments)
-                Remove(a);
+            foreach(FeesDocument document in deleteDocuments)
+                Remove(document);
         }
             
             
         public void Assign(FeesDocuments FeesDocuments)
         {
             Clear();
-            foreach(FeesDocument a in FeesDocuments)
-                ((ArrayList)this).Add(a.Clone());
+            foreach(FeesDocument document in FeesDocuments)
+                ((ArrayList)this).Add(document.Clone());
         }
             
         public void ClearChangeFlags()
         {
-            foreach(FeesDocument a in this)
-                a.ClearChangeFlags();
+            foreach(FeesDocument document in this)
+                document.ClearChangeFlags();
         }
                
         public void GetSelectedDocumentsSaveXMLContent(DatabaseXMLParameter param)
         {
-            foreach (FeesDocument a in this)
+            foreach (FeesDocument document in this)
             {
                 // Only selected, non-deleted documents with both a local filename and an
                 // attachment name are written.
-                if ((a.Selected) &&
-                    (a.State != DocumentState.Deleted) &&
-                    (a.LocalFilename != "") && (a.AttachmentName != ""))
+                if ((document.Selected) &&
+                    (document.State != DocumentState.Deleted) &&
+                    (document.LocalFilename != "") && (document.AttachmentName != ""))
                 {
-                    a.WriteXMLSelectedDocumentsSaveParameter(param);
+                    document.WriteXMLSelectedDocumentsSaveParameter(param);
                 }
             }
         }

@@ -25,9 +25,9 @@ namespace SYMETRO.Entities
 		public string GetSaveXMLContent()
 		{
 			DatabaseXMLParameter param = new DatabaseXMLParameter();
-			foreach (FeesError a in Value)
+			foreach (FeesError error in Value)
 			{
-				a.BuildSaveXML(param);
+				error.BuildSaveXML(param);
 			}
 			return param.XMLContent(FeesError.GetSaveXMLColumnNames());
 		}

@@ -732,18 +732,18 @@ namespace SYMETRO.Entities
 		{
 			// The pupil ref is only checked when base validation passes and the ref is marked
 			// required.
-			bool tempIsValid = false;
+			bool isValid = false;
 
-			tempIsValid = base.Valid();
+			isValid = base.Valid();
 
-			if( tempIsValid == true )
+			if( isValid == true )
 			{
 				if( pupilRef.Required == true )
 				{
 					// A missing or empty ref is an error whenever the ref is required.
 					if( pupilRef.IsNull == true || string.IsNullOrEmpty( pupilRef.Value ) )
 					{
-						tempIsValid = false;
+						isValid = false;
 
 						string temp = Cache.UserInterfaceLabel( "Pupil Reference is mandatory" );
 						errors.Add( new ValidationError(temp, Cache.ApplicationName ) );
@@ -757,7 +757,7 @@ namespace SYMETRO.Entities
 						Regex reg = new Regex(pattern, RegexOptions.IgnoreCase);
 						if( reg.IsMatch( pupilRef.Value ))
 						{
-							tempIsValid =false;
+							isValid =false;
 							string temp = Cache.UserInterfaceLabel("Pupil Reference should be alphanumeric ");
 							errors.Add( new ValidationError(temp, Cache.ApplicationName ));
 
@@ -766,7 +766,7 @@ namespace SYMETRO.Entities
 				}
 			}
 
-			return tempIsValid;
+			return isValid;
 		}
 		#endregion
 
