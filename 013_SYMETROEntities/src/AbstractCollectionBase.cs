@@ -152,8 +152,7 @@ namespace SYMETRO.Entities
 			cloneTo.Clear();
 			foreach(ExtendedAbstractEntity entity in this.List)
 			{
-				ExtendedAbstractEntity a = entity.Clone();
-				cloneTo.List.Add(a);
+				cloneTo.List.Add(entity.Clone());
 			}
 		}
 		#endregion

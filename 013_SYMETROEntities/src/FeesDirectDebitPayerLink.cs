@@ -353,8 +353,7 @@ namespace SYMETRO.Entities
 		/// </summary>
 		public virtual bool Changed()
 		{
-			bool result = AbstractAttribute.Changed(this);
-			return result;
+			return AbstractAttribute.Changed(this);
 		}
 
 		public virtual void UndoChanges()

@@ -139,8 +139,7 @@ namespace SYMETRO.Entities
 
 		public virtual bool Changed()
 		{
-			bool result = AbstractAttribute.Changed(this);
-			return result;
+			return AbstractAttribute.Changed(this);
 		}
 
 		public virtual void UndoChanges()

@@ -395,8 +395,7 @@ namespace SYMETRO.Entities
         public virtual bool Changed()
         {
             // Check to see that no attribute within the entity has changed
-            bool changed = AbstractAttribute.Changed(this);
-            return changed;
+            return AbstractAttribute.Changed(this);
         }
 
         /// <summary>

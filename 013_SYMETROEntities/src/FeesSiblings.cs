@@ -263,8 +263,7 @@ namespace SYMETRO.Entities
             }
 
             //Transform the XML to specific column order only obtained from FeesSiblibg calss definition.
-            string _xmlContent = xmlParameter.XMLContent(FeesSibling.GetSaveXMLColumnNames());            
-            return _xmlContent;
+            return xmlParameter.XMLContent(FeesSibling.GetSaveXMLColumnNames());
         }
         #endregion
     }

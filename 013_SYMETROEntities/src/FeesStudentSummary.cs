@@ -745,8 +745,7 @@ namespace SYMETRO.Entities
 					{
 						isValid = false;
 
-						string temp = Cache.UserInterfaceLabel( "Pupil Reference is mandatory" );
-						errors.Add( new ValidationError(temp, Cache.ApplicationName ) );
+						errors.Add( new ValidationError(Cache.UserInterfaceLabel( "Pupil Reference is mandatory" ), Cache.ApplicationName ) );
 					}
 					else
 					//Check if alpha numeric
@@ -758,8 +757,7 @@ namespace SYMETRO.Entities
 						if( reg.IsMatch( pupilRef.Value ))
 						{
 							isValid =false;
-							string temp = Cache.UserInterfaceLabel("Pupil Reference should be alphanumeric ");
-							errors.Add( new ValidationError(temp, Cache.ApplicationName ));
+							errors.Add( new ValidationError(Cache.UserInterfaceLabel("Pupil Reference should be alphanumeric "), Cache.ApplicationName ));
 
 						}
 					}

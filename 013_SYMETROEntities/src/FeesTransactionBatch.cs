@@ -176,8 +176,7 @@ namespace SYMETRO.Entities
 
 		public override bool Changed()
 		{
-			bool changed = base.Changed();
-			return changed;
+			return base.Changed();
 		}
 	}
 }

@@ -252,8 +252,7 @@ namespace SYMETRO.Entities
         public new bool Changed()
         {
 			// A change to glAccount alone also counts as a change.
-			bool returnValue = AbstractAttribute.Changed(this) || glAccount.Changed();
-			return returnValue;
+			return AbstractAttribute.Changed(this) || glAccount.Changed();
         }
 
         /// <summary>
