@@ -181,7 +181,7 @@ namespace SYMETRO.Entities.DinnerMoney
 		public MealOption MealOption1
 		{
 			get { return (MealOption)mealOption1.Value; }
-			set { mealOption1.Value = (IIDCodeDescriptionEntity)value; }
+			set { mealOption1.Value = value; }
 		}
 
 		/// <summary>
@@ -190,7 +190,7 @@ namespace SYMETRO.Entities.DinnerMoney
 		public MealOption MealOption2
 		{
 			get { return (MealOption)mealOption2.Value; }
-			set { mealOption2.Value = (IIDCodeDescriptionEntity)value; }
+			set { mealOption2.Value = value; }
 		}
 
 		#endregion
