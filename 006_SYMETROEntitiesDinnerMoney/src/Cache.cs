@@ -2582,9 +2582,7 @@ namespace SYMETRO.Entities.DinnerMoney
 			IEnumerable<MealOption> course1Options = options.Where(x => x.Course == 1);
 			IEnumerable<MealOption> course2Options = options.Where(x => x.Course == 2);
 			
-			int courseCount = GetMealCoursesCountForOptions(course1Options, course2Options);
-			
-			return courseCount;
+			return GetMealCoursesCountForOptions(course1Options, course2Options);
 		}
 
 		/// <summary>
@@ -2636,9 +2634,7 @@ namespace SYMETRO.Entities.DinnerMoney
 				return false;
 			}
 			
-			bool toReturn = mealType.StudentMealTypeID == mealSetup.SchoolMealStudentMealType.StudentMealTypeID;
-			
-			return toReturn;
+			return mealType.StudentMealTypeID == mealSetup.SchoolMealStudentMealType.StudentMealTypeID;
 		}
 
 		/// <summary>

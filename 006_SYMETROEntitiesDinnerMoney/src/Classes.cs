@@ -29,8 +29,7 @@ namespace SYMETRO.Entities.DinnerMoney
 			
             foreach(DataRow dataRow in dataTable.Rows)
 			{
-				Class ccc = new Class(dataRow);
-				this.Add(ccc);
+				this.Add(new Class(dataRow));
 			}
 		}
 	}

@@ -84,8 +84,7 @@ namespace SYMETRO.Entities.DinnerMoney
 
 				// We don't use DateTime.MaxValue because of SQL server dates being out of range. This is consistent
 				// with the C# client and SqlBinding.CSharpValue()
-				var maxValue = DBMaxDate;
-				return maxValue;
+				return DBMaxDate;
 			}
 			set
 			{

@@ -158,8 +158,7 @@ namespace SYMETRO.Entities.DinnerMoney
                     // The result is rounded to the amount's decimal places so floating-point noise
                     // does not show as a difference. Example: received 5.00, 3 × 1.70 = 5.10,
                     // difference -0.10 (under).
-                    double difference = Math.Round(AmountReceived - (Quantity * Charge), amountReceived.DecimalPlaces);
-                    return difference;
+                    return Math.Round(AmountReceived - (Quantity * Charge), amountReceived.DecimalPlaces);
                 }
                 else
                     return 0.0;

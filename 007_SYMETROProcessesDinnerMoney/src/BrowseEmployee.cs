@@ -38,9 +38,7 @@ namespace SYMETRO.Processes.DinnerMoney
 			DatabaseCommandCreator.addCommandParameter(dbCommand, "@use_dm", useDoubleMetaphone == true ? 1 : 0);
 			
 			DataTable studentEmployees = Entities.Cache.CurrentDatabase.RetrieveDataTable(dbCommand);
-			StudentEmployeeSummarys sevs = new StudentEmployeeSummarys(studentEmployees);
-
-			return sevs;
+			return new StudentEmployeeSummarys(studentEmployees);
 		}
 
 	}

@@ -27,9 +27,7 @@ namespace SYMETRO.Processes.DinnerMoney {
 			addCommandParameter(databaseCommand, "@use_dm", useDoubleMetaphone ? 1 : 0);
 			DataTable Results			= Entities.Cache.CurrentDatabase.RetrieveDataTable(databaseCommand);
 
-			StudentEmployeeSummarys studentEmployeeSummarys = new StudentEmployeeSummarys(Results);
-
-			return studentEmployeeSummarys;
+			return new StudentEmployeeSummarys(Results);
 		}
 	}
 }

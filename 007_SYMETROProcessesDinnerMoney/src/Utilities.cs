@@ -334,8 +334,7 @@ namespace SYMETRO.Processes.DinnerMoney {
             public const string EXTENSION = "xml";
 
             internal static String getDinnerMoneyDirectoryName () {
-                var templateDirectoryName = Path.Combine(mainModuleDirectoryName, "DinnerMoney");
-                return templateDirectoryName;
+                return Path.Combine(mainModuleDirectoryName, "DinnerMoney");
             }
 
             /// <summary>
