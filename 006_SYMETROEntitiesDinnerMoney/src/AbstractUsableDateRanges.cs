@@ -270,9 +270,9 @@ namespace SYMETRO.Entities.DinnerMoney
 			// The range counts as new when no range already in the collection has the same
 			// DateRangeID.
 			bool newExistingUsableDateRangeIsNew = true;
-			foreach (AbstractUsableDateRange iterater in this.Value)
+			foreach (AbstractUsableDateRange iterator in this.Value)
 			{
-				if (iterater.DateRangeID == newExistingUsableDateRange.DateRangeID)
+				if (iterator.DateRangeID == newExistingUsableDateRange.DateRangeID)
 				{
 					newExistingUsableDateRangeIsNew = false;
 					break;

@@ -145,11 +145,11 @@ namespace SYMETRO.Processes.DinnerMoney
 						saved = true;
 					}
 				}
-				catch( DatabaseExceptionBankedAmountReceivedChanged deText )
+				catch( DatabaseExceptionBankedAmountReceivedChanged deAR )
 				{
 					// The edited data stays in place with the error attached, so the user can
 					// correct it and save again. Save then returns false.
-					otherSalesTakens.ValidationErrors.Add( new ValidationError( deText.Message, "", null ) );
+					otherSalesTakens.ValidationErrors.Add( new ValidationError( deAR.Message, "", null ) );
 				}
 			}
 			return saved;

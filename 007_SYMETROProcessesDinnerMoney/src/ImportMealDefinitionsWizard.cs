@@ -1126,10 +1126,10 @@ public sealed class ImportMealDefinitionsWizard : AbstractProcess
             // starting on a day that has a use.
             if (DateTime.Compare((DateTime)greatestLastUsedDate, leastStartDate) >= 0)
             {
-                DateTime aDateTime = (DateTime)greatestLastUsedDate;
+                DateTime lastUsedDate = (DateTime)greatestLastUsedDate;
                 // The time part is dropped before adding a day, so the result is always midnight
                 // at the start of a day.
-                return aDateTime.Date.AddDays(1);
+                return lastUsedDate.Date.AddDays(1);
             }
             else
             {

@@ -262,10 +262,10 @@ from    (tblPupils left join qryPupilBalanceAllMeals on tblPupils.PUPILID = qryP
             // The workgroup file must sit in the same folder as the database. A bare file name
             // with no directory gives an empty directory part, so the check runs against the
             // current directory.
-            string worgroupFile = Path.Combine(Path.GetDirectoryName(databaseFileName), DM140_WORKGROUP_FILE_NAME);
-            if (fileExists(worgroupFile))
+            string workgroupFile = Path.Combine(Path.GetDirectoryName(databaseFileName), DM140_WORKGROUP_FILE_NAME);
+            if (fileExists(workgroupFile))
             {
-                dm140WorkgroupFileName = worgroupFile;
+                dm140WorkgroupFileName = workgroupFile;
                 return true;
             }
             return false;

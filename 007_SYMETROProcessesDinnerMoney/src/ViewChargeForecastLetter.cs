@@ -188,11 +188,11 @@ namespace SYMETRO.Processes.DinnerMoney
             }
 
             // Add pages
-            XmlNodeList xmlCharegForecasts = rootNode.SelectNodes("ChargeForecasts/ChargeForecast");
+            XmlNodeList xmlChargeForecasts = rootNode.SelectNodes("ChargeForecasts/ChargeForecast");
 
             // With no forecasts an "EmptyRun" page is output instead, so the run still produces a
             // document; the unknown pages above may still come before it.
-            if (xmlCharegForecasts.Count == 0)
+            if (xmlChargeForecasts.Count == 0)
             {
                 // Write empty run page
                 RtfLetter.SingleOutputPage emptyRunOutputPage = new RtfLetter.SingleOutputPage("EmptyRun");
@@ -204,16 +204,16 @@ namespace SYMETRO.Processes.DinnerMoney
                 // Write charge forecast letter pages
                 RtfLetter.MultipleOutputPages multipleOutputPages = new RtfLetter.MultipleOutputPages();
 
-                foreach (XmlNode xmlCharegForecast in xmlCharegForecasts)
+                foreach (XmlNode xmlChargeForecast in xmlChargeForecasts)
                 {
                     RtfLetter.Tags forecastTags = new RtfLetter.Tags();
 
                     // Generate student and tags
-                    generateStudentTags(forecastTags, xmlCharegForecast);
+                    generateStudentTags(forecastTags, xmlChargeForecast);
 
                     // Add tags
-                    forecastTags.Add("ForecastMealCharges", attributeToDecimal(xmlCharegForecast.Attributes["forecastMealCharges"], FORMAT_CURRENCY));
-                    forecastTags.Add("BalanceBroughtForward", attributeToDecimal(xmlCharegForecast.Attributes["balanceBroughtForward"], FORMAT_CURRENCY));
+                    forecastTags.Add("ForecastMealCharges", attributeToDecimal(xmlChargeForecast.Attributes["forecastMealCharges"], FORMAT_CURRENCY));
+                    forecastTags.Add("BalanceBroughtForward", attributeToDecimal(xmlChargeForecast.Attributes["balanceBroughtForward"], FORMAT_CURRENCY));
 
                     // Determine 'amount due' and whether an 'in lieu' note is required
                     decimal amountDue;
@@ -221,7 +221,7 @@ namespace SYMETRO.Processes.DinnerMoney
 
                     // The parsed amount comes back through the out parameter so the same value
                     // that is printed also picks the page type.
-                    forecastTags.Add("AmountDue", attributeToDecimal(xmlCharegForecast.Attributes["amountDue"], FORMAT_CURRENCY, out amountDue));
+                    forecastTags.Add("AmountDue", attributeToDecimal(xmlChargeForecast.Attributes["amountDue"], FORMAT_CURRENCY, out amountDue));
                     
                     // A zero or negative amount due means nothing is owed, so a note in lieu
                     // replaces the payment letter; for example 0.00 or -3.50 gives a note, 0.01
