@@ -56,11 +56,11 @@ namespace SYMETRO.Entities.DinnerMoney
 					// when the cache has no such ID. The lookup runs on every call and is used for
 					// sorting.
 					get {
-						IIDCodeDescriptionEntity ret = Cache.Classes.ItemByID(this.ClassID);
-						if (ret == null) {
+						IIDCodeDescriptionEntity cachedItem = Cache.Classes.ItemByID(this.ClassID);
+						if (cachedItem == null) {
 							return -1;
 						}
-            return Cache.Classes.Index(ret);
+            return Cache.Classes.Index(cachedItem);
 					}
 				}
 

@@ -59,11 +59,11 @@ namespace SYMETRO.Entities.DinnerMoney
 				public override int Index {
 					// Position in the cached user groups, or -1 when the ID is not cached.
 					get {
-						IIDCodeDescriptionEntity ret = Cache.MyGroups.ItemByID(this.MyGroupID);
-						if (ret == null) {
+						IIDCodeDescriptionEntity cachedItem = Cache.MyGroups.ItemByID(this.MyGroupID);
+						if (cachedItem == null) {
 							return -1;
 						}
-            return Cache.MyGroups.Index(ret);
+            return Cache.MyGroups.Index(cachedItem);
 					}
 				}
 

@@ -55,12 +55,12 @@ namespace SYMETRO.Entities.DinnerMoney
 					// Position in the cached user defined groups, or -1 when the ID is not cached.
 					// Used by CompareTo for ordering.
 					get {
-						IIDCodeDescriptionEntity ret = Cache.UserDefinedGroups.ItemByID(this.UserDefinedGroupID);
-						if (ret == null) {
+						IIDCodeDescriptionEntity cachedItem = Cache.UserDefinedGroups.ItemByID(this.UserDefinedGroupID);
+						if (cachedItem == null) {
 							return -1;
 						}
 
-            return Cache.UserDefinedGroups.Index(ret);
+            return Cache.UserDefinedGroups.Index(cachedItem);
 					}
 				}
 		#endregion

@@ -63,7 +63,7 @@ namespace SYMETRO.Processes.DinnerMoney
 		{
 			IDbCommand command;
 			DataSet newEmployeeFinancial;
-			bool rtSave = false;			
+			bool saved = false;			
 
 			//Validate the AdditionalTransactions and save the changes(as xml content)
 			//does not save if it is readonly
@@ -91,7 +91,7 @@ namespace SYMETRO.Processes.DinnerMoney
 						newEmployeeFinancial = Entities.Cache.CurrentDatabase.RetrieveDataSet(command);						
 						transaction.Commit();
                         financial = new PersonFinancial();
-						rtSave = true;
+						saved = true;
                     }
 				}
 				catch(DatabaseExceptionTransactionIncorrectTotal e)
@@ -117,7 +117,7 @@ namespace SYMETRO.Processes.DinnerMoney
 			}
 			// This is true only when the commit was reached; every skipped or caught path leaves
 			// it false.
-			return rtSave;
+			return saved;
 		}
 
 		/// <summary>
