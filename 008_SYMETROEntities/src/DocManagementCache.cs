@@ -171,7 +171,7 @@ namespace SYMETRO.Entities
             {
                   // Expects a status with the CONFIDENTIAL code in the status table; the result is
                   // cast without a null check.
-                  AbstractDataLookup lookup = (AbstractDataLookup)(object)documentStatuss.ItemByCode(DOCUMENT_STATUS_CONFIDENTIAL);
+                  AbstractDataLookup lookup = (AbstractDataLookup)documentStatuss.ItemByCode(DOCUMENT_STATUS_CONFIDENTIAL);
                   lookup.ActiveAttribute.Value = false;
             }
 

@@ -74,7 +74,7 @@ namespace SYMETRO.Processes.Admissions
 
                 DataSet tables = Cache.CurrentDatabase.RetrieveDataSet( command );
 
-                m_CommunicationTypes = new CommunicationTypes( tables.Tables[(int)AdmissionSetup.TABLE_COMMUNICATION_TYPES] );
+                m_CommunicationTypes = new CommunicationTypes( tables.Tables[AdmissionSetup.TABLE_COMMUNICATION_TYPES] );
             }
 
         }

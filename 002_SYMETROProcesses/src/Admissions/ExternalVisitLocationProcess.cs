@@ -70,7 +70,7 @@ namespace SYMETRO.Processes.Admissions
 			{					
 				IDbCommand cmdSelect = createDatabaseCommandFromAttribute();
 				cmdSelect.CommandType = CommandType.StoredProcedure;
-				DataTable dataTable = (DataTable)Cache.CurrentDatabase.RetrieveDataTable(cmdSelect);
+				DataTable dataTable = Cache.CurrentDatabase.RetrieveDataTable(cmdSelect);
 				visitLocations = new ExternalVisitLocations();
 				visitLocations.Populate(dataTable);
 			}

@@ -473,7 +473,7 @@ namespace SYMETRO.Processes.Admissions
 			XmlReader xrXslt = null;
 			XmlDocument xslt = new XmlDocument();
 
-			string strUserDir = (string)AppDomain.CurrentDomain.BaseDirectory + @"\atf_to_dataset.xml";
+			string strUserDir = AppDomain.CurrentDomain.BaseDirectory + @"\atf_to_dataset.xml";
 
 			System.IO.FileInfo fiXsltFile = new System.IO.FileInfo(strUserDir);
 			

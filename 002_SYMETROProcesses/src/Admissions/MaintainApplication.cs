@@ -1189,9 +1189,9 @@ namespace SYMETRO.Processes.Admissions
             DatabaseXMLParameter p = new DatabaseXMLParameter();
             foreach (PersonSummary person in visitors)
             {
-                // One row per person is written, with the person ID cast to int under the single
+                // One row per person is written, with the person ID under the single
                 // column person_id.
-                p.AppendData(new object[] { (int)person.PersonIDAttribute.Value });
+                p.AppendData(new object[] { person.PersonIDAttribute.Value });
             }
 
             return p.XMLContent(new string[] { "person_id" });

@@ -167,7 +167,7 @@ namespace SYMETRO.Processes.Admissions {
 
                 // Only the first table is read; an empty or missing result leaves the operators
                 // unset without raising an error.
-                DataSet ds = (DataSet) Cache.CurrentDatabase.RetrieveDataSet(cmd);
+                DataSet ds = Cache.CurrentDatabase.RetrieveDataSet(cmd);
                 if (ds != null && ds.Tables.Count > 0) {
                     m_filterRuleOperators = new FilterRuleOperators(ds.Tables[0]);
                 }
@@ -188,7 +188,7 @@ namespace SYMETRO.Processes.Admissions {
                 IDbCommand cmd = createDatabaseCommandFromAttribute();
                 cmd.CommandType = CommandType.StoredProcedure;
 
-                DataSet ds = (DataSet) Cache.CurrentDatabase.RetrieveDataSet(cmd);
+                DataSet ds = Cache.CurrentDatabase.RetrieveDataSet(cmd);
                 // When no table comes back, m_ActiveCriteria keeps its previous value, which is
                 // null on first construction.
                 if (ds != null && ds.Tables.Count > 0) {
@@ -590,7 +590,7 @@ namespace SYMETRO.Processes.Admissions {
 
                     // The procedure must return a row with an "id" column; it is the new ID for a
                     // new policy and is used to reload the policy.
-                    DataSet results = (DataSet) Cache.CurrentDatabase.RetrieveDataSet(command);
+                    DataSet results = Cache.CurrentDatabase.RetrieveDataSet(command);
 
                     int newID = (int) results.Tables[0].Rows[0]["id"];
                     // The reload runs inside the transaction so the saved policy is read back
@@ -715,7 +715,7 @@ namespace SYMETRO.Processes.Admissions {
             DatabaseCommandCreator.addCommandParameter(command, "@policy_id", iPolicy);
 
             // Execute the command.
-            DataSet results = (DataSet) Cache.CurrentDatabase.RetrieveDataSet(command);
+            DataSet results = Cache.CurrentDatabase.RetrieveDataSet(command);
 
             // Populate the entity.
             // This will fire the events to populate the rest of the object model.
