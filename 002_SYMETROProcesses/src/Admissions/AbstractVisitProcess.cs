@@ -178,7 +178,7 @@ namespace SYMETRO.Processes.Admissions
             return results;
 
         }
-        // task #30266 - Overloaded LoadvisitData to also use the integer VisitId
+        // Overload of LoadVisitData that takes the integer visit id
         [MethodImpl(MethodImplOptions.NoInlining)]
         [DatabaseCommand("symetro.adm_pix_visits_select_visit")]
         protected DataSet LoadVisitData(int summaryId, bool external)

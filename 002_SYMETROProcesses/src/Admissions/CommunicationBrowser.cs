@@ -444,7 +444,7 @@ namespace SYMETRO.Processes.Admissions
 
 			return true;
 		}
-		#region CR2275
+		#region Communication documents
 
 		/// <summary>
 		/// Passes the communication documents to the document management server.

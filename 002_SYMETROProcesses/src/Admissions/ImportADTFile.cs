@@ -570,7 +570,7 @@ namespace SYMETRO.Processes.Admissions
                         // Assumes the summary table has at least one row; only its first row is
                         // read.
                         SummaryInformation = new ADTSummaryInformation(dsReturnData.Tables[1].Rows[0]);
-                        // BUG 45207 Augment accepted count to include siblings. 
+                        // The applicant count is the number of pupils in the file.
                         SummaryInformation.ApplicantsInFile = m_iNumApplicationsInFile;
                     }
                 }
@@ -704,7 +704,7 @@ namespace SYMETRO.Processes.Admissions
 					if (! Found)
 					{
 						NodeToStrip = ErrorNode.SelectSingleNode("ancestor-or-self::Address");
-						// BUG 41520 check through whether this address is a pupil, if it is then
+						// Check through whether this address is a pupil, if it is then
 						// find contacts that are linked to it so that they can also be stripped.
 						e.Message = "An address will not be imported due to the following error: " + e.Message;
 

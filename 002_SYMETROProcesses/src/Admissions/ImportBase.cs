@@ -290,7 +290,7 @@ namespace SYMETRO.Processes.Admissions
 
 				const string GROUP = "group";
 				
-				// EPQ 00006150: Sorting by column made it difficult to distinguish
+				// Sorting by column made it difficult to distinguish
 				// between groups - so we need to add a column to hold the alt
 				// index to use that rather than the pkey id.
 				m_dtMatches.Columns.Add(GROUP, typeof(int));

@@ -317,7 +317,7 @@ namespace SYMETRO.Processes.Admissions
 		{
 			// Get the lookup list.
 			
-            // Bug #3375 - ensure that Year Group and Admissions Year are dependent on each other.
+            // Ensure that Year Group and Admissions Year are dependent on each other.
 			m_IntakeGroup = new IntakeGroup(
 				new AbstractCollectionReference(m_DataLookupProcess.GetAdmissionYearsLookup),
 				new AbstractCollectionReference(m_DataLookupProcess.GetAdmissionSeasonsLookup),

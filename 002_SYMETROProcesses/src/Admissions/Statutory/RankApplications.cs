@@ -62,11 +62,11 @@ namespace SYMETRO.Processes.Admissions.Statutory
 			return true;
 		}
 
-		// 511174 -- Fairband scores
+		// Fair band scores
 		private RankedBands GenerateRankedBands(IntakeGroup intake, AdmissionsPolicy policy, ApplicationCriteriaResultCollection items)
 		{
-			// Not much has changed in this function for 511174. All we need to make adjustment for is to ensure the number
-			// of total possible applications is filtered by the conditional filter rules that are now a part of the band entity.
+			// The number of total possible applications is filtered by the conditional filter rules
+			// that are a part of the band entity.
 
 			// Get parent student data.
 			RankedBands rankedBands = new RankedBands();
@@ -164,7 +164,7 @@ namespace SYMETRO.Processes.Admissions.Statutory
 					// Append applications belonging to the band.
 					foreach(ApplicationCriteriaResult application in items)
 					{
-						// 511174 Check if the application meets the criteria filter supplied, and if it does allow it into this ranked band.
+						// Check if the application meets the criteria filter supplied, and if it does allow it into this ranked band.
 						if (RankFormula.MeetsBandFilterRules(band, application))
 						{
 							// An application can meet the filter rules of several bands. Each band
