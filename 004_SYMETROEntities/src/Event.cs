@@ -445,8 +445,7 @@ namespace SYMETRO.Entities
         {
             get
             {
-                EventType et = CalendarCache.EventTypes.ItemByID(this.EventTypeId) as EventType;
-                return et;
+                return CalendarCache.EventTypes.ItemByID(this.EventTypeId) as EventType;
             }
         }
 

@@ -106,8 +106,7 @@ namespace SYMETRO.Entities
 		{
 			// The key must be a slot start, which adjustTime gives; a time outside the map is
 			// clamped into it.
-			EventInstances ret = timeHash[ adjustTime( dateTime ) ] as EventInstances;
-			return ret;
+			return timeHash[ adjustTime( dateTime ) ] as EventInstances;
 		}
 
 		private DateTime adjustTime( DateTime dateTime )

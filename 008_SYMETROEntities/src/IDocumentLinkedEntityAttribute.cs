@@ -46,8 +46,7 @@ namespace SYMETRO.Entities
 		// test that the attribute has a valid value
 		public override bool Valid()
 		{
-			bool retVal = true;
-			return retVal;
+			return true;
 		}
 
 		// An entity has no default and no text form to be read from.

@@ -234,8 +234,7 @@ namespace SYMETRO.Processes.Admissions
 		public bool Changed()
 		{
 			// Before Populate nothing counts as changed.
-			bool ret = (this.m_AvailableApplications != null) ? this.m_AvailableApplications.Changed():false;
-			return ret;
+			return (this.m_AvailableApplications != null) ? this.m_AvailableApplications.Changed():false;
 		}
 
 		public void ClearChangeFlags()
