@@ -173,15 +173,15 @@ namespace SYMETRO.Processes
                     SchoolTiers = new AbstractGroups(BaseGroupTypeEnum.TIER);
                     BaseGroupType TierBaseGroup = SYMETRO.Entities.GroupCache.BaseGroupTypes.ItemByCode(BaseGroupTypeCodesFixed.BaseGroupTypeCodes[BaseGroupTypeEnum.TIER]) as BaseGroupType;
 
-                    Tier aTrier;
+                    Tier tier;
                     foreach (DataRow rowSchoolTier in SchoolTier_YearGroup.Rows)
                     {
-                        aTrier = new Tier(TierBaseGroup, rowSchoolTier);
+                        tier = new Tier(TierBaseGroup, rowSchoolTier);
                         // The procedure returns one row per tier and year group pair, so the same
                         // tier repeats. Only the first row for each tier ID is added.
-                        if (!SchoolTiers.ExistsID(aTrier.ID))
+                        if (!SchoolTiers.ExistsID(tier.ID))
                         {
-                            SchoolTiers.Add(aTrier);
+                            SchoolTiers.Add(tier);
                         }
                     }
 

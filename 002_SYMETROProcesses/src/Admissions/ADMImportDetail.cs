@@ -2644,13 +2644,13 @@ namespace SYMETRO.Processes.Admissions
                 // The earlier ID check and schema validation have already passed by the time this
                 // runs, so every Application is expected to have a numeric ApplicationID here. Any
                 // other value throws.
-                int a = int.Parse(application.SelectSingleNode("ApplicationID").InnerText.Trim());
+                int applicationID = int.Parse(application.SelectSingleNode("ApplicationID").InnerText.Trim());
 
                 foreach (XmlNode otherApplication in _applications)
                 {
-                    int b = int.Parse(otherApplication.SelectSingleNode("ApplicationID").InnerText.Trim());
+                    int otherApplicationID = int.Parse(otherApplication.SelectSingleNode("ApplicationID").InnerText.Trim());
 
-                    if (a != b)
+                    if (applicationID != otherApplicationID)
                     {
                         // Applicants count as duplicates when surname, forename and gender match
                         // case-insensitively and the DOB text matches exactly. "2010-01-05" and
@@ -2660,15 +2660,15 @@ namespace SYMETRO.Processes.Admissions
                        && application.SelectSingleNode("DOB").InnerText == otherApplication.SelectSingleNode("DOB").InnerText
                        && application.SelectSingleNode("Gender").InnerText.ToUpper() == otherApplication.SelectSingleNode("Gender").InnerText.ToUpper())
                         {
-                            // Each pair is seen twice in the nested loop (a,b and then b,a). The
+                            // Each pair is seen twice in the nested loop, once in each order. The
                             // ContainsValue test stops the second visit from adding the same keys
                             // again, which would throw, and from reporting the pair twice. Once an
                             // application is paired, it is not reported against a third matching
                             // application.
-                            if (!noDatabaseDuplicateApplicants.ContainsValue(b) && !noDatabaseDuplicateApplicants.ContainsValue(a))
+                            if (!noDatabaseDuplicateApplicants.ContainsValue(otherApplicationID) && !noDatabaseDuplicateApplicants.ContainsValue(applicationID))
                             {
-                                noDatabaseDuplicateApplicants.Add(application.SelectSingleNode("ApplicationID").InnerText.Trim(), a);
-                                noDatabaseDuplicateApplicants.Add(otherApplication.SelectSingleNode("ApplicationID").InnerText.Trim(), b);
+                                noDatabaseDuplicateApplicants.Add(application.SelectSingleNode("ApplicationID").InnerText.Trim(), applicationID);
+                                noDatabaseDuplicateApplicants.Add(otherApplication.SelectSingleNode("ApplicationID").InnerText.Trim(), otherApplicationID);
                                 sb.AppendLine("Application for " + application.SelectSingleNode("Surname").InnerText + " " + application.SelectSingleNode("Forename").InnerText + " -- duplicated");
                             }                        
                         }
@@ -2687,13 +2687,13 @@ namespace SYMETRO.Processes.Admissions
             StringBuilder sb = new StringBuilder();
             foreach (XmlNode application in _applications)
             {
-                int a = int.Parse(application.SelectSingleNode("ApplicationID").InnerText.Trim());
+                int applicationID = int.Parse(application.SelectSingleNode("ApplicationID").InnerText.Trim());
 
                 foreach (XmlNode otherApplication in _applications)
                 {
-                    int b = int.Parse(otherApplication.SelectSingleNode("ApplicationID").InnerText.Trim());
+                    int otherApplicationID = int.Parse(otherApplication.SelectSingleNode("ApplicationID").InnerText.Trim());
 
-                    if (a != b)
+                    if (applicationID != otherApplicationID)
                     {
                         applicationARN = application.SelectSingleNode("./BasicDetails/ARN");
                         otherApplicationARN = otherApplication.SelectSingleNode("./BasicDetails/ARN");
@@ -2701,10 +2701,10 @@ namespace SYMETRO.Processes.Admissions
                         // that lack BasicDetails/ARN are never compared. The same pairing guard as
                         // in the applicant check prevents reporting a pair twice.
                         if (applicationARN != null && otherApplicationARN != null && applicationARN.InnerText.ToUpper() == otherApplicationARN.InnerText.ToUpper() 
-                            && !noDatabaseDuplicateApplicants.ContainsValue(b) && !noDatabaseDuplicateApplicants.ContainsValue(a))
+                            && !noDatabaseDuplicateApplicants.ContainsValue(otherApplicationID) && !noDatabaseDuplicateApplicants.ContainsValue(applicationID))
                         {
-                            noDatabaseDuplicateApplicants.Add(application.SelectSingleNode("ApplicationID").InnerText.Trim(), a);
-                            noDatabaseDuplicateApplicants.Add(otherApplication.SelectSingleNode("ApplicationID").InnerText.Trim(), b);
+                            noDatabaseDuplicateApplicants.Add(application.SelectSingleNode("ApplicationID").InnerText.Trim(), applicationID);
+                            noDatabaseDuplicateApplicants.Add(otherApplication.SelectSingleNode("ApplicationID").InnerText.Trim(), otherApplicationID);
                             sb.AppendLine("Application Reference Number for " + application.SelectSingleNode("Surname").InnerText + " " + application.SelectSingleNode("Forename").InnerText + " -- duplicated");
                         }
                     }

@@ -136,29 +136,29 @@ namespace SYMETRO.Processes.Admissions
 
             cmdLoad.CommandType = CommandType.StoredProcedure;
 
-            string snull = "";
-            string fnull = "";
-            string anull = "";
+            string surnamePattern = "";
+            string forenamePattern = "";
+            string agencyNamePattern = "";
                
             // With no forename, surname or agency name, all three contact filters become "%" so
             // they match every row; otherwise an empty field stays "" rather than a wildcard.
             if(strForename.Length == 0 && strSurname.Length == 0 && strAgencyName.Length == 0)
             {
-                snull = "%";
-                fnull = "%";
-                anull = "%";
+                surnamePattern = "%";
+                forenamePattern = "%";
+                agencyNamePattern = "%";
             }
             else
             {
                 if(strAgencyName.Length > 0)
-                    anull = ReplaceWildcards(strAgencyName + Cache.WildcardAny);
+                    agencyNamePattern = ReplaceWildcards(strAgencyName + Cache.WildcardAny);
                 // Forename and surname are set together, so giving only one still turns the other
                 // into a bare trailing wildcard, e.g. surname "Sm" gives forename WildcardAny and
                 // surname "Sm" plus WildcardAny.
                 if(strForename.Length > 0 || strSurname.Length > 0)
                 {
-                    fnull = ReplaceWildcards(strForename + Cache.WildcardAny);
-                    snull = ReplaceWildcards(strSurname + Cache.WildcardAny); 
+                    forenamePattern = ReplaceWildcards(strForename + Cache.WildcardAny);
+                    surnamePattern = ReplaceWildcards(strSurname + Cache.WildcardAny); 
                 }
             }
             int iReference;
@@ -173,9 +173,9 @@ namespace SYMETRO.Processes.Admissions
             }
             catch{}
 
-            addCommandParameter(cmdLoad, "@surname", snull);
-            addCommandParameter(cmdLoad, "@forename", fnull);
-            addCommandParameter(cmdLoad, "@agencyname", anull);
+            addCommandParameter(cmdLoad, "@surname", surnamePattern);
+            addCommandParameter(cmdLoad, "@forename", forenamePattern);
+            addCommandParameter(cmdLoad, "@agencyname", agencyNamePattern);
             // Postcode and child's names always get a trailing wildcard, so an empty box matches
             // everything and "AB1" matches any value starting with it.
             addCommandParameter(cmdLoad, "@postcode", ReplaceWildcards(postcode + Cache.WildcardAny));
