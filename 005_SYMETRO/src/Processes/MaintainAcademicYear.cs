@@ -379,13 +379,13 @@ namespace SYMETRO.Processes
 				minDate = calculateMinDate();
 
 				// set min and max dates for the academic year
-				SYMETRO.Entities.EventInstances akadYears = LastYearEvents.GetEventsByTypeCode( "AcadYear" );
+				SYMETRO.Entities.EventInstances academicYearEvents = LastYearEvents.GetEventsByTypeCode( "AcadYear" );
 				// If more than one academic year row is returned, loading stops. Exactly one is
 				// expected; indexing [0] assumes at least one.
-				if( 1 < akadYears.Count )
+				if( 1 < academicYearEvents.Count )
 					throw new System.ApplicationException( "Invalid dataset structure: recordset contains more than one academic year" );
 				// set reference to the last academic year
-				lastAcademicYear = akadYears[ 0 ];
+				lastAcademicYear = academicYearEvents[ 0 ];
 			}
 
 			// the earliest academic year not defined
@@ -464,12 +464,12 @@ namespace SYMETRO.Processes
 				throw new System.ApplicationException( "Current academic year does not exist." );
 
 			// set academic year instance
-			SYMETRO.Entities.EventInstances akadYears = EventInstances.GetEventsByTypeCode( "AcadYear" );
+			SYMETRO.Entities.EventInstances academicYearEvents = EventInstances.GetEventsByTypeCode( "AcadYear" );
 			// The current-year table must hold one academic year row. If it is missing, [0] fails.
-			if( 1 < akadYears.Count )
+			if( 1 < academicYearEvents.Count )
 				throw new System.ApplicationException( "Invalid dataset structure: recordset contains more than one academic year" );
 			// set reference to the new academic year
-			newAcademicYear = akadYears[ 0 ];
+			newAcademicYear = academicYearEvents[ 0 ];
 
 			// set summer holiday if any
 			SYMETRO.Entities.EventInstances terms = EventInstances.GetEventsByTypeCode( "Term" );
@@ -510,11 +510,11 @@ namespace SYMETRO.Processes
 				// set min date
 				minDate = calculateMinDate();
 				// set reference to the last academic year
-				akadYears = LastYearEvents.GetEventsByTypeCode( "AcadYear" );
-				if( 1 < akadYears.Count )
+				academicYearEvents = LastYearEvents.GetEventsByTypeCode( "AcadYear" );
+				if( 1 < academicYearEvents.Count )
 					throw new System.ApplicationException( "Invalid dataset structure: recordset contains more than one academic year" );
 				// set reference to the last academic year
-				lastAcademicYear = akadYears[ 0 ];
+				lastAcademicYear = academicYearEvents[ 0 ];
 			}
 
 			// load collection of the events that belong to the year after the one being edited
@@ -533,11 +533,11 @@ namespace SYMETRO.Processes
 				// set max date
 				maxDate = calculateMaxDate();
 				// set academic year instance
-				akadYears = NextYearEvents.GetEventsByTypeCode( "AcadYear" );
-				if( 1 < akadYears.Count )
+				academicYearEvents = NextYearEvents.GetEventsByTypeCode( "AcadYear" );
+				if( 1 < academicYearEvents.Count )
 					throw new System.ApplicationException( "Invalid dataset structure: recordset contains more than one academic year" );
 				// set reference to the new academic year
-				nextAcademicYear = akadYears[ 0 ];
+				nextAcademicYear = academicYearEvents[ 0 ];
 			}
 						
 			// As in CreateNew, the pattern is loaded only from a single row.
@@ -2000,25 +2000,25 @@ namespace SYMETRO.Processes
 		{
 			// The lower bound for this year's dates, derived from the previous year's events.
 			DateTime minDate = SYMETRO.Entities.Cache.DBMinDate;
-			SYMETRO.Entities.EventInstance termicatingDate = null;
+			SYMETRO.Entities.EventInstance boundingEvent = null;
 			// adjust min end date for the previous academic year to whereever ends last this year - the end date of the last term time closure or staff training day
 			// first try term time closures
-			termicatingDate = LastYearEvents.GetLatest( "Term" );
+			boundingEvent = LastYearEvents.GetLatest( "Term" );
 			// The earliest allowed date is one minute past the previous year's last term, plus one
 			// day. For example, a term ending 20 Jul 23:59 gives 22 Jul 00:00.
-			if( null != termicatingDate && termicatingDate.EndDate > minDate )
+			if( null != boundingEvent && boundingEvent.EndDate > minDate )
 			{
 				// set min date
-				minDate = termicatingDate.EndDate.AddMinutes( 1 );
+				minDate = boundingEvent.EndDate.AddMinutes( 1 );
 				// allow at least one day training
 				minDate = minDate.AddDays( 1 );
 			}
 
 			// second try staff training days 
-			termicatingDate = LastYearEvents.GetLatest( "Inset" );
+			boundingEvent = LastYearEvents.GetLatest( "Inset" );
 			// A later training day in the previous year pushes the bound to one minute after it.
-			if( null != termicatingDate && termicatingDate.EndDate > minDate )
-				minDate = termicatingDate.EndDate.AddMinutes( 1 );
+			if( null != boundingEvent && boundingEvent.EndDate > minDate )
+				minDate = boundingEvent.EndDate.AddMinutes( 1 );
 
 			return minDate;
 		}
@@ -2030,21 +2030,21 @@ namespace SYMETRO.Processes
 		{
 			// The upper bound, derived from the following year's events.
 			DateTime maxDate = SYMETRO.Entities.Cache.DBMaxDate;
-			SYMETRO.Entities.EventInstance termicatingDate = null;
+			SYMETRO.Entities.EventInstance boundingEvent = null;
 
 			// adjust max end date for the next academic year to whereever starts earlier this year - the start date of the first term time closure or staff training day
 			// first try term time closures
-			termicatingDate = NextYearEvents.GetEarliest( "Term" );
+			boundingEvent = NextYearEvents.GetEarliest( "Term" );
 			// One minute before the following year's first term start.
-			if( null != termicatingDate && termicatingDate.StartDate < maxDate )
-				maxDate = termicatingDate.StartDate.AddMinutes( -1 );
+			if( null != boundingEvent && boundingEvent.StartDate < maxDate )
+				maxDate = boundingEvent.StartDate.AddMinutes( -1 );
 
 			// second try staff training days 
-			termicatingDate = NextYearEvents.GetEarliest( "Inset" );
+			boundingEvent = NextYearEvents.GetEarliest( "Inset" );
 			// An earlier training day in the following year lowers the bound to one minute before
 			// it.
-			if( null != termicatingDate && termicatingDate.StartDate < maxDate )
-				maxDate = termicatingDate.StartDate.AddMinutes( -1 );
+			if( null != boundingEvent && boundingEvent.StartDate < maxDate )
+				maxDate = boundingEvent.StartDate.AddMinutes( -1 );
 
 			return maxDate;
 		}
