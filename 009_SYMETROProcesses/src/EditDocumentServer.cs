@@ -34,17 +34,17 @@ namespace SYMETRO.Processes
 
             // Each server is saved in its own transaction, so a failure part way leaves earlier
             // servers saved and later ones unsaved.
-            foreach(SYMETRODocumentServerDefinition ds in serverCollection)
+            foreach(SYMETRODocumentServerDefinition serverDefinition in serverCollection)
             {
-                switch(ds.ServerState)
+                switch(serverDefinition.ServerState)
                 {
                     case DocumentServerDefinition.DocumentServerState.Deleted:
                         using (DatabaseTransaction trans = new DatabaseTransaction())
                         {
-                            IDbCommand dropPoxy = createDatabaseCommandFromAttribute("symetro.dm_pix_drop_server", typeof(EditDocumentServer));
-                            dropPoxy.CommandType = CommandType.StoredProcedure;
-                            addCommandParameter(dropPoxy, "@server_id", ds.ID);
-                            Cache.CurrentDatabase.ExecuteNoResult(dropPoxy);
+                            IDbCommand dropCommand = createDatabaseCommandFromAttribute("symetro.dm_pix_drop_server", typeof(EditDocumentServer));
+                            dropCommand.CommandType = CommandType.StoredProcedure;
+                            addCommandParameter(dropCommand, "@server_id", serverDefinition.ID);
+                            Cache.CurrentDatabase.ExecuteNoResult(dropCommand);
                             trans.Commit();
                         }
                         break;
@@ -52,50 +52,50 @@ namespace SYMETRO.Processes
                     case DocumentServerDefinition.DocumentServerState.New:
                         using (DatabaseTransaction trans = new DatabaseTransaction())
                         {
-                            IDbCommand addPoxy = createDatabaseCommandFromAttribute("symetro.dm_pix_add_server_710", typeof(EditDocumentServer));
-                            addPoxy.CommandType = CommandType.StoredProcedure;
+                            IDbCommand addCommand = createDatabaseCommandFromAttribute("symetro.dm_pix_add_server_710", typeof(EditDocumentServer));
+                            addCommand.CommandType = CommandType.StoredProcedure;
 
-                            addCommandParameter(addPoxy, "@protocol", ds.Protocol);
-                            addCommandParameter(addPoxy, "@port", ds.Port);
-                            addCommandParameter(addPoxy, "@server_name", ds.ServerName);
-                            addCommandParameter(addPoxy, "@path", ds.Path);
-                            addCommandParameter(addPoxy, "@description", ds.Description);
-                            addCommandParameter(addPoxy, "@in_use", ds.InUse?"T":"F");
-                            addCommandParameter(addPoxy, "@priority", ds.Priority);
+                            addCommandParameter(addCommand, "@protocol", serverDefinition.Protocol);
+                            addCommandParameter(addCommand, "@port", serverDefinition.Port);
+                            addCommandParameter(addCommand, "@server_name", serverDefinition.ServerName);
+                            addCommandParameter(addCommand, "@path", serverDefinition.Path);
+                            addCommandParameter(addCommand, "@description", serverDefinition.Description);
+                            addCommandParameter(addCommand, "@in_use", serverDefinition.InUse?"T":"F");
+                            addCommandParameter(addCommand, "@priority", serverDefinition.Priority);
                             // The new ID is returned through an output parameter, but this code
                             // does not copy it back onto the definition.
-                            IDataParameter outputIdParam = addCommandParameter(addPoxy, "@server_id", null,
+                            IDataParameter outputIdParam = addCommandParameter(addCommand, "@server_id", null,
                                 System.Data.ParameterDirection.Output); 
                             outputIdParam.DbType = System.Data.DbType.Int32;
-                            Cache.CurrentDatabase.ExecuteNoResult(addPoxy);
+                            Cache.CurrentDatabase.ExecuteNoResult(addCommand);
 
                             trans.Commit();
 
                             // Flags are cleared only after the commit, so a failed insert leaves
                             // the definition still marked new.
-                            ds.ClearChangeFlags();
+                            serverDefinition.ClearChangeFlags();
                         }
                         break;
 
                     case DocumentServerDefinition.DocumentServerState.Updated:
                         using (DatabaseTransaction trans = new DatabaseTransaction())
                         {
-                            IDbCommand updatePoxy = createDatabaseCommandFromAttribute("symetro.dm_pix_update_server_710", typeof(EditDocumentServer));
-                            updatePoxy.CommandType = CommandType.StoredProcedure;
+                            IDbCommand updateCommand = createDatabaseCommandFromAttribute("symetro.dm_pix_update_server_710", typeof(EditDocumentServer));
+                            updateCommand.CommandType = CommandType.StoredProcedure;
 
-                            addCommandParameter(updatePoxy, "@server_id", ds.ID);
-                            addCommandParameter(updatePoxy, "@protocol", ds.Protocol);
-                            addCommandParameter(updatePoxy, "@port", ds.Port);
-                            addCommandParameter(updatePoxy, "@server_name", ds.ServerName);
-                            addCommandParameter(updatePoxy, "@path", ds.Path);
-                            addCommandParameter(updatePoxy, "@description", ds.Description);
-                            addCommandParameter(updatePoxy, "@in_use", ds.InUse ? "T" : "F");
-                            addCommandParameter(updatePoxy, "@priority", ds.Priority);
-                            Cache.CurrentDatabase.ExecuteNoResult(updatePoxy);
+                            addCommandParameter(updateCommand, "@server_id", serverDefinition.ID);
+                            addCommandParameter(updateCommand, "@protocol", serverDefinition.Protocol);
+                            addCommandParameter(updateCommand, "@port", serverDefinition.Port);
+                            addCommandParameter(updateCommand, "@server_name", serverDefinition.ServerName);
+                            addCommandParameter(updateCommand, "@path", serverDefinition.Path);
+                            addCommandParameter(updateCommand, "@description", serverDefinition.Description);
+                            addCommandParameter(updateCommand, "@in_use", serverDefinition.InUse ? "T" : "F");
+                            addCommandParameter(updateCommand, "@priority", serverDefinition.Priority);
+                            Cache.CurrentDatabase.ExecuteNoResult(updateCommand);
                 
                             trans.Commit();
 
-                            ds.ClearChangeFlags();
+                            serverDefinition.ClearChangeFlags();
                         }
                         break;
                 }

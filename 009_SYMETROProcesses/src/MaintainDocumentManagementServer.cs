@@ -86,10 +86,10 @@ namespace SYMETRO.Processes
 		[DatabaseCommand("symetro.dm_pix_MaintainDocumentManagementServer_browse_document_links")]
 		public void ScanForOrphanedDocuments()
 		{
-			DocumentServers ss = new DocumentServers();
+			DocumentServers documentServers = new DocumentServers();
 			
 			// Test if there are any document servers available and return if there aren´t any
-			if(false == ss.Ping())
+			if(false == documentServers.Ping())
 			{
 				// Throws a NullReferenceException if no handler has been assigned, and the same
 				// holds for every call of this delegate.
@@ -105,7 +105,7 @@ namespace SYMETRO.Processes
 			
 			// There's no need to scan for any docuemnts if there are no
 			// Document Management Servers available
-			if(ss.ServerCount > 0)
+			if(documentServers.ServerCount > 0)
 			{
 				// Retrieve the list of known links
 				DataSet attachmentsDS = browseDocumentLinks();
@@ -134,7 +134,7 @@ namespace SYMETRO.Processes
 
 				// Both lists are sent to every server, which returns only the files matching
 				// neither list.
-				string[] docInfos = ss.GetOrphanedDocuments(tempAttachments, tempDataFiles);
+				string[] docInfos = documentServers.GetOrphanedDocuments(tempAttachments, tempDataFiles);
 
 				if(docInfos.Length > 0)
 				{
@@ -202,10 +202,10 @@ namespace SYMETRO.Processes
 		[DatabaseCommand("symetro.dm_pix_MaintainDocumentManagementServer_browse_document_links")]
 		private void PopulateOrphanedLinks()
 		{
-			DocumentServers ss = new DocumentServers();
+			DocumentServers documentServers = new DocumentServers();
 			
 			// Test if there are any document servers available
-			if(false == ss.Ping())
+			if(false == documentServers.Ping())
 			{
 				// Like the other scans this returns, so no link is reported as orphaned while
 				// no server answers.
@@ -215,7 +215,7 @@ namespace SYMETRO.Processes
 
 			// There's no need to scan for any docuemnts if there are no
 			// Document Management Servers available
-			if(ss.ServerCount > 0)
+			if(documentServers.ServerCount > 0)
 			{
 				// Clear all potential stored orhpans
 				orphanedLinks.Clear();
@@ -228,7 +228,7 @@ namespace SYMETRO.Processes
 				{
 					// One existence query per link, so the cost grows with the number of links
 					// times the search cost.
-					if(false == ss.FileExists(dataRow["attachment_name"].ToString()))
+					if(false == documentServers.FileExists(dataRow["attachment_name"].ToString()))
 					{
 						orphanedLinks.Add(new Document(dataRow));
 					}
@@ -279,10 +279,10 @@ namespace SYMETRO.Processes
 		[DatabaseCommand("symetro.dm_pix_save_documents_710")]
 		public void AttachOrphanedDocuments()
 		{
-			DocumentServers ss = new DocumentServers();
+			DocumentServers documentServers = new DocumentServers();
 
 			// Test if there are any document servers available and return if there aren´t any
-			if(false == ss.Ping())
+			if(false == documentServers.Ping())
 			{
 				DMSUnavailableDelegate();
 				return;
@@ -313,13 +313,13 @@ namespace SYMETRO.Processes
 
 					// The result is not checked; a failed download leaves no usable local file,
 					// and the upload that follows then fails and stops the run.
-					ss.DownloadFile(orphan.AttachmentName,tempFileName);
+					documentServers.DownloadFile(orphan.AttachmentName,tempFileName);
 
-					string istoredFilename = "";
+					string storedFilename = "";
 
 					// The file is re-uploaded under a new unique name so the stored name differs
 					// from the orphan's old one.
-					if(false == ss.UploadFile(tempFileName, out istoredFilename))
+					if(false == documentServers.UploadFile(tempFileName, out storedFilename))
 					{
 						// Orphans handled before this one have been moved on the servers but their
 						// links are never saved, because the method returns before the database
@@ -334,10 +334,10 @@ namespace SYMETRO.Processes
 
 					// The old copy is deleted only after the new upload has succeeded, so a
 					// failure never leaves the file without a copy.
-					ss.Delete(orphan.AttachmentName);
+					documentServers.Delete(orphan.AttachmentName);
 
 					orphan.LocalFilename = "";
-					orphan.AttachmentName = istoredFilename;
+					orphan.AttachmentName = storedFilename;
 				}
 			}
 
@@ -383,8 +383,8 @@ namespace SYMETRO.Processes
 		/// </summary>
 		public void DeleteOrphanedDocuments()
 		{
-			DocumentServers ss = new DocumentServers();
-			if(false == ss.Ping())
+			DocumentServers documentServers = new DocumentServers();
+			if(false == documentServers.Ping())
 			{
 				DMSUnavailableDelegate();
 				return;
@@ -392,7 +392,7 @@ namespace SYMETRO.Processes
 			// There's no need to scan for any docuemnts if there are no
 			// Document Management Servers available
 
-			if(ss.ServerCount > 0)
+			if(documentServers.ServerCount > 0)
 			{
 				foreach (OrphanedDocument orphan in orphanedDocuments)
 				{
@@ -401,9 +401,9 @@ namespace SYMETRO.Processes
 					if(orphan.Selected == true 
 						&& 
 						orphan.State == DocumentState.Deleted && 
-						ss.FileExists(orphan.AttachmentName) == true)
+						documentServers.FileExists(orphan.AttachmentName) == true)
 					{
-						ss.Delete(orphan.AttachmentName);
+						documentServers.Delete(orphan.AttachmentName);
 					}
 				}
 			}
