@@ -131,11 +131,11 @@ namespace SYMETRO.Entities
         /// </summary>
         private int getDayWeight( DayOfWeek day )
         {
-            DateTimeFormatInfo i = Thread.CurrentThread.CurrentCulture.DateTimeFormat;
+            DateTimeFormatInfo dateFormat = Thread.CurrentThread.CurrentCulture.DateTimeFormat;
 
-            if( day < i.FirstDayOfWeek )
+            if( day < dateFormat.FirstDayOfWeek )
                 return 7 + (int)day;
-            else if( day == i.FirstDayOfWeek )
+            else if( day == dateFormat.FirstDayOfWeek )
                 return 0;
             else
                 return (int)day;
