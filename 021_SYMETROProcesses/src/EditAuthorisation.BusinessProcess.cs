@@ -141,10 +141,10 @@ namespace SYMETRO.Processes
 						// list are not looked at here.
 						if(this.b2bOutEmployee.PreviousNames.Count > 0)
 						{
-							if (((SYMETRO.Entities.BaseB2BEntity)this.b2bOutEmployee.PreviousNames[0]).UserActionEnum != SYMETRO.Entities.UserActionEnum.Unchanged || ((SYMETRO.Entities.BaseB2BEntity)this.b2bOutEmployee.PreviousNames[0]).CommentAttribute.Changed())
+							if (this.b2bOutEmployee.PreviousNames[0].UserActionEnum != SYMETRO.Entities.UserActionEnum.Unchanged || this.b2bOutEmployee.PreviousNames[0].CommentAttribute.Changed())
                             {
-                                DatabaseCommandCreator.addCommandParameter(dbCommand, "@b2b_previousname_issend", ((SYMETRO.Entities.BaseB2BEntity)this.b2bOutEmployee.PreviousNames[0]).UserActionEnum != SYMETRO.Entities.UserActionEnum.Unchanged ? i_true : i_false);
-                                DatabaseCommandCreator.addCommandParameter(dbCommand, "@b2b_previousname_comment", ((SYMETRO.Entities.BaseB2BEntity)this.b2bOutEmployee.PreviousNames[0]).Comment);
+                                DatabaseCommandCreator.addCommandParameter(dbCommand, "@b2b_previousname_issend", this.b2bOutEmployee.PreviousNames[0].UserActionEnum != SYMETRO.Entities.UserActionEnum.Unchanged ? i_true : i_false);
+                                DatabaseCommandCreator.addCommandParameter(dbCommand, "@b2b_previousname_comment", this.b2bOutEmployee.PreviousNames[0].Comment);
                             }
 						}
 
@@ -152,10 +152,10 @@ namespace SYMETRO.Processes
 						// previous names.
 						if(this.b2bOutEmployee.Telephones.Count > 0)
 						{
-							if (((SYMETRO.Entities.BaseB2BEntity)this.b2bOutEmployee.Telephones[0]).UserActionEnum != SYMETRO.Entities.UserActionEnum.Unchanged || ((SYMETRO.Entities.BaseB2BEntity)this.b2bOutEmployee.Telephones[0]).CommentAttribute.Changed())
+							if (this.b2bOutEmployee.Telephones[0].UserActionEnum != SYMETRO.Entities.UserActionEnum.Unchanged || this.b2bOutEmployee.Telephones[0].CommentAttribute.Changed())
                             {
-                                DatabaseCommandCreator.addCommandParameter(dbCommand, "@b2b_telephone_issend", ((SYMETRO.Entities.BaseB2BEntity)this.b2bOutEmployee.Telephones[0]).UserActionEnum != SYMETRO.Entities.UserActionEnum.Unchanged ? i_true : i_false);
-                                DatabaseCommandCreator.addCommandParameter(dbCommand, "@b2b_telephone_comment", ((SYMETRO.Entities.BaseB2BEntity)this.b2bOutEmployee.Telephones[0]).Comment);
+                                DatabaseCommandCreator.addCommandParameter(dbCommand, "@b2b_telephone_issend", this.b2bOutEmployee.Telephones[0].UserActionEnum != SYMETRO.Entities.UserActionEnum.Unchanged ? i_true : i_false);
+                                DatabaseCommandCreator.addCommandParameter(dbCommand, "@b2b_telephone_comment", this.b2bOutEmployee.Telephones[0].Comment);
                             }
 						}
 

@@ -212,12 +212,12 @@ namespace SYMETRO.Entities
 		}
 		public CodeDescriptionEntity Main
 		{
-			private set { this.main.Value = (IIDCodeDescriptionEntity)value;}
+			private set { this.main.Value = value;}
 			get { return this.main.Value as CodeDescriptionEntity;}
 		}
 		public CodeDescriptionEntity Primary
 		{
-			set { this.primary.Value = (IIDCodeDescriptionEntity)value;}
+			set { this.primary.Value = value;}
 			get { return this.primary.Value as CodeDescriptionEntity;}
 		}
 

@@ -42,7 +42,7 @@ namespace SYMETRO.Entities
 		{
 			foreach (EMail email in this.Value)
 			{
-				if (emailID == (int)email.ID)
+				if (emailID == email.ID)
 				{
 					return Value.IndexOf(email);
 				}

@@ -46,7 +46,7 @@ namespace Symetro.Entities
 
             #region Render Logic
 
-            Report report = (Report)rdlViewer.Report;
+            Report report = rdlViewer.Report;
 
             foreach (XmlNode dataSetNode in dataNodes)
             {
