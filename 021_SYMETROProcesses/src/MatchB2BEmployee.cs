@@ -190,8 +190,7 @@ namespace SYMETRO.Processes
 				cmd.CommandType = CommandType.StoredProcedure;		
 				DatabaseCommandCreator.addCommandParameter(cmd, "@bb_per_suspense_person_id", unmatchEmployeeID);
 				DatabaseCommandCreator.addCommandParameter(cmd, "@b2b_base_person_comment", comment);
-				int variable = discardSuspense ? 1 : 0;
-				DatabaseCommandCreator.addCommandParameter(cmd, "@discard_suspense", variable);
+				DatabaseCommandCreator.addCommandParameter(cmd, "@discard_suspense", discardSuspense ? 1 : 0);
 
 				using ( DatabaseTransaction t = new DatabaseTransaction())
 				{		

@@ -458,8 +458,7 @@ namespace SYMETRO.Entities
 		{
 			if (!endDate.IsNull)
 			{
-				DateTime temp = endDate.Value;
-				return temp.Date.AddMinutes(1439);
+				return endDate.Value.Date.AddMinutes(1439);
 			}
 			// A null end date is treated as open-ended, i.e. the database maximum date.
 			return Cache.DBMaxDate;

@@ -1022,8 +1022,7 @@ namespace SYMETRO.Processes
             IDbCommand cmdOutputSave = createDatabaseCommandFromAttribute();
             cmdOutputSave.CommandType = CommandType.StoredProcedure;
             // A null scalar makes ToString throw, so the procedure must always return a value.
-            string agreementText = SYMETRO.Entities.Cache.CurrentDatabase.RetrieveScalar(cmdOutputSave).ToString();
-            return agreementText;
+            return SYMETRO.Entities.Cache.CurrentDatabase.RetrieveScalar(cmdOutputSave).ToString();
         }
 
         private void removeEmptyColumns(DataTable dt)
