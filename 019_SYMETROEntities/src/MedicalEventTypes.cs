@@ -19,9 +19,9 @@ namespace SYMETRO.Entities
 		/// </summary>
 		public MedicalEventTypes(MedicalEventTypes met)
 		{
-			foreach(MedicalEventType met1 in met)
+			foreach(MedicalEventType medicalEventType in met)
 			{
-				Add(met1);
+				Add(medicalEventType);
 			}
 		}
 		#endregion

@@ -19,9 +19,9 @@ namespace SYMETRO.Entities
 		/// </summary>
 		public MedicalEvents(MedicalEvents me)
 		{
-			foreach(MedicalEvent me1 in me)
+			foreach(MedicalEvent medicalEvent in me)
 			{
-				Add(me1);
+				Add(medicalEvent);
 			}
 		}
 		#endregion
@@ -42,11 +42,11 @@ namespace SYMETRO.Entities
 		public MedicalEvents GetMedicalEventsByEventType(int EventTypeId)
 		{
             MedicalEvents me = new MedicalEvents();
-			foreach (MedicalEvent me1 in this.List)
+			foreach (MedicalEvent medicalEvent in this.List)
 			{
-				if(me1.MedicalEventTypeId == EventTypeId)
+				if(medicalEvent.MedicalEventTypeId == EventTypeId)
 				{
-					me.Add(me1);
+					me.Add(medicalEvent);
 				}
 			}
 			return me;

@@ -52,10 +52,10 @@ namespace SYMETRO.Entities
 		{
 			XmlDocument result = new XmlDocument();
 			// Phones are appended before e-mails under one Communication root.
-			XmlElement testetet = result.CreateElement("Communication");
-			result.AppendChild(testetet);
-			testetet.AppendChild(phones.ToXml(result));
-			testetet.AppendChild(emails.ToXml(result));
+			XmlElement communicationElement = result.CreateElement("Communication");
+			result.AppendChild(communicationElement);
+			communicationElement.AppendChild(phones.ToXml(result));
+			communicationElement.AppendChild(emails.ToXml(result));
 			return result.OuterXml;
 		}
 

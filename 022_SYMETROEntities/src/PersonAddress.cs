@@ -313,12 +313,12 @@ namespace SYMETRO.Entities
         private void copyLinkedCohabitees(Cohabitees cohabitees)
         {
             this.Cohabitees.Clear();
-            foreach (Cohabitee clee in cohabitees)
+            foreach (Cohabitee sourceCohabitee in cohabitees)
             {
-                if (clee.AddressId == this.ID)
+                if (sourceCohabitee.AddressId == this.ID)
                 {
                     Cohabitee cohabitee = new Cohabitee();
-                    cohabitee.Assign(clee);
+                    cohabitee.Assign(sourceCohabitee);
                     this.Cohabitees.Add(cohabitee);
                 }
             }

@@ -260,9 +260,9 @@ namespace SYMETRO.Entities
                 }
             }
 
-            for (int hamcounter = 0; hamcounter < addressIDs.Count; hamcounter++)
+            for (int typeIndex = 0; typeIndex < addressIDs.Count; typeIndex++)
             {
-                int selectedType = (int)addressIDs[hamcounter];
+                int selectedType = (int)addressIDs[typeIndex];
                 PersonAddressCollection addresses = new PersonAddressCollection();
                 foreach (PersonAddress address in this)
                 {

@@ -30,9 +30,9 @@ namespace Symetro.Entities
 
             using (StringWriter stringWriter = new StringWriter())
             {
-                using (XmlTextWriter tmpXW = new XmlTextWriter(stringWriter))
+                using (XmlTextWriter templateWriter = new XmlTextWriter(stringWriter))
                 {
-                    template.WriteTo(tmpXW);
+                    template.WriteTo(templateWriter);
                     strTemplate = stringWriter.ToString();
                     // The template must be assigned before Report is read below, because the data
                     // sets are looked up on the report built from it.
