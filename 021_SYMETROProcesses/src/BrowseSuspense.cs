@@ -43,8 +43,7 @@ namespace SYMETRO.Processes
 
 			// The stored procedure takes an integer flag: true is sent as 1 (matched) and false as
 			// 0 (unmatched).
-			int suspensionTy = suspensionType == true ? 1 : 0; // either matched or unmatched.
-			DatabaseCommandCreator.addCommandParameter(dbCommand, "@matched", suspensionTy);
+			DatabaseCommandCreator.addCommandParameter(dbCommand, "@matched", suspensionType == true ? 1 : 0); // either matched or unmatched.
 			// The query runs before the collection is cleared, so a failing call keeps the earlier
 			// summaries.
 			System.Data.DataTable data = SYMETRO.Entities.Cache.CurrentDatabase.RetrieveDataTable(dbCommand);
