@@ -191,7 +191,7 @@ namespace SYMETRO.Processes
       IDbCommand dbCommand = createDatabaseCommandFromAttribute();
       dbCommand.CommandType = CommandType.StoredProcedure;
       
-      // Bug 49237 - need a longer timeout than the default of 30 secs
+      // Needs a longer timeout than the default of 30 secs
       dbCommand.CommandTimeout = 8000;
       
       // Add the common parameters

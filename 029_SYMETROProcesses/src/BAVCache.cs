@@ -22,7 +22,7 @@ namespace SYMETRO.Processes
      	[DatabaseCommand("symetro.bav_pix_BAVCache_Populate")]
 		public static void Populate()
 		{
-      // Bug 44463 Validation of addresses - Should only populate the cache once (ie. when it is not initialised)
+      // Validation of addresses - Should only populate the cache once (ie. when it is not initialised)
       if (Entities.BAVCache.Initialised == false)
 		  {
         // Set up the database command, returning multiple resultsets

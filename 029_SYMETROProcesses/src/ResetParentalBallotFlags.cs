@@ -37,7 +37,7 @@ namespace SYMETRO.Processes
 
 			// Only the date part is sent, so any time of day is dropped.
 			addCommandParameter(dbCommand, "@effective_date", entity.EffectiveDate.Date);
-			//Bug 43642- GR datafix needs the ability to take into account pre-admission students
+			//The GR datafix needs the ability to take into account pre-admission students
 			addCommandParameter(dbCommand, "@include_accepted", entity.IncludPreAdmissionStudents);
 
 			try
