@@ -135,7 +135,7 @@ namespace SYMETRO.Plugins
                             // file path.
                             pi.ContainingAssembly = SampleAssembly.FullName;
                             pi.PluginType = type.FullName;
-                            pi.PluginiType = (IPlugin as Type).FullName;
+                            pi.PluginiType = IPlugin.FullName;
                             foundplugins.Add(pi);
                         }
                     }
@@ -203,7 +203,7 @@ namespace SYMETRO.Plugins
             setup.ApplicationBase = Path.GetDirectoryName(Assembly.GetEntryAssembly().Location);
             setup.DisallowApplicationBaseProbing = false;
             // This adds the plugin folder to tmpdomain's probing path.
-            setup.PrivateBinPath = Path.GetFullPath(pathtoplugins).ToString();//path containing dll
+            setup.PrivateBinPath = Path.GetFullPath(pathtoplugins);//path containing dll
             //here we copy evidence from our current application domain
             Evidence evidence = new Evidence(AppDomain.CurrentDomain.Evidence);
             AppDomain tmpdomain = AppDomain.CreateDomain("tmpdomain", evidence,setup);

@@ -149,7 +149,7 @@ namespace SYMETRO.Entities
 
 		public IIDCodeDescriptionEntity BaseGroups
 		{
-			get{return (IIDCodeDescriptionEntity) baseGroups.Value;}
+			get{return baseGroups.Value;}
 		}
 
 		public override string ToString()

@@ -200,7 +200,7 @@ namespace SYMETRO.Entities
 		/// </summary>
 		public void AddAt(int position, Tier tier)
 		{
-			List.Insert(position, (object) tier);
+			List.Insert(position, tier);
 		}
 	}
 

@@ -254,7 +254,7 @@ namespace SYMETRO.Processes
             AbstractCollection col = new AbstractCollection();
             foreach(AdmissionGroup ag in m_AdmissionGroups)
             {
-                ((IIDCodeDescriptionEntityCollection)col).Add(ag);
+                col.Add(ag);
             }
             return col;
         }
@@ -286,7 +286,7 @@ namespace SYMETRO.Processes
             AbstractCollection col = new AbstractCollection();
             foreach(AdmissionsPolicy ap in m_Policies)
             {
-                ((IIDCodeDescriptionEntityCollection)col).Add(ap);
+                col.Add(ap);
             }
             return col;
         }
@@ -309,7 +309,7 @@ namespace SYMETRO.Processes
             AbstractCollection ac = new AbstractCollection();
             foreach (IntakeGroup ig in m_IntakeGroups)
             {
-                ((IIDCodeDescriptionEntityCollection)ac).Add(ig);
+                ac.Add(ig);
             }
             return ac;
         }

@@ -32,7 +32,7 @@ namespace SYMETRO.Processes
                 // Only the first row is read. Any further rows are ignored.
                 foreach (DataRow row in result.Rows)
                 {
-                    ExternalId = new Guid((string)row["ExternalID"].ToString());
+                    ExternalId = new Guid(row["ExternalID"].ToString());
                     break;
                 }
 
@@ -63,10 +63,10 @@ namespace SYMETRO.Processes
 
                 foreach (DataRow row in result.Rows)
                 {
-                    ExternalID = new Guid((string)row["ExternalID"].ToString());
+                    ExternalID = new Guid(row["ExternalID"].ToString());
                     // If ExternalID parsed but SIFRefID fails, ExternalID keeps its parsed value
                     // while the method returns Guid.Empty.
-                    SIFRefID = new Guid((string)row["SIFRefID"].ToString());
+                    SIFRefID = new Guid(row["SIFRefID"].ToString());
                     break;
                 }
 
@@ -95,7 +95,7 @@ namespace SYMETRO.Processes
 
                 foreach (DataRow row in result.Rows)
                 {
-                    SIFRefID = new Guid((string)row["SIFRefID"].ToString());
+                    SIFRefID = new Guid(row["SIFRefID"].ToString());
                     break;
                 }
 
@@ -122,7 +122,7 @@ namespace SYMETRO.Processes
 
                 foreach (DataRow row in result.Rows)
                 {
-                    SIFRefID = new Guid((string)row["SIFRefID"].ToString());
+                    SIFRefID = new Guid(row["SIFRefID"].ToString());
                     break;
                 }
 

@@ -83,14 +83,14 @@ namespace SYMETRO.XMLServices{
          EntityAttribute attributeEntity = obj as EntityAttribute;
          // A linked record with no value writes nothing at all, not even an empty enclosing
          // element.
-         if ((object)attributeEntity != null  &&  (object)attributeEntity.Value == null)
+         if (attributeEntity != null  &&  attributeEntity.Value == null)
             return;
 
          xmlWriter.WriteStartElement(strEnclosingTag);
 
          // When complete output is asked for, the linked record's own properties are listed
          // instead of those of the EntityAttribute wrapper.
-         if (((object)attributeEntity != null) && ((object)attributeEntity.Value != null) && (writecompleteXMLForEntityAttribute != false))
+         if ((attributeEntity != null) && (attributeEntity.Value != null) && (writecompleteXMLForEntityAttribute != false))
          {
             propertyCollection = attributeEntity.Value.GetType().GetProperties();
          } 
@@ -134,7 +134,7 @@ namespace SYMETRO.XMLServices{
             {
                // The recursion follows linked records to any depth and has no guard against
                // records that link back to each other.
-               ElementEntityWriter(xmlWriter, property.Name, (EntityAttribute)xmlContent, writecompleteXMLForEntityAttribute);
+               ElementEntityWriter(xmlWriter, property.Name, xmlContent, writecompleteXMLForEntityAttribute);
                return;
             }
          }
