@@ -25,11 +25,9 @@ namespace SYMETRO.Entities
 		public void Populate(DataRowCollection rows)
 		{
 			Value.Clear();
-			TidyAddressRule parse;
 			foreach(DataRow row in rows)
 			{
-				parse = new TidyAddressRule(row);
-				Add(parse);
+				Add(new TidyAddressRule(row));
 			}
 			ClearChangeFlags();
 		}

@@ -34,8 +34,7 @@ namespace SYMETRO.Entities
 
 		public NationalCurriculumYears Clone()
 		{
-			NationalCurriculumYears result = new NationalCurriculumYears(this);
-			return result;
+			return new NationalCurriculumYears(this);
 		}
 
 		public void Add(NationalCurriculumYear group)

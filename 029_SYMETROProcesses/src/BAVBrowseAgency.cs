@@ -135,8 +135,7 @@ namespace SYMETRO.Processes
             DatabaseCommandCreator.addCommandParameter(cmdDb, "@agency_xml", agency_Xml);
 
             // Call database update method
-            System.Data.DataTable valid = Cache.CurrentDatabase.RetrieveDataTable(cmdDb, false);
-            return valid;
+            return Cache.CurrentDatabase.RetrieveDataTable(cmdDb, false);
         }
 
     }

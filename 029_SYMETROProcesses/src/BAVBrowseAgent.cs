@@ -94,8 +94,7 @@ namespace SYMETRO.Processes
             DatabaseCommandCreator.addCommandParameter(cmdDb, "@agent_Xml", agent_Xml);
 
             // Call database update method
-            System.Data.DataTable valid = Cache.CurrentDatabase.RetrieveDataTable(cmdDb, false);
-            return valid;
+            return Cache.CurrentDatabase.RetrieveDataTable(cmdDb, false);
         }
 
 

@@ -89,8 +89,7 @@ namespace SYMETRO.Processes
                 // The second argument is the fileset number used as the default, 2100, which is
                 // also what the catch below returns.
                 dmsFileHandler = new DMSFileHandler("SchoolCensusIndirectionFile.txt", 2100);
-                string filesetNumber = dmsFileHandler.FilesetNumber.ToString();
-                return filesetNumber;
+                return dmsFileHandler.FilesetNumber.ToString();
             }
             catch (DMSFileHandlerException)
             {

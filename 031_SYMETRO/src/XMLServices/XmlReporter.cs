@@ -43,9 +43,7 @@ namespace SYMETRO.XMLServices
 			// leaves external resources unresolved.
 			xslTransform.Transform(doc, null, htmlStream, null);
 			// ToArray copies only the bytes written, not the stream's spare capacity.
-			byte[] htmlByteArray = htmlStream.ToArray();
-
-			return htmlByteArray;
+			return htmlStream.ToArray();
 		}
 
 		/// <summary>
@@ -60,9 +58,7 @@ namespace SYMETRO.XMLServices
 			XPathDocument doc = new XPathDocument(new MemoryStream(xmlByteArray, 0, xmlByteArray.Length));
 			MemoryStream htmlStream = new MemoryStream();
 			xslTransform.Transform(doc, xsltArgumentList, htmlStream, null);
-			byte[] htmlByteArray = htmlStream.ToArray();
-
-			return htmlByteArray;
+			return htmlStream.ToArray();
 		}
 
 		/// <summary>
@@ -70,8 +66,7 @@ namespace SYMETRO.XMLServices
 		/// </summary>
 		public byte[] GenerateXmlReport(IXmlReport source)
 		{
-			byte[] xmlByteArray = GenerateXmlBytes(source);
-			return xmlByteArray;
+			return GenerateXmlBytes(source);
 		}
 
 		/// <summary>

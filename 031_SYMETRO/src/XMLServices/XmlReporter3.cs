@@ -36,8 +36,7 @@ namespace SYMETRO.XMLServices
 			// With no argument list, output options come from the compiled stylesheet's own output
 			// settings.
 			xslCompiledTransform.Transform(doc, null, htmlStream);
-			byte[] htmlByteArray = htmlStream.ToArray();
-			return htmlByteArray;
+			return htmlStream.ToArray();
 		}
 
 		/// <summary>
@@ -45,8 +44,7 @@ namespace SYMETRO.XMLServices
 		/// </summary>
 		public byte[] GenerateXmlReport(IXmlReport3 source)
 		{
-			byte[] xmlByteArray = GenerateXmlBytes(source);
-			return xmlByteArray;
+			return GenerateXmlBytes(source);
 		}
 
 		private static byte[] GenerateXmlBytes(IXmlReport3 source)

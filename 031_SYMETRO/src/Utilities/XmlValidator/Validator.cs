@@ -91,8 +91,7 @@ namespace SYMETRO.Utilities.XmlValidator
 	    public Rule AddRule(string strParentXPath, string strRelativeXPath, enumSeverity severity, string strMessage)
 	    {
 		    RuleSet parentRule = GetRuleSet(strParentXPath);
-		    Rule foundRule = parentRule.AddRule(strRelativeXPath, severity, strMessage);
-		    return foundRule;
+		    return parentRule.AddRule(strRelativeXPath, severity, strMessage);
 	    }
 
 
@@ -136,7 +135,6 @@ namespace SYMETRO.Utilities.XmlValidator
 	    {
 		    get
 		    {
-                _ = m_hashRulesets[strXPath];
 			    return (m_hashRulesets[strXPath] as RuleSet);
 		    } 
 	    }
