@@ -19,12 +19,12 @@ namespace SYMETRO.Entities
 		private BrowsableButSuppressedTypes()
 		{
 			// These positions give Diet, Ethnic Src, ExamSeason, Language, Religion and Recoup.
-			List.Add(BaseGroupTypeCodesFixed.BaseGroupTypeCodes[27]);
-			List.Add(BaseGroupTypeCodesFixed.BaseGroupTypeCodes[36]);
-			List.Add(BaseGroupTypeCodesFixed.BaseGroupTypeCodes[5]);
-			List.Add(BaseGroupTypeCodesFixed.BaseGroupTypeCodes[11]);
-			List.Add(BaseGroupTypeCodesFixed.BaseGroupTypeCodes[14]);
-			List.Add(BaseGroupTypeCodesFixed.BaseGroupTypeCodes[12]);
+			List.Add(BaseGroupTypeCodesFixed.BaseGroupTypeCodes[BaseGroupTypeEnum.DIET]);
+			List.Add(BaseGroupTypeCodesFixed.BaseGroupTypeCodes[BaseGroupTypeEnum.ETHNICSRC]);
+			List.Add(BaseGroupTypeCodesFixed.BaseGroupTypeCodes[BaseGroupTypeEnum.EXAMSEASON]);
+			List.Add(BaseGroupTypeCodesFixed.BaseGroupTypeCodes[BaseGroupTypeEnum.LANGUAGE]);
+			List.Add(BaseGroupTypeCodesFixed.BaseGroupTypeCodes[BaseGroupTypeEnum.RELIGION]);
+			List.Add(BaseGroupTypeCodesFixed.BaseGroupTypeCodes[BaseGroupTypeEnum.RECOUP]);
 			}
 
 		public static BrowsableButSuppressedTypes SuppressedTypeslist

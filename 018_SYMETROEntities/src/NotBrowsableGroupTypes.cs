@@ -14,15 +14,15 @@ namespace SYMETRO.Entities
 		private NotBrowsableGroupTypes()
 			: base()
 		{
-			List.Add(BaseGroupTypeCodesFixed.BaseGroupTypeCodes[1]);
-			List.Add(BaseGroupTypeCodesFixed.BaseGroupTypeCodes[10]);
-			List.Add(BaseGroupTypeCodesFixed.BaseGroupTypeCodes[43]);
-			List.Add(BaseGroupTypeCodesFixed.BaseGroupTypeCodes[16]);
-			List.Add(BaseGroupTypeCodesFixed.BaseGroupTypeCodes[34]);
-			List.Add(BaseGroupTypeCodesFixed.BaseGroupTypeCodes[44]);
-			List.Add(BaseGroupTypeCodesFixed.BaseGroupTypeCodes[13]);
-			List.Add(BaseGroupTypeCodesFixed.BaseGroupTypeCodes[25]);
-			List.Add(BaseGroupTypeCodesFixed.BaseGroupTypeCodes[9]);
+			List.Add(BaseGroupTypeCodesFixed.BaseGroupTypeCodes[BaseGroupTypeEnum.ACADEMIC]);
+			List.Add(BaseGroupTypeCodesFixed.BaseGroupTypeCodes[BaseGroupTypeEnum.LANGCAT]);
+			List.Add(BaseGroupTypeCodesFixed.BaseGroupTypeCodes[BaseGroupTypeEnum.SENSTACAT]);
+			List.Add(BaseGroupTypeCodesFixed.BaseGroupTypeCodes[BaseGroupTypeEnum.SYSTEM]);
+			List.Add(BaseGroupTypeCodesFixed.BaseGroupTypeCodes[BaseGroupTypeEnum.USERDEF]);
+			List.Add(BaseGroupTypeCodesFixed.BaseGroupTypeCodes[BaseGroupTypeEnum.PICOHORT]);
+			List.Add(BaseGroupTypeCodesFixed.BaseGroupTypeCodes[BaseGroupTypeEnum.RELIGCAT]);
+			List.Add(BaseGroupTypeCodesFixed.BaseGroupTypeCodes[BaseGroupTypeEnum.LESSONMNTR]);
+			List.Add(BaseGroupTypeCodesFixed.BaseGroupTypeCodes[BaseGroupTypeEnum.ETHNICCAT]);
 		}
 
 		public static NotBrowsableGroupTypes NonBrowsableTypes { get { return nonBrowsableTypes; } }

@@ -497,8 +497,7 @@ namespace SYMETRO.Utilities.XmlValidator
 				foreach (XmlNode currentNode in nodes)
 				{
 					string strInnerText = currentNode.InnerText;
-					// The length is checked against the literal 13, which duplicates c_iUPNLength.
-					if (strInnerText.Length != 13)
+					if (strInnerText.Length != c_iUPNLength)
 					{
 						errors.Add(GenerateError(node, currentNode, "A permanent UPN must be 13 characters long. The faulty tag can be identified with the xpath of " + executingRuleset.XPath + "/" + RelativeXPath));
 					}
@@ -679,7 +678,7 @@ namespace SYMETRO.Utilities.XmlValidator
 				foreach (XmlNode currentNode in nodes)
 				{
 					string strInnerText = currentNode.InnerText;
-					if (strInnerText.Length != 13)
+					if (strInnerText.Length != c_iUPNLength)
 					{
 						errors.Add(GenerateError(node, currentNode, "A permanent UPN must be 13 characters long. The faulty tag can be identified with the xpath of " + executingRuleset.XPath + "/" + RelativeXPath));
 					}
@@ -740,7 +739,7 @@ namespace SYMETRO.Utilities.XmlValidator
             Int32 iDigitValue = 0;
 
             Int32 iCheckResult = 0;
-            for (Int32 iCheck = 1; iCheck < 13; iCheck++)
+            for (Int32 iCheck = 1; iCheck < c_iUPNLength; iCheck++)
             {
                 switch (upn.Substring(iCheck, 1))
                 {
@@ -852,7 +851,7 @@ namespace SYMETRO.Utilities.XmlValidator
                 iCheckResult += iDigitValue * (iCheck + 1);
             }
 
-            return (iCheckResult % 23);
+            return (iCheckResult % c_iUPNDividor);
         }
 	}
 
