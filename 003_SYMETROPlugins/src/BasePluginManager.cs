@@ -104,14 +104,14 @@ namespace SYMETRO.Plugins
 
             for(int i = 0; i<assemblies.Length;i++)
             {
-                Assembly SampleAssembly = null;
+                Assembly pluginAssembly = null;
                 Type[] types;
                 try
                 {
-                    SampleAssembly = Assembly.LoadFrom(assemblies[i]);
+                    pluginAssembly = Assembly.LoadFrom(assemblies[i]);
                     // GetTypes throws ReflectionTypeLoadException when any type cannot load; that
                     // whole file is then skipped.
-                    types = SampleAssembly.GetTypes();
+                    types = pluginAssembly.GetTypes();
                 }
                 catch (FileNotFoundException) { continue; }
                 catch (FileLoadException) { continue; }
@@ -126,16 +126,16 @@ namespace SYMETRO.Plugins
                     {
                         // The interface is matched by its full name, not by Type identity, so a
                         // same-named interface from a different assembly also matches.
-                        Type IPlugin = type.GetInterface(implementinginterface.ToString());
-                        if (IPlugin != null) //only plugins
+                        Type pluginInterface = type.GetInterface(implementinginterface.ToString());
+                        if (pluginInterface != null) //only plugins
                         {
                             PluginInfo pi = new PluginInfo();
                             // The full display name ends up in the assemblyname argument of
                             // createInstanceOf, where only its simple Name is used to build the
                             // file path.
-                            pi.ContainingAssembly = SampleAssembly.FullName;
+                            pi.ContainingAssembly = pluginAssembly.FullName;
                             pi.PluginType = type.FullName;
-                            pi.PluginiType = IPlugin.FullName;
+                            pi.PluginiType = pluginInterface.FullName;
                             foundplugins.Add(pi);
                         }
                     }
@@ -172,11 +172,11 @@ namespace SYMETRO.Plugins
 
         public override string ToString()
         {
-            string[] tmp = containingassembly.Split(',');
+            string[] nameParts = containingassembly.Split(',');
             // For plugintype "A.B.MyPlugin" this keeps "MyPlugin". A type without a dot keeps the
             // whole name, because LastIndexOf returns -1.
             string type = plugintype.Substring(plugintype.LastIndexOf('.') + 1);
-            string version = tmp[1] ?? "unknown";
+            string version = nameParts[1] ?? "unknown";
             version = version.Split('=')[1] ?? "unknown";
             return String.Format(" {0} (V {1})", 
                                  type,
@@ -210,16 +210,16 @@ namespace SYMETRO.Plugins
             List<PluginInfo> foundplugins = new List<PluginInfo>();
             try
             {
-                System.Runtime.Remoting.ObjectHandle handler
+                System.Runtime.Remoting.ObjectHandle handle
                     = Activator.CreateInstance(tmpdomain,
                                                Assembly.GetExecutingAssembly().FullName,
                                                typeof(PluginEnumerator).FullName);
-                PluginEnumerator classdata = (PluginEnumerator)handler.Unwrap();
+                PluginEnumerator enumerator = (PluginEnumerator)handle.Unwrap();
                 // PluginEnumerator derives from MarshalByRefObject, so this call runs inside
                 // tmpdomain and the plugin assemblies load only there. The serializable PluginInfo
                 // list is copied back by value, so the caller's domain never loads those
                 // assemblies.
-                foundplugins = classdata.EnumerateAssemblies(pathtoplugins, implementinginterface);
+                foundplugins = enumerator.EnumerateAssemblies(pathtoplugins, implementinginterface);
 
                 
                 
@@ -247,7 +247,7 @@ namespace SYMETRO.Plugins
             String pathtoassembly = Path.Combine(pathtoplugins,aname.Name +".dll");
             Assembly containingassembly;
             Type type;
-            object o;
+            object instance;
             try
             {
                 // The assembly is loaded into the calling domain, not into a temporary one.
@@ -256,7 +256,7 @@ namespace SYMETRO.Plugins
                 // This binds to a constructor that takes the single persister argument. If the
                 // file or assembly cannot be loaded, one of the catches below returns null
                 // instead.
-                o = containingassembly.CreateInstance(type.ToString(),//type
+                instance = containingassembly.CreateInstance(type.ToString(),//type
                                                       false,//ignoreCase
                                                       BindingFlags.Default,//binding flags
                                                       null,//binder
@@ -264,11 +264,11 @@ namespace SYMETRO.Plugins
                                                       null,//culture info
                                                       null);//activation attributes
             }
-            catch (FileNotFoundException) { o = null; }
-            catch (FileLoadException) { o = null; }
-            catch (BadImageFormatException) { o = null; }
-            catch (ReflectionTypeLoadException) { o = null; }
-            return o;
+            catch (FileNotFoundException) { instance = null; }
+            catch (FileLoadException) { instance = null; }
+            catch (BadImageFormatException) { instance = null; }
+            catch (ReflectionTypeLoadException) { instance = null; }
+            return instance;
         }
     }
 }
