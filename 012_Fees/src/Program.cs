@@ -37,7 +37,7 @@ namespace Fees
                 var balanceSS = SYMETROInterface.Fees.GetBalances(reportDef, Server, "SAMPLE2021", User, Password);
                     // Covers the 31 days up to now, with both ends taken from separate
                     // DateTime.Now reads.
-                    var transacitonSS = SYMETROInterface.Fees.GetTransations(DateTime.Now.AddDays(-31), DateTime.Now, reportDef, Server, "SAMPLE2021", User, Password);
+                    var transactionSS = SYMETROInterface.Fees.GetTransations(DateTime.Now.AddDays(-31), DateTime.Now, reportDef, Server, "SAMPLE2021", User, Password);
             }
         }
     }

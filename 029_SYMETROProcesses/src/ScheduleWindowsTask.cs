@@ -181,11 +181,11 @@ namespace SYMETRO.Processes {
 		}
 
 		public int convertTimeToInt(TimeSpan tm) {
-			int totalSeconds=0;
-			totalSeconds = tm.Hours*(10000);
-			totalSeconds = totalSeconds + (tm.Minutes*100);
-			totalSeconds = totalSeconds + tm.Seconds;
-			return totalSeconds;
+			int hhmmss=0;
+			hhmmss = tm.Hours*(10000);
+			hhmmss = hhmmss + (tm.Minutes*100);
+			hhmmss = hhmmss + tm.Seconds;
+			return hhmmss;
 		}
 
 		private string splitOutCommandLineFromString(string fullconnectionString) {

@@ -55,9 +55,9 @@ namespace SYMETRO.XMLServices{
          xmlWriter.WriteStartElement(strEnclosingTag);
          // Only properties whose declared type derives from AbstractAttribute are written, and all
          // other properties are ignored.
-         Type nmType = typeof(AbstractAttribute);
+         Type attributeType = typeof(AbstractAttribute);
          foreach(PropertyInfo property in obj.GetType().GetProperties()){
-            if (property.PropertyType.IsSubclassOf(nmType)){
+            if (property.PropertyType.IsSubclassOf(attributeType)){
                SetXmlContent(xmlWriter, property, obj);
             }
          }

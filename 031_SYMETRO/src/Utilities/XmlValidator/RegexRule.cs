@@ -75,7 +75,7 @@ namespace SYMETRO.Utilities.XmlValidator
 		public override bool Execute(XmlNode node, ErrorCollection errors, RuleSet executingRuleset)
 		{
 			// True when at least one error was added by this call.
-			bool iNumErrs = false;
+			bool bErrorAdded = false;
 			// The pattern is compiled once per call and reused for every matched node. A null
 			// Expression makes the Regex constructor throw.
 			Regex regEx = new Regex(Expression);
@@ -85,7 +85,7 @@ namespace SYMETRO.Utilities.XmlValidator
 			// and no error is added.
 			if (IsMandatory && taggedNodes.Count == 0) 
 			{
-				iNumErrs = true;
+				bErrorAdded = true;
 				errors.Add(GenerateError(node));
 			}
 			else 
@@ -103,13 +103,13 @@ namespace SYMETRO.Utilities.XmlValidator
 					if ((matchedString != strInnerText && ExactMatch) || 
 						(matchedString.Length > 0 && !ExactMatch)) 
 					{
-						iNumErrs = true;
+						bErrorAdded = true;
 						errors.Add(GenerateError(node, taggedNode));
 					}
 				}
 			}
 
-			return iNumErrs;
+			return bErrorAdded;
 
 		}
 	}
