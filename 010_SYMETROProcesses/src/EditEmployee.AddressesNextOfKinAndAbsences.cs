@@ -465,7 +465,7 @@ namespace SYMETRO.Processes
             // The other patterns are adjusted against the new values before they are copied onto
             // the existing pattern.
             employee.MealPatterns.ConsequentialChangesAddUpdate(newMealPattern, EmployeeMealPattern.ENTITY_NAME, false, out conflictReport);
-            ((AbstractMealPattern)existingMealPattern).Assign(newMealPattern);
+            existingMealPattern.Assign(newMealPattern);
 
             employee.MealPatterns.Sort();
             // Only unchanged patterns are promoted to Updated. A pattern that is still Added keeps

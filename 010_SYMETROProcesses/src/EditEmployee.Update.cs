@@ -235,7 +235,7 @@ namespace SYMETRO.Processes
             if (SYMETRO.Entities.P7B2BEmployeeCache.EnableB2B && b2bOutEmployee.BasePerson.State != B2BEntityStateEnum.Undefined)
             {
                 // The active-contracts flag is turned into 1 or 0 for the procedure.
-                int B2BisContractActive = (IsContractsActive ? (int)1 : (int)0);
+                int B2BisContractActive = (IsContractsActive ? 1 : 0);
 
                 DatabaseCommandCreator.addCommandParameter(command, "@b2b_is_send_all_entity", isSendAllEntity());
                 DatabaseCommandCreator.addCommandParameter(command, "@b2b_iscontract_active", B2BisContractActive);

@@ -453,7 +453,7 @@ namespace SYMETRO.Processes
                     // A scale with no matching range type, or with no award on or before the
                     // effective date, is not reported.
                     srType = serviceTerm.SalaryRangeTypes.Value.Cast<SalaryRangeType>().FirstOrDefault
-                             (s => (s as Scale).Code == scale.MappedRangeCode);
+                             (s => s.Code == scale.MappedRangeCode);
 
                     if (srType != null)
                     {

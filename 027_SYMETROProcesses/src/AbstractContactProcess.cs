@@ -397,7 +397,7 @@ namespace SYMETRO.Processes
             // or "F".
             DatabaseCommandCreator.addCommandParameter(command, PARAM_EMAILBILLS, contact.ContactRelation.EmailBills ? 1 : 0);
 
-            DatabaseCommandCreator.addCommandParameter(command, PARAM_ELECTRONIC_COMMUNICATION, (AbstractAttribute)contact.ContactRelation.ElectronicCommunicationAttribute);
+            DatabaseCommandCreator.addCommandParameter(command, PARAM_ELECTRONIC_COMMUNICATION, contact.ContactRelation.ElectronicCommunicationAttribute);
 		
 			DatabaseCommandCreator.addCommandParameter(command, PARAM_OCCUPATION, getParameterValue(contact.OccupationAttribute, contact.Occupation == null ? 0 : contact.Occupation.ID));
 
@@ -449,10 +449,10 @@ namespace SYMETRO.Processes
 				"@address_transfer", contact.AddressTransfer ? "T" : "F");
 
             DatabaseCommandCreator.addCommandParameter(command,
-                "@contact_priority_source_id", (AbstractAttribute)contact.ContactRelation.ContactPrioritySourceAttribute);
+                "@contact_priority_source_id", contact.ContactRelation.ContactPrioritySourceAttribute);
 
 
-            DatabaseCommandCreator.addCommandParameter(command, "@photo_id", (AbstractAttribute)contact.PhotoIDAttribute);
+            DatabaseCommandCreator.addCommandParameter(command, "@photo_id", contact.PhotoIDAttribute);
             // The photo bytes are only sent when the photo attribute has changed, which avoids
             // resending an unchanged image on every save.
             if (contact.PhotoAttribute.Changed())

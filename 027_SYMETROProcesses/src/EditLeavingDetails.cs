@@ -340,9 +340,9 @@ namespace SYMETRO.Processes
 					// Clear all change flags for leavers and students in leavers
 					leavers.ClearChangeFlag();
 
-					foreach( StudentLeaver stud in ( System.Collections.ArrayList )leavers.StudLeavers )
+					foreach( StudentLeaver stud in leavers.StudLeavers )
 					{
-						( ( PersonSummary )stud ).ClearChangeFlags();
+						stud.ClearChangeFlags();
 					}
 				}
 			}

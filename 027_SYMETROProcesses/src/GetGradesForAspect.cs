@@ -52,7 +52,7 @@ namespace SYMETRO.Processes
                     {
                         foreach (DataRow dataRow in ds.Tables[0].Rows)
                         {
-                            Results.Add((IIDCodeDescriptionEntity)new HomeworkGrade(dataRow, "G"));
+                            Results.Add(new HomeworkGrade(dataRow, "G"));
                         }
                         // If the mark table has several rows, the last one wins.
                         foreach (DataRow dataRow in ds.Tables[1].Rows)

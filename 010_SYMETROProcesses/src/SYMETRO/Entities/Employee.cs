@@ -414,7 +414,7 @@ namespace SYMETRO.Entities
             int[] ids = new int[tiers.Count];
             for (int index = 0; index < tiers.Count; index++)
             {
-                ids[index] = ((Tier)tiers.Item(index)).BaseGroupID;
+                ids[index] = tiers.Item(index).BaseGroupID;
             }
             return ids;
         }
