@@ -383,8 +383,7 @@ namespace SYMETRO.Processes
             DatabaseCommandCreator.addCommandParameter(dbSelectCommand, "@end_date", endDate);
             DatabaseCommandCreator.addCommandParameter(dbSelectCommand, "@spManCode", spManCode);
             DataTable tblResult = Cache.CurrentDatabase.RetrieveDataTable(dbSelectCommand);
-            PersonSummaryCollection collEmps = new PersonSummaryCollection(tblResult);
-            return collEmps;
+            return new PersonSummaryCollection(tblResult);
              
         }
 

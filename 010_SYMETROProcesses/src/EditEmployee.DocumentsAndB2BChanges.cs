@@ -42,8 +42,7 @@ namespace SYMETRO.Processes
 		/// <returns>true if save successfully, otherwise false</returns>
 		private bool uploadDocumentsToServer()
 		{
-			bool isDocumentUploaded = DocumentManagement.UploadDocuments(employee.Documents);
-			return isDocumentUploaded;
+			return DocumentManagement.UploadDocuments(employee.Documents);
 		}
 
 		/// <summary>

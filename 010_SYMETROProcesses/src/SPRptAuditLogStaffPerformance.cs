@@ -455,8 +455,7 @@ namespace SYMETRO.Processes
             MemoryStream msr = new MemoryStream();
             XmlTextWriter xmlw = new XmlTextWriter(msr, Encoding.Unicode);
             xslt.Transform(xpath, null, xmlw, null);
-            Byte[] rep = msr.ToArray();
-            return rep;
+            return msr.ToArray();
         }
 
 		/// Get Predeinfed Reports

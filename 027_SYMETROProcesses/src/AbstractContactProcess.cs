@@ -294,8 +294,7 @@ namespace SYMETRO.Processes
 		/// </returns>
 		private bool uploadDocumentsToServer()
 		{
-			bool ok = DocumentManagement.UploadDocuments(contact.Documents);
-			return ok;
+			return DocumentManagement.UploadDocuments(contact.Documents);
 		}
 
 		/// <summary>
@@ -874,8 +873,7 @@ namespace SYMETRO.Processes
 			dbCommand.CommandType = CommandType.StoredProcedure;
 
 			DatabaseCommandCreator.addCommandParameter(dbCommand, "@xmlContactPersonals", xmlContactPersonals);
-			DataSet contactdata = Cache.CurrentDatabase.RetrieveDataSet(dbCommand);
-			return contactdata;
+			return Cache.CurrentDatabase.RetrieveDataSet(dbCommand);
 		}
 
 		/// <summary>
@@ -891,8 +889,7 @@ namespace SYMETRO.Processes
 			dbCommand.CommandType = CommandType.StoredProcedure;
 
 			DatabaseCommandCreator.addCommandParameter(dbCommand, "@xmlLearnerContacts", xmlLearnerContacts);
-			DataSet contactdata = Cache.CurrentDatabase.RetrieveDataSet(dbCommand);
-			return contactdata;
+			return Cache.CurrentDatabase.RetrieveDataSet(dbCommand);
 		}
 
 		/// <summary>

@@ -102,8 +102,7 @@ namespace SYMETRO.Processes
             cmd.CommandType = CommandType.StoredProcedure;
             DatabaseCommandCreator.addCommandParameter(cmd, "@contact_xml", contact_Xml);
             // Returns the raw validation table and leaves it to the caller to interpret.
-            DataTable copy = Cache.CurrentDatabase.RetrieveDataTable(cmd, false);
-            return copy;
+            return Cache.CurrentDatabase.RetrieveDataTable(cmd, false);
         } // VerifyContactData
 
         #endregion

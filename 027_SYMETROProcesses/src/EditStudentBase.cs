@@ -309,8 +309,7 @@ namespace SYMETRO.Processes
 			IDbCommand t_cmd = createDatabaseCommandFromAttribute();
 			t_cmd.CommandType = CommandType.StoredProcedure;
 			DatabaseCommandCreator.addCommandParameter(t_cmd, "@xmlLearners",xmlLearners);
-			DataSet t_ds =  Cache.CurrentDatabase.RetrieveDataSet(t_cmd);
-			return t_ds;
+			return Cache.CurrentDatabase.RetrieveDataSet(t_cmd);
 		}
 
 		/// <summary>

@@ -81,8 +81,7 @@ namespace SYMETRO.Processes
 		protected override StudentEditResult doUndo()
 		{
 			// Undo does nothing here and returns Unknown rather than Failure.
-			StudentEditResult result = StudentEditResult.Unknown;
-			return result;
+			return StudentEditResult.Unknown;
 		}
 		
 		protected override IDbCommand getSaveCommand()

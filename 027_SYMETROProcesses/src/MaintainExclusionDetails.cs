@@ -411,8 +411,7 @@ namespace SYMETRO.Processes
 
         public ValidationErrors Validate()
         {
-            ValidationErrors validationErrors = StudentExclusions.Validate();
-            return validationErrors;
+            return StudentExclusions.Validate();
         }
 
         public ValidationError CanBeDeleted( StudentExclusion exclusion )

@@ -237,16 +237,14 @@ namespace SYMETRO.Processes
 		{
 			DatabaseXMLParameter concessionXMLdata = new DatabaseXMLParameter();
 		    studentConcession.LinkedConcessions.GetSaveXMLContent(concessionXMLdata);
-		    string concessionData = concessionXMLdata.XMLContent(LinkedConcession.GetConcessionColumnNamesForXML());
-			return concessionData;
+			return concessionXMLdata.XMLContent(LinkedConcession.GetConcessionColumnNamesForXML());
 		}
 
 		private string transportDataInXML()
 		{
 			DatabaseXMLParameter transportXMLdata = new DatabaseXMLParameter();
 		    studentConcession.LinkedFeesTransports.GetSaveXMLContent(transportXMLdata);
-		    string transportData = transportXMLdata.XMLContent(LinkedFeesTransport.GetTransportColumnNamesForXML());
-			return transportData;
+			return transportXMLdata.XMLContent(LinkedFeesTransport.GetTransportColumnNamesForXML());
 		}
 
 		private bool uploadDocuments()

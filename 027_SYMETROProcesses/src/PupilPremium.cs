@@ -638,8 +638,7 @@ namespace SYMETRO.Processes
 		/// <returns></returns>
 		private static StudentSummarys NoStudents()
 		{
-			StudentSummarys summarys = new StudentSummarys();
-			return summarys;
+			return new StudentSummarys();
 		}
 
         /// <summary>

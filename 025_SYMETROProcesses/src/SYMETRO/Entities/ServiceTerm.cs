@@ -478,8 +478,7 @@ namespace SYMETRO.Entities
         public bool Valid()
         {
             validationErrors = new ValidationErrors();
-            bool valid = AbstractAttribute.Valid(this, validationErrors);
-            return valid;
+            return AbstractAttribute.Valid(this, validationErrors);
         }
 
         #endregion
