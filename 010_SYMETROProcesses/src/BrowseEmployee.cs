@@ -196,7 +196,7 @@ namespace SYMETRO.Processes
             }
         }
 
-        //To be able to export data we need to get it in a data table rather than a collection (TFS 37338)
+        //To be able to export data we need to get it in a data table rather than a collection
         [MethodImpl(MethodImplOptions.NoInlining)]
         [DatabaseCommand("symetro.sta_pix_BrowseAllFutureEmployees", ID = "AllFutureEmployees")]
         [DatabaseCommand("symetro.sta_pix_BrowseNonTeachers", ID = "NonTeachers")]

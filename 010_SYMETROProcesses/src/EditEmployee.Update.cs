@@ -381,7 +381,7 @@ namespace SYMETRO.Processes
                         // These run after Populate because they work on the newly loaded employee
                         // and the same DataSet.
                         loadSPMData(ds);
-                        initiateTelephoneMatching(); //ST106585 - Inbound - telephone matching
+                        initiateTelephoneMatching(); //Inbound - telephone matching
                         setFlagIsOriginContractsActive();
                     }
                     // Change flags are cleared after every successful commit. The next save then

@@ -170,7 +170,7 @@ namespace SYMETRO.Processes
             }
             return l_valueReturned;
         }
-        //Need to filter out Exemployee back onto the list of Staff(SPF-401)
+        //Need to filter out Exemployee back onto the list of Staff
         public AbstractCollection GetCurrentStaff(int exemployee_person_id, int person_id)
         {
             PersonBrowse personBrowse = new PersonBrowse();

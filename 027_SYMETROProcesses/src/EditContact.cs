@@ -90,7 +90,7 @@ namespace SYMETRO.Processes
 
 			DatabaseCommandCreator.addCommandParameter( cmd, PARAM_ID, personId );
 			DatabaseCommandCreator.addCommandParameter( cmd, PARAM_IS_APPLICATION, is_applicant );
-			// UKS-3175 check if existing contact is already a contact for the student or applicant in current web session.
+			// Check if existing contact is already a contact for the student or applicant in current web session.
 			DatabaseCommandCreator.addCommandParameter( cmd, "@studentId", studentId );
 			DataSet data = Cache.CurrentDatabase.RetrieveDataSet( cmd, false );
 			// Expects at least one row with a boolean contact_exists column. An empty result

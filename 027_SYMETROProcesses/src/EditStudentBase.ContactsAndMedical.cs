@@ -205,13 +205,13 @@ namespace SYMETRO.Processes
 			if (student == null) return;
 			// formerly a partnership guest was a student so we had to process this differently
 			// now we can remove these restrictions.
-			if (!student.IsPartnershipGuest)  //DL0020
+			if (!student.IsPartnershipGuest)
 			{
 				if (student.IsLeaver || student.IsFuture || student.isReAdmitted)
 				{
 					// Leaver values are applied to leavers, and to future pupils only when they
 					// have more than one school history.
-					if (student.IsLeaver || (student.IsFuture && student.SchoolHistories.Value.Count>1)) //DL5822
+					if (student.IsLeaver || (student.IsFuture && student.SchoolHistories.Value.Count>1))
 					{
 						student.SetValuesForLeaver(EffectiveDate);
 					}
@@ -233,7 +233,7 @@ namespace SYMETRO.Processes
 						student.DRAVITECEalAttribute.ReadOnly = true;
 						student.DRAVITECMotherTongueAttribute.ReadOnly = true;
 						student.AttendanceModeAttribute.ReadOnly = true;
-						student.PubFundAttribute.ReadOnly = true; //DL3591
+						student.PubFundAttribute.ReadOnly = true;
 						// This check sits inside the IsLeaver branch, so these fields become
 						// read-only only for a pupil that is both a leaver and a future pupil.
 						if (student.IsFuture)
@@ -242,7 +242,7 @@ namespace SYMETRO.Processes
 							student.DestinationAttribute.ReadOnly = true;
 							student.DestinationTextAttribute.ReadOnly = true;
 							student.StudentTakingGapYearAttribute.ReadOnly = true;
-							student.DestinationExpectedStartDateAttribute.ReadOnly = true; //DL5609
+							student.DestinationExpectedStartDateAttribute.ReadOnly = true;
 						}
 					}
 				}
@@ -284,20 +284,20 @@ namespace SYMETRO.Processes
 			student.SchoolHistories.Add(t_new_history);
 			// The new history and the pupil share the same admission number.
 			student.AdmissionNumber = student.GetLastAdNo;
-			// DL5363: 30-May-2009 clear the readmitted students destination related information
+			// Clear the readmitted students destination related information
 			// as they likely ceased education at their previous school for a reason.
 			student.DestinationTextAttribute.Value = String.Empty;
 			student.DestinationTextAttribute.IsNull = true;
 			student.DestinationAttribute.Value = null;
 			student.DestinationAttribute.IsNull = true;
-			//DL3568 default it to blank for readmitted students also
+			// Grounds for removal defaults to blank for readmitted students also
 			student.GroundsForRemovalAttribute.Value = null;
 			student.GroundsForRemovalAttribute.IsNull = true;
 			//clear leaver details
 			student.DateOfLeavingAttribute.Value = DateTime.MinValue;
 			student.DateOfLeavingAttribute.IsNull = true;
-			student.StudentTakingGapYearAttribute.Value = false;// DL5125 false;
-			student.StudentTakingGapYearAttribute.IsNull = true;// DL5125 false;
+			student.StudentTakingGapYearAttribute.Value = false;
+			student.StudentTakingGapYearAttribute.IsNull = true;
 			// Date of admission is cleared even though the new history has DOA set to now, so the
 			// user must enter it.
 			student.DateOfAdmission = DateTime.MinValue;
@@ -312,9 +312,9 @@ namespace SYMETRO.Processes
 			student.BoarderAttribute.ReadOnly = false;
 			student.AttendanceModeAttribute.ReadOnly = false;
 			
-			// DL14,DL15,DL16,DL17,DL5174:Code added to make the cultural details editable after re-admission
+			// Make the cultural details editable after re-admission
 			student.EducatedInAnotherSiteFlagAttribute.ReadOnly = false;
-			student.EthnicityAttribute.ReadOnly = false; //DL4557 change value to false
+			student.EthnicityAttribute.ReadOnly = false;
 			student.EthnicDatasourceAttribute.ReadOnly = false;
 			// Unlike the other cultural fields, language source stays read-only after
 			// re-admission.
@@ -323,9 +323,9 @@ namespace SYMETRO.Processes
 			student.HomeLanguageAttribute.ReadOnly = false;
 			student.DRAVITECEalAttribute.ReadOnly = false;
 			student.DRAVITECMotherTongueAttribute.ReadOnly = false;
-			student.DestinationExpectedStartDateAttribute.Value = DateTime.MinValue;//DL5609
+			student.DestinationExpectedStartDateAttribute.Value = DateTime.MinValue;
 			student.DestinationExpectedStartDateAttribute.IsNull = true;
-			//LF:4115 When a student is re-admitted, roll month, attendance mode, boarding man, etc
+			//When a student is re-admitted, roll month, attendance mode, boarding man, etc
 			//should be visible as present but not set to a previous value.
 			restoreCulturalDetails();
 			student.isReAdmitted = true;
@@ -555,7 +555,7 @@ namespace SYMETRO.Processes
 		[DatabaseCommandAttribute("symetro.sta_pix_Get_MedicalCondition_LoadDocuments")]
 		public void LoadMedicalConditionDocuments(StudentMedicalCondition studentmedicalcondition)
 		{
-			if (studentmedicalcondition != null) //DL0036
+			if (studentmedicalcondition != null)
 			{
 				// Documents are fetched only when the entity is not yet partially populated, so
 				// repeated calls do not reload them.
@@ -576,7 +576,7 @@ namespace SYMETRO.Processes
 		[DatabaseCommandAttribute("symetro.sta_pix_Get_MedicalEvent_LoadDocuments")]
 		public void LoadMedicalEventDocuments(StudentMedicalEvent studentmedicalevent)
 		{
-			if (studentmedicalevent != null) //DL0037
+			if (studentmedicalevent != null)
 			{
 				if (studentmedicalevent.LoadLevel != EntityLoadLevelEnum.PartiallyPopulated)
 				{

@@ -46,7 +46,7 @@ namespace SYMETRO.Processes
 		{
 			bool calced = false;
 
-			// Org certification 2011: Check if the student has YearGroup but has not date mapped to NCYear and 
+			// Check if the student has YearGroup but has not date mapped to NCYear and 
 			// user has rights to update the NCYear field.
 			if (canCalcNcYear && Student.RegDetails.NCYears.Count==0 &&
 				Student.RegDetails.YearGroups.Count==1 && !Student.YearGroupAttribute.IsNull)
@@ -78,7 +78,6 @@ namespace SYMETRO.Processes
 		{
 			DateTimeAttribute endDate = new DateTimeAttribute();
 			DateTime t_end;
-			// DL1252
 			ExclusionEvent schoolYear = SYMETRO.Entities.StudentCache.AcademicYears.GetEventOnDate(startDate,startDate);
 			if (schoolYear != null)
 			{
@@ -143,7 +142,7 @@ namespace SYMETRO.Processes
 			student.SetBoarderGroup(GetAppropriateStartDate(),GetNullEndDate());
 		}
 
-		public void SetEducatedInAnotherSite()  //DL13
+		public void SetEducatedInAnotherSite()
 		{
 			student.SetEducatedInAnotherSite(GetAppropriateStartDate(),GetNullEndDate());
 		}

@@ -160,7 +160,7 @@ namespace SYMETRO.Processes
 		{
 			matchingTelephonesProcess = new MaintainOtherTelephones(this);
 			matchingTelephonesProcess.RegisterTelephoneCollection(student.Communication.Phones);
-			// DL2225: Manage MIS Telephone number moved to both parents/carers and Others.
+			// Manage MIS Telephone number moved to both parents/carers and Others.
 			// we have to include the parents/carers tel. in the matching too
 			if (student.FamilyDetails.StudentContacts.Value.Count>0)
 			{
@@ -499,7 +499,7 @@ namespace SYMETRO.Processes
 			DatabaseXMLParameter t_param = new DatabaseXMLParameter();
 			foreach(StudentSchoolHistory t_history in histories.Value)
 			{
-				// DL0067:  When the current entry is associated with this school, we have to update the associated details
+				// When the current entry is associated with this school, we have to update the associated details
 				// as the Student office enters the information into the 'Personal Details' page.
 				if (StudentSchoolHistory.IsCurrentForThisSchool(t_history))
 				{
@@ -566,7 +566,7 @@ namespace SYMETRO.Processes
 					t_history.LeavingReasonAttribute.Value = null;
 				}
 
-				// DL5544 - for some reason destination institution and status don't get propogated from the student
+				// For some reason destination institution and status don't get propogated from the student
 				// school history's Destination property (could this be a duplicate variable?) - add them here.
 				t_param.AppendData(new object[] 
 				{
@@ -583,11 +583,11 @@ namespace SYMETRO.Processes
 					t_history.StudentTakingGapYearAttribute,
 					t_history.DestinationInstitution.IDAttribute,
 					(int)t_history.Status,
-					/*DL5609*/t_history.DestExpctStartDateAttribute,
-					/*DL7199*/t_history.CML_file_sent,
-					/*DL7199*/t_history.CMJ_file_sent,
-					/*DL3568*/ t_history.GroundForRemovalAttribute,
-                    /*DL7533*/ t_history.APAdmissionReasonAttribute
+					t_history.DestExpctStartDateAttribute,
+					t_history.CML_file_sent,
+					t_history.CMJ_file_sent,
+					t_history.GroundForRemovalAttribute,
+                    t_history.APAdmissionReasonAttribute
 				});
 			}
 			return t_param;
