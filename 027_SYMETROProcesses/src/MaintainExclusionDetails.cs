@@ -135,28 +135,28 @@ namespace SYMETRO.Processes
             {
                 throw new ApplicationException( "Invalid dataset structure" );
             }
-            personSummary = new PersonSummary( data.Tables[ 0 ].Rows[ 0 ] );
-            studentExclusions = new StudentExclusions( data.Tables[ 1 ] );
-            if ( data.Tables[ 2 ].Rows.Count > 1 )
+            personSummary = new PersonSummary( data.Tables[ TABLE_STUDENT ].Rows[ 0 ] );
+            studentExclusions = new StudentExclusions( data.Tables[ TABLE_EXCLUSION ] );
+            if ( data.Tables[ TABLE_DOADOL ].Rows.Count > 1 )
             {
                 throw new ApplicationException( "Invalid dataset structure" );
             }
             // No admission row means the exclusions are bounded by the widest allowed dates; a
             // NULL start or end leaves the value loaded previously.
-            if ( data.Tables[ 2 ].Rows.Count == 0 )
+            if ( data.Tables[ TABLE_DOADOL ].Rows.Count == 0 )
             {
                 doa = Cache.DBMinDate;
                 dol = Cache.DBMaxDate;
             }
             else
             {
-                if ( DBNull.Value != data.Tables[ 2 ].Rows[ 0 ][ "start_date" ] )
+                if ( DBNull.Value != data.Tables[ TABLE_DOADOL ].Rows[ 0 ][ "start_date" ] )
                 {
-                    doa = ( DateTime )data.Tables[ 2 ].Rows[ 0 ][ "start_date" ];
+                    doa = ( DateTime )data.Tables[ TABLE_DOADOL ].Rows[ 0 ][ "start_date" ];
                 }
-                if ( DBNull.Value != data.Tables[ 2 ].Rows[ 0 ][ "end_date" ] )
+                if ( DBNull.Value != data.Tables[ TABLE_DOADOL ].Rows[ 0 ][ "end_date" ] )
                 {
-                    dol = ( DateTime )data.Tables[ 2 ].Rows[ 0 ][ "end_date" ];
+                    dol = ( DateTime )data.Tables[ TABLE_DOADOL ].Rows[ 0 ][ "end_date" ];
                 }
             }
             // Every exclusion gets the student's admission and leaving dates, which its own checks
@@ -249,18 +249,18 @@ namespace SYMETRO.Processes
                             studentExclusions = null;
                             StudentExclusion = null;
 
-                            studentExclusions = new StudentExclusions( data.Tables[ 1 ] );
+                            studentExclusions = new StudentExclusions( data.Tables[ TABLE_EXCLUSION ] );
 
                             // Get the new exclusion record.
                             int newExclusionId = -1;
 
                             // Table 3 holds the id of an exclusion the save just inserted; when it
                             // is null no exclusion is selected afterwards.
-                            if ( data.Tables[3].Rows != null )
+                            if ( data.Tables[TABLE_NEW_EXCLUSION_ID].Rows != null )
                             {
-                                if ( DBNull.Value != data.Tables[3].Rows[0]["NewExclusionId"] )
+                                if ( DBNull.Value != data.Tables[TABLE_NEW_EXCLUSION_ID].Rows[0]["NewExclusionId"] )
                                 {
-                                    newExclusionId = Convert.ToInt32( data.Tables[3].Rows[0]["NewExclusionId"].ToString() );
+                                    newExclusionId = Convert.ToInt32( data.Tables[TABLE_NEW_EXCLUSION_ID].Rows[0]["NewExclusionId"].ToString() );
                                     StudentExclusion = this.studentExclusions[ this.studentExclusions.IndexOf( newExclusionId ) ];
                                 }
                             }
