@@ -49,15 +49,15 @@ namespace SYMETRO.Processes {
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		[DatabaseCommand("symetro.per_pix_EditSuperannuation_Load")]
 		public void Load(int superannuationID){
-			IDbCommand c = createDatabaseCommandFromAttribute();
-			c.CommandType = CommandType.StoredProcedure;
-			addCommandParameter(c, "@superannuation_id", superannuationID);
-			DataSet s = Cache.CurrentDatabase.RetrieveDataSet(c);
+			IDbCommand cmd = createDatabaseCommandFromAttribute();
+			cmd.CommandType = CommandType.StoredProcedure;
+			addCommandParameter(cmd, "@superannuation_id", superannuationID);
+			DataSet ds = Cache.CurrentDatabase.RetrieveDataSet(cmd);
 			superannuation = new SuperannuationSchema();
 			// An ID of zero or less still runs the load procedure but leaves a blank scheme with
 			// no values populated.
 			if (superannuationID > 0) {
-				superannuation.Populate(s.Tables);
+				superannuation.Populate(ds.Tables);
 				superannuation.SuperannuationValues.ReadOnly = base.ReadOnly;
 			}
 			// Cleared after loading so an unedited scheme reports no changes and Save refuses it.
@@ -68,7 +68,7 @@ namespace SYMETRO.Processes {
 		}
 
 		public bool Save(){
-			bool r = false;
+			bool result = false;
 			if (!base.ReadOnly && this.superannuation.Valid()) {
 				// An unchanged scheme is reported to the user as a validation error and Save
 				// returns false without touching the database.
@@ -79,13 +79,13 @@ namespace SYMETRO.Processes {
 				// Created schemes are inserted and every other state is updated, so State decides
 				// which stored procedure runs.
 				if (ServiceTermStateEnum.Created == superannuation.State) {
-					r = insert();
+					result = insert();
 				}
 				else {
-					r = update();
+					result = update();
 				}
 			}
-			return r;
+			return result;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -98,31 +98,31 @@ namespace SYMETRO.Processes {
 			{
 				return false;
 			}
-			bool r = false;
+			bool result = false;
 			try
 			{
-				IDbCommand c = createDatabaseCommandFromAttribute();
-				c.CommandType = CommandType.StoredProcedure;
-				addCommandParameter(c, "@superannuation_code", superannuation.Code);
-				addCommandParameter(c, "@superannuation_description", superannuation.Description);
-				addCommandParameter(c, "@imported", this.superannuation.Imported);
-				addCommandParameter(c, "@xml_superannuation_value", getSuperannuationValuesSaveXML());
+				IDbCommand cmd = createDatabaseCommandFromAttribute();
+				cmd.CommandType = CommandType.StoredProcedure;
+				addCommandParameter(cmd, "@superannuation_code", superannuation.Code);
+				addCommandParameter(cmd, "@superannuation_description", superannuation.Description);
+				addCommandParameter(cmd, "@imported", this.superannuation.Imported);
+				addCommandParameter(cmd, "@xml_superannuation_value", getSuperannuationValuesSaveXML());
 				using (DatabaseTransaction t = new DatabaseTransaction())
 				{
-					DataSet s = Cache.CurrentDatabase.RetrieveDataSet(c, false);
+					DataSet ds = Cache.CurrentDatabase.RetrieveDataSet(cmd, false);
 					t.Commit();
 					// When the procedure returns rows, the scheme is rebuilt from them so it
 					// carries the values the database returned.
-					if (s.Tables[0].Rows.Count > 0)
+					if (ds.Tables[0].Rows.Count > 0)
 					{
 						superannuation = new SuperannuationSchema();
-						superannuation.Populate(s.Tables);
+						superannuation.Populate(ds.Tables);
 						superannuation.SuperannuationValues.ReadOnly = base.ReadOnly;
 					}
 					superannuation.ClearChangeFlag();
 					// Flags the shared term data as stale so the next cache Populate reloads it.
 					SYMETRO.Entities.ServiceTermCache.DataChanged = true;
-					r = true;
+					result = true;
 				}
 			}
 			catch (DatabaseExceptionInsertSuperannuation ex)
@@ -131,7 +131,7 @@ namespace SYMETRO.Processes {
 				ValidationError error = new ValidationError(ex.Message, "DatabaseExceptionInsertSuperannuation", this.superannuation);
 				this.superannuation.ValidationErrorsAll.Add(error);
 			}
-			return r;
+			return result;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -142,33 +142,33 @@ namespace SYMETRO.Processes {
 			{
 				return false;
 			}
-			bool r = false;
+			bool result = false;
 			try
 			{
-				IDbCommand c = createDatabaseCommandFromAttribute();
-				c.CommandType = CommandType.StoredProcedure;
-				addCommandParameter(c, "@superannuation_id", superannuation.ID);
-				addCommandParameter(c, "@superannuation_code", superannuation.Code);
-				addCommandParameter(c, "@superannuation_description", superannuation.Description);
+				IDbCommand cmd = createDatabaseCommandFromAttribute();
+				cmd.CommandType = CommandType.StoredProcedure;
+				addCommandParameter(cmd, "@superannuation_id", superannuation.ID);
+				addCommandParameter(cmd, "@superannuation_code", superannuation.Code);
+				addCommandParameter(cmd, "@superannuation_description", superannuation.Description);
 				// The row version is passed so the update procedure can compare it against the
 				// stored row.
-				addCommandParameter(c, "@rowversion", superannuation.RowVersion);
-				addCommandParameter(c, "@imported", superannuation.Imported);
-				addCommandParameter(c, "@xml_superannuation_value", getSuperannuationValuesSaveXML());
+				addCommandParameter(cmd, "@rowversion", superannuation.RowVersion);
+				addCommandParameter(cmd, "@imported", superannuation.Imported);
+				addCommandParameter(cmd, "@xml_superannuation_value", getSuperannuationValuesSaveXML());
 				using (DatabaseTransaction t = new DatabaseTransaction())
 				{
-					DataSet s = Cache.CurrentDatabase.RetrieveDataSet(c, false);
+					DataSet ds = Cache.CurrentDatabase.RetrieveDataSet(cmd, false);
 					t.Commit();
 					// An update that returns no rows keeps the current scheme and its change flag,
 					// and Save returns false.
-					if (s.Tables[0].Rows.Count > 0)
+					if (ds.Tables[0].Rows.Count > 0)
 					{
 						superannuation = new SuperannuationSchema();
-						superannuation.Populate(s.Tables);
+						superannuation.Populate(ds.Tables);
 						superannuation.SuperannuationValues.ReadOnly = base.ReadOnly;
 						superannuation.ClearChangeFlag();
 						SYMETRO.Entities.ServiceTermCache.DataChanged = true;
-						r = true;
+						result = true;
 					}
 				}
 			}
@@ -181,7 +181,7 @@ namespace SYMETRO.Processes {
 				ValidationError error = new ValidationError(ex.Message, "DatabaseExceptionUpdateSuperannuation", this.superannuation);
 				this.superannuation.ValidationErrorsAll.Add(error);
 			}
-			return r;
+			return result;
 		}
 		#endregion
 
@@ -234,16 +234,16 @@ namespace SYMETRO.Processes {
         #region Security
         public static Boolean CanCreateSuperannuation()
         {
-			ProcessPermission p = Cache.ProcessPermissions.Item("EditSuperannuation");
-            Boolean r = !(null == p || p.ReadOnly || !Cache.ProcessAvailable("EditSuperannuation") || !Cache.ProcessAvailable("ManageSuperannuation"));
-            return r && Cache.InformationDomains.UpdatePermitted(InformationDomainEnum.Superannuation);
+			ProcessPermission permission = Cache.ProcessPermissions.Item("EditSuperannuation");
+            Boolean permitted = !(null == permission || permission.ReadOnly || !Cache.ProcessAvailable("EditSuperannuation") || !Cache.ProcessAvailable("ManageSuperannuation"));
+            return permitted && Cache.InformationDomains.UpdatePermitted(InformationDomainEnum.Superannuation);
         }
 
         public static Boolean CanEditSuperannuation()
         {
-            ProcessPermission p = Cache.ProcessPermissions.Item("EditSuperannuation");
-            Boolean r = !(null == p || p.ReadOnly || !Cache.ProcessAvailable("EditSuperannuation"));
-            return r && Cache.InformationDomains.UpdatePermitted(InformationDomainEnum.Superannuation);
+            ProcessPermission permission = Cache.ProcessPermissions.Item("EditSuperannuation");
+            Boolean permitted = !(null == permission || permission.ReadOnly || !Cache.ProcessAvailable("EditSuperannuation"));
+            return permitted && Cache.InformationDomains.UpdatePermitted(InformationDomainEnum.Superannuation);
         }
         #endregion security
     }

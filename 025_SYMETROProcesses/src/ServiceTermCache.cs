@@ -16,10 +16,10 @@ namespace SYMETRO.Processes
             // repeated calls cost nothing otherwise.
             if (!SYMETRO.Entities.ServiceTermCache.Initialised || SYMETRO.Entities.ServiceTermCache.DataChanged)
             {
-                IDbCommand c = createDatabaseCommandFromAttribute(typeof(ServiceTermCache));
-                c.CommandType = CommandType.StoredProcedure;
-                DataSet s = Cache.CurrentDatabase.RetrieveDataSet(c);
-                SYMETRO.Entities.ServiceTermCache.Populate(s);
+                IDbCommand cmd = createDatabaseCommandFromAttribute(typeof(ServiceTermCache));
+                cmd.CommandType = CommandType.StoredProcedure;
+                DataSet ds = Cache.CurrentDatabase.RetrieveDataSet(cmd);
+                SYMETRO.Entities.ServiceTermCache.Populate(ds);
             }
         }
     }
