@@ -32,7 +32,7 @@ namespace SYMETRO.Processes
             }
 
 
-            bool flag = false;
+            bool inserted = false;
             IDbCommand dbCommand = createDatabaseCommandFromAttribute();
             dbCommand.CommandType = System.Data.CommandType.StoredProcedure;
 
@@ -131,8 +131,8 @@ namespace SYMETRO.Processes
             {
                 // Both hyphens and spaces are removed, so "12-34-56" and "12 34 56" are each
                 // stored as "123456".
-                string upperString = employee.BankSortCode.Replace("-", "");
-                DatabaseCommandCreator.addCommandParameter(dbCommand, "@bank_sortcode", upperString.Replace(" ", ""));
+                string bankSortCode = employee.BankSortCode.Replace("-", "");
+                DatabaseCommandCreator.addCommandParameter(dbCommand, "@bank_sortcode", bankSortCode.Replace(" ", ""));
             }
             // National identity and impairment effect parameters are left off when unset, so the
             // procedure's own defaults apply for them.
@@ -332,7 +332,7 @@ namespace SYMETRO.Processes
                 // The stored procedure runs inside one transaction and is committed before the
                 // returned tables are read, so a failure while reloading the entities below does
                 // not undo the save; any database exception thrown by the call leaves the
-                // transaction uncommitted and flag false.
+                // transaction uncommitted and inserted false.
                 using (DatabaseTransaction trn = new DatabaseTransaction())
                 {
                     DataSet dataSet = Cache.CurrentDatabase.RetrieveDataSet(dbCommand, false);
@@ -374,7 +374,7 @@ namespace SYMETRO.Processes
                     // persisted state; if this moved before the insert, Changed() checks such as
                     // the photo and documents ones would see nothing to send.
                     employee.ClearChangeFlag();
-                    flag = true;
+                    inserted = true;
                 }
             }
             catch (DatabaseExceptionContractUpdate exceptionContractUpdate)
@@ -399,7 +399,7 @@ namespace SYMETRO.Processes
             }
             // True only when the stored procedure call and commit completed without one of the
             // exceptions caught above.
-            return flag;
+            return inserted;
         }
     }
 }

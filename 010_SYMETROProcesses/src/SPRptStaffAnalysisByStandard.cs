@@ -485,10 +485,10 @@ namespace SYMETRO.Processes
 
             // The stylesheet is read from an embedded resource under the StaffReports namespace.
             // iIndex must be a valid index into m_Reports, which has one entry.
-            using (Stream str = a.GetManifestResourceStream("SYMETRO.Processes.StaffReports." + m_Reports[iIndex]))
+            using (Stream xsltStream = a.GetManifestResourceStream("SYMETRO.Processes.StaffReports." + m_Reports[iIndex]))
             {
                 XslTransform xl = new XslTransform();
-                xl.Load(new XmlTextReader(str));
+                xl.Load(new XmlTextReader(xsltStream));
 
                 return xl;
             }

@@ -111,23 +111,23 @@ namespace SYMETRO.Processes
             IDbCommand cmd = createDatabaseCommandFromAttribute("SAVE");
             cmd.CommandType = CommandType.StoredProcedure;
 
-            IDbCommand cmd2 = createDatabaseCommandFromAttribute("WRITELOG");
-            cmd2.CommandType = CommandType.StoredProcedure;
+            IDbCommand logCmd = createDatabaseCommandFromAttribute("WRITELOG");
+            logCmd.CommandType = CommandType.StoredProcedure;
 
             DatabaseCommandCreator.addCommandParameter(cmd, "@PersonID", Student.ID);
             DatabaseCommandCreator.addCommandParameter(cmd, "@enrolStatus", Student.EnrolStatus.IDAttribute.Value);
             DatabaseCommandCreator.addCommandParameter(cmd, "@reasonForDualRegistration",
                 Student.ReasonForDualEnrolmentAttribute);
 
-            DatabaseCommandCreator.addCommandParameter(cmd2, "@PersonID", Student.ID);
-            DatabaseCommandCreator.addCommandParameter(cmd2, "@user_id", Cache.CurrentUser.UserID);
-            DatabaseCommandCreator.addCommandParameter(cmd2, "@changed_to_status", Student.EnrolStatus.Description);
+            DatabaseCommandCreator.addCommandParameter(logCmd, "@PersonID", Student.ID);
+            DatabaseCommandCreator.addCommandParameter(logCmd, "@user_id", Cache.CurrentUser.UserID);
+            DatabaseCommandCreator.addCommandParameter(logCmd, "@changed_to_status", Student.EnrolStatus.Description);
             // PreviousValue is the status held before the edit and becomes the "from" side of the
             // log entry.
-            DatabaseCommandCreator.addCommandParameter(cmd2, "@changed_from_status",
+            DatabaseCommandCreator.addCommandParameter(logCmd, "@changed_from_status",
                 Student.EnrolStatusAttribute.PreviousValue.Description);
-            DatabaseCommandCreator.addCommandParameter(cmd2, "@notes", Student.NoteAttribute);
-            DatabaseCommandCreator.addCommandParameter(cmd2, "@studentDateOfChange", Student.DateOfChangeAttribute);
+            DatabaseCommandCreator.addCommandParameter(logCmd, "@notes", Student.NoteAttribute);
+            DatabaseCommandCreator.addCommandParameter(logCmd, "@studentDateOfChange", Student.DateOfChangeAttribute);
 
             try
             {
@@ -136,7 +136,7 @@ namespace SYMETRO.Processes
                     // Both commands must succeed before the commit; any failure leaves neither
                     // written.
                     Cache.CurrentDatabase.ExecuteNoResult(cmd, true);
-                    Cache.CurrentDatabase.ExecuteNoResult(cmd2, true);
+                    Cache.CurrentDatabase.ExecuteNoResult(logCmd, true);
                     trans.Commit();
                     // Flags are cleared only after the commit, so a failed save leaves the edit
                     // marked as changed until Undo runs.

@@ -57,11 +57,11 @@ namespace SYMETRO.Processes
                 {
                     NCYearMappings t_conversions = SYMETRO.Entities.StudentCache.GetNCYearMappings;
 					int t_ncyearId = t_conversions.GetNCYear(Student.YearGroup.BaseGroupID);
-					NationalCurriculumYear year_group = 
+					NationalCurriculumYear ncYear = 
 						(NationalCurriculumYear)SYMETRO.Entities.GroupCache.NationalCurriculumYears.ItemByID(t_ncyearId);
-					if (year_group != null)
+					if (ncYear != null)
 					{
-						Student.NationalCurriculumYearAttribute.Value = year_group;
+						Student.NationalCurriculumYearAttribute.Value = ncYear;
 						SetNCYearGroup();
 						calced = true;
 					}

@@ -272,14 +272,14 @@ namespace SYMETRO.Processes
                     MatchCollection Matches = CSVParser.Matches(line);
 
                     int last = 0;
-                    string temp = "";
+                    string cell = "";
                     r = result.NewRow();
 
                     // Cells past the column count from the first row are dropped.
                     for (int i = 0; (i < Matches.Count) && (i < columns.Length); i++)
                     {
-                        temp = line.Substring(last, Matches[i].Index - last);
-                        r[i] = temp.Trim("\"".ToCharArray());
+                        cell = line.Substring(last, Matches[i].Index - last);
+                        r[i] = cell.Trim("\"".ToCharArray());
                         last = Matches[i].Index + 1;
                     }
 

@@ -142,25 +142,25 @@ namespace SYMETRO.Processes
                         const string LOOKED_AFTER_DESCRIPTION = "Looked After Premium";
                         // Copy keeps the pupil rows to read from, and Clone gives an empty table
                         // with the same columns to write the split rows into.
-                        DataTable dataSource1 = dataSource.Copy();
-                        DataTable dataSource2 = dataSource.Clone();
+                        DataTable fileRows = dataSource.Copy();
+                        DataTable premiumRows = dataSource.Clone();
 
                         string dataMissing = "' data is missing in " + fileNamePart + " file";
 
                         // The deprivation, service and looked-after columns are required; a
                         // missing one stops the import with a message and a null return, and
                         // PupilPremiums keeps its previous value.
-                        if (!IsColumnNameValid(dataSource1, DEPRIVATION_DESCRIPTION))
+                        if (!IsColumnNameValid(fileRows, DEPRIVATION_DESCRIPTION))
                         {
                             Cache.StatusMessage("'" + DEPRIVATION_DESCRIPTION + dataMissing, UserMessageEventEnum.Error);
                             return null;
                         }
-                        else if (!IsColumnNameValid(dataSource1, SERVICE_DESCRIPTION))
+                        else if (!IsColumnNameValid(fileRows, SERVICE_DESCRIPTION))
                         {
                             Cache.StatusMessage("'" + SERVICE_DESCRIPTION + dataMissing, UserMessageEventEnum.Error);
                             return null;
                         }
-                        else if (!IsColumnNameValid(dataSource1, LOOKED_AFTER_DESCRIPTION))
+                        else if (!IsColumnNameValid(fileRows, LOOKED_AFTER_DESCRIPTION))
                         {
                             Cache.StatusMessage("'" + LOOKED_AFTER_DESCRIPTION + dataMissing, UserMessageEventEnum.Error);
                             return null;
@@ -170,39 +170,39 @@ namespace SYMETRO.Processes
                             // A pupil gets one output row per category whose cell is exactly "1",
                             // so a pupil flagged for two categories appears twice; any other
                             // value, including "Y" or "1.0", is ignored.
-                            foreach (DataRow dr1 in dataSource1.Rows)
+                            foreach (DataRow pupilRow in fileRows.Rows)
                             {
                                 string code = string.Empty;
-                                if (dr1[DEPRIVATION_DESCRIPTION].ToString() == "1")
+                                if (pupilRow[DEPRIVATION_DESCRIPTION].ToString() == "1")
                                 {
                                     // An empty code means the category is not among the chosen
                                     // premium types, and that category is then skipped for the
                                     // pupil.
                                     code = getpremiumtypecode(DEPRIVATION_DESCRIPTION);
                                     if (code != string.Empty)
-                                        copydata(dr1, dataSource2, code, DEPRIVATION_DESCRIPTION);
+                                        copydata(pupilRow, premiumRows, code, DEPRIVATION_DESCRIPTION);
                                 }
 
-                                if (dr1[SERVICE_DESCRIPTION].ToString() == "1")
+                                if (pupilRow[SERVICE_DESCRIPTION].ToString() == "1")
                                 {
                                     code = getpremiumtypecode(SERVICE_DESCRIPTION);
                                     if (code != string.Empty)
-                                        copydata(dr1, dataSource2, code, SERVICE_DESCRIPTION);
+                                        copydata(pupilRow, premiumRows, code, SERVICE_DESCRIPTION);
                                 }
 
                                 // Older CSV files do not contain the adopted from care column
-                                if (dataSource.Columns.Contains(ADOPTED_DESCRIPTION) && dr1[ADOPTED_DESCRIPTION].ToString() == "1")
+                                if (dataSource.Columns.Contains(ADOPTED_DESCRIPTION) && pupilRow[ADOPTED_DESCRIPTION].ToString() == "1")
                                 {
                                     code = getpremiumtypecode(ADOPTED_DESCRIPTION);
                                     if (code != string.Empty)
-                                        copydata(dr1, dataSource2, code, ADOPTED_DESCRIPTION);
+                                        copydata(pupilRow, premiumRows, code, ADOPTED_DESCRIPTION);
                                 }
 
-                                if (dr1[LOOKED_AFTER_DESCRIPTION].ToString() == "1")
+                                if (pupilRow[LOOKED_AFTER_DESCRIPTION].ToString() == "1")
                                 {
                                     code = getpremiumtypecode(LOOKED_AFTER_DESCRIPTION);
                                     if (code != string.Empty)
-                                        copydata(dr1, dataSource2, code, LOOKED_AFTER_DESCRIPTION);
+                                        copydata(pupilRow, premiumRows, code, LOOKED_AFTER_DESCRIPTION);
                                 }
                             }
 
@@ -230,7 +230,7 @@ namespace SYMETRO.Processes
                             {
                                 // PupilPremiums is built from the split table, not from the raw
                                 // file rows.
-                                PupilPremiums = new SYMETRO.Entities.PupilPremiumDetails(dataSource2);
+                                PupilPremiums = new SYMETRO.Entities.PupilPremiumDetails(premiumRows);
                             }
                         }
                     }
