@@ -104,7 +104,7 @@ namespace SYMETRO.Processes
 
 			// The payer branch checks the StudentRelationshipExt property, the other branch checks
 			// the field directly.
-			if((bool)relate.BillPayer) 
+			if(relate.BillPayer) 
 			{
 				return (this.StudentRelationshipExt.Valid());
 			}

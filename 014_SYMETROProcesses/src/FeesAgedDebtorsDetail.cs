@@ -74,7 +74,7 @@ namespace SYMETRO.Processes
 		/// <summary>
 		/// Selected end date for the report
 		/// </summary>
-		public DateTime ReportAsOfDate { get { return (DateTime) reportAsOfDate.Value; } }
+		public DateTime ReportAsOfDate { get { return reportAsOfDate.Value; } }
 
 		/// <summary>
 		/// Returns the payer id's for the debtors
@@ -84,24 +84,24 @@ namespace SYMETRO.Processes
 		/// <summary>
 		/// Returns the start date of period 1  
 		/// </summary>
-		public DateTime FromDate1 { get { return (DateTime)dateFrom1.Value; } }
+		public DateTime FromDate1 { get { return dateFrom1.Value; } }
 
 		/// <summary>
 		/// Returns the start date of period 2  
 		/// </summary>
-		public DateTime FromDate2 { get { return (DateTime)dateFrom2.Value; } }
+		public DateTime FromDate2 { get { return dateFrom2.Value; } }
 
 		/// <summary>
 		/// Returns the start date of period 3  
 		/// </summary>
-		public DateTime FromDate3 { get { return (DateTime)dateFrom3.Value; } }
+		public DateTime FromDate3 { get { return dateFrom3.Value; } }
 
 		/// <summary>
 		/// Returns the value if the report show balances having zero balances
 		/// </summary>
 		public bool ZeroBalance
 		{
-			get { return (bool)zeroBalance.Value; }
+			get { return zeroBalance.Value; }
 			set
 			{
 				zeroBalance.Value = value;
@@ -113,7 +113,7 @@ namespace SYMETRO.Processes
 		/// </summary>
 		public bool PupilDetails
 		{
-			get { return (bool)pupilDetails.Value; }
+			get { return pupilDetails.Value; }
 			set
 			{
 				pupilDetails.Value = value;
@@ -125,7 +125,7 @@ namespace SYMETRO.Processes
 		/// </summary>
 		public bool TelephoneNo
 		{
-			get { return (bool)telephoneNo.Value; }
+			get { return telephoneNo.Value; }
 			set
 			{
 				telephoneNo.Value = value;
@@ -137,7 +137,7 @@ namespace SYMETRO.Processes
 		/// </summary>
 		public bool Address
 		{
-			get { return (bool)address.Value; }
+			get { return address.Value; }
 			set
 			{
 				address.Value = value;
@@ -149,7 +149,7 @@ namespace SYMETRO.Processes
 		/// </summary>
 		public bool SpecialArrangements
 		{
-			get { return (bool)specialArrangements.Value; }
+			get { return specialArrangements.Value; }
 			set { specialArrangements.Value = value; }
 		}
 
@@ -158,7 +158,7 @@ namespace SYMETRO.Processes
 		/// </summary>
 		public bool GroupBy
 		{
-			get { return (bool)groupBy.Value; }
+			get { return groupBy.Value; }
 			set
 			{
 				groupBy.Value = value;
@@ -188,7 +188,7 @@ namespace SYMETRO.Processes
 		/// </summary>
 		public bool SortOrderDirection
 		{
-			get { return (bool)sortOrderDirection.Value; }
+			get { return sortOrderDirection.Value; }
 			set { sortOrderDirection.Value = value; }
 		}
 
@@ -197,7 +197,7 @@ namespace SYMETRO.Processes
 		/// </summary>
 		public bool ThenByDirection
 		{
-			get { return (bool)thenByDirection.Value; }
+			get { return thenByDirection.Value; }
 			set { thenByDirection.Value = value; }
 		}
 
@@ -842,13 +842,13 @@ namespace SYMETRO.Processes
 			Database.addCommandParameter(dbCmd, "@fromDate1", FromDate1Attribute);
 			Database.addCommandParameter(dbCmd, "@fromDate2", FromDate2Attribute);
 			Database.addCommandParameter(dbCmd, "@fromDate3", FromDate3Attribute);
-			Database.addCommandParameter(dbCmd, "@reportAsOfDate", (DateTime)reportAsOfDate.Value);
+			Database.addCommandParameter(dbCmd, "@reportAsOfDate", reportAsOfDate.Value);
 			// paymentTypesParamter must be set before Preview; GeneratePaymentTypesXML reads its
 			// Value directly.
 			Database.addCommandParameter(dbCmd, "@paymentTypes_xml", GetSaveXMLPaymentTypesContent());
 			// A null code is passed when no pupil status is chosen. The status is not
 			// marked required in the constructor.
-			Database.addCommandParameter(dbCmd, "@pupil_status", PupilStatusAttribute.Value == null ? null : (string)PupilStatusAttribute.Value.Code);
+			Database.addCommandParameter(dbCmd, "@pupil_status", PupilStatusAttribute.Value == null ? null : PupilStatusAttribute.Value.Code);
 			Database.addCommandParameter(dbCmd, "@includeSplArr", (SpecialArrangementsAttribute.Value ? 1 : 0));
 			Database database = Cache.CurrentDatabase;
 			data = database.RetrieveDataSet(dbCmd);

@@ -369,7 +369,7 @@ namespace SYMETRO.Processes
 
                         // Headers with no entry type, or any header when no entry method is set,
                         // are skipped and do not add to the ID.
-                        foreach (FeesApplyChargeEntryHeader entryHeader in ((SYMETRO.Entities.ListAttribute)ApplyCharge.ChargeEntryHeaders).Value)
+                        foreach (FeesApplyChargeEntryHeader entryHeader in ApplyCharge.ChargeEntryHeaders.Value)
 
                         {
                                 if (!entryHeader.ChargeEntryTypeAttribute.IsNull && !entryHeader.ChargeEntryType.IDAttribute.IsNull && !currentEnterBy.IsNull)

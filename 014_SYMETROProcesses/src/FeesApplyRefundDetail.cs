@@ -64,7 +64,7 @@ namespace SYMETRO.Processes
                         // exists; its first row fills ApplyRefund through the FeesBatchSummary
                         // cast.
                         if (ds.Tables[1].Rows.Count > 0)
-                            ((FeesBatchSummary)this.ApplyRefund).Populate(ds.Tables[1].Rows[0]);
+                            this.ApplyRefund.Populate(ds.Tables[1].Rows[0]);
                         
                         success = true;
                     }

@@ -322,10 +322,10 @@ namespace SYMETRO.Processes
 			// interim setting.
 			DatabaseCommandCreator.addCommandParameter(cmd, "@code", "");
 			DatabaseCommandCreator.addCommandParameter(cmd, "@description", "");
-			DatabaseCommandCreator.addCommandParameter(cmd, "@type", (int) -1);
-			DatabaseCommandCreator.addCommandParameter(cmd, "@calculationMethod", (int) -1);
+			DatabaseCommandCreator.addCommandParameter(cmd, "@type", -1);
+			DatabaseCommandCreator.addCommandParameter(cmd, "@calculationMethod", -1);
 			DatabaseCommandCreator.addCommandParameter(cmd, "@onHold", false);
-			DatabaseCommandCreator.addCommandParameter(cmd, "@interim", (int) -1);
+			DatabaseCommandCreator.addCommandParameter(cmd, "@interim", -1);
 
 			Database database = Cache.CurrentDatabase;
 

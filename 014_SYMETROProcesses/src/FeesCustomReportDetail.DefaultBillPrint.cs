@@ -170,7 +170,7 @@ namespace SYMETRO.Processes
                     // "ABC".
                     if (mtchcollnewpayer_id[0].Value.IndexOf(END_PAYER_TAG) > 0)
                     {
-                        dr_bill[0] = (string)mtchcollnewpayer_id[0].Value.Substring(START_PAYER_TAG.Length, (mtchcollnewpayer_id[0].Value.Length - END_PAYER_TAG.Length) - START_PAYER_TAG.Length);
+                        dr_bill[0] = mtchcollnewpayer_id[0].Value.Substring(START_PAYER_TAG.Length, (mtchcollnewpayer_id[0].Value.Length - END_PAYER_TAG.Length) - START_PAYER_TAG.Length);
                     }
 
 
@@ -181,7 +181,7 @@ namespace SYMETRO.Processes
 
                     if (mtchcollnewstudent_id[0].Value.IndexOf(END_STUDENT_TAG) > 0)
                     {
-                        dr_bill[1] = (string)mtchcollnewstudent_id[0].Value.Substring(START_STUDENT_TAG.Length, (mtchcollnewstudent_id[0].Value.Length - END_STUDENT_TAG.Length) - START_STUDENT_TAG.Length);
+                        dr_bill[1] = mtchcollnewstudent_id[0].Value.Substring(START_STUDENT_TAG.Length, (mtchcollnewstudent_id[0].Value.Length - END_STUDENT_TAG.Length) - START_STUDENT_TAG.Length);
                     }
 
                     // The link id joins bill rows to the balance, transaction and direct-debit
@@ -191,7 +191,7 @@ namespace SYMETRO.Processes
 
                     if (mtchcollnewpayer_student_link_id[0].Value.IndexOf(END_PAYER_STUDENT_LINK_TAG) > 0)
                     {
-                        dr_bill[2] = (string)mtchcollnewpayer_student_link_id[0].Value.Substring(START_PAYER_STUDENT_LINK_TAG.Length, (mtchcollnewpayer_student_link_id[0].Value.Length - END_PAYER_STUDENT_LINK_TAG.Length) - START_PAYER_STUDENT_LINK_TAG.Length);
+                        dr_bill[2] = mtchcollnewpayer_student_link_id[0].Value.Substring(START_PAYER_STUDENT_LINK_TAG.Length, (mtchcollnewpayer_student_link_id[0].Value.Length - END_PAYER_STUDENT_LINK_TAG.Length) - START_PAYER_STUDENT_LINK_TAG.Length);
                     }
 
 
@@ -200,7 +200,7 @@ namespace SYMETRO.Processes
 
                     if (mtchcollnewall_pupil[0].Value.IndexOf(END_ALL_PUPIL_TAG) > 0)
                     {
-                        dr_bill[3] = (string)mtchcollnewall_pupil[0].Value.Substring(START_ALL_PUPIL_TAG.Length, (mtchcollnewall_pupil[0].Value.Length - END_ALL_PUPIL_TAG.Length) - START_ALL_PUPIL_TAG.Length);
+                        dr_bill[3] = mtchcollnewall_pupil[0].Value.Substring(START_ALL_PUPIL_TAG.Length, (mtchcollnewall_pupil[0].Value.Length - END_ALL_PUPIL_TAG.Length) - START_ALL_PUPIL_TAG.Length);
                     }
 
                     // student_name is one of the few tags guarded by Count, so a block without it
@@ -210,7 +210,7 @@ namespace SYMETRO.Processes
 
                     if (mtchcollnewstudent_name.Count > 0 && mtchcollnewstudent_name[0].Value.IndexOf(END_STUDENTNAME_TAG) > 0)
                     {
-                        dr_bill[4] = (string)mtchcollnewstudent_name[0].Value.Substring(START_STUDENTNAME_TAG.Length, (mtchcollnewstudent_name[0].Value.Length - END_STUDENTNAME_TAG.Length) - START_STUDENTNAME_TAG.Length);
+                        dr_bill[4] = mtchcollnewstudent_name[0].Value.Substring(START_STUDENTNAME_TAG.Length, (mtchcollnewstudent_name[0].Value.Length - END_STUDENTNAME_TAG.Length) - START_STUDENTNAME_TAG.Length);
                     }
 
                     // Index 8 is pupil_ref. Columns 5 to 7 (house, form, boarder) are never filled
@@ -220,7 +220,7 @@ namespace SYMETRO.Processes
 
                     if (mtchcollnewpupil_ref[0].Value.IndexOf(END_PUPILREF_TAG) > 0)
                     {
-                        dr_bill[8] = (string)mtchcollnewpupil_ref[0].Value.Substring(START_PUPILREF_TAG.Length, (mtchcollnewpupil_ref[0].Value.Length - END_PUPILREF_TAG.Length) - START_PUPILREF_TAG.Length);
+                        dr_bill[8] = mtchcollnewpupil_ref[0].Value.Substring(START_PUPILREF_TAG.Length, (mtchcollnewpupil_ref[0].Value.Length - END_PUPILREF_TAG.Length) - START_PUPILREF_TAG.Length);
                     }
                     Regex regNewpayer_name = new System.Text.RegularExpressions.Regex("<payer_name>[\\s\\S]+?</payer_name>");
                     MatchCollection mtchcollnewpayer_name = regNewpayer_name.Matches(sActualString);
@@ -228,7 +228,7 @@ namespace SYMETRO.Processes
                     if (mtchcollnewpayer_name[0].Value.IndexOf(END_PAYERNAME_TAG) > 0)
                     {
                         // Column 9 is payer_name, by position.
-                        dr_bill[9] = (string)mtchcollnewpayer_name[0].Value.Substring(START_PAYERNAME_TAG.Length, (mtchcollnewpayer_name[0].Value.Length - END_PAYERNAME_TAG.Length) - START_PAYERNAME_TAG.Length);
+                        dr_bill[9] = mtchcollnewpayer_name[0].Value.Substring(START_PAYERNAME_TAG.Length, (mtchcollnewpayer_name[0].Value.Length - END_PAYERNAME_TAG.Length) - START_PAYERNAME_TAG.Length);
                     }
 
 
@@ -239,7 +239,7 @@ namespace SYMETRO.Processes
                     {
                         // Column 10 is payer_address. The pattern accepts any character, so a
                         // multi-line address matches.
-                        dr_bill[10] = (string)mtchcollnewpayer_address[0].Value.Substring(START_PAYERADD_TAG.Length, (mtchcollnewpayer_address[0].Value.Length - END_PAYERADD_TAG.Length) - START_PAYERADD_TAG.Length);
+                        dr_bill[10] = mtchcollnewpayer_address[0].Value.Substring(START_PAYERADD_TAG.Length, (mtchcollnewpayer_address[0].Value.Length - END_PAYERADD_TAG.Length) - START_PAYERADD_TAG.Length);
                     }
 
                     Regex regNewpayer_ref = new System.Text.RegularExpressions.Regex("<payer_ref>[0-9 a-zA-Z®©\\\\+~`’”“'_\\(\\^\\|\\)\\[\\]\\{\\}=\\\"\\/<:>@#\\*\\$%&amp;\\.;!?– ,-]+?</payer_ref>");
@@ -248,7 +248,7 @@ namespace SYMETRO.Processes
                     if (mtchcollnewpayer_ref[0].Value.IndexOf(END_PAYERREF_TAG) > 0)
                     {
                         // Column 11 is payer_ref.
-                        dr_bill[11] = (string)mtchcollnewpayer_ref[0].Value.Substring(START_PAYERREF_TAG.Length, (mtchcollnewpayer_ref[0].Value.Length - END_PAYERREF_TAG.Length) - START_PAYERREF_TAG.Length);
+                        dr_bill[11] = mtchcollnewpayer_ref[0].Value.Substring(START_PAYERREF_TAG.Length, (mtchcollnewpayer_ref[0].Value.Length - END_PAYERREF_TAG.Length) - START_PAYERREF_TAG.Length);
                     }
 
                     Regex regNewcharge_date = new System.Text.RegularExpressions.Regex("<charge_date>[0-9 a-zA-Z®©\\\\+~`’”“'_\\(\\^\\|\\)\\[\\]\\{\\}=\\\"\\/<:>@#\\*\\$%&amp;\\.;!?– ,-]+?</charge_date>");
@@ -258,7 +258,7 @@ namespace SYMETRO.Processes
                     {
                         // The date is kept as the raw text from the file. No parsing or culture
                         // conversion happens here.
-                        dr_bill[12] = (string)mtchcollnewcharge_date[0].Value.Substring(START_CHARGEDATE_TAG.Length, (mtchcollnewcharge_date[0].Value.Length - END_CHARGEDATE_TAG.Length) - START_CHARGEDATE_TAG.Length);
+                        dr_bill[12] = mtchcollnewcharge_date[0].Value.Substring(START_CHARGEDATE_TAG.Length, (mtchcollnewcharge_date[0].Value.Length - END_CHARGEDATE_TAG.Length) - START_CHARGEDATE_TAG.Length);
                     }
 
                     Regex regNewcharge_description = new System.Text.RegularExpressions.Regex("<charge_description>[0-9 a-zA-Z®©\\\\+~`’”“'_\\(\\^\\|\\)\\[\\]\\{\\}=\\\"\\/<:>@#\\*\\$%&amp;\\.;!?– ,-]+?</charge_description>");
@@ -267,7 +267,7 @@ namespace SYMETRO.Processes
                     if (mtchcollnewcharge_description[0].Value.IndexOf(END_CHARGEDESCRIPTION_TAG) > 0)
                     {
                         // Column 13 is charge_description.
-                        dr_bill[13] = (string)mtchcollnewcharge_description[0].Value.Substring(START_CHARGEDESCRIPTION_TAG.Length, (mtchcollnewcharge_description[0].Value.Length - END_CHARGEDESCRIPTION_TAG.Length) - START_CHARGEDESCRIPTION_TAG.Length);
+                        dr_bill[13] = mtchcollnewcharge_description[0].Value.Substring(START_CHARGEDESCRIPTION_TAG.Length, (mtchcollnewcharge_description[0].Value.Length - END_CHARGEDESCRIPTION_TAG.Length) - START_CHARGEDESCRIPTION_TAG.Length);
                     }
 
                     Regex regNewall_bill = new System.Text.RegularExpressions.Regex("<all_bill>[0-9 a-zA-Z®©\\\\+~`’”“'_\\(\\^\\|\\)\\[\\]\\{\\}=\\\"\\/<:>@#\\*\\$%&amp;\\.;!?– ,-]+?</all_bill>");
@@ -276,7 +276,7 @@ namespace SYMETRO.Processes
                     if (mtchcollnewall_bill[0].Value.IndexOf(END_ALLBILL_TAG) > 0)
                     {
                         // Index 15 (bill_number) is skipped, so that column stays null.
-                        dr_bill[14] = (string)mtchcollnewall_bill[0].Value.Substring(START_ALLBILL_TAG.Length, (mtchcollnewall_bill[0].Value.Length - END_ALLBILL_TAG.Length) - START_ALLBILL_TAG.Length);
+                        dr_bill[14] = mtchcollnewall_bill[0].Value.Substring(START_ALLBILL_TAG.Length, (mtchcollnewall_bill[0].Value.Length - END_ALLBILL_TAG.Length) - START_ALLBILL_TAG.Length);
                     }
 
                     Regex regNewbill_date = new System.Text.RegularExpressions.Regex("<bill_date>[0-9 a-zA-Z®©\\\\+~`’”“'_\\(\\^\\|\\)\\[\\]\\{\\}=\\\"\\/<:>@#\\*\\$%&amp;\\.;!?– ,-]+?</bill_date>");
@@ -285,7 +285,7 @@ namespace SYMETRO.Processes
                     if (mtchcollnewbill_date[0].Value.IndexOf(END_BILLDATE_TAG) > 0)
                     {
                         // Column 16 is bill_date, kept as raw text.
-                        dr_bill[16] = (string)mtchcollnewbill_date[0].Value.Substring(START_BILLDATE_TAG.Length, (mtchcollnewbill_date[0].Value.Length - END_BILLDATE_TAG.Length) - START_BILLDATE_TAG.Length);
+                        dr_bill[16] = mtchcollnewbill_date[0].Value.Substring(START_BILLDATE_TAG.Length, (mtchcollnewbill_date[0].Value.Length - END_BILLDATE_TAG.Length) - START_BILLDATE_TAG.Length);
                     }
 
                     Regex regNewterm = new System.Text.RegularExpressions.Regex("<term>[0-9 a-zA-Z®©\\\\+~`’”“'_\\(\\^\\|\\)\\[\\]\\{\\}=\\\"\\/<:>@#\\*\\$%&amp;\\.;!?– ,-]+?</term>");
@@ -294,7 +294,7 @@ namespace SYMETRO.Processes
                     if (mtchcollnewterm[0].Value.IndexOf(END_TERM_TAG) > 0)
                     {
                         // Column 17 is term.
-                        dr_bill[17] = (string)mtchcollnewterm[0].Value.Substring(START_TERM_TAG.Length, (mtchcollnewterm[0].Value.Length - END_TERM_TAG.Length) - START_TERM_TAG.Length);
+                        dr_bill[17] = mtchcollnewterm[0].Value.Substring(START_TERM_TAG.Length, (mtchcollnewterm[0].Value.Length - END_TERM_TAG.Length) - START_TERM_TAG.Length);
                     }
 
                     Regex regNewvat_rate = new System.Text.RegularExpressions.Regex("<vat_rate>[0-9 a-zA-Z®©\\\\+~`’”“'_\\(\\^\\|\\)\\[\\]\\{\\}=\\\"\\/<:>@#\\*\\$%&amp;\\.;!?– ,-]+?</vat_rate>");
@@ -303,7 +303,7 @@ namespace SYMETRO.Processes
                     if (mtchcollnewvat_rate[0].Value.IndexOf(END_VATRATE_TAG) > 0)
                     {
                         // Column 18 is vat_rate, kept as a string.
-                        dr_bill[18] = (string)mtchcollnewvat_rate[0].Value.Substring(START_VATRATE_TAG.Length, (mtchcollnewvat_rate[0].Value.Length - END_VATRATE_TAG.Length) - START_VATRATE_TAG.Length);
+                        dr_bill[18] = mtchcollnewvat_rate[0].Value.Substring(START_VATRATE_TAG.Length, (mtchcollnewvat_rate[0].Value.Length - END_VATRATE_TAG.Length) - START_VATRATE_TAG.Length);
                     }
 
                     Regex regNewvat_amount = new System.Text.RegularExpressions.Regex("<vat_amount>[0-9 a-zA-Z®©\\\\+~`’”“'_\\(\\^\\|\\)\\[\\]\\{\\}=\\\"\\/<:>@#\\*\\$%&amp;\\.;!?– ,-]+?</vat_amount>");
@@ -313,7 +313,7 @@ namespace SYMETRO.Processes
                     {
                         // Assigning this text to the decimal column converts it. Text that is not
                         // numeric throws here.
-                        dr_bill[19] = (string)mtchcollnewvat_amount[0].Value.Substring(START_VATAMOUNT_TAG.Length, (mtchcollnewvat_amount[0].Value.Length - END_VATAMOUNT_TAG.Length) - START_VATAMOUNT_TAG.Length);
+                        dr_bill[19] = mtchcollnewvat_amount[0].Value.Substring(START_VATAMOUNT_TAG.Length, (mtchcollnewvat_amount[0].Value.Length - END_VATAMOUNT_TAG.Length) - START_VATAMOUNT_TAG.Length);
                     }
 
                     Regex regNewamount = new System.Text.RegularExpressions.Regex("<amount>[0-9 a-zA-Z®©\\\\+~`’”“'_\\(\\^\\|\\)\\[\\]\\{\\}=\\\"\\/<:>@#\\*\\$%&amp;\\.;!?– ,-]+?</amount>");
@@ -322,7 +322,7 @@ namespace SYMETRO.Processes
                     if (mtchcollnewamount[0].Value.IndexOf(END_AMOUNT_TAG) > 0)
                     {
                         // Like vat_amount, this goes into a decimal column and must convert.
-                        dr_bill[20] = (string)mtchcollnewamount[0].Value.Substring(START_AMOUNT_TAG.Length, (mtchcollnewamount[0].Value.Length - END_AMOUNT_TAG.Length) - START_AMOUNT_TAG.Length);
+                        dr_bill[20] = mtchcollnewamount[0].Value.Substring(START_AMOUNT_TAG.Length, (mtchcollnewamount[0].Value.Length - END_AMOUNT_TAG.Length) - START_AMOUNT_TAG.Length);
                     }
 
                     Regex regNewpayment_type = new System.Text.RegularExpressions.Regex("<payment_type>[0-9 a-zA-Z®©\\\\+~`’”“'_\\(\\^\\|\\)\\[\\]\\{\\}=\\\"\\/<:>@#\\*\\$%&amp;\\.;!?– ,-]+?</payment_type>");
@@ -332,7 +332,7 @@ namespace SYMETRO.Processes
                     {
                         // Index 23 is payment_type. Columns 21 and 22 (bill_notes,
                         // direct_debit_instructions) are left null.
-                        dr_bill[23] = (string)mtchcollnewpayment_type[0].Value.Substring(START_PAYMENT_TAG.Length, (mtchcollnewpayment_type[0].Value.Length - END_PAYMENT_TAG.Length) - START_PAYMENT_TAG.Length);
+                        dr_bill[23] = mtchcollnewpayment_type[0].Value.Substring(START_PAYMENT_TAG.Length, (mtchcollnewpayment_type[0].Value.Length - END_PAYMENT_TAG.Length) - START_PAYMENT_TAG.Length);
                     }
 
                     Regex regNewgiro_number = new System.Text.RegularExpressions.Regex("<giro_number>[0-9 a-zA-Z®©\\\\+~`’”“'_\\(\\^\\|\\)\\[\\]\\{\\}=\\\"\\/<:>@#\\*\\$%&amp;\\.;!?– ,-]*?</giro_number>");
@@ -341,7 +341,7 @@ namespace SYMETRO.Processes
                     if (mtchcollnewgiro_num[0].Value.IndexOf(END_GIRO_TAG) > 0)
                     {
                         // Column 24 is giro_number.
-                        dr_bill[24] = (string)mtchcollnewgiro_num[0].Value.Substring(START_GIRO_TAG.Length, (mtchcollnewgiro_num[0].Value.Length - END_GIRO_TAG.Length) - START_GIRO_TAG.Length);
+                        dr_bill[24] = mtchcollnewgiro_num[0].Value.Substring(START_GIRO_TAG.Length, (mtchcollnewgiro_num[0].Value.Length - END_GIRO_TAG.Length) - START_GIRO_TAG.Length);
                     }
 
                     Regex regNewbill_id = new System.Text.RegularExpressions.Regex("<bill_id>[0-9 a-zA-Z®©\\\\+~`’”“'_\\(\\^\\|\\)\\[\\]\\{\\}=\\\"\\/<:>@#\\*\\$%&amp;\\.;!?– ,-]+?</bill_id>");
@@ -349,7 +349,7 @@ namespace SYMETRO.Processes
                     if (mtchcollnewbill_id[0].Value.IndexOf(END_BILLID_TAG) > 0)
                     {
                         // Column 25 is the bill id column, set by position.
-                        dr_bill[25] = (string)mtchcollnewbill_id[0].Value.Substring(START_BILLID_TAG.Length, (mtchcollnewbill_id[0].Value.Length - END_BILLID_TAG.Length) - START_BILLID_TAG.Length);
+                        dr_bill[25] = mtchcollnewbill_id[0].Value.Substring(START_BILLID_TAG.Length, (mtchcollnewbill_id[0].Value.Length - END_BILLID_TAG.Length) - START_BILLID_TAG.Length);
                     }
 
 
@@ -359,7 +359,7 @@ namespace SYMETRO.Processes
                     if (mtchcollnewcharge_code[0].Value.IndexOf(END_CHARGECODE_TAG) > 0)
                     {
                         // Column 26 is charge_code.
-                        dr_bill[26] = (string)mtchcollnewcharge_code[0].Value.Substring(START_CHARGECODE_TAG.Length, (mtchcollnewcharge_code[0].Value.Length - END_CHARGECODE_TAG.Length) - START_CHARGECODE_TAG.Length);
+                        dr_bill[26] = mtchcollnewcharge_code[0].Value.Substring(START_CHARGECODE_TAG.Length, (mtchcollnewcharge_code[0].Value.Length - END_CHARGECODE_TAG.Length) - START_CHARGECODE_TAG.Length);
                     }
 
                     Regex regNewcharge_code_type = new System.Text.RegularExpressions.Regex("<charge_code_type>[0-9 a-zA-Z®©\\\\+~`’”“'_\\(\\^\\|\\)\\[\\]\\{\\}=\\\"\\/<:>@#\\*\\$%&amp;\\.;!?– ,-]+?</charge_code_type>");
@@ -368,7 +368,7 @@ namespace SYMETRO.Processes
                     if (mtchcollnewcharge_code_type[0].Value.IndexOf(END_CHARGECODETYPE_TAG) > 0)
                     {
                         // Column 27 is the charge code type column.
-                        dr_bill[27] = (string)mtchcollnewcharge_code_type[0].Value.Substring(START_CHARGECODETYPE_TAG.Length, (mtchcollnewcharge_code_type[0].Value.Length - END_CHARGECODETYPE_TAG.Length) - START_CHARGECODETYPE_TAG.Length);
+                        dr_bill[27] = mtchcollnewcharge_code_type[0].Value.Substring(START_CHARGECODETYPE_TAG.Length, (mtchcollnewcharge_code_type[0].Value.Length - END_CHARGECODETYPE_TAG.Length) - START_CHARGECODETYPE_TAG.Length);
                     }
 
                     Regex regNewsummarise_extra_as = new System.Text.RegularExpressions.Regex("<summarise_extra_as>[0-9 a-zA-Z®©\\\\+~`’”“'_\\(\\^\\|\\)\\[\\]\\{\\}=\\\"\\/<:>@#\\*\\$%&amp;\\.;!?– ,-]+?</summarise_extra_as>");
@@ -378,7 +378,7 @@ namespace SYMETRO.Processes
                     {
                         // Column 28 is summarise_extra_as. Index 29 (summarise_to) is skipped and
                         // stays null.
-                        dr_bill[28] = (string)mtchcollnewsummarise_extra_as[0].Value.Substring(START_SUMMARISEEXTRASAS_TAG.Length, (mtchcollnewsummarise_extra_as[0].Value.Length - END_SUMMARISEEXTRASAS_TAG.Length) - START_SUMMARISEEXTRASAS_TAG.Length);
+                        dr_bill[28] = mtchcollnewsummarise_extra_as[0].Value.Substring(START_SUMMARISEEXTRASAS_TAG.Length, (mtchcollnewsummarise_extra_as[0].Value.Length - END_SUMMARISEEXTRASAS_TAG.Length) - START_SUMMARISEEXTRASAS_TAG.Length);
                     }
 
                     
@@ -388,7 +388,7 @@ namespace SYMETRO.Processes
                     // This tag is optional, because it is guarded by Count.
                     if (mtchcollnewsummarise_on.Count > 0 && mtchcollnewsummarise_on[0].Value.IndexOf(END_SUMMARISEON_TAG) > 0)
                     {
-                        dr_bill[30] = (string)mtchcollnewsummarise_on[0].Value.Substring(START_SUMMARISEON_TAG.Length, (mtchcollnewsummarise_on[0].Value.Length - END_SUMMARISEON_TAG.Length) - START_SUMMARISEON_TAG.Length);
+                        dr_bill[30] = mtchcollnewsummarise_on[0].Value.Substring(START_SUMMARISEON_TAG.Length, (mtchcollnewsummarise_on[0].Value.Length - END_SUMMARISEON_TAG.Length) - START_SUMMARISEON_TAG.Length);
                     }
                     
                     Regex regNewsequenceId = new System.Text.RegularExpressions.Regex("<sequenceId>[0-9 a-zA-Z®©\\\\+~`’”“'_\\(\\^\\|\\)\\[\\]\\{\\}=\\\"\\/<:>@#\\*\\$%&amp;\\.;!?– ,-]+?</sequenceId>");
@@ -396,7 +396,7 @@ namespace SYMETRO.Processes
                     if (mtchcollnewsequenceId[0].Value.IndexOf(END_SEQUENCEID_TAG) > 0)
                     {
                         // Column 31 is sequenceId and is required.
-                        dr_bill[31] = (string)mtchcollnewsequenceId[0].Value.Substring(START_SEQUENCEID_TAG.Length, (mtchcollnewsequenceId[0].Value.Length - END_SEQUENCEID_TAG.Length) - START_SEQUENCEID_TAG.Length);
+                        dr_bill[31] = mtchcollnewsequenceId[0].Value.Substring(START_SEQUENCEID_TAG.Length, (mtchcollnewsequenceId[0].Value.Length - END_SEQUENCEID_TAG.Length) - START_SEQUENCEID_TAG.Length);
                     }
 
                     Regex regNewemail_bill = new System.Text.RegularExpressions.Regex("<email_bill>[0-9 a-zA-Z®©\\\\+~`’”“'_\\(\\^\\|\\)\\[\\]\\{\\}=\\\"\\/<:>@#\\*\\$%&amp;\\.;!?– ,-]+?</email_bill>");
@@ -407,7 +407,7 @@ namespace SYMETRO.Processes
                     // filled.
                     if (mtchcollnewsequenceId.Count > 0 && mtchcollnewsequenceId[0].Value.IndexOf(END_EMAIL_TAG) > 0)
                     {
-                        dr_bill[32] = (string)mtchcollnewsequenceId[0].Value.Substring(START_EMAIL_TAG.Length, (mtchcollnewsequenceId[0].Value.Length - END_EMAIL_TAG.Length) - START_EMAIL_TAG.Length);
+                        dr_bill[32] = mtchcollnewsequenceId[0].Value.Substring(START_EMAIL_TAG.Length, (mtchcollnewsequenceId[0].Value.Length - END_EMAIL_TAG.Length) - START_EMAIL_TAG.Length);
                     }
 
                     dtBills.Rows.Add(dr_bill); 
@@ -451,7 +451,7 @@ namespace SYMETRO.Processes
                     if (mtchcollnononBills[0].Value.IndexOf(END_NOOFBILLS_TAG) > 0)
                     {
                         // The totals are kept as strings. All columns of this table are untyped.
-                        dr_bl[0] = (string)mtchcollnononBills[0].Value.Substring(START_NOOFBILLS_TAG.Length, (mtchcollnononBills[0].Value.Length - END_NOOFBILLS_TAG.Length) - START_NOOFBILLS_TAG.Length);
+                        dr_bl[0] = mtchcollnononBills[0].Value.Substring(START_NOOFBILLS_TAG.Length, (mtchcollnononBills[0].Value.Length - END_NOOFBILLS_TAG.Length) - START_NOOFBILLS_TAG.Length);
                     }
 
                     Regex regNewFeesTotal = new System.Text.RegularExpressions.Regex("<fees_Total>[0-9 a-zA-Z®©\\\\+~`’”“'_\\(\\^\\|\\)\\[\\]\\{\\}=\\\"\\/<:>@#\\*\\$%&amp;\\.;!?– ,-]+?</fees_Total>");
@@ -459,7 +459,7 @@ namespace SYMETRO.Processes
 
                     if (mtchcollnewFeesTotal[0].Value.IndexOf(END_FEESTOTAL_TAG) > 0)
                     {
-                        dr_bl[1] = (string)mtchcollnewFeesTotal[0].Value.Substring(START_FEESTOTAL_TAG.Length, (mtchcollnewFeesTotal[0].Value.Length - END_FEESTOTAL_TAG.Length) - START_FEESTOTAL_TAG.Length);
+                        dr_bl[1] = mtchcollnewFeesTotal[0].Value.Substring(START_FEESTOTAL_TAG.Length, (mtchcollnewFeesTotal[0].Value.Length - END_FEESTOTAL_TAG.Length) - START_FEESTOTAL_TAG.Length);
                     }
 
                     Regex regNewExtrasTotal = new System.Text.RegularExpressions.Regex("<extras_Total>[0-9 a-zA-Z®©\\\\+~`’”“'_\\(\\^\\|\\)\\[\\]\\{\\}=\\\"\\/<:>@#\\*\\$%&amp;\\.;!?– ,-]+?</extras_Total>");
@@ -467,7 +467,7 @@ namespace SYMETRO.Processes
 
                     if (mtchcollnewExtrasTotal[0].Value.IndexOf(END_EXTRASTOTAL_TAG) > 0)
                     {
-                        dr_bl[2] = (string)mtchcollnewExtrasTotal[0].Value.Substring(START_EXTRASTOTAL_TAG.Length, (mtchcollnewExtrasTotal[0].Value.Length - END_EXTRASTOTAL_TAG.Length) - START_EXTRASTOTAL_TAG.Length);
+                        dr_bl[2] = mtchcollnewExtrasTotal[0].Value.Substring(START_EXTRASTOTAL_TAG.Length, (mtchcollnewExtrasTotal[0].Value.Length - END_EXTRASTOTAL_TAG.Length) - START_EXTRASTOTAL_TAG.Length);
                     }
 
                     Regex regNewcreditTotal = new System.Text.RegularExpressions.Regex("<credit_Total>[0-9 a-zA-Z®©\\\\+~`’”“'_\\(\\^\\|\\)\\[\\]\\{\\}=\\\"\\/<:>@#\\*\\$%&amp;\\.;!?– ,-]+?</credit_Total>");
@@ -475,7 +475,7 @@ namespace SYMETRO.Processes
 
                     if (mtchcollnewcreditTotal[0].Value.IndexOf(END_CREDITTOTAL_TAG) > 0)
                     {
-                        dr_bl[3] = (string)mtchcollnewcreditTotal[0].Value.Substring(START_CREDITTOTAL_TAG.Length, (mtchcollnewcreditTotal[0].Value.Length - END_CREDITTOTAL_TAG.Length) - START_CREDITTOTAL_TAG.Length);
+                        dr_bl[3] = mtchcollnewcreditTotal[0].Value.Substring(START_CREDITTOTAL_TAG.Length, (mtchcollnewcreditTotal[0].Value.Length - END_CREDITTOTAL_TAG.Length) - START_CREDITTOTAL_TAG.Length);
                     }
 
                     Regex regNewcreditExtrasTotal = new System.Text.RegularExpressions.Regex("<credit_extras_Total>[0-9 a-zA-Z®©\\\\+~`’”“'_\\(\\^\\|\\)\\[\\]\\{\\}=\\\"\\/<:>@#\\*\\$%&amp;\\.;!?– ,-]+?</credit_extras_Total>");
@@ -483,7 +483,7 @@ namespace SYMETRO.Processes
 
                     if (mtchcollCreditExtrasTotal[0].Value.IndexOf(END_CREDITEXTRASTOTAL_TAG) > 0)
                     {
-                        dr_bl[4] = (string)mtchcollCreditExtrasTotal[0].Value.Substring(START_CREDITEXTRASTOTAL_TAG.Length, (mtchcollCreditExtrasTotal[0].Value.Length - END_CREDITEXTRASTOTAL_TAG.Length) - START_CREDITEXTRASTOTAL_TAG.Length);
+                        dr_bl[4] = mtchcollCreditExtrasTotal[0].Value.Substring(START_CREDITEXTRASTOTAL_TAG.Length, (mtchcollCreditExtrasTotal[0].Value.Length - END_CREDITEXTRASTOTAL_TAG.Length) - START_CREDITEXTRASTOTAL_TAG.Length);
                     }
 
                     dtValidateData.Rows.Add(dr_bl); 
@@ -521,7 +521,7 @@ namespace SYMETRO.Processes
                     MatchCollection mtchcollnewStudentid = regNewpayer_student_link_id.Matches(sActualString1);
                     if (mtchcollnewStudentid[0].Value.IndexOf(END_PAYER_STUDENT_LINK_TAG) > 0)
                     {
-                        dr_bl[0] = (string)mtchcollnewStudentid[0].Value.Substring(START_PAYER_STUDENT_LINK_TAG.Length, (mtchcollnewStudentid[0].Value.Length - END_PAYER_STUDENT_LINK_TAG.Length) - START_PAYER_STUDENT_LINK_TAG.Length);
+                        dr_bl[0] = mtchcollnewStudentid[0].Value.Substring(START_PAYER_STUDENT_LINK_TAG.Length, (mtchcollnewStudentid[0].Value.Length - END_PAYER_STUDENT_LINK_TAG.Length) - START_PAYER_STUDENT_LINK_TAG.Length);
                     }
 
                     Regex regpayerId = new System.Text.RegularExpressions.Regex("<payer_id>[0-9 a-zA-Z®©\\\\+~`’”“'_\\(\\^\\|\\)\\[\\]\\{\\}=\\\"\\/<:>@#\\*\\$%&amp;\\.;!?– ,-]+?</payer_id>");
@@ -529,7 +529,7 @@ namespace SYMETRO.Processes
 
                     if (mtchcollnewpayerid[0].Value.IndexOf(END_PAYER_TAG) > 0)
                     {
-                        dr_bl[1] = (string)mtchcollnewpayerid[0].Value.Substring(START_PAYER_TAG.Length, (mtchcollnewpayerid[0].Value.Length - END_PAYER_TAG.Length) - START_PAYER_TAG.Length);
+                        dr_bl[1] = mtchcollnewpayerid[0].Value.Substring(START_PAYER_TAG.Length, (mtchcollnewpayerid[0].Value.Length - END_PAYER_TAG.Length) - START_PAYER_TAG.Length);
                     }
 
                     // Every transaction field below is required.
@@ -538,7 +538,7 @@ namespace SYMETRO.Processes
 
                     if (mtchcolnewtrantype[0].Value.IndexOf(END_TRANSACTIONTYPE_TAG) > 0)
                     {
-                        dr_bl[2] = (string)mtchcolnewtrantype[0].Value.Substring(START_TRANSACTIONTYPE_TAG.Length, (mtchcolnewtrantype[0].Value.Length - END_TRANSACTIONTYPE_TAG.Length) - START_TRANSACTIONTYPE_TAG.Length);
+                        dr_bl[2] = mtchcolnewtrantype[0].Value.Substring(START_TRANSACTIONTYPE_TAG.Length, (mtchcolnewtrantype[0].Value.Length - END_TRANSACTIONTYPE_TAG.Length) - START_TRANSACTIONTYPE_TAG.Length);
                     }
 
                     Regex regTransAmt = new System.Text.RegularExpressions.Regex("<transaction_amount>[0-9 a-zA-Z®©\\\\+~`’”“'_\\(\\^\\|\\)\\[\\]\\{\\}=\\\"\\/<:>@#\\*\\$%&amp;\\.;!?– ,-]+?</transaction_amount>");
@@ -547,7 +547,7 @@ namespace SYMETRO.Processes
                     if (mtchcolTransAmt[0].Value.IndexOf(END_TRANSACTIONAMOUNT_TAG) > 0)
                     {
                         // The amount is stored as text, because this column is untyped.
-                        dr_bl[3] = (string)mtchcolTransAmt[0].Value.Substring(START_TRANSACTIONAMOUNT_TAG.Length, (mtchcolTransAmt[0].Value.Length - END_TRANSACTIONAMOUNT_TAG.Length) - START_TRANSACTIONAMOUNT_TAG.Length);
+                        dr_bl[3] = mtchcolTransAmt[0].Value.Substring(START_TRANSACTIONAMOUNT_TAG.Length, (mtchcolTransAmt[0].Value.Length - END_TRANSACTIONAMOUNT_TAG.Length) - START_TRANSACTIONAMOUNT_TAG.Length);
                     }
 
                     Regex regTransDate = new System.Text.RegularExpressions.Regex("<transaction_date>[0-9 a-zA-Z®©\\\\+~`’”“'_\\(\\^\\|\\)\\[\\]\\{\\}=\\\"\\/<:>@#\\*\\$%&amp;\\.;!?– ,-]+?</transaction_date>");
@@ -555,7 +555,7 @@ namespace SYMETRO.Processes
 
                     if (mtchcolTransDate[0].Value.IndexOf(END_TRANSACTIONDATE_TAG) > 0)
                     {
-                        dr_bl[4] = (string)mtchcolTransDate[0].Value.Substring(START_TRANSACTIONDATE_TAG.Length, (mtchcolTransDate[0].Value.Length - END_TRANSACTIONDATE_TAG.Length) - START_TRANSACTIONDATE_TAG.Length);
+                        dr_bl[4] = mtchcolTransDate[0].Value.Substring(START_TRANSACTIONDATE_TAG.Length, (mtchcolTransDate[0].Value.Length - END_TRANSACTIONDATE_TAG.Length) - START_TRANSACTIONDATE_TAG.Length);
                     }
 
                     Regex regTransRef = new System.Text.RegularExpressions.Regex("<transaction_reference>[0-9 a-zA-Z®©\\\\+~`’”“'_\\(\\^\\|\\)\\[\\]\\{\\}=\\\"\\/<:>@#\\*\\$%&amp;\\.;!?– ,-]+?</transaction_reference>");
@@ -563,7 +563,7 @@ namespace SYMETRO.Processes
 
                     if (mtchcolTransRef[0].Value.IndexOf(END_TRANSACTIONREF_TAG) > 0)
                     {
-                        dr_bl[5] = (string)mtchcolTransRef[0].Value.Substring(START_TRANSACTIONREF_TAG.Length, (mtchcolTransRef[0].Value.Length - END_TRANSACTIONREF_TAG.Length) - START_TRANSACTIONREF_TAG.Length);
+                        dr_bl[5] = mtchcolTransRef[0].Value.Substring(START_TRANSACTIONREF_TAG.Length, (mtchcolTransRef[0].Value.Length - END_TRANSACTIONREF_TAG.Length) - START_TRANSACTIONREF_TAG.Length);
                     }
 
                     Regex regTransAbb = new System.Text.RegularExpressions.Regex("<transaction_type_abb>[0-9 a-zA-Z®©\\\\+~`’”“'_\\(\\^\\|\\)\\[\\]\\{\\}=\\\"\\/<:>@#\\*\\$%&amp;\\.;!?– ,-]+?</transaction_type_abb>");
@@ -571,7 +571,7 @@ namespace SYMETRO.Processes
 
                     if (mtchcolTransAbb[0].Value.IndexOf(END_TRANSACTIONABB_TAG) > 0)
                     {
-                        dr_bl[6] = (string)mtchcolTransAbb[0].Value.Substring(START_TRANSACTIONABB_TAG.Length, (mtchcolTransAbb[0].Value.Length - END_TRANSACTIONABB_TAG.Length) - START_TRANSACTIONABB_TAG.Length);
+                        dr_bl[6] = mtchcolTransAbb[0].Value.Substring(START_TRANSACTIONABB_TAG.Length, (mtchcolTransAbb[0].Value.Length - END_TRANSACTIONABB_TAG.Length) - START_TRANSACTIONABB_TAG.Length);
                     }
 
                     Regex regVatAmt = new System.Text.RegularExpressions.Regex("<vat_amount>[0-9 a-zA-Z®©\\\\+~`’”“'_\\(\\^\\|\\)\\[\\]\\{\\}=\\\"\\/<:>@#\\*\\$%&amp;\\.;!?– ,-]+?</vat_amount>");
@@ -581,7 +581,7 @@ namespace SYMETRO.Processes
                     // both must keep the same spelling.
                     if (mtchcolVatAmt[0].Value.IndexOf(END_VATAMOUNT_TAG) > 0)
                     {
-                        dr_bl[7] = (string)mtchcolVatAmt[0].Value.Substring(START_VATAMOUNT_TAG.Length, (mtchcolVatAmt[0].Value.Length - END_VATAMOUNT_TAG.Length) - START_VATAMOUNT_TAG.Length);
+                        dr_bl[7] = mtchcolVatAmt[0].Value.Substring(START_VATAMOUNT_TAG.Length, (mtchcolVatAmt[0].Value.Length - END_VATAMOUNT_TAG.Length) - START_VATAMOUNT_TAG.Length);
                     }
 
                     dtBalances.Rows.Add(dr_bl); 
@@ -618,7 +618,7 @@ namespace SYMETRO.Processes
                     MatchCollection mtchcollnewStudentid = regNestudent_id.Matches(strConvert2);
                     if (mtchcollnewStudentid[0].Value.IndexOf(END_PAYER_STUDENT_LINK_TAG) > 0)
                     {
-                        dr_bl[0] = (string)mtchcollnewStudentid[0].Value.Substring(START_PAYER_STUDENT_LINK_TAG.Length, (mtchcollnewStudentid[0].Value.Length - END_PAYER_STUDENT_LINK_TAG.Length) - START_PAYER_STUDENT_LINK_TAG.Length);
+                        dr_bl[0] = mtchcollnewStudentid[0].Value.Substring(START_PAYER_STUDENT_LINK_TAG.Length, (mtchcollnewStudentid[0].Value.Length - END_PAYER_STUDENT_LINK_TAG.Length) - START_PAYER_STUDENT_LINK_TAG.Length);
                     }
 
                     Regex regNewpayerId = new System.Text.RegularExpressions.Regex("<payer_id>[0-9 a-zA-Z®©\\\\+~`’”“'_\\(\\^\\|\\)\\[\\]\\{\\}=\\\"\\/<:>@#\\*\\$%&amp;\\.;!?– ,-]+?</payer_id>");
@@ -626,7 +626,7 @@ namespace SYMETRO.Processes
 
                     if (mtchcollnewpayerid[0].Value.IndexOf(END_PAYER_TAG) > 0)
                     {
-                        dr_bl[1] = (string)mtchcollnewpayerid[0].Value.Substring(START_PAYER_TAG.Length, (mtchcollnewpayerid[0].Value.Length - END_PAYER_TAG.Length) - START_PAYER_TAG.Length);
+                        dr_bl[1] = mtchcollnewpayerid[0].Value.Substring(START_PAYER_TAG.Length, (mtchcollnewpayerid[0].Value.Length - END_PAYER_TAG.Length) - START_PAYER_TAG.Length);
                     }
 
                     Regex regPrevBalance = new System.Text.RegularExpressions.Regex("<bf_balance>[0-9 a-zA-Z®©\\\\+~`’”“'_\\(\\^\\|\\)\\[\\]\\{\\}=\\\"\\/<:>@#\\*\\$%&amp;\\.;!?– ,-]+?</bf_balance>");
@@ -635,7 +635,7 @@ namespace SYMETRO.Processes
                     // The balance is kept as text.
                     if (mtchcollPrevBalance[0].Value.IndexOf(END_BFBALANCE_TAG) > 0)
                     {
-                        dr_bl[2] = (string)mtchcollPrevBalance[0].Value.Substring(START_BFBALANCE_TAG.Length, (mtchcollPrevBalance[0].Value.Length - END_BFBALANCE_TAG.Length) - START_BFBALANCE_TAG.Length);
+                        dr_bl[2] = mtchcollPrevBalance[0].Value.Substring(START_BFBALANCE_TAG.Length, (mtchcollPrevBalance[0].Value.Length - END_BFBALANCE_TAG.Length) - START_BFBALANCE_TAG.Length);
                     }
 
 
@@ -671,7 +671,7 @@ namespace SYMETRO.Processes
                     MatchCollection mtchcollnewStudentid = regNewpayer_student_link_id.Matches(ssActualString3);
                     if (mtchcollnewStudentid[0].Value.IndexOf(END_PAYER_STUDENT_LINK_TAG) > 0)
                     {
-                        dr_bl[0] = (string)mtchcollnewStudentid[0].Value.Substring(START_PAYER_STUDENT_LINK_TAG.Length, (mtchcollnewStudentid[0].Value.Length - END_PAYER_STUDENT_LINK_TAG.Length) - START_PAYER_STUDENT_LINK_TAG.Length);
+                        dr_bl[0] = mtchcollnewStudentid[0].Value.Substring(START_PAYER_STUDENT_LINK_TAG.Length, (mtchcollnewStudentid[0].Value.Length - END_PAYER_STUDENT_LINK_TAG.Length) - START_PAYER_STUDENT_LINK_TAG.Length);
                     }
 
                     // The payment date and amount are required and are stored as text.
@@ -680,7 +680,7 @@ namespace SYMETRO.Processes
 
                     if (mtchcollpaymentDate[0].Value.IndexOf(END_PAYMENTDATE_TAG) > 0)
                     {
-                        dr_bl[1] = (string)mtchcollpaymentDate[0].Value.Substring(START_PAYMENTDATE_TAG.Length, (mtchcollpaymentDate[0].Value.Length - END_PAYMENTDATE_TAG.Length) - START_PAYMENTDATE_TAG.Length);
+                        dr_bl[1] = mtchcollpaymentDate[0].Value.Substring(START_PAYMENTDATE_TAG.Length, (mtchcollpaymentDate[0].Value.Length - END_PAYMENTDATE_TAG.Length) - START_PAYMENTDATE_TAG.Length);
                     }
 
                     Regex regNewddamt = new System.Text.RegularExpressions.Regex("<dd_amount>[0-9 a-zA-Z®©\\\\+~`’”“'_\\(\\^\\|\\)\\[\\]\\{\\}=\\\"\\/<:>@#\\*\\$%&amp;\\.;!?– ,-]+?</dd_amount>");
@@ -688,7 +688,7 @@ namespace SYMETRO.Processes
 
                     if (matchcolddamt[0].Value.IndexOf(END_DDAMOUNT_TAG) > 0)
                     {
-                        dr_bl[2] = (string)matchcolddamt[0].Value.Substring(START_DDAMOUNT_TAG.Length, (matchcolddamt[0].Value.Length - END_DDAMOUNT_TAG.Length) - START_DDAMOUNT_TAG.Length);
+                        dr_bl[2] = matchcolddamt[0].Value.Substring(START_DDAMOUNT_TAG.Length, (matchcolddamt[0].Value.Length - END_DDAMOUNT_TAG.Length) - START_DDAMOUNT_TAG.Length);
                     }
 
                     dtDdInfo.Rows.Add(dr_bl); 
@@ -723,21 +723,21 @@ namespace SYMETRO.Processes
                     // The address, person id and student id are required in each recipient block.
                     if (mtchcollemail_address[0].Value.IndexOf(END_EMAILADD_TAG) > 0)
                     {
-                        dr_email[0] = (string)mtchcollemail_address[0].Value.Substring(START_EMAILADD_TAG.Length, (mtchcollemail_address[0].Value.Length - END_EMAILADD_TAG.Length) - START_EMAILADD_TAG.Length);
+                        dr_email[0] = mtchcollemail_address[0].Value.Substring(START_EMAILADD_TAG.Length, (mtchcollemail_address[0].Value.Length - END_EMAILADD_TAG.Length) - START_EMAILADD_TAG.Length);
                     }
 
                     Regex regpersonId = new System.Text.RegularExpressions.Regex("<person_id>[0-9 a-zA-Z®©\\\\+~`’”“'_\\(\\^\\|\\)\\[\\]\\{\\}=\\\"\\/<:>@#\\*\\$%&amp;\\.;!?– ,-]+?</person_id>");
                     MatchCollection mtchcollpersonId = regpersonId.Matches(strConvert5);
                     if (mtchcollpersonId[0].Value.IndexOf(END_PERSONID_TAG) > 0)
                     {
-                        dr_email[1] = (string)mtchcollpersonId[0].Value.Substring(START_PERSONID_TAG.Length, (mtchcollpersonId[0].Value.Length - END_PERSONID_TAG.Length) - START_PERSONID_TAG.Length);
+                        dr_email[1] = mtchcollpersonId[0].Value.Substring(START_PERSONID_TAG.Length, (mtchcollpersonId[0].Value.Length - END_PERSONID_TAG.Length) - START_PERSONID_TAG.Length);
                     }
 
                     Regex regstudentId = new System.Text.RegularExpressions.Regex("<student_id>[0-9 a-zA-Z®©\\\\+~`’”“'_\\(\\^\\|\\)\\[\\]\\{\\}=\\\"\\/<:>@#\\*\\$%&amp;\\.;!?– ,-]+?</student_id>");
                     MatchCollection mtchcollstudentId = regstudentId.Matches(strConvert5);
                     if (mtchcollstudentId[0].Value.IndexOf(END_STUDENT_TAG) > 0)
                     {
-                        dr_email[2] = (string)mtchcollstudentId[0].Value.Substring(START_STUDENT_TAG.Length, (mtchcollstudentId[0].Value.Length - END_STUDENT_TAG.Length) - START_STUDENT_TAG.Length);
+                        dr_email[2] = mtchcollstudentId[0].Value.Substring(START_STUDENT_TAG.Length, (mtchcollstudentId[0].Value.Length - END_STUDENT_TAG.Length) - START_STUDENT_TAG.Length);
                     }
 
                     Regex regpayerRef = new System.Text.RegularExpressions.Regex("<payer_ref>[0-9 a-zA-Z®©\\\\+~`’”“'_\\(\\^\\|\\)\\[\\]\\{\\}=\\\"\\/<:>@#\\*\\$%&amp;\\.;!?– ,-]+?</payer_ref>");
@@ -745,14 +745,14 @@ namespace SYMETRO.Processes
                     // The payer and pupil references are optional and stay null when absent.
                     if (mtchcollpayerRef.Count > 0 && mtchcollpayerRef[0].Value.IndexOf(END_PAYERREF_TAG) > 0)
                     {
-                        dr_email[3] = (string)mtchcollpayerRef[0].Value.Substring(START_PAYERREF_TAG.Length, (mtchcollpayerRef[0].Value.Length - END_PAYERREF_TAG.Length) - START_PAYERREF_TAG.Length);
+                        dr_email[3] = mtchcollpayerRef[0].Value.Substring(START_PAYERREF_TAG.Length, (mtchcollpayerRef[0].Value.Length - END_PAYERREF_TAG.Length) - START_PAYERREF_TAG.Length);
                     }
 
                     Regex regpupilRef = new System.Text.RegularExpressions.Regex("<pupil_ref>[0-9 a-zA-Z®©\\\\+~`’”“'_\\(\\^\\|\\)\\[\\]\\{\\}=\\\"\\/<:>@#\\*\\$%&amp;\\.;!?– ,-]+?</pupil_ref>");
                     MatchCollection mtchcollpupilRef = regpupilRef.Matches(strConvert5);
                     if (mtchcollpupilRef.Count > 0 && mtchcollpupilRef[0].Value.IndexOf(END_PUPILREF_TAG) > 0)
                     {
-                        dr_email[4] = (string)mtchcollpupilRef[0].Value.Substring(START_PUPILREF_TAG.Length, (mtchcollpupilRef[0].Value.Length - END_PUPILREF_TAG.Length) - START_PUPILREF_TAG.Length);
+                        dr_email[4] = mtchcollpupilRef[0].Value.Substring(START_PUPILREF_TAG.Length, (mtchcollpupilRef[0].Value.Length - END_PUPILREF_TAG.Length) - START_PUPILREF_TAG.Length);
                     }
 
                     dtMail.Rows.Add(dr_email); 

@@ -355,7 +355,7 @@ namespace SYMETRO.Processes
             bool dateOK = true;
             try
             {
-                DateTime tDate = DateTime.Parse((string)sdate);
+                DateTime tDate = DateTime.Parse(sdate);
             }
             catch (FormatException fe)
             {

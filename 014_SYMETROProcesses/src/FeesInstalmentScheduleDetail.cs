@@ -609,10 +609,10 @@ namespace SYMETRO.Processes
 
             foreach (FeesFinancialRelationship aRelationship in InstalmentArrangements.Value)
             {
-                aFinancialRelationship = (FeesFinancialRelationship)aRelationship;
+                aFinancialRelationship = aRelationship;
                 foreach (FeesInstalment instalment in aFinancialRelationship.Instalments.Value)
                 {
-                    anInstalment = (FeesInstalment)instalment;
+                    anInstalment = instalment;
                     // Under standing orders, every collection date on or before today is locked,
                     // whatever the instalments hold. This check runs once per instalment but has
                     // the same effect each time.

@@ -123,7 +123,7 @@ namespace SYMETRO.Processes
 			IDbCommand updateCommand = createDatabaseCommandFromAttribute();
 			updateCommand.CommandType = CommandType.StoredProcedure;
 	
-			DatabaseCommandCreator.addCommandParameter(updateCommand, "@payer_id", ((SYMETRO.Entities.PersonSummary)Payer).PersonID);
+			DatabaseCommandCreator.addCommandParameter(updateCommand, "@payer_id", Payer.PersonID);
 			DatabaseCommandCreator.addCommandParameter(updateCommand, "@allocation_xml",TransactionLinks.GeSaveXMLContent());
 			DatabaseCommandCreator.addCommandParameter(updateCommand, "@user_id", Cache.CurrentUser.UserID);
 			

@@ -509,7 +509,7 @@ namespace SYMETRO.Processes
                 success = true;
                 // Lines are generated only once the header passes validation. An empty selection
                 // still returns true and adds nothing.
-                foreach (BillPayerSummary personToCharge in ((ListAttribute)selectedPeople).Value)
+                foreach (BillPayerSummary personToCharge in selectedPeople.Value)
                 {
                     generateBillLine(personToCharge, selectedRelationship, CurrentEntryHeader);
                 }

@@ -504,7 +504,7 @@ namespace SYMETRO.Processes
 			int prevpayerlinkid = -1;
 			// One copy of the whole body is written per instalment. The list is expected to be
 			// grouped by payer, because a change of payer link id is what starts a new document.
-			foreach( FeesFinancialRelationship instalment in ((ListAttribute)instalmentData).Value )
+			foreach( FeesFinancialRelationship instalment in instalmentData.Value )
 			{
 				i++;
 				j = instalment.PayerPayForLinkId;
@@ -535,7 +535,7 @@ namespace SYMETRO.Processes
 
 				// The last instalment gets the real footer tags back. The replace is limited to
 				// the final occurrence, so the payer's earlier copies keep "Continued".
-				if( i == ((ListAttribute)instalmentData).Value.Count )
+				if( i == instalmentData.Value.Count )
 				{
 					int stFooter = sb.ToString().LastIndexOf( displayFooter );
 					int lenOfTag1 = displayFooter.Length;

@@ -171,7 +171,7 @@ namespace SYMETRO.UserInterfaces.Reports
                 this.Fields["TransactionAmount"].Value = dataSetGLInterface.Tables[tableNo].Rows[rowCount]["TransactionAmount"];
                 // A null amount converts to an empty string, so it is shown but left out of both
                 // totals.
-                if (((object)this.Fields["TransactionAmount"].Value).ToString() != "") 
+                if (this.Fields["TransactionAmount"].Value.ToString() != "") 
 				{
 					amount = Convert.ToDouble(this.Fields["TransactionAmount"].Value);
 					// Positive amounts count as credits. Zero and negative amounts go to debits,
