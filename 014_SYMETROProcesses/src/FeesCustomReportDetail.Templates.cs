@@ -12,9 +12,9 @@ namespace SYMETRO.Processes
 {
     public sealed partial class FeesCustomReportDetail : ProcessBase, IValidateable
     {
-        #region Task#5 Changes
+        #region Templates and bill files
         /// <summary>
-        /// Task#5 - Charges printed per family
+        /// Charges printed per family
         /// This function writes Billxml to separate temp file
         /// </summary>
         /// <param name="billids"></param>
@@ -52,7 +52,7 @@ namespace SYMETRO.Processes
         /// <returns>The function returns a boolean value after checking the payer in the data table.</returns>
         private bool GetXMLStringForSendingMail(StringBuilder XMLString, System.Data.DataTable datatableEmail, int payerId, string PathOfDestFile)
         {
-            //-- Task#5, attached the bills to email
+            // Attaches the bills to the email
             string emails = String.Empty;
             // Only the first matching row is used, because the loop breaks after one address. The
             // person_id filter is quoted as text, so payerId is compared in the column's string
@@ -90,7 +90,7 @@ namespace SYMETRO.Processes
 
             string emailFrom = SYMETRO.Entities.FeesCache.ParameterEmailSetting.FeesEmailFromAttribute.Value;
 
-            //SYMETRO-2915 - The email server does not understand these characters.
+            //The email server does not understand these characters.
             string emailBody = SecurityElement.Escape(SYMETRO.Entities.FeesCache.ParameterEmailSetting.FeesEmailBodySignatureAttribute.Value);
 
 
@@ -520,7 +520,6 @@ namespace SYMETRO.Processes
             {
                 isLastTransactionForBothTypes = IsLastRecord(DataSetBills, drRow, reportContents, isSingleBillPerPayer);
             }
-            //Task#2 start
             int lastdetailIndex = reportContents.ToString().LastIndexOf(TAG_FOR_DETAILTAGS_IDENTIFICATION);
 
             int indexOfsepTotal = reportContents.ToString().LastIndexOf(TAG_FOR_SEPERATETOTALTAGS_IDENTIFICATION);
@@ -571,12 +570,11 @@ namespace SYMETRO.Processes
             reportContents.Replace(TAG_FOR_HEADING_IDENTIFICATION, string.Empty);
             reportContents.Replace("&lt;&lt;NTS&gt;&gt;", string.Empty);
             reportContents.Replace(TAG_FOR_PAYERTOTAL_IDENTIFICATION, string.Empty);
-            //SYMETRO-2666 to remove the name of the PayerId
+            //Removes the name of the PayerId
             reportContents.Replace(TAG_FOR_TOTALTAGS_IDENTIFICATION, string.Empty);
             reportContents.Replace(TAG_FOR_GRANDTOTALTAGS_IDENTIFICATION, string.Empty);
 
             reportContents.Replace(TAG_FOR_TOTALTAGS_IDENTIFICATION, string.Empty);
-            //Task#2 start
             while (reportContents.ToString().IndexOf(TAG_FOR_COMBINEDTOTALTAGS_IDENTIFICATION) > -1)
             {
                 int indexIdentifyTable = reportContents.ToString().IndexOf(TAG_FOR_COMBINEDTOTALTAGS_IDENTIFICATION);
@@ -597,8 +595,6 @@ namespace SYMETRO.Processes
                 }
             }
 
-            //Task#2 end
-            //Task#2 start
 
             while (reportContents.ToString().IndexOf(TAG_FOR_SEPERATETOTALTAGS_IDENTIFICATION) > -1)
             {
@@ -617,9 +613,8 @@ namespace SYMETRO.Processes
                     }
                 }
             }
-            //Task#2 end
             reportContents.Replace(TAG_FOR_STATEMENTTAGS_IDENTIFICATION, new string(' ', TAG_FOR_STATEMENTTAGS_IDENTIFICATION.Length));
-            //SYMETRO-3152 - new tag to display Bill Total.
+            //Tag that displays the Bill Total.
             reportContents.Replace(TAG_FOR_STATEMENTTAGS_NO_ZERO_IDENTIFICATION, new string(' ', TAG_FOR_STATEMENTTAGS_NO_ZERO_IDENTIFICATION.Length));
             // Statement and balance-forward tags are overwritten with spaces of the same length
             // instead of being deleted, which keeps the text length and the column spacing.

@@ -855,7 +855,7 @@ namespace SYMETRO.Processes
             // link separately.
             if (SYMETRO.Entities.FeesCache.ParameterDirectDebit.UserReference.CodeAttribute.Value == "PAYER")
             {
-                //FP-3258 - Set payment no based on payer. 
+                //Set payment no based on payer. 
                 foreach (FeesDirectDebitPayerLink link in currentBACSSummary.PayerLinks.Value)
                 {
                     if (link.IsChecked)
@@ -879,7 +879,7 @@ namespace SYMETRO.Processes
             }
             else
             {
-                //FP-3258 - Set payment no based on links. 
+                //Set payment no based on links. 
                 foreach (FeesDirectDebitPayerLink link in currentBACSSummary.PayerLinks.Value)
                 {
                     if (link.IsChecked)
