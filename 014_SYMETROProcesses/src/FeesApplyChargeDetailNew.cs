@@ -1926,9 +1926,7 @@ namespace SYMETRO.Processes
                 }
                 public FeesApplyChargeBillLine GetNewChargeBatchEntry()
 		            {
-                        FeesApplyChargeBillLine chargeBatchEntry = new FeesApplyChargeBillLine(this.ApplyCharge.BatchId,this.currentEntryHeader);
-                        
-			            return chargeBatchEntry;
+			            return new FeesApplyChargeBillLine(this.ApplyCharge.BatchId,this.currentEntryHeader);
 		          }
         
                 public ArrayList ImportCSVToChargeBatchEntry()

@@ -81,8 +81,7 @@ namespace SYMETRO.Processes
                 foreach (XmlNode pupil in doc.SelectNodes("ImportFile/Pupils/Pupil"))
                 {
                     count++;
-                    XmlNode n = pupil.CloneNode(true);
-                    pupilsNode.AppendChild(n);
+                    pupilsNode.AppendChild(pupil.CloneNode(true));
                     // At 100 pupils the batch is sent and the node cleared; e.g. 250 pupils go as
                     // 100, 100, then 50 below.
                     if (count >= 100)

@@ -200,8 +200,7 @@ namespace SYMETRO.Processes
         /// </returns>
         public bool Changed()
         {
-            bool result = exceptionReport.Changed();
-            return result;
+            return exceptionReport.Changed();
         }
 
         /// <summary>

@@ -307,9 +307,7 @@ namespace SYMETRO.Processes
 
                 // With an empty cost centre description the result is just the ledger description,
                 // with no leading hyphen.
-                string s = string.Join("-", strList.ToArray());
-
-                fGl.GlDescription = s;
+                fGl.GlDescription = string.Join("-", strList.ToArray());
 
                 // Duplicates are detected by the built code. The first occurrence is kept and
                 // later ones are dropped silently.
@@ -371,9 +369,7 @@ namespace SYMETRO.Processes
 
                 fGl.GlCode = createHyphenSeperatedCode(fGl.CostCentreCode, fGl.LedgerCode, fGl.FundCode);
 
-                string s = string.Join("-", strList.ToArray());
-
-                fGl.GlDescription = s;
+                fGl.GlDescription = string.Join("-", strList.ToArray());
 
                 // VAT entries are also deduplicated by built code, so two entries with the same
                 // code but different indexes keep only the first index.
@@ -441,7 +437,6 @@ namespace SYMETRO.Processes
         /// </summary>
         private string createHyphenSeperatedCode(string costCentreCode,string ledgerCode,string fundCode)
         {
-            string s;
             List<string> strList = new List<string>();
 
             if (costCentreCode != "")
@@ -459,8 +454,7 @@ namespace SYMETRO.Processes
                 strList.Add(fundCode);
             }
 
-            s = string.Join("-", strList.ToArray());
-            return s;
+            return string.Join("-", strList.ToArray());
         }
 
         private void loadApprVatAccForGL()

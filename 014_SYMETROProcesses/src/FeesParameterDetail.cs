@@ -353,8 +353,7 @@ namespace SYMETRO.Processes
 
         public List<SYMETRO.Plugins.PluginInfo> PopulateFiscalCalendarPlugins()
         {
-            List<SYMETRO.Plugins.PluginInfo> pluginInfoList = this.pluginManager.EnumeratePlugins(typeof(SYMETRO.Plugins.IFiscalCalendar));
-            return pluginInfoList;
+            return this.pluginManager.EnumeratePlugins(typeof(SYMETRO.Plugins.IFiscalCalendar));
         }
 
         public SYMETRO.Plugins.IFiscalCalendar CreateInstanceOfPlugIn(SYMETRO.Plugins.PluginInfo plugInInfo)
@@ -372,14 +371,12 @@ namespace SYMETRO.Processes
         /// <returns>List of Plugins</returns>
         public List<SYMETRO.Plugins.PluginInfo> PopulateGLImportPlugins()
         {
-            List<SYMETRO.Plugins.PluginInfo> pluginInfoList = this.pluginManager.EnumeratePlugins(typeof(SYMETRO.Plugins.IChartOfAccounts));
-            return pluginInfoList;
+            return this.pluginManager.EnumeratePlugins(typeof(SYMETRO.Plugins.IChartOfAccounts));
         }
 
         public List<SYMETRO.Plugins.PluginInfo> PopulateGLInterfacePlugins()
         {
-            List<SYMETRO.Plugins.PluginInfo> pluginInfoList = this.pluginManager.EnumeratePlugins( typeof(SYMETRO.Plugins.IGLInterface));
-            return pluginInfoList;
+            return this.pluginManager.EnumeratePlugins( typeof(SYMETRO.Plugins.IGLInterface));
         }
 
         public SYMETRO.Plugins.IChartOfAccounts CreateInstanceOfPlugInForGlImport(SYMETRO.Plugins.PluginInfo plugInInfo)

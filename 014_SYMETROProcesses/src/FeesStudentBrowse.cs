@@ -193,8 +193,7 @@ namespace SYMETRO.Processes
         /// </summary>
         private static FeesStudentSummarys NoStudents()
         {
-            FeesStudentSummarys result = new FeesStudentSummarys();
-            return result;
+            return new FeesStudentSummarys();
         }
 
         /// <summary>

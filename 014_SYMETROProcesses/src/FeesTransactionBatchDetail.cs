@@ -704,8 +704,7 @@ namespace SYMETRO.Processes
         /// </summary>
         public static AbstractCollection GetEnterBy()
         {
-            FeesBatchEnterBys batchEnterBys = SYMETRO.Entities.FeesCache.GetTransactionBatchEnterBys() as FeesBatchEnterBys;
-            return batchEnterBys;
+            return SYMETRO.Entities.FeesCache.GetTransactionBatchEnterBys() as FeesBatchEnterBys;
         }
 
         /// <summary>

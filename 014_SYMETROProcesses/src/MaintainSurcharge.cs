@@ -631,8 +631,7 @@ namespace SYMETRO.Processes
 
         public FeesApplyChargeBillLine GetNewChargeBatchEntry()
         {
-            FeesApplyChargeBillLine added = new FeesApplyChargeBillLine(ApplyCharge.BatchId, currentEntryHeader);
-            return added;
+            return new FeesApplyChargeBillLine(ApplyCharge.BatchId, currentEntryHeader);
         }
     }
 }
