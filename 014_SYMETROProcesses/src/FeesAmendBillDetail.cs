@@ -457,7 +457,7 @@ namespace SYMETRO.Processes
         {
             double maximumCharge = 0;
             double maximumVat = 0;
-            bool flag = false;
+            bool fundingLineAdjusted = false;
 
             double totalAmount = 0.0;
             double vatAmount = 0.0;
@@ -479,7 +479,7 @@ namespace SYMETRO.Processes
                 {
                     if (chargebill.Payer.FinancialRelationId.Value == 1)
                     {
-                        flag = true;
+                        fundingLineAdjusted = true;
                         chargebill.Amount = chargebill.Amount + (chargeCodeAmt - totalAmount);
                         break;
                     }
@@ -495,10 +495,10 @@ namespace SYMETRO.Processes
 
                 }
 
-                // flag is not reset between the four blocks. Once an earlier block has set it, a
+                // fundingLineAdjusted is not reset between the four blocks. Once an earlier block has set it, a
                 // later block that finds no FinancialRelationId 1 payer skips its fallback and
                 // leaves its difference unapplied.
-                if (flag == false)
+                if (fundingLineAdjusted == false)
                 {
                     foreach (FeesApplyChargeBillLine chargebill in this.ChargeBillLines.Value)
                     {
@@ -521,7 +521,7 @@ namespace SYMETRO.Processes
                 {
                     if (chargebill.Payer.FinancialRelationId.Value == 1)
                     {
-                        flag = true;
+                        fundingLineAdjusted = true;
                         chargebill.VatAmount = chargebill.VatAmount + (chvatAmount - vatAmount);
                         break;
                     }
@@ -533,7 +533,7 @@ namespace SYMETRO.Processes
 
 
                 }
-                if (flag == false)
+                if (fundingLineAdjusted == false)
                 {
                     foreach (FeesApplyChargeBillLine chargebill in this.ChargeBillLines.Value)
                     {
@@ -554,7 +554,7 @@ namespace SYMETRO.Processes
                 {
                     if (chargebill.Payer.FinancialRelationId.Value == 1)
                     {
-                        flag = true;
+                        fundingLineAdjusted = true;
                         chargebill.Amount = chargebill.Amount - (totalAmount - chargeCodeAmt);
                         break;
                     }
@@ -567,7 +567,7 @@ namespace SYMETRO.Processes
 
                 }
 
-                if (flag == false)
+                if (fundingLineAdjusted == false)
                 {
                     foreach (FeesApplyChargeBillLine chargebill in this.ChargeBillLines.Value)
                     {
@@ -587,7 +587,7 @@ namespace SYMETRO.Processes
                 {
                     if (chargebill.Payer.FinancialRelationId.Value == 1)
                     {
-                        flag = true;
+                        fundingLineAdjusted = true;
                         chargebill.VatAmount = chargebill.VatAmount - (vatAmount - chvatAmount);
                         break;
                     }
@@ -599,7 +599,7 @@ namespace SYMETRO.Processes
 
 
                 }
-                if (flag == false)
+                if (fundingLineAdjusted == false)
                 {
                     foreach (FeesApplyChargeBillLine chargebill in this.ChargeBillLines.Value)
                     {

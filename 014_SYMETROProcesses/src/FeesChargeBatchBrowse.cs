@@ -202,11 +202,11 @@ namespace SYMETRO.Processes
         [MethodImpl(MethodImplOptions.NoInlining)]
         public bool DeleteBatch(FeesBatchSummary batchSummary)
         {
-            bool flag = false;
+            bool deleted = false;
             // Check if the batch is in use, if not  delete or not delete
             if (batchSummary.BatchStatus.CodeAttribute == null)
             {
-                return flag;
+                return deleted;
             }
             // Only CREATED, CHANGED and PRINTED batches may be deleted. The comparison is
             // case-sensitive, unlike the upper-cased matching in GetBatchStatus.
@@ -228,9 +228,9 @@ namespace SYMETRO.Processes
                     {
                         // The batch is removed from the list only when the call reports success,
                         // so a failed delete leaves the list unchanged.
-                        flag = database.ExecuteNoResult(cmd);
+                        deleted = database.ExecuteNoResult(cmd);
                         transaction.Commit();
-                        if (flag)
+                        if (deleted)
                         {
                             BatchSummarys.Remove(batchSummary);
                             BatchSummarys.ClearChangeFlag();
@@ -247,17 +247,17 @@ namespace SYMETRO.Processes
                 {
                     Cache.StatusMessage(ex.Message, UserMessageEventEnum.Error);
                 }
-                return flag;
+                return deleted;
             }
             else
             {
-                flag = false;
+                deleted = false;
                 // Display a message, and do not delete the batch
                 Cache.StatusMessage("The Batch is in use. Hence cannot be deleted",
                             UserMessageEventEnum.Error);
             }
            
-            return flag;
+            return deleted;
         }
         #endregion
 
@@ -366,24 +366,24 @@ namespace SYMETRO.Processes
         public bool valid()
         {
             // validations made here
-            bool flag = true;
+            bool isValid = true;
 
             if (!batchNoFrom.Valid())
             {
-                flag = false;
-                return flag;
+                isValid = false;
+                return isValid;
             }
             if (!batchNoTo.Valid())
             {
-                flag = false;
-                return flag;
+                isValid = false;
+                return isValid;
             }
             if (!description.Valid())
             {
-                flag = false;
-                return flag;
+                isValid = false;
+                return isValid;
             }
-            return flag;
+            return isValid;
         }
 
         #endregion

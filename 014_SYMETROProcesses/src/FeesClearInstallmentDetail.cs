@@ -44,7 +44,7 @@ namespace SYMETRO.Processes
         [DatabaseCommandAttribute("symetro.fees_pix_FeesClearInstallmentDetail_Save")]
         public bool Save()
         {
-            bool flag = false;
+            bool saved = false;
             // Reset before the call, so a save that returns no tables reports zero payers.
             NumberOfPayers = 0;
             IDbCommand command = createDatabaseCommandFromAttribute();
@@ -57,12 +57,12 @@ namespace SYMETRO.Processes
                 // Reads row 0 and casts it straight to int, so the procedure must return one row
                 // with a non-null integer count.
                 NumberOfPayers = (int)dataset.Tables[0].Rows[0]["NumberOfPayers"];
-                flag = true;
+                saved = true;
                 // The selection is emptied only on success, so Changed then returns false until
                 // more payers are added.
                 Payers = new FeesBillPayerSummarys();
             }
-            return flag;
+            return saved;
         }
 		/// <summary>
 		/// Remove the previously selected

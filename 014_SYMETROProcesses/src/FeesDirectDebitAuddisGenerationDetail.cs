@@ -170,10 +170,10 @@ namespace SYMETRO.Processes
         [DatabaseCommandCreator.DatabaseCommand("symetro.Fees_pix_FeesDirectDebitAuddisGenerationDetail_GetDetails")]
         public bool GenerateAUDDISFile()
         {
-            bool bool_Flag = false;
+            bool succeeded = false;
             if (!Valid())
             {
-                return bool_Flag;
+                return succeeded;
             }
 
             IDbCommand command = createDatabaseCommandFromAttribute();
@@ -191,31 +191,31 @@ namespace SYMETRO.Processes
                 // failure keeps the selection for a retry.
                 ds = Cache.CurrentDatabase.RetrieveDataSet(command);
                 this.payers = new FeesBillPayerSummarys();
-                bool_Flag = true;
+                succeeded = true;
             }
             catch (FeesDatabaseExceptionSettingsMissing exception)
             {
                 Cache.StatusMessage(exception.Message, UserMessageEventEnum.Error);
-                bool_Flag = false;
+                succeeded = false;
             }
 
 
-            if (bool_Flag.Equals(true))
+            if (succeeded.Equals(true))
             {
                 // Verify the Dataset records
                 if (ds.Tables.Count.Equals(0))
                 {
                     Cache.StatusMessage("No records to export.", UserMessageEventEnum.Information);
-                    bool_Flag = false;
-                    return bool_Flag;
+                    succeeded = false;
+                    return succeeded;
                 }
                 else
                 {
                     if (ds.Tables[0].Rows.Count.Equals(0))
                     {
                         Cache.StatusMessage("No records to export.", UserMessageEventEnum.Information);
-                        bool_Flag = false;
-                        return bool_Flag;
+                        succeeded = false;
+                        return succeeded;
                     }
                 }
 
@@ -223,8 +223,8 @@ namespace SYMETRO.Processes
                 if (File.Exists(this.fileName.Value.Trim()).Equals(false))
                 {
                     Cache.StatusMessage("Cannot Export, File Path is Invalid!", UserMessageEventEnum.Information);
-                    bool_Flag = false;
-                    return bool_Flag;
+                    succeeded = false;
+                    return succeeded;
                 }
 
                 // The file number is padded to at least three digits, for example 7 becomes "007",
@@ -279,9 +279,9 @@ namespace SYMETRO.Processes
                     {
                         System.Console.Write(exception1.Message);
                         Cache.StatusMessage("Cannot Export, School Bank Information Is Incorrect.", UserMessageEventEnum.Information);
-                        bool_Flag = false;
+                        succeeded = false;
                         auddisFile.Close();
-                        return bool_Flag; 
+                        return succeeded; 
                     }
 
                     str_BacsNo = ds.Tables[1].Rows[0]["bacs_no"].ToString().Trim();
@@ -293,9 +293,9 @@ namespace SYMETRO.Processes
                     if (str_BacsNo.Trim().Length < 6)
                     {
                         Cache.StatusMessage("Cannot Export, BACS User No Is Incorrect.", UserMessageEventEnum.Information);
-                        bool_Flag = false;
+                        succeeded = false;
                         auddisFile.Close();
-                        return bool_Flag;
+                        return succeeded;
                     }
 
                     // The sort code needs six characters and the account eight because fixed-width
@@ -304,9 +304,9 @@ namespace SYMETRO.Processes
                         ds.Tables[2].Rows[0]["account_name"].ToString().Trim()== "")
                     {
                         Cache.StatusMessage("Cannot Export, School Bank Information Is Incorrect.", UserMessageEventEnum.Information);
-                        bool_Flag = false;
+                        succeeded = false;
                         auddisFile.Close();
-                        return bool_Flag;
+                        return succeeded;
                     }
 
                     #region VOL, HDR1, HDR2, UHL 
@@ -427,9 +427,9 @@ namespace SYMETRO.Processes
                     if (int_TransNumber.Equals(0))
                     {
                         Cache.StatusMessage("Cannot Export, No Detail Line present in file", UserMessageEventEnum.Information);
-                        bool_Flag = false;
+                        succeeded = false;
                         auddisFile.Close();
-                        return bool_Flag;
+                        return succeeded;
                     }
                     #endregion
 
@@ -460,11 +460,11 @@ namespace SYMETRO.Processes
                 {
                     System.Console.WriteLine(exception.Message);
                     Cache.StatusMessage("Cannot Export, File is Already in Use!", UserMessageEventEnum.Information);
-                    bool_Flag = false;
-                    return bool_Flag; 
+                    succeeded = false;
+                    return succeeded; 
                 }
             } // end if
-            return bool_Flag;
+            return succeeded;
         }
 
 		/// <summary>

@@ -376,18 +376,18 @@ namespace SYMETRO.Processes
                         sr.Write(ColumnSeparator);
                     }
 
-                    object obj = dr.ItemArray[j];
+                    object cellValue = dr.ItemArray[j];
                     string contentToWrite = "";
                     // Nulls and empty strings become a single space so every field is non-empty.
-                    if (obj is System.DBNull)
+                    if (cellValue is System.DBNull)
                     {
                         // value is NULL
                         contentToWrite = Space;
                     }
-                    else if (obj is System.String)
+                    else if (cellValue is System.String)
                     {
                         // value is string
-                        string strToWrite = obj.ToString();
+                        string strToWrite = cellValue.ToString();
                         if (strToWrite.Length == 0)
                         {
                             strToWrite = Space;
@@ -396,10 +396,10 @@ namespace SYMETRO.Processes
                         // stays in one field.
                         contentToWrite = Quote + strToWrite.Replace(Quote, Quote + Quote) + Quote;
                     }
-                    else if (obj is System.DateTime)
+                    else if (cellValue is System.DateTime)
                     {
                         // value is date
-                        DateTime datetime = (System.DateTime)obj;
+                        DateTime datetime = (System.DateTime)cellValue;
                         // Dates are quoted because the long month format contains spaces, e.g. "05
                         // March 2012".
                         contentToWrite = Quote + datetime.ToString("dd MMMM yyyy") + Quote;
@@ -408,7 +408,7 @@ namespace SYMETRO.Processes
                     {
                         // Numbers use the current culture. A decimal comma would split one value
                         // into two fields.
-                        contentToWrite = obj.ToString();
+                        contentToWrite = cellValue.ToString();
                     }
                     sr.Write(contentToWrite);
                 }

@@ -472,35 +472,35 @@ namespace SYMETRO.Processes {
 					if(i>iPrintStartColumn) {
 						sr.Write(sSeparator);
 					}
-					object ob = dr.ItemArray[i];
+					object cellValue = dr.ItemArray[i];
 					string sOutput = "";
 					// Nulls are written as a single unquoted space, so the column count stays the
 					// same.
-					if(ob is System.DBNull) {
+					if(cellValue is System.DBNull) {
 						sOutput = sSpace;
-					} else if(ob is System.String) {
-						string temp = ob.ToString();
+					} else if(cellValue is System.String) {
+						string text = cellValue.ToString();
 						// An empty string becomes a quoted single space, not an empty field.
-						if(temp.Length == 0) {
-							temp = sSpace;
+						if(text.Length == 0) {
+							text = sSpace;
 						}else {
 							// Values holding CRLF get LF line breaks and double quotes replaced by
 							// two single quotes. The outer quoting then wraps them once.
-							if(temp.IndexOf("\r\n") >= 0) {
-								temp = temp.Replace("\r\n","\n");
-								temp = temp.Replace("\"","''");
+							if(text.IndexOf("\r\n") >= 0) {
+								text = text.Replace("\r\n","\n");
+								text = text.Replace("\"","''");
 							}
 						}
-						sOutput = sQuote + temp.Replace(sQuote, sQuote + sQuote) + sQuote;
-					} else if(ob is System.DateTime) {
-						System.DateTime dtIn = (DateTime)ob;
+						sOutput = sQuote + text.Replace(sQuote, sQuote + sQuote) + sQuote;
+					} else if(cellValue is System.DateTime) {
+						System.DateTime dtIn = (DateTime)cellValue;
 						// Dates are written as day, full month name and four-digit year in the
 						// current culture, for example "05 March" followed by the year.
 						sOutput = sQuote + dtIn.ToString("dd MMMM yyyy") + sQuote;
 					} else {
 						// Numbers and other values go out unquoted through ToString, so the
 						// decimal separator follows the current culture.
-						sOutput = ob.ToString();
+						sOutput = cellValue.ToString();
 					}
 					sr.Write(sOutput);
 				}

@@ -243,7 +243,7 @@ namespace SYMETRO.Processes
                 {
                     foreach (DataRow rw in importTable.Rows)
                     {
-                        object temp = null;
+                        object cellValue = null;
                         String pupil_ref = "";
                         String PayerRef = "";
                         double balance = 0;
@@ -258,17 +258,17 @@ namespace SYMETRO.Processes
                         // for every row.
                         if(!string.IsNullOrEmpty( columnName) && columnName.Trim().Length > 0)
                         {
-                            temp = rw[columnName];
-                            if(null != temp && temp.ToString().Trim().Length > 0)
-                                pupil_ref = Convert.ToString(temp);
+                            cellValue = rw[columnName];
+                            if(null != cellValue && cellValue.ToString().Trim().Length > 0)
+                                pupil_ref = Convert.ToString(cellValue);
                         }
 
                         columnName = findColumnName(rw, C_CSV_PAYER_REF);
                         if(!string.IsNullOrEmpty(columnName) && columnName.Trim().Length > 0)
                         {
-                            temp = rw[columnName];
-                            if(null != temp && temp.ToString().Trim().Length>0)
-                                PayerRef = Convert.ToString(temp);
+                            cellValue = rw[columnName];
+                            if(null != cellValue && cellValue.ToString().Trim().Length>0)
+                                PayerRef = Convert.ToString(cellValue);
                         }
                         else
                         {
@@ -281,9 +281,9 @@ namespace SYMETRO.Processes
                         columnName = findColumnName(rw, C_CSV_BALANCE);
                         if(!string.IsNullOrEmpty(columnName) && columnName.Trim().Length > 0)
                         {
-                            temp = rw[columnName];
-                            if(null != temp && temp.ToString().Trim() != "")
-                                balance = Convert.ToDouble(temp);
+                            cellValue = rw[columnName];
+                            if(null != cellValue && cellValue.ToString().Trim() != "")
+                                balance = Convert.ToDouble(cellValue);
                         }
                         else
                         {
@@ -293,9 +293,9 @@ namespace SYMETRO.Processes
                         columnName = findColumnName(rw, C_CSV_ADNO);
                         if(!string.IsNullOrEmpty(columnName) && columnName.Trim().Length > 0)
                         {
-                            temp = rw[columnName];
-                            if (null != temp && temp.ToString().Trim().Length > 0)
-                                AdmNo = Convert.ToString(temp);
+                            cellValue = rw[columnName];
+                            if (null != cellValue && cellValue.ToString().Trim().Length > 0)
+                                AdmNo = Convert.ToString(cellValue);
                         }
 
 

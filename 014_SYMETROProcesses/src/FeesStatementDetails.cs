@@ -768,13 +768,13 @@ namespace SYMETRO.Processes
         private void mgmtWtch_EventArrived(object sender, EventArrivedEventArgs e)
         {
             ManagementBaseObject bsObj = null;
-            string val;
+            string documentName;
             foreach (PropertyData properyVal in e.NewEvent.Properties)
             {
                 if ((bsObj = properyVal.Value as ManagementBaseObject) != null)
                 {
-                    val = bsObj.Properties["Document"].Value.ToString();
-                    this.DocsInPrintQueue.Add(val);
+                    documentName = bsObj.Properties["Document"].Value.ToString();
+                    this.DocsInPrintQueue.Add(documentName);
                 }
             }
         }

@@ -170,7 +170,7 @@ namespace SYMETRO.Processes
         [DatabaseCommand("symetro.fees_pix_StudentBrowse_GetStudents")]
         public StudentSummarys GetStudents(string view, string surname, string forename, string reg, string year, string house, string tier, DateTime currentDate, bool PhotosRequired)
         {
-            StudentSummarys s = null;
+            StudentSummarys students = null;
 
             IDbCommand cmd = createDatabaseCommandFromAttribute();
 
@@ -203,16 +203,16 @@ namespace SYMETRO.Processes
             // The table is disposed only after CreateStudents has built every summary from its
             // rows. If the retrieve or a row conversion throws, it is not disposed.
             DataTable dt = Cache.CurrentDatabase.RetrieveDataTable(cmd, false);
-            s = CreateStudents(ref dt, PhotosRequired);
+            students = CreateStudents(ref dt, PhotosRequired);
             dt.Dispose();
-            return s;
+            return students;
         }
 
 
         [DatabaseCommand("symetro.fees_pix_StudentBrowse_GetStudents")]
         public StudentSummarys GetStudents_CloseMatchOnName(string view, string surname, string forename, string reg, string year, string house, string tier, DateTime currentDate, bool PhotosRequired)
         {
-            StudentSummarys s = null;
+            StudentSummarys students = null;
 
             IDbCommand cmd = createDatabaseCommandFromAttribute();
 
@@ -237,9 +237,9 @@ namespace SYMETRO.Processes
 
 
             DataTable dt = Cache.CurrentDatabase.RetrieveDataTable(cmd, false);
-            s = CreateStudents(ref dt, PhotosRequired);
+            students = CreateStudents(ref dt, PhotosRequired);
             dt.Dispose();
-            return s;
+            return students;
         }
          
 

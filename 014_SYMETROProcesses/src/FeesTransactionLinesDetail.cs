@@ -463,13 +463,13 @@ namespace SYMETRO.Processes
 				// We have a new link	
 				int newLinkId = 0;
 				newLinkId = tempTransactionLinks.GetNewLinkId();
-				FeesDebitCreditTransactionLink temp = new FeesDebitCreditTransactionLink();
+				FeesDebitCreditTransactionLink newLink = new FeesDebitCreditTransactionLink();
 
-				temp.DebitAllocationId = newLinkId;
-				temp.DebitTransactionId = debit.PayerTransactionId;
-				temp.CreditTransactionId = creditTransactionId;
-				temp.AmountAllocated = debit.AmountAllocated;
-				tempTransactionLinks.Add(temp);
+				newLink.DebitAllocationId = newLinkId;
+				newLink.DebitTransactionId = debit.PayerTransactionId;
+				newLink.CreditTransactionId = creditTransactionId;
+				newLink.AmountAllocated = debit.AmountAllocated;
+				tempTransactionLinks.Add(newLink);
 			}
 			else
 			{

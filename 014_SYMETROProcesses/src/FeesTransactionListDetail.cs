@@ -278,25 +278,25 @@ namespace SYMETRO.Processes
                         && dataRow.Table.Columns[i].ColumnName != BF_BALANCE_UNALLOC_AMOUNT)    
                     {
                         if (i > iFirstCol) { sr.Write(strDelim); }
-                        object o = dataRow.ItemArray[i];
+                        object cellValue = dataRow.ItemArray[i];
                         sHeader = "";
-                        if (o is System.DBNull) { sHeader = strReplace; }
-                        else if (o is string)
+                        if (cellValue is System.DBNull) { sHeader = strReplace; }
+                        else if (cellValue is string)
                         {
-                            string strTemp = o.ToString();
+                            string strTemp = cellValue.ToString();
                             if (strTemp.Length == 0)
                                 strTemp = strReplace;
                             // Only string values are quoted; embedded quotes are written as they
                             // are.
                             sHeader = strQuote + strTemp + strQuote;
                         }
-                        else if (o is DateTime)
+                        else if (cellValue is DateTime)
                         {
-                            DateTime dateTemp = (DateTime)o;
+                            DateTime dateTemp = (DateTime)cellValue;
                             // Dates are written as day, full month name and year, inside quotes.
                             sHeader = strQuote + dateTemp.ToString("dd MMMM yyyy") + strQuote;
                         }
-                        else { sHeader = o.ToString(); }
+                        else { sHeader = cellValue.ToString(); }
                         sr.Write(sHeader);
                     }
 				}

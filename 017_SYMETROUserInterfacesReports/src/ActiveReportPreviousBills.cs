@@ -157,10 +157,10 @@ namespace SYMETRO.UserInterfaces.Reports
                 uniqueIdChanged = false;
                 // Looks ahead one row to see whether this is the last line of a bill; on the final
                 // row it compares with itself, so the flag stays false.
-                string temp = rowCount == dataSetCopyBills.Tables[0].Rows.Count-1 ?
+                string nextUniqueId = rowCount == dataSetCopyBills.Tables[0].Rows.Count-1 ?
                     dataSetCopyBills.Tables[0].Rows[rowCount]["unique_id"].ToString() :
                     dataSetCopyBills.Tables[0].Rows[rowCount + 1]["unique_id"].ToString();
-                if (unique2 != temp)
+                if (unique2 != nextUniqueId)
                 {
                     uniqueIdChanged = true;
                 }
@@ -323,15 +323,15 @@ namespace SYMETRO.UserInterfaces.Reports
             if (ParameterSetting.VatAppliedAttribute.Value == false)
             {
                 textBoxVATTotal.Text = "";
-                double a = Convert.ToDouble(textBoxNetTotal.Text);
+                double totalDue = Convert.ToDouble(textBoxNetTotal.Text);
                 // The format always gives at least one integer digit and two decimals, for example
                 // 0.5 shows as 0.50.
-                textBoxTotalDue.Text = a.ToString("###########0.00");
+                textBoxTotalDue.Text = totalDue.ToString("###########0.00");
             }
             else
             {
-                double a = Convert.ToDouble(textBoxNetTotal.Text) + Convert.ToDouble(textBoxVATTotal.Text);
-                textBoxTotalDue.Text = a.ToString("###########0.00");
+                double totalDue = Convert.ToDouble(textBoxNetTotal.Text) + Convert.ToDouble(textBoxVATTotal.Text);
+                textBoxTotalDue.Text = totalDue.ToString("###########0.00");
             }
         }
         private void GroupFooter1_AfterPrint(object sender, EventArgs eArgs)
