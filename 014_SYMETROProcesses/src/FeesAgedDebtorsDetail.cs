@@ -471,11 +471,11 @@ namespace SYMETRO.Processes
 			{
 				// A saved row is used only when exactly one row exists. A DBNull in any date
 				// column makes the cast throw rather than leaving that date null.
-				if (dsUserData.Tables[0] != null && dsUserData.Tables[0].Rows.Count == 1)
+				if (dsUserData.Tables[TABLE_FROM_DATE] != null && dsUserData.Tables[TABLE_FROM_DATE].Rows.Count == 1)
 				{
-					FromDate1Attribute.Value = (DateTime)dsUserData.Tables[0].Rows[0]["from_date_1"];
-					FromDate2Attribute.Value = (DateTime)dsUserData.Tables[0].Rows[0]["from_date_2"];
-					FromDate3Attribute.Value = (DateTime)dsUserData.Tables[0].Rows[0]["from_date_3"];
+					FromDate1Attribute.Value = (DateTime)dsUserData.Tables[TABLE_FROM_DATE].Rows[0]["from_date_1"];
+					FromDate2Attribute.Value = (DateTime)dsUserData.Tables[TABLE_FROM_DATE].Rows[0]["from_date_2"];
+					FromDate3Attribute.Value = (DateTime)dsUserData.Tables[TABLE_FROM_DATE].Rows[0]["from_date_3"];
 				}
 				else
 				{
@@ -484,7 +484,7 @@ namespace SYMETRO.Processes
 					FromDate3Attribute.IsNull = true;
 				}
 
-				PopulatePaymentTypes(dsUserData.Tables[1]);
+				PopulatePaymentTypes(dsUserData.Tables[TABLE_PAYMENT_TYPES]);
 			}
 		}
 

@@ -771,9 +771,9 @@ namespace SYMETRO.Processes
 
                         Database database = Cache.CurrentDatabase;
                         DataSet dataSet = database.RetrieveDataSet( cmd, false);
-                        if ( dataSet.Tables[0].Rows.Count > 0)
+                        if ( dataSet.Tables[STUDENTDATA].Rows.Count > 0)
                         {
-                                selectedPerson.Populate(dataSet.Tables[0].Rows[0]);
+                                selectedPerson.Populate(dataSet.Tables[STUDENTDATA].Rows[0]);
 
                                 FinancialRelationshipSummarys relationships = new FinancialRelationshipSummarys(dataSet.Tables[FINANCIALRELATIONSHIPS]);
                                 selectedPerson.AssignRelationships(relationships);
@@ -862,9 +862,9 @@ namespace SYMETRO.Processes
                         // the pupil is removed.
                         if (dataSet.Tables.Count > 0 )
                         {                            
-                                if (dataSet.Tables[0].Rows.Count > 0)
+                                if (dataSet.Tables[STUDENTDATA].Rows.Count > 0)
                                 {
-                                        selectedPerson.Populate(dataSet.Tables[0].Rows[0]);
+                                        selectedPerson.Populate(dataSet.Tables[STUDENTDATA].Rows[0]);
 						 
                                         FinancialRelationshipSummarys relationships = new FinancialRelationshipSummarys(dataSet.Tables[FINANCIALRELATIONSHIPS]);
                                         selectedPerson.AssignRelationships(relationships);

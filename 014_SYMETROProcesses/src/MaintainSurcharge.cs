@@ -457,15 +457,15 @@ namespace SYMETRO.Processes
             this.Payers = new BillPayerSummarys();
             // The procedure returns payers, relationships and balances as tables 0, 1 and 2 in
             // that order. The table indexes here rely on that order.
-            this.Payers.Populate(surchargePayersDataset.Tables[0]);
+            this.Payers.Populate(surchargePayersDataset.Tables[PAYERDATA]);
 
             FinancialRelationshipSummarys financialRelationships = new FinancialRelationshipSummarys();
-            financialRelationships.Populate(surchargePayersDataset.Tables[1]);
+            financialRelationships.Populate(surchargePayersDataset.Tables[FINANCIALRELATIONSHIPS]);
             // Relationships are attached before balances. createChargeforPayer later reads both
             // from each payer.
             this.Payers.AssignRelationships(financialRelationships);
 
-            Balances selectedBalances = new Balances(surchargePayersDataset.Tables[2]);
+            Balances selectedBalances = new Balances(surchargePayersDataset.Tables[BALANCES]);
             this.Payers.AssignBalances(selectedBalances);
         }
 
