@@ -491,7 +491,7 @@ namespace SYMETRO.Processes
                 {
                     // Lines with status 2 are left out of the count. Any other line with amount
                     // exactly 0.0 is counted.
-                    if (chargeSummary.Status != 2 && chargeSummary.Amount == 0.0)
+                    if (chargeSummary.Status != (int)ChargeStatus.DELETE && chargeSummary.Amount == 0.0)
                     {
                         returnValue = returnValue + 1;
                     }
@@ -587,7 +587,7 @@ namespace SYMETRO.Processes
             charge.MaterSequenceNo = masterSequence;
             charge.SequenceNo = ++sequence;
             charge.NoOfPeriods = this.CurrentEntryHeader.NoOfPeriods;
-            charge.Status = 0;
+            charge.Status = (int)ChargeStatus.NEW;
 
             return charge;
         }
