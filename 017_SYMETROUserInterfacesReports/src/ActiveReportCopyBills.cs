@@ -18,8 +18,8 @@ namespace SYMETRO.UserInterfaces.Reports
     private double feesSum;
     private double extraSum;
     private double creditSum;
-    private string unique1;
-    private string unique2;
+    private string previousUniqueId;
+    private string currentUniqueId;
     private int lineCount;
     private bool uniqueIdChanged;
 
@@ -80,25 +80,25 @@ namespace SYMETRO.UserInterfaces.Reports
       {
         this.Fields["unique_id"].Value = dataSetCopyBills.Tables[0].Rows[rowCount]["unique_id"].ToString();
 
-        // unique1 is the previous row's id. On the first row it is the row's own id, so the sums
+        // previousUniqueId is the previous row's id. On the first row it is the row's own id, so the sums
         // are not reset there; they start at zero anyway.
-        unique1 = (rowCount == 0) ? dataSetCopyBills.Tables[0].Rows[rowCount]["unique_id"].ToString() : dataSetCopyBills.Tables[0].Rows[rowCount-1]["unique_id"].ToString();
-        unique2 = dataSetCopyBills.Tables[0].Rows[rowCount]["unique_id"].ToString();
+        previousUniqueId = (rowCount == 0) ? dataSetCopyBills.Tables[0].Rows[rowCount]["unique_id"].ToString() : dataSetCopyBills.Tables[0].Rows[rowCount-1]["unique_id"].ToString();
+        currentUniqueId = dataSetCopyBills.Tables[0].Rows[rowCount]["unique_id"].ToString();
 
         uniqueIdChanged = false;
         // This is the next row's id. On the last row it is the row's own id, so uniqueIdChanged
         // stays false there.
-        String uniqueId = (rowCount == dataSetCopyBills.Tables[0].Rows.Count-1) ?
+        String nextUniqueId = (rowCount == dataSetCopyBills.Tables[0].Rows.Count-1) ?
             dataSetCopyBills.Tables[0].Rows[rowCount]["unique_id"].ToString() :
             dataSetCopyBills.Tables[0].Rows[rowCount+1]["unique_id"].ToString();
-        if (unique2 != uniqueId)
+        if (currentUniqueId != nextUniqueId)
         {
             uniqueIdChanged = true;
         }
 
         // When the id changes from the previous row, a new bill has begun, so its running
         // subtotals start again from zero.
-        if (unique1 != unique2)
+        if (previousUniqueId != currentUniqueId)
         {
           feesSum = 0;
           creditSum = 0;

@@ -22,8 +22,8 @@ namespace SYMETRO.UserInterfaces.Reports
         private double creditSum;
         string payer_student1;
         string payer_student2;
-        string unique1;
-        string unique2;
+        string previousUniqueId;
+        string currentUniqueId;
         int lineCount;
         bool uniqueIdChanged;
 
@@ -151,16 +151,16 @@ namespace SYMETRO.UserInterfaces.Reports
                     dataSetCopyBills.Tables[0].Rows[rowCount - 1]["payer_student_link_id"].ToString();
                 payer_student2 = dataSetCopyBills.Tables[0].Rows[rowCount]["payer_student_link_id"].ToString();
                 this.Fields["unique_id"].Value = dataSetCopyBills.Tables[0].Rows[rowCount]["unique_id"].ToString();
-                unique1 = rowCount == 0 ? dataSetCopyBills.Tables[0].Rows[rowCount]["unique_id"].ToString() :
+                previousUniqueId = rowCount == 0 ? dataSetCopyBills.Tables[0].Rows[rowCount]["unique_id"].ToString() :
                     dataSetCopyBills.Tables[0].Rows[rowCount - 1]["unique_id"].ToString();
-                unique2 = dataSetCopyBills.Tables[0].Rows[rowCount]["unique_id"].ToString();
+                currentUniqueId = dataSetCopyBills.Tables[0].Rows[rowCount]["unique_id"].ToString();
                 uniqueIdChanged = false;
                 // Looks ahead one row to see whether this is the last line of a bill; on the final
                 // row it compares with itself, so the flag stays false.
                 string nextUniqueId = rowCount == dataSetCopyBills.Tables[0].Rows.Count-1 ?
                     dataSetCopyBills.Tables[0].Rows[rowCount]["unique_id"].ToString() :
                     dataSetCopyBills.Tables[0].Rows[rowCount + 1]["unique_id"].ToString();
-                if (unique2 != nextUniqueId)
+                if (currentUniqueId != nextUniqueId)
                 {
                     uniqueIdChanged = true;
                 }
@@ -169,7 +169,7 @@ namespace SYMETRO.UserInterfaces.Reports
                
                 // A new unique_id starts a new bill, so the fee, extra and credit running totals
                 // restart from zero before this row is added.
-                if (unique1 != unique2)
+                if (previousUniqueId != currentUniqueId)
                 {
                     feesSum = 0;
                     creditSum = 0;
