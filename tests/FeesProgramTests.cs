@@ -8,7 +8,7 @@ namespace SYMETRO.Tests
 {
     /// <summary>
     /// The Fees program (012) as it is started: Fees.exe runs in a domain of its own, from a folder
-    /// holding its run files (012_Fees/run), with the import file where Program.cs's
+    /// holding its run files (Fees/run), with the import file where Program.cs's
     /// c:\temp\FeesImport.txt lands under Mono, and the stand-in's record is read back.
     /// </summary>
     public class FeesProgramTests

@@ -22,7 +22,7 @@ namespace SYMETRO.Tests
         /// <summary>The manifest schema that ships with 011, found from this file (or from the checkout the tests run in).</summary>
         static string Schema([CallerFilePath] string here = "")
         {
-            string schema = "011_SYMETRO/src/SYMETRO/Utilities/FileDeploymentManifest.xsd";
+            string schema = "SYMETRO/Utilities/FileDeploymentManifest.xsd";
             string beside = Path.Combine(Path.GetDirectoryName(here), "..", schema);
             return File.Exists(beside) ? beside : schema;
         }
