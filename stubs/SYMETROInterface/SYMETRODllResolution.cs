@@ -1,5 +1,5 @@
 // REPLACEMENT: SYMETROInterface is a library outside this repository that no registry serves. This
-// project is a small working replacement for the members the Fees program (012_Fees) calls, doing
+// project is a small working replacement for the members the Fees program (Fees/src/Program.cs) calls, doing
 // their work through this project's own classes.
 using System;
 using System.IO;
