@@ -487,7 +487,7 @@ namespace SYMETRO.Tests
         {
             SignIn("EditStudentFSMTPs", InformationDomainEnum.PersonStudentMeals);
             DatabaseServer.Answer("symetro.dyn_pix_EditStudentFSMTP_Load")
-                .Table("person_id:Int32,surname,forename,fsm_transitional_protection", Row(70, "Smith", "Ann", "F"), Row(71, "Brown", "Ben", "F"));
+                .Table("person_id:Int32,surname,forename,fsm_transitional_protection,fsm_tp_effective_date:DateTime", Row(70, "Smith", "Ann", "F", null), Row(71, "Brown", "Ben", "F", null), Row(72, "Green", "Cy", "T", YearStart));
             DatabaseServer.Answer("symetro.dyn_pix_UnprocessFSM_Execute").Table("person_id:Int32,fsm_transitional_protection", Row(70, "T"));
             var edit = new EditStudentFSMTPs();
 
@@ -500,6 +500,7 @@ namespace SYMETRO.Tests
             Assert.Equal("<data><row person_id=\"70\" /></data>", save["@student_xml"]);
             Assert.True(edit.StudentFSMTPs[0].FSMTransitionalProtection);
             Assert.False(edit.StudentFSMTPs[1].FSMTransitionalProtection);
+            Assert.Equal<object>(YearStart, edit.StudentFSMTPs[2].FSMTPEffectiveDate);
         }
         [Fact]
         public void BanksTheTakingsOfADayIntoABankingReturn()

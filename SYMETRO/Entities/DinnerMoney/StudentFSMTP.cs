@@ -53,10 +53,10 @@ namespace SYMETRO.Entities.DinnerMoney
 			set	{	fsmTransitionalProtection.Value = value;}
 		}
 
-        public bool FSMTPEffectiveDate
+        public System.DateTime FSMTPEffectiveDate
         {
-            get { return fsmTransitionalProtection.Value; }
-            set { fsmTransitionalProtection.Value = value; }
+            get { return fsmTPEffectiveDate.Value; }
+            set { fsmTPEffectiveDate.Value = value; }
         }
 
 		public string YearGroup
