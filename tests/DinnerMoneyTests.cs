@@ -678,6 +678,22 @@ namespace SYMETRO.Tests
             Assert.Contains("<td>310</td>", Html(report));
         }
         [Fact]
+        public void NamesTheCateringReturnAndYearTheServerRefusesASaveFor()
+        {
+            SignIn(new[] { "SelectNewCateringReturn", "EditCateringReturn" }, InformationDomainEnum.CALRANEX_Catering_Return);
+            DatabaseServer.Answer("symetro.dyn_pix_SelectNewCateringReturn_CreatableReturns").Table("catering_return_id:Int32,catering_year_id:Int32,name,catering_date:DateTime,catering_frequency_id:Int32,start_date:DateTime,end_date:DateTime,period_number:Int32",
+                Row(-1, 51, "This year", YearStart, 1, YearStart, YearStart.AddMonths(1).AddDays(-1), 1));
+            DatabaseServer.Answer("symetro.dyn_pix_EditCateringReturn_Save").Error(DatabaseExceptionDuplicateCateringReturn.ExceptionID, "1|symetro.dyn_catering_return>\r\n");
+            DatabaseServer.Answer("symetro.dyn_pix_EditCateringReturn_Save").Error(DatabaseExceptionInvalidCateringYear.ExceptionID, "symetro.dyn_catering_year>\r\n");
+            var edit = new EditCateringReturn();
+
+            Assert.True(edit.Load(new SelectNewCateringReturn().AvailableCateringReturns.Single()));
+            Assert.False(edit.Save());
+            Assert.Equal("The Catering Return for period Number 1 has already been saved.", edit.CateringReturn.ValidationErrors[0].Message);
+            Assert.False(edit.Save());
+            Assert.Equal("The Catering Year does not exist or is invalid. Please set these from Dinner Money Setup.", edit.CateringReturn.ValidationErrors[0].Message);
+        }
+        [Fact]
         public void ANewRefundIsSavedNotReversed()
         {
             SignIn("EditStudentAdditionalTransactions", InformationDomainEnum.DinnerMoneyRefundWriteOffRecord);

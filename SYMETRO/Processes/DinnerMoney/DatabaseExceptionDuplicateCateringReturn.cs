@@ -69,7 +69,7 @@ namespace SYMETRO.Processes.DinnerMoney
             // Parameter order is the period number first, then the table name. Each missing entry
             // falls back to the unknown text independently.
             this.periodNumber = (errorParameters.Length > 0) ? errorParameters[0] : Entities.Cache.UnknownText;
-            this.tableName = (errorParameters.Length > 1) ? errorParameters[1] : Entities.Cache.UnknownText;
+            this.tableName = (errorParameters.Length > 1) ? Utilities.ErrorParameterCleanup(errorParameters[1]) : Entities.Cache.UnknownText;
             this.entityName = Utilities.EntityNameFromTableName(this.tableName);
         }
     }

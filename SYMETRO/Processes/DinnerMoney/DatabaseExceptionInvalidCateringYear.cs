@@ -60,7 +60,7 @@ namespace SYMETRO.Processes.DinnerMoney
         {
             // The first error parameter is the table name. If it is missing, Cache.UnknownText is
             // used instead. A null array throws here.
-            this.tableName = (errorParameters.Length > 0) ? errorParameters[0] : Entities.Cache.UnknownText;
+            this.tableName = (errorParameters.Length > 0) ? Utilities.ErrorParameterCleanup(errorParameters[0]) : Entities.Cache.UnknownText;
             // The entity name is always derived from the table name, including when that name is
             // the unknown text.
             this.entityName = Utilities.EntityNameFromTableName(this.tableName);
