@@ -719,6 +719,31 @@ namespace SYMETRO.Tests
             Assert.Equal("0", sent.Attribute("reversed").Value);
         }
         [Fact]
+        public void NamesWhatTheServerRefusesARefundFor()
+        {
+            SignIn("EditStudentAdditionalTransactions", InformationDomainEnum.DinnerMoneyRefundWriteOffRecord);
+            DatabaseServer.Answer("symetro.dyn_pix_EditStudentAdditionalTransactions_Load")
+                .Table("person_id:Int32,surname,forename,discriminator:Int32,opening_balance:Double,current_balance:Double", Row(70, "Smith", "Ann", 1, 0.0, 4.0))
+                .Table("financial_transaction_id:Int32").Table("financial_transaction_id:Int32")
+                .Table("financial_transaction_id:Int32").Table("financial_transaction_id:Int32");
+            DatabaseServer.Answer("symetro.dyn_pix_EditStudentAdditionalTransactions_Save").Error(DatabaseExceptionRefundWriteOffNotPermitted.ExceptionID, "Cash refund|4.00|symetro.dyn_balance.current_balance>\r\n");
+            DatabaseServer.Answer("symetro.dyn_pix_EditStudentAdditionalTransactions_Save").Error(DatabaseExceptionStatusNoLongerValid.ExceptionID, "42|4.00|symetro.dyn_additional_transaction>\r\n");
+            var edit = new EditStudentAdditionalTransactions();
+            var student = new DM.StudentEmployeeSummary(DM.DiscriminatorEnum.Student);
+            student.PersonIDAttribute.Value = 70;
+
+            Assert.True(edit.Load(student));
+            DM.AdditionalTransaction refund = edit.CreateNewTransaction(DM.Cache.AdditionalTransactionTypeCashRefund, DateTime.Today);
+            refund.TransactionAmount = 4.0;
+            ((DM.TransactionLine)refund.TransactionLines[0]).LineAmount = 4.0;
+            refund.Reason = "Leaving";
+            edit.AddTransaction(refund, null, null, false, false, true);
+            Assert.False(edit.Save());
+            Assert.Equal("The Current Balance - 'Cash refund' of 4.00 has failed due to insufficient balance.", edit.StudentFinancial.ValidationErrors[0].Message);
+            Assert.False(edit.Save());
+            Assert.Equal("Additional Transaction number 42 for amount 4.00 has failed since the 'Status' was changed by another user.", edit.StudentFinancial.ValidationErrors[0].Message);
+        }
+        [Fact]
         public void ImportsANewDefinitionWithoutChargesAndTheChargesOfAnother()
         {
             SignIn(new[] { "ExportMealDefinitionsWizard", "ImportMealDefinitionsWizard" });

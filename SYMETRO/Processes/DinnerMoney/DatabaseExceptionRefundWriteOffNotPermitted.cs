@@ -81,8 +81,7 @@ namespace SYMETRO.Processes.DinnerMoney
             // falls back to the unknown text independently.
             this.additionalTransactionType = (errorParameters.Length > 0) ? errorParameters[0] : Entities.Cache.UnknownText;
             this.amount = (errorParameters.Length > 1) ? errorParameters[1] : Entities.Cache.UnknownText;
-            this.tableName = (errorParameters.Length > 2) ? errorParameters[2] : Entities.Cache.UnknownText;
-            // The table name is mapped to an entity name as received, without a cleanup step.
+            this.tableName = (errorParameters.Length > 2) ? Utilities.ErrorParameterCleanup(errorParameters[2]) : Entities.Cache.UnknownText;
             this.entityName = Utilities.EntityNameFromTableName(this.tableName);
         }
     }

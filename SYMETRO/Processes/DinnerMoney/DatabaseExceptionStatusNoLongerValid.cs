@@ -79,7 +79,7 @@ namespace SYMETRO.Processes.DinnerMoney
             // falls back to the unknown text independently.
             this.transactionNumber = (errorParameters.Length > 0) ? errorParameters[0] : Entities.Cache.UnknownText;
             this.amount = (errorParameters.Length > 1) ? errorParameters[1] : Entities.Cache.UnknownText;
-            this.tableName = (errorParameters.Length > 2) ? errorParameters[2] : Entities.Cache.UnknownText;
+            this.tableName = (errorParameters.Length > 2) ? Utilities.ErrorParameterCleanup(errorParameters[2]) : Entities.Cache.UnknownText;
             this.entityName = Utilities.EntityNameFromTableName(this.tableName);
         }
     }
