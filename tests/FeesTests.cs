@@ -152,6 +152,7 @@ namespace SYMETRO.Tests
             Assert.Contains("changesLog='1'", call["@ClearanceData"].Replace('"', '\''));
             Assert.Equal("7", call["@user_id"]);
             Assert.Contains("COMMIT TRANSACTION", DatabaseServer.Calls.Select(c => c.Procedure));
+            Assert.NotEqual(0, DatabaseServer.CallsTo(Clear).Single().Transaction);
         }
 
         [Fact]

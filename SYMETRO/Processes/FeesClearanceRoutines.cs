@@ -76,13 +76,10 @@ namespace SYMETRO.Processes
 			DatabaseCommandCreator.addCommandParameter(command, "@user_id", Cache.CurrentUser.UserID);
 
 			Database database = Cache.CurrentDatabase;
-			// The same command runs twice: once here to return the clear data, and again inside
-			// the transaction below.
-			clearData = database.RetrieveDataSet(command);
 
             using (DatabaseTransaction transaction = new DatabaseTransaction())
             {
-                Cache.CurrentDatabase.ExecuteNoResult(command);
+                clearData = database.RetrieveDataSet(command);
                 transaction.Commit();
             } 
 			
