@@ -272,11 +272,15 @@ namespace SYMETRO.Tests
             payers.Run();
             var transactions = new ActiveReportImport(rejected, "Amount", FeesEntityReportEnum.InvalidPayersAmount);
             transactions.Run();
+            var charges = new ActiveReportImport(rejected, "Amount", FeesEntityReportEnum.None);
+            charges.Run();
 
             Assert.Equal("Invalid Payers", Printed(payers, "PageHeader")[0]["textBoxHeader"]);
             Assert.Equal("Standing order", Printed(payers, "Detail").Single()["TextBoxAmount"]);
             Assert.Equal("Invalid Payer Transactions", Printed(transactions, "PageHeader")[0]["textBoxHeader"]);
             Assert.Equal("25.50", Printed(transactions, "Detail").Single()["TextBoxAmount"]);
+            Assert.Equal("Invalid Pupil Charges", Printed(charges, "PageHeader")[0]["textBoxHeader"]);
+            Assert.Equal("25.50", Printed(charges, "Detail").Single()["TextBoxAmount"]);
         }
 
         [Fact]

@@ -102,9 +102,9 @@ namespace SYMETRO.UserInterfaces.Reports
 			{
 				Fields["payerref"].Value = dataSetImport.Tables[0].Rows[rowCount]["bill_payer_ref"].ToString();
 				Fields["pupilref"].Value = dataSetImport.Tables[0].Rows[rowCount]["pupil_ref"].ToString();
-				// Only the transactions report shows a real amount. The other two show
-				// payment_type in the same field.
-				if (report ==  FeesEntityReportEnum.InvalidPayersAmount)
+				// Only the invalid payers report shows payment_type in this field. The other two
+				// show the real amount.
+				if (report !=  FeesEntityReportEnum.InvalidPayersPaymentType)
 				{
 					Fields["amount"].Value = dataSetImport.Tables[0].Rows[rowCount]["amount"];
 				}
