@@ -233,6 +233,23 @@ namespace SYMETRO.Tests
         }
 
         [Fact]
+        public void UploadingAllOfflineDocumentsEncryptsEachPlainFile()
+        {
+            SignIn(false);
+            Directory.CreateDirectory(store);
+            Document letter = NewLetter("Letter home");
+            letter.LocalFilename = LocalFile("letter.txt", "Dear parent");
+            letter.EncryptedFileName = Path.Combine(store, "1a2b3c4d_letter.txt");
+            EntityCache.OfflineDesktopDocuments.Add(letter);
+            Cache.CurrentDatabase.Close();
+
+            DocumentManagement.UploadAll_CacheCurrentDatabaseIsOffline();
+
+            Assert.False(File.Exists(Path.Combine(DocumentManagement.MySYMETRODocumentsFolder, "letter.txt")));
+            Assert.Equal("Dear parent", Encoding.UTF8.GetString(new DocumentServers().Decrypt(letter.EncryptedFileName)));
+        }
+
+        [Fact]
         public void TheDocumentServiceIsAvailableOnlyWhileAServerAnswers()
         {
             SignIn();

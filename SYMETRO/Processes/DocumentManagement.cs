@@ -1034,11 +1034,11 @@ namespace SYMETRO.Processes
                 FilePath = doc.LocalFilename;
                 if (File.Exists(FilePath))
                 {
-                    // UpdateEncryptedAttachment already deletes the plain file and clears
-                    // LocalFilename. The steps below then work on the saved FilePath, and the loop
-                    // ends once Exists returns false.
-                    UpdateEncryptedAttachment(doc, doc.EncryptedFileName);
+                    // The read-only flag is cleared first, because UpdateEncryptedAttachment
+                    // deletes the plain file and clears LocalFilename. The loop then works on the
+                    // saved FilePath and ends once Exists returns false.
                     System.IO.File.SetAttributes(FilePath, File.GetAttributes(FilePath) & ~FileAttributes.ReadOnly);
+                    UpdateEncryptedAttachment(doc, doc.EncryptedFileName);
                     while (System.IO.File.Exists(FilePath))
                     {
                         System.IO.File.Delete(FilePath);
