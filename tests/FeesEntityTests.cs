@@ -87,6 +87,20 @@ namespace SYMETRO.Tests
             Assert.Equal(1, FeesCache.ParameterSetting.FeesSettingIdAttribute.Value);
         }
 
+        [Fact]
+        public void ABreakdownAddedWithoutACalculationMethodGoesIntoTheChargeCodesSaveXml()
+        {
+            SignInWithFeesCache();
+            SYMETRO.Processes.FeesChargeCodeDetail detail = new SYMETRO.Processes.FeesChargeCodeDetail();
+            detail.chargeCode = (ChargeCode)FeesCache.GetChargeCodes().ItemByCode("LUNCH");
+            ChargeCodeAssociation breakdown = new ChargeCodeAssociation();
+            breakdown.Percentage = 5.0;
+
+            detail.AddBreakdown(breakdown);
+
+            Assert.Contains("percentage=\"5\" status=\"0\" />", detail.chargeCode.Associations.GetSaveXMLContent());
+        }
+
         static ChargeSummary Charge(int lineId, int chargeCodeId, double amount)
         {
             return new ChargeSummary(Table("charge_bill_line_id:Int32,charge_code_id:Int32,amount:Double", new object[] { lineId, chargeCodeId, amount }).Rows[0]);

@@ -189,7 +189,7 @@ namespace SYMETRO.Entities
 				ChildChargeCode.ChargeCodeIDAttribute,
 				PercentageAttribute,	
 				status.Value,
-				calculationMethod.Value.ID);
+				calculationMethod);
 		}
 		/// <summary>
 		/// Return the predefined column names which is same as the XML attribute name
