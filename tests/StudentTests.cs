@@ -287,6 +287,24 @@ namespace SYMETRO.Tests
         }
 
         [Fact]
+        public void KeepsAContactsPhotoOnSaveAndRemovesItOnceCleared()
+        {
+            SignIn("EditContact");
+            DatabaseServer.Answer("symetro.sta_pix_EditContact_Populate")
+                .Table("person_id:Int32,surname,forename,photo:Byte[],photo_id:Int32", Row(601, "Smith", "Jane", new byte[] { 1, 2 }, 9));
+            DatabaseServer.Answer("symetro.sta_pix_AbstractContactProcess_Save").Table("person_id:Int32");
+            var process = new EditContact();
+            process.Populate(new PersonID(601));
+            process.SetStudentContact(new StudentContact(501) { RelationType = (RelationType)SYMETRO.Entities.LookupCache.RelationTypes.ItemByCode("PAR") });
+
+            Assert.True(process.Save());
+            Assert.Equal("0", DatabaseServer.CallsTo("symetro.sta_pix_AbstractContactProcess_Save").Last()["@removePhoto"]);
+            process.Contact.Photo = null;
+            Assert.True(process.Save());
+            Assert.Equal("1", DatabaseServer.CallsTo("symetro.sta_pix_AbstractContactProcess_Save").Last()["@removePhoto"]);
+        }
+
+        [Fact]
         public void FindsContactsWithTheUsersWildcardsAndLooksOneUp()
         {
             SignIn();

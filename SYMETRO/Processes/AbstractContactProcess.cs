@@ -458,15 +458,15 @@ namespace SYMETRO.Processes
             {
                 DatabaseCommandCreator.addCommandParameter(command, "@photo", contact.Photo);
             }
-            // @removePhoto is 0 when there is no photo and 1 when there is one, and it is sent on
+            // @removePhoto is 1 when there is no photo and 0 when there is one, and it is sent on
             // every save whether or not the photo changed.
             if (contact.Photo == null)
             {
-                DatabaseCommandCreator.addCommandParameter(command, "@removePhoto", 0);
+                DatabaseCommandCreator.addCommandParameter(command, "@removePhoto", 1);
             }
             else
             {
-                DatabaseCommandCreator.addCommandParameter(command, "@removePhoto", 1);
+                DatabaseCommandCreator.addCommandParameter(command, "@removePhoto", 0);
             }
 
 		}
