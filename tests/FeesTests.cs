@@ -170,6 +170,20 @@ namespace SYMETRO.Tests
             Assert.True(browse.Delete(4));
             Assert.Equal(2, DatabaseServer.CallsTo("symetro.fees_pix_Fees_MaintainCache").Length);
         }
+
+        [Fact]
+        public void DeletesAContactStatusInATransaction()
+        {
+            const string Delete = "symetro.fees_pix_FeesContactStatusBrowse_Delete";
+            Server.SignIn("FeesContactStatusBrowse");
+            LoadCaches();
+            DatabaseServer.Answer(Delete);
+            var browse = new FeesContactStatusBrowse();
+
+            Assert.True(browse.Delete(4));
+            Assert.Equal("4", DatabaseServer.CallsTo(Delete).Single()["@contact_status_id"]);
+            Assert.Contains("COMMIT TRANSACTION", DatabaseServer.Calls.Select(c => c.Procedure));
+        }
     }
 
     /// <summary>Fee e-mails, through a real SMTP server on loopback.</summary>

@@ -50,9 +50,9 @@ namespace SYMETRO.Processes
         public bool Delete(int contactStatusId)
         {
             bool result = false;
-            // A delete is only attempted while the fees cache is not initialised; otherwise false
-            // is returned and nothing runs.
-            if (!SYMETRO.Entities.FeesCache.Initialised)
+            // A delete is only attempted once the fees cache is initialised, as the constructor
+            // leaves it; otherwise false is returned and nothing runs.
+            if (SYMETRO.Entities.FeesCache.Initialised)
             {
                 // The delete command comes from this method's attribute.
                 IDbCommand cmd = DatabaseCommandCreator.createDatabaseCommandFromAttribute(typeof(FeesCache));
