@@ -262,6 +262,7 @@ namespace SYMETRO.Tests
             Call save = DatabaseServer.CallsTo(Save).Single();
             Assert.Equal(new[] { "ODEL07", "1" }, new[] { save["@bill_payer_ref"], save["@validatePercentages"] });
             Assert.Equal("O'Dell", Rows(save["@payer_summary_xml"]).Single().GetAttribute("surname"));
+            Assert.Equal("1", save["@removePhoto"]);
         }
 
         // ---- 7. Charge batches and charge-file import ----

@@ -446,15 +446,15 @@ namespace SYMETRO.Processes
                 DatabaseCommandCreator.addCommandParameter(cmd, "@photo", BillPayer.BillPayer.Photo);
             }
 
-			// The @removePhoto value follows whether a photo is present: 0 when there is none and
-			// 1 when there is one.
+			// The @removePhoto value follows whether a photo is present: 1 when there is none and
+			// 0 when there is one.
 			if (BillPayer.BillPayer.Photo == null)
 			{
-				DatabaseCommandCreator.addCommandParameter(cmd, "@removePhoto", 0);
+				DatabaseCommandCreator.addCommandParameter(cmd, "@removePhoto", 1);
 			}
 			else
 			{
-				DatabaseCommandCreator.addCommandParameter(cmd, "@removePhoto", 1);
+				DatabaseCommandCreator.addCommandParameter(cmd, "@removePhoto", 0);
 			}
 
 			try
