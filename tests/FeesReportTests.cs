@@ -133,6 +133,20 @@ namespace SYMETRO.Tests
         }
 
         [Fact]
+        public void RaisesTheErrorOfAChargeBatchRowItCannotReadInsteadOfEndingTheReportThere()
+        {
+            SignIn(vat: false);
+            DatabaseServer.Answer("symetro.Fees_pix_FeesChargeBatchReportDetail_Preview").Table(
+                "sequence_number,batch_no,pupil_ref,description,studentname,payer_ref,payername,charge_code,charge_description,amount,interim,statusdescription,charge_date:DateTime,gl_code,gl_desc,vat_amount,vat_rate",
+                new object[] { "1", "CB1", "P1", "Trips", "Ann Smith", "PAY1", "Mr Smith", "TRIP", "Museum trip", "15.00", "0", "Posted", DBNull.Value, "4100", "Trips", "0", "0" },
+                new object[] { "2", "CB1", "P2", "Trips", "Bob Jones", "PAY2", "Mrs Jones", "TRIP", "Museum trip", "15.00", "1", "Posted", new DateTime(2024, 9, 2), "4100", "Trips", "0", "0" });
+
+            var report = new ActiveReportChargeBatchReport(new FeesChargeBatchReportDetail().Preview());
+
+            Assert.Throws<InvalidCastException>(() => report.Run());
+        }
+
+        [Fact]
         public void ListsTheCancelledBillsThePreviewFound()
         {
             SignIn();

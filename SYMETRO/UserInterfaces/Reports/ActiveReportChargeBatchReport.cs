@@ -83,7 +83,7 @@ namespace SYMETRO.UserInterfaces.Reports
 		}
 		/// <summary>
 		/// Declares every field FetchData fills; a field used there without being added here would
-		/// fail and end the report early through the catch.
+		/// fail and raise an error out of the report.
 		/// </summary>
 		private void ActiveReportChargeBatchReport_DataInitialize(object sender, System.EventArgs eArgs) 
 		{
@@ -148,20 +148,20 @@ namespace SYMETRO.UserInterfaces.Reports
 					this.Fields["charge_description"].Value = dset.Tables[0].Rows[rowCount]["charge_description"].ToString();
 					this.Fields["amount"].Value = dset.Tables[0].Rows[rowCount]["amount"].ToString();
 					// The interim column must hold an integer; 1 shows as "Yes" and any other
-					// number as "No", while a null or non-numeric value throws and ends the
+					// number as "No", while a null or non-numeric value throws out of the
 					// report.
 					this.Fields["interim"].Value = Int32.Parse(dset.Tables[0].Rows[rowCount]["interim"].ToString()) == 1 ? "Yes" : "No";			
 					this.Fields["statusdescription"].Value = dset.Tables[0].Rows[rowCount]["statusdescription"].ToString();
 					// charge_date must be a non-null DateTime; a DBNull here fails the cast and
-					// stops the report at this row.
+					// the report with it.
 					this.Fields["charge_date"].Value = ((DateTime) dset.Tables[0].Rows[rowCount]["charge_date"]).ToString("dd-MM-yyyy");
 
 					this.Fields["gl_code"].Value = dset.Tables[0].Rows[rowCount]["gl_code"].ToString();
 					this.Fields["gl_desc"].Value = dset.Tables[0].Rows[rowCount]["gl_desc"].ToString();
 					
 					// vat_amount is rounded to two places for display, so 12.345 prints as 12.35
-					// under the default midpoint rule that rounds to even; a null value throws and
-					// ends the report.
+					// under the default midpoint rule that rounds to even; a null value throws out
+					// of the report.
 					double vat = Convert.ToDouble(dset.Tables[0].Rows[rowCount]["vat_amount"].ToString());
 					vat = Math.Round(vat, 2);
 
@@ -179,6 +179,8 @@ namespace SYMETRO.UserInterfaces.Reports
 			}
 			catch
 			{
+				if(rowCount < dset.Tables[0].Rows.Count)
+					throw;
 				eArgs.EOF = true;
 			}			
 
