@@ -88,7 +88,7 @@ namespace SYMETRO.Tests
         }
 
         [Fact]
-        public void ABreakdownAddedWithoutACalculationMethodGoesIntoTheChargeCodesSaveXml()
+        public void ABreakdownAddedWithoutACalculationMethodGoesIntoTheChargeCodesSaveXmlUntilItIsDeleted()
         {
             SignInWithFeesCache();
             SYMETRO.Processes.FeesChargeCodeDetail detail = new SYMETRO.Processes.FeesChargeCodeDetail();
@@ -99,6 +99,10 @@ namespace SYMETRO.Tests
             detail.AddBreakdown(breakdown);
 
             Assert.Contains("percentage=\"5\" status=\"0\" />", detail.chargeCode.Associations.GetSaveXMLContent());
+
+            detail.DeleteBreakdown(breakdown);
+
+            Assert.DoesNotContain("percentage=\"5\"", detail.chargeCode.Associations.GetSaveXMLContent());
         }
 
         static ChargeSummary Charge(int lineId, int chargeCodeId, double amount)

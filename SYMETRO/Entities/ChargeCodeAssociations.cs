@@ -56,8 +56,7 @@ namespace SYMETRO.Entities
 		public int Add(ChargeCodeAssociation chargeCodeAssociation)
 		{
             
-            // Add stores a copy made with Assign, so a later Remove given the caller's original
-            // instance will not match the stored item by reference.
+            // Add stores a copy made with Assign; the copy keeps the ID, which Remove matches on.
             ChargeCodeAssociation tempChargeCodeAssociation = new ChargeCodeAssociation();
 			tempChargeCodeAssociation.Assign(chargeCodeAssociation);          
 			return List.Add(tempChargeCodeAssociation);
@@ -74,7 +73,14 @@ namespace SYMETRO.Entities
 
     public void Remove(ChargeCodeAssociation chargeCodeAssociation)
     {
-		List.Remove(chargeCodeAssociation);
+		foreach(ChargeCodeAssociation association in List)
+		{
+			if(association.ID==chargeCodeAssociation.ID)
+			{
+				List.Remove(association);
+				break;
+			}
+		}
     }
 
 		/// <summary>
