@@ -233,6 +233,20 @@ namespace SYMETRO.Tests
         }
 
         [Fact]
+        public void CopiesADocumentsLocalFileToATempNameInMySYMETRODocuments()
+        {
+            SignIn(false);
+            Document letter = NewLetter("Letter home");
+            letter.AttachmentName = "1a2b3c4d_letter.txt";
+            letter.LocalFilename = LocalFile("original.txt", "Dear parent");
+
+            string copy = DocumentManagement.CopyToMySYMETRODocuments(letter);
+
+            Assert.Equal(Path.Combine(DocumentManagement.MySYMETRODocumentsFolder, "letter.txt"), copy);
+            Assert.Equal("Dear parent", File.ReadAllText(copy));
+        }
+
+        [Fact]
         public void UploadingAllOfflineDocumentsEncryptsEachPlainFile()
         {
             SignIn(false);

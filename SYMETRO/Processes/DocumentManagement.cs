@@ -669,9 +669,9 @@ namespace SYMETRO.Processes
         {
             string localTempFileName = GetTempFileName(originalDocument, false);
 
-            // GetTempFileName deletes the file it picks, so the name it returns normally does not
-            // exist and this branch usually returns an empty string.
-            if (localTempFileName.Length > 0 && File.Exists(localTempFileName))
+            // GetTempFileName deletes the file it picks, so the copy is made when a name was found
+            // and the original's local file exists.
+            if (localTempFileName.Length > 0 && File.Exists(originalDocument.LocalFilename))
             {
                 using (FileStream streamLocalTemp = File.Open(localTempFileName, FileMode.Create, FileAccess.Write, FileShare.None))
                 {
