@@ -184,6 +184,16 @@ namespace SYMETRO.Tests
             Assert.Equal("4", DatabaseServer.CallsTo(Delete).Single()["@contact_status_id"]);
             Assert.Contains("COMMIT TRANSACTION", DatabaseServer.Calls.Select(c => c.Procedure));
         }
+
+        [Fact]
+        public void KeepsAnInterestRateInUseWithAMessage()
+        {
+            Server.SignIn("FeesInterestRateBrowse");
+            DatabaseServer.Answer("symetro.Fees_pix_FeesInterestRatesBrowser_Delete").Error(547, "The DELETE statement conflicted with the REFERENCE constraint");
+
+            Assert.False(new FeesInterestRateBrowse().DeleteEntity(3));
+            Assert.StartsWith("failure: The DELETE statement conflicted with the REFERENCE constraint", Server.Messages.Last());
+        }
     }
 
     /// <summary>Fee e-mails, through a real SMTP server on loopback.</summary>

@@ -68,11 +68,11 @@ namespace SYMETRO.Processes
             dbCommand.CommandType = CommandType.StoredProcedure;
             addCommandParameter(dbCommand, "@rateid", interestrateid);
 
-            Database dba = Cache.CurrentDatabase;
-            DataSet dataSet = dba.RetrieveDataSet(dbCommand);
-
             try
             {
+                Database dba = Cache.CurrentDatabase;
+                DataSet dataSet = dba.RetrieveDataSet(dbCommand);
+
                 // After the delete, the procedure returns the remaining rates. If it returns none,
                 // InterestRates is not replaced and the cache is not refreshed.
                 if (dataSet.Tables[0].Rows.Count > 0)
