@@ -206,5 +206,21 @@ namespace SYMETRO.Tests
 
             Assert.Equal("P001", ((FeesBillPayerStudent)payers.Value.Cast<object>().Single()).PayerRefAttribute.Value);
         }
+
+        [Fact]
+        public void APupilsOutstandingBalanceWithAPayerTakesOffThePostedPayments()
+        {
+            Server.SignIn();
+            FeesBillingTests.LoadCaches((10, "transaction_base_type_id:Int32,Code,Description,active", new[] { FeesBillingTests.Row(1, "CREDIT", "Credit", "T") }));
+            FeesBillPayerStudent link = new FeesBillPayerStudent();
+            FeesApplyChargeBillLine tuition = new FeesApplyChargeBillLine();
+            tuition.Amount = 1000.0;
+            tuition.PostDateAttribute.Value = new DateTime(2025, 9, 1);
+            link.FinancialRelationBillLines.Value.Add(tuition);
+            link.FinancialRelationTransactions.Value.Add(new FeesTransaction(Table("Base Type Id:Int32,student_id:Int32,Amount:Double,Amount Allocated:Double,posted",
+                new object[] { 1, 51, 400.0, 400.0, "T" }).Rows[0]));
+
+            Assert.Equal(600.0, link.OSBalance.Value);
+        }
     }
 }

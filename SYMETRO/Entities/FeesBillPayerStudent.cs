@@ -267,7 +267,7 @@ namespace SYMETRO.Entities
         {
             get 
             {
-                // Works out the balance again from posted bill lines on every read.
+                // Works out the balance again from posted bill lines and transactions on every read.
                 getOSBalance();
                 return osBalance;
             }
@@ -1426,9 +1426,9 @@ namespace SYMETRO.Entities
         {
             double bal = 0;
 
-            // The outstanding balance counts posted bill lines only; transactions are not
-            // included.
-            bal = GetSUMOfBillTransactions();
+            // The outstanding balance is the posted bill lines less the posted transactions
+            // allocated to them (a debit counts negative there, so it adds to the balance).
+            bal = GetSUMOfBillTransactions() - GetSUMOfTransactions();
     
             osBalance.Value = bal;
             osBalance.ClearChangeFlag();
