@@ -172,16 +172,19 @@ namespace SYMETRO.Tests
         }
 
         [Fact]
-        public void DeletesAContactStatusInATransaction()
+        public void DeletesAContactStatusButKeepsOneInUse()
         {
             const string Delete = "symetro.fees_pix_FeesContactStatusBrowse_Delete";
             Server.SignIn("FeesContactStatusBrowse");
             LoadCaches();
-            DatabaseServer.Answer(Delete);
+            DatabaseServer.Answer(Delete).When("@contact_status_id", "3").Error(547, "The DELETE statement conflicted with the REFERENCE constraint");
+            DatabaseServer.Answer(Delete).When("@contact_status_id", "4");
             var browse = new FeesContactStatusBrowse();
 
+            Assert.False(browse.Delete(3));
+            Assert.StartsWith("Error: The DELETE statement conflicted with the REFERENCE constraint", Server.Messages.Last());
             Assert.True(browse.Delete(4));
-            Assert.Equal("4", DatabaseServer.CallsTo(Delete).Single()["@contact_status_id"]);
+            Assert.Equal("4", DatabaseServer.CallsTo(Delete).Last()["@contact_status_id"]);
             Assert.Contains("COMMIT TRANSACTION", DatabaseServer.Calls.Select(c => c.Procedure));
         }
 

@@ -75,6 +75,10 @@ namespace SYMETRO.Processes
                 {
                     Cache.StatusMessage(ex.Message, UserMessageEventEnum.Error);
                 }
+                catch (System.Data.SqlClient.SqlException ex)
+                {
+                    Cache.StatusMessage(ex.Message, UserMessageEventEnum.Error);
+                }
             }
             return result;
         }
