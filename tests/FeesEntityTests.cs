@@ -105,6 +105,18 @@ namespace SYMETRO.Tests
             Assert.DoesNotContain("percentage=\"5\"", detail.chargeCode.Associations.GetSaveXMLContent());
         }
 
+        [Fact]
+        public void ChargesLoadedFromATableKeepTheirRowsValues()
+        {
+            SignInWithFeesCache();
+            FeesCharges charges = new FeesCharges();
+
+            charges.Populate(Table("charge_description,amount:Double", new object[] { "Tuition", 1000.0 }));
+
+            Assert.Equal("Tuition", charges[0].ChargeDescription);
+            Assert.Equal(1000.0, charges[0].Amount);
+        }
+
         static ChargeSummary Charge(int lineId, int chargeCodeId, double amount)
         {
             return new ChargeSummary(Table("charge_bill_line_id:Int32,charge_code_id:Int32,amount:Double", new object[] { lineId, chargeCodeId, amount }).Rows[0]);

@@ -54,10 +54,12 @@ namespace SYMETRO.Entities
         /// <param name="dataTable">Charges table</param>
         public override void Populate(DataTable dataTable)
         {
-            // Adds one default FeesCharge per row. No values from the row are copied into it.
+            // Adds one FeesCharge per row, loaded from that row.
             foreach (DataRow dataRow in dataTable.Rows)
             {
-                List.Add(new FeesCharge());
+                FeesCharge charge = new FeesCharge();
+                charge.Populate(dataRow);
+                List.Add(charge);
             }
             // Clears the change flags so the newly loaded items do not count as unsaved changes.
             ClearChangeFlags();
