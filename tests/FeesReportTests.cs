@@ -79,6 +79,19 @@ namespace SYMETRO.Tests
         }
 
         [Fact]
+        public void RaisesTheErrorOfABillRowItCannotReadInsteadOfDroppingTheBillsAfterIt()
+        {
+            SignIn();
+            DataSet bills = Set(Table(BillColumns,
+                new object[] { "11", "Ann Smith", "Mr Smith", "1 High St", "Autumn", "B1", new DateTime(2024, 9, 1), "P1", "PAY1", "", "Cash", "", "FEE", "Tuition", 1000.0 },
+                new object[] { "12", "Bob Jones", "Mrs Jones", "2 Low Rd", "Autumn", "B2", DBNull.Value, "P2", "PAY2", "", "Cash", "", "FEE", "Tuition", 800.0 }));
+
+            var report = new ActiveReportPrintBills(bills);
+
+            Assert.Throws<InvalidCastException>(() => report.Run());
+        }
+
+        [Fact]
         public void ReprintsACopyBillOverAsManyPagesAsItsLinesNeed()
         {
             SignIn(billLines: 2);
@@ -93,6 +106,20 @@ namespace SYMETRO.Tests
             Assert.Equal("Mrs Smith", Printed(report, "GroupHeader1").Single()["copypayer1"]);
             Assert.Equal(new[] { "Detail", "Detail GroupFooter1" }, report.Document.Pages.Select(page => string.Join(" ", page.Sections.Select(s => s.Name).Where(n => n == "Detail" || n == "GroupFooter1"))));
             Assert.Equal("1120.50", report.Document.Pages.Last().Sections.Single(s => s.Name == "GroupFooter1")["textBoxTotalDue"]);
+        }
+
+        [Fact]
+        public void RaisesTheErrorOfAPreviousBillRowItCannotReadInsteadOfDroppingTheBillsAfterIt()
+        {
+            SignIn();
+            DataSet bills = Set(Table("payer_student_link_id,unique_id,student_name,payer_name,payer_address,term,bill_number,bill_date:DateTime,pupil_ref,payer_ref,charge_code_type,charge_description,bill_notes,amount:Double",
+                new object[] { "11", "7", "Ann Smith", "Mr Smith", "1 High St", "Autumn", "B1", new DateTime(2024, 9, 1), "P1", "PAY1", "FEE", "Tuition", "", 1000.0 },
+                new object[] { "12", "8", "Bob Jones", "Mrs Jones", "2 Low Rd", "Autumn", "B2", DBNull.Value, "P2", "PAY2", "FEE", "Tuition", "", 800.0 },
+                new object[] { "13", "9", "Cat Brown", "Ms Brown", "3 Mid Rd", "Autumn", "B3", new DateTime(2024, 9, 1), "P3", "PAY3", "FEE", "Tuition", "", 900.0 }));
+
+            var report = new ActiveReportPreviousBills(bills);
+
+            Assert.Throws<InvalidCastException>(() => report.Run());
         }
 
         [Fact]

@@ -182,7 +182,7 @@ namespace SYMETRO.UserInterfaces.Reports
                 this.Fields["term"].Value = dataSetCopyBills.Tables[0].Rows[rowCount]["term"].ToString();
                 this.Fields["billno"].Value = dataSetCopyBills.Tables[0].Rows[rowCount]["bill_number"].ToString();
                 // bill_date must be a non-null DateTime; otherwise the cast throws and the catch
-                // ends the report at this row.
+                // passes the error on.
                 this.Fields["billdate"].Value = ((DateTime)dataSetCopyBills.Tables[0].Rows[rowCount]["bill_date"]).ToString("dd-MM-yyyy");
                 this.Fields["pupilref"].Value = dataSetCopyBills.Tables[0].Rows[rowCount]["pupil_ref"].ToString();
                 this.Fields["payerref"].Value = dataSetCopyBills.Tables[0].Rows[rowCount]["payer_ref"].ToString();
@@ -298,14 +298,18 @@ namespace SYMETRO.UserInterfaces.Reports
                     this.Fields["esum"].Value =extraSum;
                 }            
                 // Advance only after every field is set; an exception earlier leaves rowCount
-                // unchanged and ends the report.
+                // unchanged and is passed on by the catch.
                 rowCount++;
                 eArgs.EOF = false;
             }
             catch
             {
                 // Running past the last row throws in the indexer, which is how the end of data is
-                // signalled.
+                // signalled. Any other exception raised while filling a row is passed on.
+                if (rowCount < dataSetCopyBills.Tables[0].Rows.Count)
+                {
+                    throw;
+                }
                 eArgs.EOF = true;
             }
             

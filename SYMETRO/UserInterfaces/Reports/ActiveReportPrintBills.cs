@@ -262,9 +262,8 @@ namespace SYMETRO.UserInterfaces.Reports
         /// <param name="eArgs"></param>
 		private void ActiveReportPrintBills_FetchData(object sender, FetchEventArgs eArgs)
 		{
-		    // Any exception, including reading past the last row of Tables[0], ends the report by
-		    // setting EOF. A bad row (wrong date type, unparsable amount) therefore silently stops
-		    // the run at that row.
+		    // Reading past the last row of Tables[0] ends the report by setting EOF. Any other
+		    // exception, from a bad row (wrong date type, unparsable amount), is passed on.
 		    try
 		    {
                 // Previous row's link id, or the current one on the first row. When it differs
@@ -469,6 +468,10 @@ namespace SYMETRO.UserInterfaces.Reports
 		    }
 			catch
             {
+                if (rowCount < dataSetPrintBills.Tables[0].Rows.Count)
+                {
+                    throw;
+                }
                 eArgs.EOF=true;
 			}
 		}
