@@ -208,6 +208,19 @@ namespace SYMETRO.Tests
         }
 
         [Fact]
+        public void RaisesTheErrorOfAnAuditedChargeWhoseAmountItCannotReadInsteadOfEndingTheReportThere()
+        {
+            SignIn();
+            DataSet charges = Set(Table("charge_code,charge_description,gl_code,gl_description,amount,charge_code_type,charge_bill_line_id,pupil_ref,pupil_name,payer_ref,payer_name,total_wording,charge_reference,vat_amount",
+                new object[] { "TUIT", "Tuition", "4000", "Fees income", "", "FEE", "1", "P1", "Ann Smith", "PAY1", "Mr Smith", "Fees total", "R1", "0" },
+                new object[] { "TUIT", "Tuition", "4000", "Fees income", "800", "FEE", "2", "P2", "Bob Jones", "PAY2", "Mrs Jones", "Fees total", "R2", "0" }));
+
+            var report = new ActiveReportBillAuditChargeDetail(charges, new FeesBillAuditDetail());
+
+            Assert.Throws<FormatException>(() => report.Run());
+        }
+
+        [Fact]
         public void CrossReferencesChargesByYearGroupFromTheTablesColumns()
         {
             SignIn();
