@@ -197,6 +197,19 @@ namespace SYMETRO.Tests
             Assert.False(new FeesInterestRateBrowse().DeleteEntity(3));
             Assert.StartsWith("failure: The DELETE statement conflicted with the REFERENCE constraint", Server.Messages.Last());
         }
+
+        [Fact]
+        public void DeletingTheLastInterestRateLeavesTheListEmpty()
+        {
+            Server.SignIn("FeesInterestRateBrowse");
+            DatabaseServer.Answer("symetro.Fees_pix_FeesInterestRatesBrowser_Populate").Table("interest_rate_id:Int32,interest_rate:Double,start_date:DateTime", new object[] { 4, 2.5, new System.DateTime(2024, 9, 1) });
+            DatabaseServer.Answer("symetro.Fees_pix_FeesInterestRatesBrowser_Delete").Table("interest_rate_id:Int32,interest_rate:Double,start_date:DateTime");
+            var browse = new FeesInterestRateBrowse();
+            browse.Populate();
+
+            Assert.True(browse.DeleteEntity(4));
+            Assert.Equal(0, browse.InterestRates.Value.Count);
+        }
     }
 
     /// <summary>Fee e-mails, through a real SMTP server on loopback.</summary>

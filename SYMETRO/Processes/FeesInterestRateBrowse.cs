@@ -74,10 +74,10 @@ namespace SYMETRO.Processes
                 DataSet dataSet = dba.RetrieveDataSet(dbCommand);
 
                 // After the delete, the procedure returns the remaining rates. If it returns none,
-                // InterestRates is not replaced and the cache is not refreshed.
+                // InterestRates is left empty and the cache is not refreshed.
+                this.InterestRates = new FeesInterestRates();
                 if (dataSet.Tables[0].Rows.Count > 0)
                 {
-                    this.InterestRates = new FeesInterestRates();
                     this.InterestRates.Populate(dataSet.Tables[0].Rows);
 
                     //update the cache..so that whereever required..it picksup the proper rates
