@@ -117,6 +117,22 @@ namespace SYMETRO.Tests
             Assert.Equal(1000.0, charges[0].Amount);
         }
 
+        [Fact]
+        public void UndoingTheChargingAndBillingParametersPutsBackTheirLoadedValues()
+        {
+            SignInWithFeesCache();
+            FeesParameterCharging charging = new FeesParameterCharging(Table("next_batch_number:Int32,Is_Batch_Present:Boolean", new object[] { 10, false }).Rows[0]);
+            FeesParameterBilling billing = new FeesParameterBilling(Table("print_batch_size:Int32", new object[] { 10 }).Rows[0]);
+            charging.NextBatchNumberAttribute.Value = 20;
+            billing.PrintBatchSizeAttribute.Value = 20;
+
+            charging.UndoChanges();
+            billing.UndoChanges();
+
+            Assert.Equal(10, charging.NextBatchNumberAttribute.Value);
+            Assert.Equal(10, billing.PrintBatchSize);
+        }
+
         static ChargeSummary Charge(int lineId, int chargeCodeId, double amount)
         {
             return new ChargeSummary(Table("charge_bill_line_id:Int32,charge_code_id:Int32,amount:Double", new object[] { lineId, chargeCodeId, amount }).Rows[0]);

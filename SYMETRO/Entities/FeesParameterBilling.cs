@@ -696,8 +696,7 @@ namespace SYMETRO.Entities
 		/// </summary>
 		public void UndoChanges()
 		{
-			// this is incorrect, should be an save method of its own
-			AbstractAttribute.Changed(this);
+			AbstractAttribute.UndoChanges(this);
 		}
 		/// <summary>
 		/// Returns the BillStationary description because the entity has no description.
