@@ -233,6 +233,20 @@ namespace SYMETRO.Tests
         }
 
         [Fact]
+        public void AFeesEmailDocumentIsSetUpWithItsLinksAndTheFeesType()
+        {
+            SignIn(false).Tables()[0].Rows.Add(2, "FEES", "Fees", "T");
+            CacheLoader.Refresh();
+            FeesEmailDocuments attachments = new FeesEmailDocuments { Type = "PROF" };
+            FeesDocument document = new FeesDocument();
+
+            attachments.SetDocumentInfo(ref document);
+
+            Assert.Equal("FEES", document.DocumentType.Code);
+            Assert.Equal("PROF", ((DocumentLinkedEntity)document.LinkedEntities.SubEntity).LinkedEntityType.Code);
+        }
+
+        [Fact]
         public void CopiesADocumentsLocalFileToATempNameInMySYMETRODocuments()
         {
             SignIn(false);

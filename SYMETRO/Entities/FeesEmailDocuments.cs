@@ -55,7 +55,7 @@ namespace SYMETRO.Entities
             return newDocument;
 		}
 
-        public void SetDocumentInfo(FeesDocument doc)
+        public void SetDocumentInfo(ref FeesDocument doc)
         {
             DocumentLinkedEntity mainEntity = new DocumentLinkedEntity(-1, "NOTSPEC");
             DocumentLinkedEntity subEntity = new DocumentLinkedEntity(-1, Type);
@@ -63,7 +63,7 @@ namespace SYMETRO.Entities
             DocumentLinkedEntitys entities = new DocumentLinkedEntitys(mainEntity, this);
             entities.SubEntity = subEntity;
             entities.MainEntity = secondSubEntity;
-            // doc is a by-value parameter, so this new document is not seen by the caller.
+            // doc is passed by reference, so the caller receives this new document.
             doc = new FeesDocument(entities, InformationDomainEnum.TranscriptEdit);
             doc.DocumentType = DocManagementCache.DocumentTypes.ItemByCode("FEES") as DocumentType;
         }
