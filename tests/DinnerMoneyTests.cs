@@ -693,11 +693,11 @@ namespace SYMETRO.Tests
             Assert.False(edit.Save());
             Assert.Equal("The Catering Year does not exist or is invalid. Please set these from Dinner Money Setup.", edit.CateringReturn.ValidationErrors[0].Message);
         }
-        [Fact]
-        public void ANewRefundIsSavedNotReversed()
+        /// <summary>Signs in, loads pupil 70 (Ann Smith, balance 4.00) through the procedures named by the jobs, and adds a cash refund of 4.00 for leaving to a new edit.</summary>
+        static EditStudentAdditionalTransactions AddARefundOf4(out DM.AdditionalTransaction refund, params string[] jobs)
         {
             SignIn("EditStudentAdditionalTransactions", InformationDomainEnum.DinnerMoneyRefundWriteOffRecord);
-            foreach (string job in new[] { "Load", "Save" })
+            foreach (string job in jobs)
                 DatabaseServer.Answer("symetro.dyn_pix_EditStudentAdditionalTransactions_" + job)
                     .Table("person_id:Int32,surname,forename,discriminator:Int32,opening_balance:Double,current_balance:Double", Row(70, "Smith", "Ann", 1, 0.0, 4.0))
                     .Table("financial_transaction_id:Int32").Table("financial_transaction_id:Int32")
@@ -707,11 +707,18 @@ namespace SYMETRO.Tests
             student.PersonIDAttribute.Value = 70;
 
             Assert.True(edit.Load(student));
-            DM.AdditionalTransaction refund = edit.CreateNewTransaction(DM.Cache.AdditionalTransactionTypeCashRefund, DateTime.Today);
+            refund = edit.CreateNewTransaction(DM.Cache.AdditionalTransactionTypeCashRefund, DateTime.Today);
             refund.TransactionAmount = 4.0;
             ((DM.TransactionLine)refund.TransactionLines[0]).LineAmount = 4.0;
             refund.Reason = "Leaving";
             edit.AddTransaction(refund, null, null, false, false, true);
+            return edit;
+        }
+        [Fact]
+        public void ANewRefundIsSavedNotReversed()
+        {
+            DM.AdditionalTransaction refund;
+            var edit = AddARefundOf4(out refund, "Load", "Save");
             Assert.Equal("Unbanked", refund.TransactionStatus);
             Assert.True(edit.Save());
 
@@ -721,23 +728,10 @@ namespace SYMETRO.Tests
         [Fact]
         public void NamesWhatTheServerRefusesARefundFor()
         {
-            SignIn("EditStudentAdditionalTransactions", InformationDomainEnum.DinnerMoneyRefundWriteOffRecord);
-            DatabaseServer.Answer("symetro.dyn_pix_EditStudentAdditionalTransactions_Load")
-                .Table("person_id:Int32,surname,forename,discriminator:Int32,opening_balance:Double,current_balance:Double", Row(70, "Smith", "Ann", 1, 0.0, 4.0))
-                .Table("financial_transaction_id:Int32").Table("financial_transaction_id:Int32")
-                .Table("financial_transaction_id:Int32").Table("financial_transaction_id:Int32");
+            DM.AdditionalTransaction refund;
+            var edit = AddARefundOf4(out refund, "Load");
             DatabaseServer.Answer("symetro.dyn_pix_EditStudentAdditionalTransactions_Save").Error(DatabaseExceptionRefundWriteOffNotPermitted.ExceptionID, "Cash refund|4.00|symetro.dyn_balance.current_balance>\r\n");
             DatabaseServer.Answer("symetro.dyn_pix_EditStudentAdditionalTransactions_Save").Error(DatabaseExceptionStatusNoLongerValid.ExceptionID, "42|4.00|symetro.dyn_additional_transaction>\r\n");
-            var edit = new EditStudentAdditionalTransactions();
-            var student = new DM.StudentEmployeeSummary(DM.DiscriminatorEnum.Student);
-            student.PersonIDAttribute.Value = 70;
-
-            Assert.True(edit.Load(student));
-            DM.AdditionalTransaction refund = edit.CreateNewTransaction(DM.Cache.AdditionalTransactionTypeCashRefund, DateTime.Today);
-            refund.TransactionAmount = 4.0;
-            ((DM.TransactionLine)refund.TransactionLines[0]).LineAmount = 4.0;
-            refund.Reason = "Leaving";
-            edit.AddTransaction(refund, null, null, false, false, true);
             Assert.False(edit.Save());
             Assert.Equal("The Current Balance - 'Cash refund' of 4.00 has failed due to insufficient balance.", edit.StudentFinancial.ValidationErrors[0].Message);
             Assert.False(edit.Save());
