@@ -189,24 +189,18 @@ namespace SYMETRO.Tests
         }
 
         [Fact]
-        public void KeepsAnInterestRateInUseWithAMessage()
+        public void DeletesTheLastInterestRateButKeepsOneInUseWithAMessage()
         {
-            Server.SignIn("FeesInterestRateBrowse");
-            DatabaseServer.Answer("symetro.Fees_pix_FeesInterestRatesBrowser_Delete").Error(547, "The DELETE statement conflicted with the REFERENCE constraint");
-
-            Assert.False(new FeesInterestRateBrowse().DeleteEntity(3));
-            Assert.StartsWith("failure: The DELETE statement conflicted with the REFERENCE constraint", Server.Messages.Last());
-        }
-
-        [Fact]
-        public void DeletingTheLastInterestRateLeavesTheListEmpty()
-        {
+            const string Delete = "symetro.Fees_pix_FeesInterestRatesBrowser_Delete";
             Server.SignIn("FeesInterestRateBrowse");
             DatabaseServer.Answer("symetro.Fees_pix_FeesInterestRatesBrowser_Populate").Table("interest_rate_id:Int32,interest_rate:Double,start_date:DateTime", new object[] { 4, 2.5, new System.DateTime(2024, 9, 1) });
-            DatabaseServer.Answer("symetro.Fees_pix_FeesInterestRatesBrowser_Delete").Table("interest_rate_id:Int32,interest_rate:Double,start_date:DateTime");
+            DatabaseServer.Answer(Delete).When("@rateid", "3").Error(547, "The DELETE statement conflicted with the REFERENCE constraint");
+            DatabaseServer.Answer(Delete).When("@rateid", "4").Table("interest_rate_id:Int32,interest_rate:Double,start_date:DateTime");
             var browse = new FeesInterestRateBrowse();
             browse.Populate();
 
+            Assert.False(browse.DeleteEntity(3));
+            Assert.StartsWith("failure: The DELETE statement conflicted with the REFERENCE constraint", Server.Messages.Last());
             Assert.True(browse.DeleteEntity(4));
             Assert.Equal(0, browse.InterestRates.Value.Count);
         }
