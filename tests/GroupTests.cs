@@ -64,6 +64,10 @@ namespace SYMETRO.Tests
 
             Assert.Equal(new[] { "YearGp" }, GroupCache.BrowsableGroupTypes.Cast<BaseGroupType>().Select(t => t.Code));
             Assert.Equal(new[] { "YearGp", "Diet" }, GroupCache.AllBrowsableGroupTypes.Cast<BaseGroupType>().Select(t => t.Code));
+
+            var house = new BaseGroupType(FeesEntityTests.Table("base_group_type_id:Int32,code,description,has_groups", new object[] { 4, "House", "House", "T" }).Rows[0]);
+            house.LoadPermissions(FeesEntityTests.Table("base_group_type_id:Int32,action,scope", new object[] { 4, "View", "All" }));
+            Assert.Equal(GroupTypeBrowsableEnum.Browsable, house.CanBrowse);
         }
 
         [Fact]

@@ -69,6 +69,7 @@ namespace SYMETRO.Entities
 			{
 				LoadPermission( row );
 			}
+			SetBrowsable();
 		}
 
 		/// <summary>
