@@ -94,6 +94,9 @@ namespace SYMETRO.Tests
             added.Code = "WIRI";
             added.Description = "White Irish";
             detail.AddLookupValue(added);
+            var copied = new DatabaseXMLParameter();
+            new SimpleLookupValue(added).BuildLookupValueSaveXML(copied);
+            Assert.Contains("code=\"WIRI\"", copied.XMLContent(SimpleLookupValue.GetSaveXMLColumnNames()));
             DatabaseServer.Answer("symetro.sta_pix_LookupTypeDetail_Save_True")
                 .Table("lookup_true_type_id:Int32,lookup_area_id:Int32,lookup_mode_id:Int32,code,description,number_of_categories:Int32",
                     new object[] { 11, 1, 1, "ETHNIC", "Ethnicity", 0 })

@@ -84,9 +84,10 @@ namespace SYMETRO.Entities
 			used.Value = lookupValue.used.Value;
 			used.IsNull = lookupValue.used.IsNull;
 			Status = lookupValue.Status;
-			// This clears the attribute change flags. ClearChangeFlags also resets Status, so the
-			// copy always ends Unchanged.
-			ClearChangeFlags();
+			// Change flags are cleared only for an unchanged source, so a new, changed or deleted
+			// copy keeps its status and is still saved.
+			if (Status == LookupValueStatus.Unchanged)
+				ClearChangeFlags();
 		}
 
 		#region Attribute members
