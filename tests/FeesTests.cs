@@ -193,6 +193,7 @@ namespace SYMETRO.Tests
         {
             const string Delete = "symetro.Fees_pix_FeesInterestRatesBrowser_Delete";
             Server.SignIn("FeesInterestRateBrowse");
+            LoadCaches();
             DatabaseServer.Answer("symetro.Fees_pix_FeesInterestRatesBrowser_Populate").Table("interest_rate_id:Int32,interest_rate:Double,start_date:DateTime", new object[] { 4, 2.5, new System.DateTime(2024, 9, 1) });
             DatabaseServer.Answer(Delete).When("@rateid", "3").Error(547, "The DELETE statement conflicted with the REFERENCE constraint");
             DatabaseServer.Answer(Delete).When("@rateid", "4").Table("interest_rate_id:Int32,interest_rate:Double,start_date:DateTime");
@@ -203,6 +204,7 @@ namespace SYMETRO.Tests
             Assert.StartsWith("failure: The DELETE statement conflicted with the REFERENCE constraint", Server.Messages.Last());
             Assert.True(browse.DeleteEntity(4));
             Assert.Equal(0, browse.InterestRates.Value.Count);
+            Assert.Equal(2, DatabaseServer.CallsTo("symetro.fees_pix_Fees_MaintainCache").Length);
         }
     }
 

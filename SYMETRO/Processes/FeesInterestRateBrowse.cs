@@ -74,16 +74,16 @@ namespace SYMETRO.Processes
                 DataSet dataSet = dba.RetrieveDataSet(dbCommand);
 
                 // After the delete, the procedure returns the remaining rates. If it returns none,
-                // InterestRates is left empty and the cache is not refreshed.
+                // InterestRates is left empty.
                 this.InterestRates = new FeesInterestRates();
                 if (dataSet.Tables[0].Rows.Count > 0)
                 {
                     this.InterestRates.Populate(dataSet.Tables[0].Rows);
-
-                    //update the cache..so that whereever required..it picksup the proper rates
-                    //coming from the system.
-                    FeesCache.Repopulate();
                 }
+
+                //update the cache..so that whereever required..it picksup the proper rates
+                //coming from the system.
+                FeesCache.Repopulate();
 
                 ok_status = true;
 
