@@ -1076,6 +1076,11 @@ namespace SYMETRO.Processes
 						IDataParameter parameter = (IDataParameter)command.Parameters[PARAM_ID_OUT];
 						contact.ID = (int)parameter.Value;
                     }
+                    else
+                    {
+                        tr.RollBack();
+                        return false;
+                    }
                 }
             }
             catch (Exception ex)
