@@ -275,6 +275,14 @@ namespace SYMETRO.Tests
 
             Assert.False(File.Exists(Path.Combine(DocumentManagement.MySYMETRODocumentsFolder, "letter.txt")));
             Assert.Equal("Dear parent", Encoding.UTF8.GetString(new DocumentServers().Decrypt(letter.EncryptedFileName)));
+
+            // a plain file still open in another program can't be read to encrypt: the encrypted copy is kept
+            letter.LocalFilename = LocalFile("letter.txt", "Dear parents");
+            using (new FileStream(letter.LocalFilename, FileMode.Open, FileAccess.ReadWrite, FileShare.None))
+            {
+                DocumentManagement.UploadAll_CacheCurrentDatabaseIsOffline();
+            }
+            Assert.Equal("Dear parent", Encoding.UTF8.GetString(new DocumentServers().Decrypt(letter.EncryptedFileName)));
         }
 
         [Fact]

@@ -383,14 +383,17 @@ namespace SYMETRO.Processes
 
         public static bool UpdateEncryptedAttachment(Document document, string encryptedFileName)
         {
-            // Encrypt is given the target file name along with the source file. The plain local
-            // copy is deleted once the encrypted bytes are written, and the method always returns
-            // true.
+            // Encrypt is given the target file name along with the source file. When Encrypt
+            // returns null, no encrypted copy is written and the existing one is kept. The plain
+            // local copy is then deleted, and the method always returns true.
             byte[] encrypted = documentServers.Encrypt(document.LocalFilename, encryptedFileName);
-            using (FileStream streamEncryptedFile = new FileStream(encryptedFileName, FileMode.Create))
+            if (encrypted != null)
             {
-                streamEncryptedFile.Write(encrypted, 0, encrypted.Length);
-                streamEncryptedFile.Close();
+                using (FileStream streamEncryptedFile = new FileStream(encryptedFileName, FileMode.Create))
+                {
+                    streamEncryptedFile.Write(encrypted, 0, encrypted.Length);
+                    streamEncryptedFile.Close();
+                }
             }
             File.Delete(document.LocalFilename);
             document.LocalFilename = "";
