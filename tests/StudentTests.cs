@@ -216,12 +216,15 @@ namespace SYMETRO.Tests
                 .Table("base_group_id:Int32,base_group_type_id:Int32,code,description", Row(81, 22, "8B", "Form 8B"), Row(70, 24, "7", "Year 7"), Row(80, 24, "8", "Year 8"))
                 .Table("base_group_id:Int32,parent_base_group_id:Int32", Row(81, 70), Row(81, 80));
             var details = new StudentRegistrationDetails { PersonID = 501 };
+            // an unsaved education on another site is kept over the history load
+            details.EducatedInAnotherSites.Add(new StudentMembership { BaseGroupID = 95, StartDate = YearStart });
 
             new MaintainStudentPastoral().LoadHistoricalRegistrationDetails(details, YearStart, yearEnd, "<data />");
 
             Assert.Equal(new[] { YearStart, january }, details.RegGroups.Cast<StudentMembership>().Select(m => m.StartDate));
             Assert.Equal(new[] { january.AddMinutes(-1), yearEnd }, details.RegGroups.Cast<StudentMembership>().Select(m => m.EndDate));
             Assert.Equal(2, details.YearGroups.Count);
+            Assert.Equal(95, details.EducatedInAnotherSites.Cast<StudentMembership>().Single().BaseGroupID);
             Call load = DatabaseServer.CallsTo("symetro.sta_pix_get_person_historical_memberships_and_context").Single();
             Assert.Equal("501", load["@personid"]);
         }

@@ -311,6 +311,7 @@ namespace SYMETRO.Processes
 			this.oldHouse = details.Houses.GetEffectiveMembership(details.EffectiveDate);
 			this.oldAttMode = details.AttendanceModes.GetEffectiveMembership(details.EffectiveDate);
 			this.oldBoarder = details.BoarderStatusCollection.GetEffectiveMembership(details.EffectiveDate);
+			this.oldEducSite = details.EducatedInAnotherSites.GetEffectiveMembership(details.EffectiveDate);
 		}
 		
 		/// <summary>
@@ -346,6 +347,8 @@ namespace SYMETRO.Processes
 				details.AttendanceModes.AddNonConcurrent(upgradeGroup(this.oldAttMode));
 			if(this.oldBoarder != null)
 				details.BoarderStatusCollection.AddNonConcurrent(upgradeGroup(this.oldBoarder));
+			if(this.oldEducSite != null)
+				details.EducatedInAnotherSites.AddNonConcurrent(upgradeGroup(this.oldEducSite));
 		}
 
 		#region Attributes
@@ -358,6 +361,7 @@ namespace SYMETRO.Processes
 		private StudentMembership  oldHouse;
 		private StudentMembership  oldAttMode;
 		private StudentMembership  oldBoarder;
+		private StudentMembership  oldEducSite;
 		#endregion
 	}
 }
