@@ -50,6 +50,8 @@ namespace SYMETRO.Tests
             auddis.Payers.Append((FeesBillPayerSummary)Payers(Row(41, "Smith", "P001")).Value[0]);
             auddis.CreationDateAttribute.Value = new DateTime(2025, 2, 5);
             auddis.FileNameAttribute.Value = TempFile("auddis.txt");
+            Assert.False(auddis.GenerateAUDDISFile());
+            Assert.Equal(1, auddis.Errors.Count);
             auddis.AuddisCodeAttribute.Value = auddis.AuddisCodeAttribute.ValidValues().ItemByCode("NEW");
 
             Assert.True(auddis.GenerateAUDDISFile());

@@ -475,10 +475,9 @@ namespace SYMETRO.Processes
 			bool isValid = true;
 
 			this.errors.Clear();
-			AbstractAttribute.Valid(this, this.errors);
+			isValid = AbstractAttribute.Valid(this, this.errors);
 
-            // The path check is added to the attribute validation errors, but the result returned
-            // depends only on this check.
+            // The path is checked only when every attribute is valid.
             if (isValid.Equals(true) && this.fileName.Value.Trim() != "" && File.Exists(this.fileName.Value) != true)
             {
                 this.Errors.Add(new ValidationError(
