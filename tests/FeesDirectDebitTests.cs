@@ -68,6 +68,13 @@ namespace SYMETRO.Tests
             Call call = DatabaseServer.CallsTo(Details).Single();
             Assert.Equal(new[] { "1", "41" }, new[] { call["@auddisCodeId"], Rows(call["@payer_XML"]).Single().GetAttribute("person_id") });
             Assert.Empty(auddis.Payers.Value);
+
+            auddis.Payers.Append((FeesBillPayerSummary)Payers(Row(41, "Smith", "P001")).Value[0]);
+            auddis.CreationDateAttribute.Value = new DateTime(2025, 12, 31);
+            Assert.True(auddis.GenerateAUDDISFile());
+            lines = File.ReadAllLines(auddis.FileName);
+            Assert.Contains(" 25365 26030", lines[1]);
+            Assert.StartsWith("UHL1 26001", lines[3]);
         }
 
         // ---- 19. The BACS direct-debit collection file ----

@@ -249,11 +249,8 @@ namespace SYMETRO.Processes
                     // Dates use two-digit year plus three-digit day of year, for example 5
                     // February 2024 gives "24036".
                     string str_CreateDate = creationDate.Value.Year.ToString().Substring(2,2) + creationDate.Value.DayOfYear.ToString().PadLeft(3, '0');
-                    // Only the day of year moves forward 30 days while the year stays that of the
-                    // creation date, so late December rolls to a small day number in the same
-                    // year.
-                    string str_Date130Days = creationDate.Value.Year.ToString().Substring(2,2) + creationDate.Value.AddDays(30).DayOfYear.ToString().PadLeft(3, '0');
-                    string str_Date1Days = creationDate.Value.Year.ToString().Substring(2, 2) + creationDate.Value.AddDays(1).DayOfYear.ToString().PadLeft(3, '0');
+                    string str_Date130Days = creationDate.Value.AddDays(30).Year.ToString().Substring(2,2) + creationDate.Value.AddDays(30).DayOfYear.ToString().PadLeft(3, '0');
+                    string str_Date1Days = creationDate.Value.AddDays(1).Year.ToString().Substring(2, 2) + creationDate.Value.AddDays(1).DayOfYear.ToString().PadLeft(3, '0');
 
                     // School information
                     str_BacsNo = ds.Tables[1].Rows[0]["bacs_no"].ToString().Trim();
