@@ -77,6 +77,25 @@ namespace SYMETRO.Tests
             Assert.StartsWith("UHL1 26001", lines[3]);
         }
 
+        [Fact]
+        public void UndoingADirectDebitCalculationPutsBackTheEditedAmountAndDates()
+        {
+            Server.SignIn("FeesDirectDebitCalculationDetail");
+            LoadCaches();
+            var calculation = new FeesDirectDebitCalculationDetail();
+            calculation.Amount = 50;
+            calculation.ProcessingDate = new DateTime(2025, 2, 10);
+            calculation.ClearChangeFlags();
+            calculation.Amount = 75;
+            calculation.ProcessingDate = new DateTime(2025, 3, 10);
+
+            calculation.UndoChanges();
+
+            Assert.Equal(50, calculation.Amount);
+            Assert.Equal(new DateTime(2025, 2, 10), calculation.ProcessingDate);
+            Assert.False(calculation.Changed());
+        }
+
         // ---- 19. The BACS direct-debit collection file ----
 
         [Fact]

@@ -265,8 +265,9 @@ namespace SYMETRO.Processes
 
 		public void UndoChanges()
 		{
-			// Undoing reloads from the database for the current first payer, not from a saved copy
-			// of the values.
+			// The edited values go back to those last loaded or saved, and the payment type is
+			// reloaded from the database for the current first payer.
+			AbstractAttribute.UndoChanges(this);
 			this.Populate();
 		}		
 
