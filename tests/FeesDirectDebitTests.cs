@@ -78,9 +78,9 @@ namespace SYMETRO.Tests
         }
 
         [Fact]
-        public void UndoingADirectDebitCalculationPutsBackTheEditedAmountAndDates()
+        public void UndoingADirectDebitCalculationOrBacsRunPutsBackTheEditedValues()
         {
-            Server.SignIn("FeesDirectDebitCalculationDetail");
+            Server.SignIn("FeesDirectDebitCalculationDetail", "FeesDirectDebitBACSDetail");
             LoadCaches();
             var calculation = new FeesDirectDebitCalculationDetail();
             calculation.Amount = 50;
@@ -94,6 +94,13 @@ namespace SYMETRO.Tests
             Assert.Equal(50, calculation.Amount);
             Assert.Equal(new DateTime(2025, 2, 10), calculation.ProcessingDate);
             Assert.False(calculation.Changed());
+
+            var bacs = new FeesDirectDebitBACSDetail();
+            bacs.BatchDescription = "February collection";
+            bacs.ClearChangeFlags();
+            bacs.BatchDescription = "March collection";
+            bacs.UndoChanges();
+            Assert.Equal("February collection", bacs.BatchDescription);
         }
 
         // ---- 19. The BACS direct-debit collection file ----

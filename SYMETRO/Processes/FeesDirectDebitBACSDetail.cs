@@ -952,8 +952,9 @@ namespace SYMETRO.Processes
 		/// <since>UK.1.0</since>
 		public void UndoChanges()
 		{
-			// Undo reloads from the database. With no schedules selected, Populate does nothing,
-			// so the current values stay.
+			// The edited values go back to those last loaded or saved, then the first schedule's
+			// payment type and processing date are reloaded from the database.
+			AbstractAttribute.UndoChanges(this);
 			Populate();
 		}
 	}
