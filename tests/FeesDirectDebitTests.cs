@@ -78,9 +78,9 @@ namespace SYMETRO.Tests
         }
 
         [Fact]
-        public void UndoingADirectDebitCalculationOrBacsRunPutsBackTheEditedValues()
+        public void UndoingADirectDebitCalculationBacsRunOrScheduleEditPutsBackTheEditedValues()
         {
-            Server.SignIn("FeesDirectDebitCalculationDetail", "FeesDirectDebitBACSDetail");
+            Server.SignIn("FeesDirectDebitCalculationDetail", "FeesDirectDebitBACSDetail", "FeesDirectDebitPaymentScheduleDetail");
             LoadCaches();
             var calculation = new FeesDirectDebitCalculationDetail();
             calculation.Amount = 50;
@@ -101,6 +101,13 @@ namespace SYMETRO.Tests
             bacs.BatchDescription = "March collection";
             bacs.UndoChanges();
             Assert.Equal("February collection", bacs.BatchDescription);
+
+            DatabaseServer.Answer("symetro.Fees_pix_FeesDirectDebitPaymentScheduleDetail_Populate").Table("payment_schedule_id:Int32").Table("payment_type_id:Int32");
+            var schedules = new FeesDirectDebitPaymentScheduleDetail();
+            schedules.Populate(false);
+            schedules.NoOfInstallmentAttribute.Value = 10;
+            schedules.UndoChanges();
+            Assert.Equal(0, schedules.NoOfInstallmentAttribute.Value);
         }
 
         // ---- 19. The BACS direct-debit collection file ----

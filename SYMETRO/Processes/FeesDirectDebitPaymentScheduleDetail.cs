@@ -169,8 +169,9 @@ namespace SYMETRO.Processes
 
 		public void UndoChanges()
 		{
-			// Reloading uses the current Refund value, so the schedules come back for the same
-			// refund mode.
+			// The edited values, Refund among them, go back to those last loaded or saved, and
+			// the schedules are reloaded for that refund mode.
+			AbstractAttribute.UndoChanges(this);
 			this.Populate(this.Refund);
 		}	
 	
