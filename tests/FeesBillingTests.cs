@@ -193,6 +193,13 @@ namespace SYMETRO.Tests
             Assert.Equal(new[] { DateTime.Today.AddDays(-100).Year.ToString(), "This year", "T", "T" }, new[] { save["@year"], save["@description"], save["@isCurrent"], save["@import"] });
             Assert.Equal(8, calendar.FiscalCalendar.ID);
             Assert.Equal(new[] { "1 1", "2 0" }, Rows(save["@xmlFiscalYearSchedule"]).Select(r => r.GetAttribute("period") + " " + r.GetAttribute("active")));
+
+            // A year the database refuses with the fiscal periods check stops the import with its message.
+            Server.SignIn("FeesFiscalCalendarDetail");
+            AnswerPlugin("Sample.Calendar", "SYMETRO.Plugins.IFiscalCalendar");
+            DatabaseServer.Answer("symetro.Fees_pix_FeesFiscalCalendarDetail_Save").Error(1428735697, "The periods are in use");
+            Assert.False(new FeesFiscalCalendarDetail().Import());
+            Assert.Equal("Error: The periods are in use", Server.Messages.Last());
         }
 
         [Fact]

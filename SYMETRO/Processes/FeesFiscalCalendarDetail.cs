@@ -421,7 +421,8 @@ namespace SYMETRO.Processes
 
         // Years are saved one at a time in file order. If a later year fails, the earlier ones
         // stay saved.
-        Save(calendar, true);
+        if (!Save(calendar, true))
+          return false;
 
         // Errors accumulate across calls, and Save adds to them only on a duplicate-check failure.
         // So any earlier error also stops the import here.
