@@ -221,6 +221,23 @@ namespace SYMETRO.Tests
             finally { Directory.Delete(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Plugins"), true); }
         }
 
+        [Fact]
+        public void RefusesToCloseTheFinalPeriodOfTheEarliestYearBeforeTheNextYearIsDefined()
+        {
+            Server.SignIn("FeesFiscalCalendarDetail");
+            DatabaseServer.Answer("symetro.Fees_pix_FeesFiscalCalendarDetail_Populate")
+                .Table("fiscal_calendar_id:Int32,year:Int32,description,period:Int32,start_date:DateTime,end_date:DateTime", Row(1, 2020, "2020", 2, new DateTime(2020, 1, 1), new DateTime(2020, 12, 31)))
+                .Table("fiscal_calendar_period_id:Int32,fiscal_calendar_id:Int32,period:Int32,start_date:DateTime,End_Date:DateTime,active",
+                    Row(11, 1, 1, new DateTime(2020, 1, 1), new DateTime(2020, 6, 30), "F"), Row(12, 1, 2, new DateTime(2020, 7, 1), new DateTime(2020, 12, 31), "F"));
+            var calendar = new FeesFiscalCalendarDetail();
+            calendar.Populate(1);
+
+            foreach (FeesFiscalCalendarPeriod period in calendar.FiscalCalendar.Periods.Value) period.Active = true;
+
+            Assert.False(calendar.Valid());
+            Assert.Equal("Error: Next Fiscal year\\period must be defined before final fiscal period can be closed", Server.Messages.Last());
+        }
+
         // ---- 5. Finding payers, pupils, people and bills ----
 
         [Fact]

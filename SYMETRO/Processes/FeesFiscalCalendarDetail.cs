@@ -595,12 +595,9 @@ namespace SYMETRO.Processes
           // Neighbouring years are looked up in FiscalCalendars, so that list must be loaded
           // before this runs. An empty list gives no previous year for any calendar.
           FeesFiscalCalendar previousCalendar = FiscalCalendars.GetPreviousFiscalYear(calendar);
-          // With no earlier year the whole check ends here and passes. Periods after the first are
-          // not examined on this path.
-          if (previousCalendar == null)
-              return true;
-
-          if (((FeesFiscalCalendarPeriod)calendar.Periods.Value[i]).ActiveAttribute.Value)
+          // With no earlier year, closing the first period is not checked. Reopening it and the
+          // later periods still are.
+          if (previousCalendar != null && ((FeesFiscalCalendarPeriod)calendar.Periods.Value[i]).ActiveAttribute.Value)
           {
             // This blocks closing the first period while today falls between its start and the
             // next period's start, meaning it is the current period. In a one-period year there is
