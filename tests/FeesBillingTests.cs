@@ -222,7 +222,7 @@ namespace SYMETRO.Tests
         }
 
         [Fact]
-        public void RefusesToCloseTheFinalPeriodOfTheEarliestYearBeforeTheNextYearIsDefined()
+        public void ClosesTheFinalFiscalPeriodOnlyWithTheNextYearDefinedAndThePeriodBeforeItClosed()
         {
             Server.SignIn("FeesFiscalCalendarDetail");
             DatabaseServer.Answer("symetro.Fees_pix_FeesFiscalCalendarDetail_Populate")
@@ -236,6 +236,14 @@ namespace SYMETRO.Tests
 
             Assert.False(calendar.Valid());
             Assert.Equal("Error: Next Fiscal year\\period must be defined before final fiscal period can be closed", Server.Messages.Last());
+
+            // With the next year defined, the final period still waits for the period before it.
+            var nextYear = new FeesFiscalCalendar { StartDate = new DateTime(2021, 1, 1) };
+            nextYear.Periods.Value.Add(new FeesFiscalCalendarPeriod { StartDate = new DateTime(2021, 1, 1) });
+            calendar.FiscalCalendars.Value.Add(nextYear);
+            ((FeesFiscalCalendarPeriod)calendar.FiscalCalendar.Periods.Value[0]).Active = false;
+            Assert.False(calendar.Valid());
+            Assert.Equal("Error: The periods are not closed in sequence", Server.Messages.Last());
         }
 
         // ---- 5. Finding payers, pupils, people and bills ----

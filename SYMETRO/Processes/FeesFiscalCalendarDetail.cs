@@ -651,7 +651,7 @@ namespace SYMETRO.Processes
               return false;
             }
 
-            if ((i - 1 > 0) && (((FeesFiscalCalendarPeriod)calendar.Periods.Value[i - 1]).ActiveAttribute.Value == false))
+            if ((i - 1 >= 0) && (((FeesFiscalCalendarPeriod)calendar.Periods.Value[i - 1]).ActiveAttribute.Value == false))
             {
               Cache.StatusMessage("The periods are not closed in sequence", UserMessageEventEnum.Error);
               return false;
