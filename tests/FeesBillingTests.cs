@@ -611,6 +611,27 @@ namespace SYMETRO.Tests
         }
 
         [Fact]
+        public void WritesTheInstalmentFormOncePerInstalmentWithAPageBreakBetweenPayers()
+        {
+            Server.SignIn();
+            LoadCaches((21, "print_batch_size:Int32,bill_lines_number:Int32", new[] { Row(10, 30) }));
+            string template = "<?xml version='1.0' encoding='utf-8'?><w:wordDocument xmlns:w='http://schemas.microsoft.com/office/word/2003/wordml'><w:body>"
+                + "<w:p><w:r><w:t>Instalment request</w:t></w:r></w:p></w:body></w:wordDocument>";
+            var instalments = new FeesFinancialRelationships();
+            foreach (int link in new[] { 61, 61, 62 }) instalments.Value.Add(new FeesFinancialRelationship { PayerPayForLinkId = link });
+
+            // A template without a footer marker is written as it is.
+            string form = new PrintInstalmentRequest().GenerateInstalmentReport(new System.Text.StringBuilder(template), new System.Text.StringBuilder(), instalments, new System.Collections.Hashtable(), 1, true);
+
+            var document = new XmlDocument();
+            document.LoadXml(form);
+            var words = new XmlNamespaceManager(document.NameTable);
+            words.AddNamespace("w", "http://schemas.microsoft.com/office/word/2003/wordml");
+            Assert.Equal(3, document.SelectNodes("//w:t[.='Instalment request']", words).Count);
+            Assert.Single(document.SelectNodes("//w:pageBreakBefore", words).Cast<XmlNode>());
+        }
+
+        [Fact]
         public void LeavesOutOfAChargeImportALineWhosePercentageIsNotThatOfItsFixedPercentageCode()
         {
             Server.SignIn("FeesApplyChargeDetailNew");

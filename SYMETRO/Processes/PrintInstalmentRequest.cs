@@ -513,7 +513,8 @@ namespace SYMETRO.Processes
 				if( j != prevpayerlinkid && j != 0 && prevpayerlinkid != -1 )
 				{
 					// The payer's last instalment gets the real footer tags back.
-					sb.Replace( displayFooter, footertagswithMarks, sb.ToString().LastIndexOf( displayFooter ), displayFooter.Length );
+					if ( footertagswithMarks.Length > 0 )
+						sb.Replace( displayFooter, footertagswithMarks, sb.ToString().LastIndexOf( displayFooter ), displayFooter.Length );
 					if ( preview == false )
 					{
 						// When printing, each payer's document is closed with the footer, written
@@ -531,11 +532,11 @@ namespace SYMETRO.Processes
 						sb.Append( OMLTags.INSERT_PAGE_BREAK );
 					}
 				}
-				sb.Append( xBodyNode.InnerXml.Replace(footertagswithMarks,displayFooter ) );
+				sb.Append( footertagswithMarks.Length > 0 ? xBodyNode.InnerXml.Replace(footertagswithMarks,displayFooter ) : xBodyNode.InnerXml );
 
 				// The last instalment gets the real footer tags back. The replace is limited to
 				// the final occurrence, so the payer's earlier copies keep "Continued".
-				if( i == instalmentData.Value.Count )
+				if( i == instalmentData.Value.Count && footertagswithMarks.Length > 0 )
 				{
 					int stFooter = sb.ToString().LastIndexOf( displayFooter );
 					int lenOfTag1 = displayFooter.Length;
