@@ -81,6 +81,7 @@ namespace SYMETRO.Tests
             ChargeCodeAssociation lunchesOfTuition = lunches.Associations.Cast<ChargeCodeAssociation>().Single();
             Assert.Equal("TUIT", lunchesOfTuition.ChildChargeCode.Code);
             Assert.Equal(10.0, lunchesOfTuition.Percentage);
+            Assert.False(FeesCache.chargeCodeAssociations.Changed());
             Assert.Empty(((ChargeCode)FeesCache.GetChargeCodes().ItemByCode("TUIT")).Associations.Cast<ChargeCodeAssociation>());
             Assert.Equal(new[] { "1", "2", "6", "-1" }, FeesCache.GetBatchEnterBys().Cast<FeesBatchEnterBy>().Select(e => e.Code));
             Assert.Equal(new[] { "1", "6" }, FeesCache.GetBatchEnterBysNew().Cast<FeesBatchEnterBy>().Select(e => e.Code));

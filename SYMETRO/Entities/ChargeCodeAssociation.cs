@@ -148,13 +148,13 @@ namespace SYMETRO.Entities
 			SqlBinding.BindAttribute(dataRow, "parent_charge_code_id", parentChargeCode);
 			SqlBinding.BindAttribute(dataRow, "percentage", PercentageAttribute);
 			SqlBinding.BindAttribute(dataRow, "child_charge_code_calc_method_id", CalulationMethodAttribute);	
-
-			// Change flags are cleared only after every column is bound, so loading from the
-			// database does not mark the association as changed.
-			ClearChangeFlags();
 			// Rows loaded from the database start at status 3 and stay out of the save XML until
 			// the status is changed.
 			status.Value=3;		
+
+			// Change flags are cleared only after every column is bound and the status is set, so
+			// loading from the database does not mark the association as changed.
+			ClearChangeFlags();
 		}
 
 		public void Assign(ChargeCodeAssociation chargeCodeAssociation)
