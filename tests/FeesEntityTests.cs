@@ -116,6 +116,13 @@ namespace SYMETRO.Tests
 
             Assert.Equal("Tuition", charges[0].ChargeDescription);
             Assert.Equal(1000.0, charges[0].Amount);
+
+            FeesCharges copies = new FeesCharges();
+            copies.Assign(charges);
+
+            Assert.Equal("Tuition", copies[0].ChargeDescription);
+            Assert.Equal(1000.0, copies[0].Amount);
+            Assert.NotSame(charges[0], copies[0]);
         }
 
         [Fact]

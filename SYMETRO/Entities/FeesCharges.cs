@@ -119,11 +119,11 @@ namespace SYMETRO.Entities
         public void Assign(FeesCharges summarys)
         {
             FeesCharge item;
-            // Only the count of the source is copied. Each new FeesCharge is a default instance
-            // and keeps none of the source's values.
+            // Each new charge is a clone of the source charge, as CloneTo on the collection makes
+            // them: built through its own type's constructor, then given the source's values.
             foreach (FeesCharge fromItem in summarys)
             {
-                item = new FeesCharge();
+                item = (FeesCharge)fromItem.Clone();
                 Add(item);
             }
         }
