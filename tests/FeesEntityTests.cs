@@ -141,6 +141,20 @@ namespace SYMETRO.Tests
             Assert.Equal(10, billing.PrintBatchSize);
         }
 
+        [Fact]
+        public void UndoingAFiscalCalendarsPeriodsPutsBackAnEditedPeriodsStartDate()
+        {
+            FeesFiscalCalendarPeriods periods = new FeesFiscalCalendarPeriods(Table("fiscal_calendar_period_id:Int32,fiscal_calendar_id:Int32,period:Int32,start_date:DateTime",
+                new object[] { 1, 1, 1, new DateTime(2025, 9, 1) }));
+            FeesFiscalCalendarPeriod september = (FeesFiscalCalendarPeriod)periods.Value[0];
+            september.StartDate = new DateTime(2025, 10, 1);
+
+            periods.UndoChanges();
+
+            Assert.Equal(new DateTime(2025, 9, 1), september.StartDate);
+            Assert.False(periods.Changed());
+        }
+
         static ChargeSummary Charge(int lineId, int chargeCodeId, double amount)
         {
             return new ChargeSummary(Table("charge_bill_line_id:Int32,charge_code_id:Int32,amount:Double", new object[] { lineId, chargeCodeId, amount }).Rows[0]);

@@ -122,12 +122,16 @@ namespace SYMETRO.Entities
         }
 
         /// <summary>
-        /// This only undoes the base list. Unlike ClearChangeFlag, it does not reach into each
-        /// period.
+        /// Undoes the base list and then, like ClearChangeFlag, each period in it.
         /// </summary>
         public override void UndoChanges()
         {
             base.UndoChanges();
+
+            foreach (FeesFiscalCalendarPeriod item in Value)
+            {
+                item.UndoChanges();
+            }
         }
 
         /// <summary>
