@@ -155,6 +155,23 @@ namespace SYMETRO.Tests
             Assert.False(periods.Changed());
         }
 
+        [Fact]
+        public void ABatchLineLoadedFromARowFailsValidationWhenItsReferenceIsClearedAndKeepsItsKeysReadOnly()
+        {
+            Server.SignIn();
+            DataSet tables = FeesCacheTables();
+            Put(tables, 29, Table("transaction_type_id:Int32,code,description,active", new object[] { 1, "CASH", "Cash", "T" }));
+            FeesCache.Populate(tables);
+            FeesTransactionBatchLine line = new FeesTransactionBatchLine(Table("payer_transaction_id:Int32,transaction_type_id:Int32,transaction_reference,transaction_date:DateTime,amount:Double",
+                new object[] { 7, 1, "R1", new DateTime(2025, 9, 1), 10.0 }).Rows[0]);
+            Assert.True(line.Valid());
+
+            line.TransactionReferenceAttribute.IsNull = true;
+
+            Assert.False(line.Valid());
+            Assert.True(line.PayerTransactionIDAttribute.ReadOnly);
+        }
+
         static ChargeSummary Charge(int lineId, int chargeCodeId, double amount)
         {
             return new ChargeSummary(Table("charge_bill_line_id:Int32,charge_code_id:Int32,amount:Double", new object[] { lineId, chargeCodeId, amount }).Rows[0]);

@@ -478,9 +478,8 @@ namespace SYMETRO.Entities
 
         // Constructor
         public FeesTransactionBatchLine(DataRow dataRow)
+            : this()
         {
-            // This constructor does not call initialiseAttributes, so loaded lines have no
-            // Required or ReadOnly settings and no default date beyond what Populate binds.
             this.Populate(dataRow);
         }
 
