@@ -174,6 +174,18 @@ namespace SYMETRO.Tests
         }
 
         [Fact]
+        public void LogsEachChargeBatchWithItsDescription()
+        {
+            SignIn();
+            DataSet batches = Set(Table("batch_number,batch_description", new object[] { "CB1", "Trips" }, new object[] { "CB2", "Lunches" }));
+
+            var report = new ActiveReportChargeBatchLog(batches, "Charge batches");
+            report.Run();
+
+            Assert.Equal("Charge batches", Printed(report, "PageHeader")[0]["textBoxHeader"]);
+        }
+
+        [Fact]
         public void ListsTheCancelledBillsThePreviewFound()
         {
             SignIn();

@@ -36,14 +36,14 @@ namespace SYMETRO.UserInterfaces.Reports
 
         private void ActiveReportChargeBatchLog_DataInitialize(object sender, EventArgs eArgs)
         {
-            // One field is created per column name. FetchData also writes "batch_desc", so the
-            // table must contain a column with that name, or it must be added some other way, as
-            // well as "batch_description".
+            // One field is created per column name, and "batch_desc", which FetchData fills from
+            // the batch_description column.
             for (int i = 0; i < dataSetChargeBatchLog.Tables[0].Columns.Count; i++)
             {
                 Fields.Add(dataSetChargeBatchLog.Tables[0].Columns[i].ColumnName);
             }
 
+            Fields.Add("batch_desc");
             Fields.Add("date");
             Fields.Add("time");
             Fields["date"].Value = DateTime.Now.ToString("dd-MM-yyyy");
