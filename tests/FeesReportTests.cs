@@ -183,6 +183,7 @@ namespace SYMETRO.Tests
             report.Run();
 
             Assert.Equal("Charge batches", Printed(report, "PageHeader")[0]["textBoxHeader"]);
+            Assert.Equal(new[] { "CB1 Trips", "CB2 Lunches" }, Printed(report, "Detail").Select(batch => batch["TextBox1"] + " " + batch["TextBox2"]));
         }
 
         [Fact]

@@ -14,8 +14,7 @@ namespace SYMETRO.UserInterfaces.Reports
     public class ActiveReportChargeBatchLog : DataDynamics.ActiveReports.ActiveReport
     {
         /// <summary>
-        /// Index of the row FetchData reads. Nothing in this class advances it or changes it after
-        /// construction.
+        /// Index of the row FetchData reads next; FetchData advances it after each row.
         /// </summary>
         private int rowCount;
         System.Data.DataSet dataSetChargeBatchLog = null;
@@ -52,15 +51,17 @@ namespace SYMETRO.UserInterfaces.Reports
         }
 
         /// <summary>
-        /// Reads the row at rowCount without ever setting eArgs.EOF. An empty table throws an
-        /// IndexOutOfRangeException on the first fetch.
+        /// Reads the row at rowCount and advances it, setting eArgs.EOF once every row is read.
         /// </summary>
         private void ActiveReportChargeBatchLog_FetchData(object sender, ActiveReport.FetchEventArgs eArgs)
         {
+            eArgs.EOF = rowCount == dataSetChargeBatchLog.Tables[0].Rows.Count;
+            if (eArgs.EOF) return;
             Fields["batch_number"].Value = dataSetChargeBatchLog.Tables[0].Rows[rowCount]["batch_number"].ToString();
             // The field name differs from the source column: batch_description is copied into
             // batch_desc.
             Fields["batch_desc"].Value = dataSetChargeBatchLog.Tables[0].Rows[rowCount]["batch_description"].ToString(); 
+            rowCount++;
         }
 
         /// <summary>
