@@ -32,16 +32,16 @@ namespace SYMETRO.Tests
         /// fees cache with plain-paper bills (the billing row names its stationery by code),
         /// separate sub-totals and the VAT setting and bill lines a page given.
         /// </summary>
-        static void SignIn(bool vat = false, int billLines = 10)
+        static void SignIn(bool vat = false, int billLines = 10, bool giro = false)
         {
             Server.SignIn("FeesDetailsView");
             FeesBillingTests.LoadCaches(
                 (17, "fees_setting_id:Int32,vat_applied", new[] { new object[] { 1, vat ? "T" : "F" } }),
-                (18, "bill_stationery_id:Int32,code,description,active", new[] { new object[] { 1, "PLAIN", "Plain paper", "T" } }),
+                (18, "bill_stationery_id:Int32,code,description,active", new[] { giro ? new object[] { 1, "GIRO", "Giro", "T" } : new object[] { 1, "PLAIN", "Plain paper", "T" } }),
                 (19, "additional_bill_id:Int32,code,description,active", new[] { new object[] { 1, "NOTHING", "Nothing", "T" } }),
                 (20, "bill_sub_total_id:Int32,code,description,active", new[] { new object[] { 1, "SEP", "Separate", "T" } }),
                 (21, "billing_setting_id:Int32,bill_stationery_id,additional_bill_id:Int32,bill_sub_total_id:Int32,print_charge_date,incremental_giro_no,text_fees_total,text_extras_total,text_credit_total,bill_lines_number:Int32",
-                    new[] { new object[] { 1, "PLAIN", 1, 1, "F", "F", "Fees total", "Extras total", "Credits total", billLines } }));
+                    new[] { new object[] { 1, giro ? "GIRO" : "PLAIN", 1, 1, "F", giro ? "T" : "F", "Fees total", "Extras total", "Credits total", billLines } }));
         }
 
         static List<PrintedSection> Printed(ActiveReport report, string section)
@@ -120,6 +120,22 @@ namespace SYMETRO.Tests
             var report = new ActiveReportPreviousBills(bills);
 
             Assert.Throws<InvalidCastException>(() => report.Run());
+        }
+
+        [Fact]
+        public void ReprintsEachPreviousBillWithItsOwnGiroNumber()
+        {
+            SignIn(giro: true);
+            DateTime billed = new DateTime(2024, 9, 1);
+            DataSet bills = Set(Table("payer_student_link_id,unique_id,student_name,payer_name,payer_address,term,bill_number,bill_date:DateTime,pupil_ref,payer_ref,charge_code_type,charge_description,bill_notes,amount:Double,giro_number",
+                new object[] { "11", "7", "Ann Smith", "Mr Smith", "1 High St", "Autumn", "B1", billed, "P1", "PAY1", "FEE", "Tuition", "", 1000.0, "G101" },
+                new object[] { "11", "7", "Ann Smith", "Mr Smith", "1 High St", "Autumn", "B1", billed, "P1", "PAY1", "EXTRA", "Lunches", "", 50.0, "G101" },
+                new object[] { "12", "8", "Bob Jones", "Mrs Jones", "2 Low Rd", "Autumn", "B2", billed, "P2", "PAY2", "FEE", "Tuition", "", 800.0, "G102" }));
+
+            var report = new ActiveReportPreviousBills(bills);
+            report.Run();
+
+            Assert.Equal(new[] { "B1 G101", "B2 G102" }, Printed(report, "GroupHeader1").Select(bill => bill["billno2"] + " " + bill["girono1"]));
         }
 
         [Fact]

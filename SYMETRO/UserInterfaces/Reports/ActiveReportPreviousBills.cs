@@ -26,6 +26,7 @@ namespace SYMETRO.UserInterfaces.Reports
         string currentUniqueId;
         int lineCount;
         bool uniqueIdChanged;
+        bool printGiroNumber;
 
         #endregion
         private PageHeader PageHeader;
@@ -120,9 +121,8 @@ namespace SYMETRO.UserInterfaces.Reports
             {
                 if (ParameterBilling.BillStationery.DescriptionAttribute.Value == "Giro" || ParameterBilling.BillStationery.DescriptionAttribute.Value == "Laser Giro")
                 {
-                    // Only the giro number of the first row is used, so every bill in the run
-                    // shows the same number.
-                    this.Fields["giro_number"].Value = dataSetCopyBills.Tables[0].Rows[0]["giro_number"].ToString();
+                    // FetchData then fills giro_number from each row, so every bill shows its own number.
+                    printGiroNumber = true;
                 }
             }
 
@@ -186,6 +186,8 @@ namespace SYMETRO.UserInterfaces.Reports
                 this.Fields["billdate"].Value = ((DateTime)dataSetCopyBills.Tables[0].Rows[rowCount]["bill_date"]).ToString("dd-MM-yyyy");
                 this.Fields["pupilref"].Value = dataSetCopyBills.Tables[0].Rows[rowCount]["pupil_ref"].ToString();
                 this.Fields["payerref"].Value = dataSetCopyBills.Tables[0].Rows[rowCount]["payer_ref"].ToString();
+                if (printGiroNumber)
+                    this.Fields["giro_number"].Value = dataSetCopyBills.Tables[0].Rows[rowCount]["giro_number"].ToString();
                 
                 if (ParameterBilling.PrintChargeDateAttribute.Value)
                     this.Fields["chargedate"].Value = ((DateTime)dataSetCopyBills.Tables[0].Rows[rowCount]["charge_date"]).ToString("dd-MM-yyyy");
