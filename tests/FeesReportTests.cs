@@ -79,6 +79,22 @@ namespace SYMETRO.Tests
         }
 
         [Fact]
+        public void PrintsAndReprintsEachBillWithItsOwnNotes()
+        {
+            SignIn();
+            DateTime billed = new DateTime(2024, 9, 1);
+            DataSet bills = Set(Table(BillColumns + ",unique_id",
+                new object[] { "11", "Ann Smith", "Mr Smith", "1 High St", "Autumn", "B1", billed, "P1", "PAY1", "", "Cash", "Thank you", "FEE", "Tuition", 1000.0, "7" },
+                new object[] { "12", "Bob Jones", "Mrs Jones", "2 Low Rd", "Autumn", "B2", billed, "P2", "PAY2", "", "Cash", "Please pay by 1 October", "FEE", "Tuition", 800.0, "8" }));
+
+            foreach (ActiveReport report in new ActiveReport[] { new ActiveReportPreviousBills(bills) })
+            {
+                report.Run();
+                Assert.Equal(new[] { "Thank you", "Please pay by 1 October" }, Printed(report, "GroupFooter1").Select(bill => bill["vatamount1"]));
+            }
+        }
+
+        [Fact]
         public void RaisesTheErrorOfABillRowItCannotReadInsteadOfDroppingTheBillsAfterIt()
         {
             SignIn();

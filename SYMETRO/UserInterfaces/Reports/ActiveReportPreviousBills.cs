@@ -198,8 +198,7 @@ namespace SYMETRO.UserInterfaces.Reports
                 }
 
                 this.Fields["chargedescription"].Value = dataSetCopyBills.Tables[0].Rows[rowCount]["charge_description"].ToString();                            
-                // Bill notes always come from the first row, not the current one.
-                this.Fields["billnotes"].Value = dataSetCopyBills.Tables[0].Rows[0]["bill_notes"].ToString();                
+                this.Fields["billnotes"].Value = dataSetCopyBills.Tables[0].Rows[rowCount]["bill_notes"].ToString();                
                 this.Fields["charge_code_type"].Value = dataSetCopyBills.Tables[0].Rows[rowCount]["charge_code_type"].ToString();
                 double amttotal;
                 // An empty string from ToString means a DBNull amount, which is counted as zero
