@@ -87,7 +87,7 @@ namespace SYMETRO.Tests
                 new object[] { "11", "Ann Smith", "Mr Smith", "1 High St", "Autumn", "B1", billed, "P1", "PAY1", "", "Cash", "Thank you", "FEE", "Tuition", 1000.0, "7" },
                 new object[] { "12", "Bob Jones", "Mrs Jones", "2 Low Rd", "Autumn", "B2", billed, "P2", "PAY2", "", "Cash", "Please pay by 1 October", "FEE", "Tuition", 800.0, "8" }));
 
-            foreach (ActiveReport report in new ActiveReport[] { new ActiveReportPreviousBills(bills) })
+            foreach (ActiveReport report in new ActiveReport[] { new ActiveReportPrintBills(bills), new ActiveReportPreviousBills(bills) })
             {
                 report.Run();
                 Assert.Equal(new[] { "Thank you", "Please pay by 1 October" }, Printed(report, "GroupFooter1").Select(bill => bill["vatamount1"]));

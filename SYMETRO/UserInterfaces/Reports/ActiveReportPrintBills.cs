@@ -316,8 +316,7 @@ namespace SYMETRO.UserInterfaces.Reports
                 this.Fields["payerref"].Value = dataSetPrintBills.Tables[0].Rows[rowCount]["payer_ref"].ToString();
                 this.Fields["ddinstruction"].Value = dataSetPrintBills.Tables[0].Rows[rowCount]["direct_debit_instructions"].ToString();
                 this.Fields["payment_type"].Value = dataSetPrintBills.Tables[0].Rows[rowCount]["payment_type"].ToString();
-                // Uses row 0, so every bill shows the notes of the first row in the set.
-                this.Fields["billnotes"].Value = dataSetPrintBills.Tables[0].Rows[0]["bill_notes"].ToString();
+                this.Fields["billnotes"].Value = dataSetPrintBills.Tables[0].Rows[rowCount]["bill_notes"].ToString();
                 this.Fields["payer_student"].Value = dataSetPrintBills.Tables[0].Rows[rowCount]["payer_student_link_id"].ToString();
                 this.Fields["charge_code_type"].Value = dataSetPrintBills.Tables[0].Rows[rowCount]["charge_code_type"].ToString();
 
